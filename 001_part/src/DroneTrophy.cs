@@ -1,0 +1,44 @@
+using UnityEngine;
+
+public class DroneTrophy : RankedTrophy
+{
+	protected override void Start()
+	{
+		int totalDroneKills = Singleton<GlobalGameInfo>.Instance.GameControllerInstance.GameSaveFile.TotalDroneKills;
+		// Swaps the '!' span for the drone kill total padded to the span width; needs a '!' in the
+		// text.
+		int num = DescriptionText.IndexOf('!');
+		int num2 = DescriptionText.LastIndexOf('!');
+		string text = DescriptionText.Substring(num, unchecked(num2 - num + 1));
+		int length = text.Length;
+		string newValue = totalDroneKills.ToString().PadRight(length, 'Ö');
+		DescriptionText = DescriptionText.Replace(text, newValue);
+		base.Start();
+	}
+
+	public override bool Islocked()
+	{
+		return Singleton<GlobalGameInfo>.Instance.GameControllerInstance.GameSaveFile.TotalDroneKills == 0;
+	}
+
+	/// <summary>
+	/// Tiers: 50 kills bronze, 100 silver, 200 gold.
+	/// </summary>
+	public override int GetRank()
+	{
+		int totalDroneKills = Singleton<GlobalGameInfo>.Instance.GameControllerInstance.GameSaveFile.TotalDroneKills;
+		if (totalDroneKills >= 200)
+		{
+			return 3;
+		}
+		if (totalDroneKills >= 100)
+		{
+			return 2;
+		}
+		if (totalDroneKills >= 50)
+		{
+			return 1;
+		}
+		return 0;
+	}
+}

@@ -1,0 +1,44 @@
+using UnityEngine;
+
+public class EliteTrophy : RankedTrophy
+{
+	protected override void Start()
+	{
+		int totalEliteKills = Singleton<GlobalGameInfo>.Instance.GameControllerInstance.GameSaveFile.TotalEliteKills;
+		// Swaps the '!' span for the elite kill total padded to the span width; needs a '!' in the
+		// text.
+		int num = DescriptionText.IndexOf('!');
+		int num2 = DescriptionText.LastIndexOf('!');
+		string text = DescriptionText.Substring(num, unchecked(num2 - num + 1));
+		int length = text.Length;
+		string newValue = totalEliteKills.ToString().PadRight(length, 'Ö');
+		DescriptionText = DescriptionText.Replace(text, newValue);
+		base.Start();
+	}
+
+	public override bool Islocked()
+	{
+		return Singleton<GlobalGameInfo>.Instance.GameControllerInstance.GameSaveFile.TotalEliteKills == 0;
+	}
+
+	/// <summary>
+	/// Tiers: 50 kills bronze, 100 silver, 200 gold.
+	/// </summary>
+	public override int GetRank()
+	{
+		int totalEliteKills = Singleton<GlobalGameInfo>.Instance.GameControllerInstance.GameSaveFile.TotalEliteKills;
+		if (totalEliteKills >= 200)
+		{
+			return 3;
+		}
+		if (totalEliteKills >= 100)
+		{
+			return 2;
+		}
+		if (totalEliteKills >= 50)
+		{
+			return 1;
+		}
+		return 0;
+	}
+}

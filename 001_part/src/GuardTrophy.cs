@@ -1,0 +1,44 @@
+using UnityEngine;
+
+public class GuardTrophy : RankedTrophy
+{
+	protected override void Start()
+	{
+		int totalGuardKills = Singleton<GlobalGameInfo>.Instance.GameControllerInstance.GameSaveFile.TotalGuardKills;
+		// Swaps the '!' span for the guard kill total padded to the span width; needs a '!' in the
+		// text.
+		int num = DescriptionText.IndexOf('!');
+		int num2 = DescriptionText.LastIndexOf('!');
+		string text = DescriptionText.Substring(num, unchecked(num2 - num + 1));
+		int length = text.Length;
+		string newValue = totalGuardKills.ToString().PadRight(length, 'Ö');
+		DescriptionText = DescriptionText.Replace(text, newValue);
+		base.Start();
+	}
+
+	public override bool Islocked()
+	{
+		return Singleton<GlobalGameInfo>.Instance.GameControllerInstance.GameSaveFile.TotalGuardKills == 0;
+	}
+
+	/// <summary>
+	/// Tiers: 75 kills bronze, 150 silver, 300 gold.
+	/// </summary>
+	public override int GetRank()
+	{
+		int totalGuardKills = Singleton<GlobalGameInfo>.Instance.GameControllerInstance.GameSaveFile.TotalGuardKills;
+		if (totalGuardKills >= 300)
+		{
+			return 3;
+		}
+		if (totalGuardKills >= 150)
+		{
+			return 2;
+		}
+		if (totalGuardKills >= 75)
+		{
+			return 1;
+		}
+		return 0;
+	}
+}

@@ -1,0 +1,44 @@
+using UnityEngine;
+
+public class HazmatTrophy : RankedTrophy
+{
+	protected override void Start()
+	{
+		int kills = Singleton<GlobalGameInfo>.Instance.GameControllerInstance.GameSaveFile.GetKills(SaveFile.EnemyIDCode.Hazmat);
+		// Swaps the '!' span for the kill count padded with 'Ö' to the span width; needs a '!' in
+		// the text.
+		int num = DescriptionText.IndexOf('!');
+		int num2 = DescriptionText.LastIndexOf('!');
+		string text = DescriptionText.Substring(num, unchecked(num2 - num + 1));
+		int length = text.Length;
+		string newValue = kills.ToString().PadRight(length, 'Ö');
+		DescriptionText = DescriptionText.Replace(text, newValue);
+		base.Start();
+	}
+
+	public override bool Islocked()
+	{
+		return Singleton<GlobalGameInfo>.Instance.GameControllerInstance.GameSaveFile.GetKills(SaveFile.EnemyIDCode.Hazmat) == 0;
+	}
+
+	/// <summary>
+	/// Tiers: 5 kills bronze, 10 silver, 20 gold.
+	/// </summary>
+	public override int GetRank()
+	{
+		int kills = Singleton<GlobalGameInfo>.Instance.GameControllerInstance.GameSaveFile.GetKills(SaveFile.EnemyIDCode.Hazmat);
+		if (kills >= 20)
+		{
+			return 3;
+		}
+		if (kills >= 10)
+		{
+			return 2;
+		}
+		if (kills >= 5)
+		{
+			return 1;
+		}
+		return 0;
+	}
+}

@@ -1,0 +1,52 @@
+using UnityEngine;
+
+public class MenuOptionHoveringGuns : MenuOption
+{
+    protected override void Start()
+    {
+        ASCIITextObject = ASCIITextNormal;
+        base.Start();
+    }
+
+    public void FixedUpdate()
+    {
+        // Options stays empty until filled here, so the list is built once, on a physics step
+        // after Start, from the stored setting.
+        if (Options.Length == 0)
+        {
+            Options = new string[2];
+            Options[0] = "On";
+            Options[1] = "Off";
+
+            if (Singleton<GlobalGameInfo>.Instance.GameSettings.GunsFloat)
+            {
+                CurrentOptionindex = 0;             
+                DisplayText = Options[0];
+            }
+            else
+            {
+                CurrentOptionindex = 1;
+                DisplayText = Options[1];
+            }
+
+            UpdateDisplay();
+        }
+    }
+
+    public override void Select()
+    {
+        base.Select();
+
+        // Index 0 is "On", so only that index makes guns float and every other index turns
+        // floating off.
+        if (CurrentOptionindex == 0)
+        {
+            Singleton<GlobalGameInfo>.Instance.GameSettings.GunsFloat = true;
+        }
+        else
+        {
+            Singleton<GlobalGameInfo>.Instance.GameSettings.GunsFloat = false;
+        }
+    }
+
+}

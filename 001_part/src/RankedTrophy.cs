@@ -1,0 +1,43 @@
+using UnityEngine;
+
+/// <summary>
+/// Chooses material sets by GetRank: 3 gold, 2 silver, 1 bronze, anything else grey.
+/// </summary>
+public class RankedTrophy : Trophy
+{
+	public Material[] GreyMaterials;
+
+	public Material[] BronzeMaterials;
+
+	public Material[] SilverMaterials;
+
+	public Material[] GoldMaterials;
+
+	protected override void Start()
+	{
+		// Base Start runs first; subclasses rewrite their description before calling this.
+		base.Start();
+		Renderer component = GetComponent<Renderer>();
+		int rank = GetRank();
+		switch (rank)
+		{
+		case 3:
+			component.materials = GoldMaterials;
+			break;
+		case 2:
+			component.materials = SilverMaterials;
+			break;
+		case 1:
+			component.materials = BronzeMaterials;
+			break;
+		default:
+			component.materials = GreyMaterials;
+			break;
+		}
+	}
+
+	public virtual int GetRank()
+	{
+		return 0;
+	}
+}
