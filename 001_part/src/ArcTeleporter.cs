@@ -41,6 +41,8 @@ public static class VectorExtensions
 // Draws an arc that shows the player the destination
 public class ArcTeleporter : MonoBehaviour
 {
+    public enum Destinations { None, Good, Bad }
+
     public GameObject goodArcMarkerPrefab;
     public GameObject badArcMarkerPrefab;
     public GameObject destinationMarkerPrefab;

@@ -260,7 +260,7 @@ public class ArtificialLocomotor : MonoBehaviour
 
     private Vector3 GetLocomotionVector()
     {
-        if (Singleton<GlobalGameInfo>.Instance.GameSettings.MovementBasedOn == Settings.MovementDirectionIndicatorType.Controller)
+        if (Singleton<GlobalGameInfo>.Instance.GameSettings.MovementBasedOn == Settings.MovementBase.ControllerBased)
         {
             return GetLocomotionVectorControllerBased();
         }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Events;
 
 public class BasicLever : MonoBehaviour {
   public delegate void LeverEventHandler();
@@ -27,7 +26,7 @@ public class BasicLever : MonoBehaviour {
 
   public void ForceUpdateTarget() {
     Rotator = GetComponent<RotateTowards>();
-    Rotator.CurrentRotationMode = RotatorMode.RotateTowardsTarget;
+    Rotator.CurrentRotationMode = RotateTowards.RotatorMode.TargetAssignment;
     Rotator.AssignTarget(TargetObject.transform.position);
   }
 
@@ -35,7 +34,7 @@ public class BasicLever : MonoBehaviour {
   protected virtual void Start() {
     OnOffSource = GetComponent<AudioSource>();
     Rotator = GetComponent<RotateTowards>();
-    Rotator.CurrentRotationMode = RotatorMode.RotateTowardsTarget;
+    Rotator.CurrentRotationMode = RotateTowards.RotatorMode.TargetAssignment;
     Rotator.AssignTarget(TargetObject.transform.position);
   }
 
@@ -49,12 +48,12 @@ public class BasicLever : MonoBehaviour {
     if (!TargetObject.IsGrabbed) {
       // Freeze rotation for the sake of the physical mode
       if (Rotator.RotationAngle < 0.1f) {
-        Rotator.CurrentRotationMode = RotatorMode.Freeze;
+        Rotator.CurrentRotationMode = RotateTowards.RotatorMode.Freeze;
       }
       TargetObject.transform.position = LeverTransform.position;
       TargetObject.transform.rotation = LeverTransform.rotation;
     } else {
-      Rotator.CurrentRotationMode = RotatorMode.RotateTowardsTarget;
+      Rotator.CurrentRotationMode = RotateTowards.RotatorMode.TargetAssignment;
       Rotator.AssignTarget(TargetObject.transform.position);
     }
 

@@ -95,7 +95,7 @@ public class BulletController : MonoBehaviour
         // above, so renaming the prefab drops the bonus.
         if (name.StartsWith("RedBulletDart"))
         {
-            if (GlobalGameInfo.Instance.GetDifficulty() >= Difficulty.Hard)
+            if (GlobalGameInfo.Instance.GetDifficulty() >= GlobalGameInfo.Difficulty.Hard)
                 BaseDamage = BaseDamage + 1;
         }
     }
@@ -136,7 +136,7 @@ public class BulletController : MonoBehaviour
         }
         else
         {
-            if (HitObject != null || HitObjectPooledID != ObjectPooler.PooledObjectID.None)
+            if (HitObject != null || HitObjectPooledID != ObjectPooler.PooledObjectID.Nothing)
             {
                 float hitObjDelta = HitObject != null && HitObject.name.EndsWith("Exploded") ? 0.5f : 0.0f;
                 GameObject hitObjectInstance = GetHitObject();
@@ -460,7 +460,7 @@ public class BulletController : MonoBehaviour
                                     if (enemyController != null)
                                         GlobalGameInfo.Instance.GameControllerInstance.GameSaveFile.KilledBy(enemyController.IDCode);
                                 }
-                                if (targetDamageInfo.AddToWeaponKillCount && FromWeapon != SaveFile.WeaponUnlockFlags.None)
+                                if (targetDamageInfo.AddToWeaponKillCount && FromWeapon != SaveFile.WeaponUnlockFlags.NoWeapon)
                                     GlobalGameInfo.Instance.GameControllerInstance.GameSaveFile.AddKill(FromWeapon);
                             }
                         }
@@ -500,7 +500,7 @@ public class BulletController : MonoBehaviour
                                     if (enemyController != null)
                                         GlobalGameInfo.Instance.GameControllerInstance.GameSaveFile.KilledBy(enemyController.IDCode);
                                 }
-                                if (targetDamageInfo.AddToWeaponKillCount && FromWeapon != SaveFile.WeaponUnlockFlags.None)
+                                if (targetDamageInfo.AddToWeaponKillCount && FromWeapon != SaveFile.WeaponUnlockFlags.NoWeapon)
                                     GlobalGameInfo.Instance.GameControllerInstance.GameSaveFile.AddKill(FromWeapon);
                             }
                         }
@@ -538,7 +538,7 @@ public class BulletController : MonoBehaviour
                     else
                         target.TakeDamage(BaseDamage, col, gameObject, NeverLessThanDefault);
 
-                    if (wasAlive && target.IsDead() && target.AddToWeaponKillCount && FromWeapon != SaveFile.WeaponUnlockFlags.None)
+                    if (wasAlive && target.IsDead() && target.AddToWeaponKillCount && FromWeapon != SaveFile.WeaponUnlockFlags.NoWeapon)
                         GlobalGameInfo.Instance.GameControllerInstance.GameSaveFile.AddKill(FromWeapon);
                 }
 

@@ -225,7 +225,7 @@ public class CompoundBow : GunController
         }
 
         // With no map loaded or on Beginner, the default mode shows guides.
-        if (Singleton<GlobalGameInfo>.Instance.Map == null || Singleton<GlobalGameInfo>.Instance.GetDifficulty() == Difficulty.Beginner)
+        if (Singleton<GlobalGameInfo>.Instance.Map == null || Singleton<GlobalGameInfo>.Instance.GetDifficulty() == GlobalGameInfo.Difficulty.Easy)
         {
             return true;
         }

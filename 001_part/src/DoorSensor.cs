@@ -18,12 +18,12 @@ public class DoorSensor : MonoBehaviour
 
 	private void DisablePathfinding()
 	{
-		Singleton<GlobalGameInfo>.Instance.GameControllerInstance.SetPathfinding(SensorTrigger.bounds, enabled: false);
+		Singleton<GlobalGameInfo>.Instance.GameControllerInstance.SetPathfinding(SensorTrigger.bounds, enable: false);
 	}
 
 	private void EnablePathfinding()
 	{
-		Singleton<GlobalGameInfo>.Instance.GameControllerInstance.SetPathfinding(SensorTrigger.bounds, enabled: true);
+		Singleton<GlobalGameInfo>.Instance.GameControllerInstance.SetPathfinding(SensorTrigger.bounds, enable: true);
 		Triggered = true;
 	}
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using SensorToolkit;
 
 /// <summary>
 /// A hovering drone that bobs, changes height and spins idly, and on death falls as a grabbable

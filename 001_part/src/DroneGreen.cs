@@ -1,5 +1,4 @@
 using UnityEngine;
-using SensorToolkit;
 
 /// <summary>
 /// A hovering drone that turns toward the player and, within 1.5 m, spins up and destroys itself

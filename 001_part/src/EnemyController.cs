@@ -478,9 +478,9 @@ public class EnemyController : MonoBehaviour
                 deltaPos = deltaPos.normalized * maxBulletOffsetDistance;
             }
 
-            // Leading applies only under the AdaptiveVelocity movement scheme. Otherwise the enemy
+            // Leading applies only under the Locomotion movement style. Otherwise the enemy
             // aims straight at the last known position.
-            if ( LeadTarget && Singleton<GlobalGameInfo>.Instance.GameSettings.PreferredMovementStyle == GameSettingsObject.MovementScheme.AdaptiveVelocity)
+            if ( LeadTarget && Singleton<GlobalGameInfo>.Instance.GameSettings.PreferredMovementStyle == Settings.MovementStyle.Locomotion)
             {
                 targetDirection = LastKnownPlayerPosition + deltaPos - BulletExitPoint.position;
             }

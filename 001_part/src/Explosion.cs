@@ -16,7 +16,7 @@ public class Explosion : MonoBehaviour
     }
 
     List<DamageCandidate> DamageCandidates;
-    public SaveFile.WeaponUnlockFlags FromWeapon = SaveFile.WeaponUnlockFlags.None;
+    public SaveFile.WeaponUnlockFlags FromWeapon = SaveFile.WeaponUnlockFlags.NoWeapon;
 
     public float Range;
 
@@ -141,7 +141,7 @@ public class Explosion : MonoBehaviour
                     }
                 }
 
-                if (dc.DamageableComponent.AddToWeaponKillCount && FromWeapon != SaveFile.WeaponUnlockFlags.None)
+                if (dc.DamageableComponent.AddToWeaponKillCount && FromWeapon != SaveFile.WeaponUnlockFlags.NoWeapon)
                 {
                     GlobalGameInfo.Instance.GameControllerInstance.GameSaveFile.AddKill(FromWeapon);
                 }

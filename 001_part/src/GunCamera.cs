@@ -103,8 +103,8 @@ public class GunCamera : DummyEnemy {
             AwareOfPlayer = true;
             PlayAlertSoundAndResetTime();
             IdleAnimPauseTime = ASM.GetNormalisedTime();
-            PivotRotator.CurrentRotationMode = RotatorMode.RotateTowardsTarget;
-            CameraRotator.CurrentRotationMode = RotatorMode.RotateTowardsTarget;
+            PivotRotator.CurrentRotationMode = RotateTowards.RotatorMode.TargetAssignment;
+            CameraRotator.CurrentRotationMode = RotateTowards.RotatorMode.TargetAssignment;
             TimeSinceLastSeen = 0f;
         }
 
@@ -150,8 +150,8 @@ public class GunCamera : DummyEnemy {
                 TimeSinceLastSeen += Time.deltaTime;
                 if (TimeSinceLastSeen > 5f) {
                     AwareOfPlayer = false;
-                    PivotRotator.CurrentRotationMode = RotatorMode.Relax;
-                    CameraRotator.CurrentRotationMode = RotatorMode.Relax;
+                    PivotRotator.CurrentRotationMode = RotateTowards.RotatorMode.Relax;
+                    CameraRotator.CurrentRotationMode = RotateTowards.RotatorMode.Relax;
                     TimeSinceLastSeen = 0f;
                     GreenLightRenderer.enabled = true;
                     RedLightRenderer.enabled = false;

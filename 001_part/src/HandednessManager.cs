@@ -55,7 +55,7 @@ public class HandednessManager : MonoBehaviour
                 RightRotator.SetActive(false);
             }
             // LEFTHANDED + RIGHTFACING
-            else if (Singleton<GlobalGameInfo>.Instance.GameSettings.DominantHand == Settings.Handedness.Left && Singleton<GlobalGameInfo>.Instance.GameSettings.TrackingSolution == Settings.Tracking.Rightfacing)
+            else if (Singleton<GlobalGameInfo>.Instance.GameSettings.DominantHand == Settings.Handedness.Left && Singleton<GlobalGameInfo>.Instance.GameSettings.TrackingSolution == Settings.Tracking.Roomscale)
             {
                 LeftLocomoter.SetActive(true);
                 LeftRotator.SetActive(false);
@@ -63,7 +63,7 @@ public class HandednessManager : MonoBehaviour
                 RightRotator.SetActive(false);
             }
             // RIGHTHANDED + RIGHTFACING
-            else if (Singleton<GlobalGameInfo>.Instance.GameSettings.DominantHand == Settings.Handedness.Right && Singleton<GlobalGameInfo>.Instance.GameSettings.TrackingSolution == Settings.Tracking.Rightfacing)
+            else if (Singleton<GlobalGameInfo>.Instance.GameSettings.DominantHand == Settings.Handedness.Right && Singleton<GlobalGameInfo>.Instance.GameSettings.TrackingSolution == Settings.Tracking.Roomscale)
             {
                 LeftLocomoter.SetActive(false);
                 LeftRotator.SetActive(false);
@@ -90,7 +90,7 @@ public class HandednessManager : MonoBehaviour
                 RightRotator.SetActive(false);
             }
             // RIGHTHANDED + RIGHTFACING
-            else if (Singleton<GlobalGameInfo>.Instance.GameSettings.DominantHand == Settings.Handedness.Right && Singleton<GlobalGameInfo>.Instance.GameSettings.TrackingSolution == Settings.Tracking.Rightfacing)
+            else if (Singleton<GlobalGameInfo>.Instance.GameSettings.DominantHand == Settings.Handedness.Right && Singleton<GlobalGameInfo>.Instance.GameSettings.TrackingSolution == Settings.Tracking.Roomscale)
             {
                 LeftLocomoter.SetActive(true);
                 LeftRotator.SetActive(false);
@@ -98,7 +98,7 @@ public class HandednessManager : MonoBehaviour
                 RightRotator.SetActive(false);
             }
             // LEFTHANDED + RIGHTFACING
-            else if (Singleton<GlobalGameInfo>.Instance.GameSettings.DominantHand == Settings.Handedness.Left && Singleton<GlobalGameInfo>.Instance.GameSettings.TrackingSolution == Settings.Tracking.Rightfacing)
+            else if (Singleton<GlobalGameInfo>.Instance.GameSettings.DominantHand == Settings.Handedness.Left && Singleton<GlobalGameInfo>.Instance.GameSettings.TrackingSolution == Settings.Tracking.Roomscale)
             {
                 LeftLocomoter.SetActive(false);
                 LeftRotator.SetActive(false);

@@ -71,7 +71,7 @@ public class HitscanBulletController : BulletController
                     if (enemyController != null)
                         GlobalGameInfo.Instance.GameControllerInstance.GameSaveFile.KilledBy(enemyController.IDCode);
                 }
-                if (targetDamageInfo.AddToWeaponKillCount && FromWeapon != SaveFile.WeaponUnlockFlags.None)
+                if (targetDamageInfo.AddToWeaponKillCount && FromWeapon != SaveFile.WeaponUnlockFlags.NoWeapon)
                 {
                     GlobalGameInfo.Instance.GameControllerInstance.GameSaveFile.AddKill(FromWeapon);
                     killed = true;

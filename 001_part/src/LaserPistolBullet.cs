@@ -5,7 +5,7 @@ public class LaserPistolBullet : LaserBulletController
     {
         base.Start();
         // On Hard or above this replaces the prefab's damage with 2.
-        if (GlobalGameInfo.Instance.GetDifficulty() >= Difficulty.Hard)
+        if (GlobalGameInfo.Instance.GetDifficulty() >= GlobalGameInfo.Difficulty.Hard)
             BaseDamage = 2;
     }
 }

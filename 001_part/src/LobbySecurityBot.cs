@@ -374,14 +374,14 @@ public class LobbySecurityBot : EnemyController
                 SetAnimMask(true);
                 SwivelRotator.AssignTarget(LastKnownPlayerPosition);
                 TiltRotator.AssignTarget(LastKnownPlayerPosition);
-                SwivelRotator.CurrentRotationMode = RotatorMode.RotateTowardsTarget;
-                TiltRotator.CurrentRotationMode = RotatorMode.RotateTowardsTarget;
+                SwivelRotator.CurrentRotationMode = RotateTowards.RotatorMode.TargetAssignment;
+                TiltRotator.CurrentRotationMode = RotateTowards.RotatorMode.TargetAssignment;
             }
             else
             {
                 SetAnimMask(false);
-                SwivelRotator.CurrentRotationMode = RotatorMode.Relax;
-                TiltRotator.CurrentRotationMode = RotatorMode.Relax;
+                SwivelRotator.CurrentRotationMode = RotateTowards.RotatorMode.Relax;
+                TiltRotator.CurrentRotationMode = RotateTowards.RotatorMode.Relax;
             }
             if (!Leaping)
             {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Valve.VR;
-using UnityEngine.Profiling;
 
 /// <summary>
 /// Hand controller stub: fields and methods keep the interface, but the methods hold no behaviour

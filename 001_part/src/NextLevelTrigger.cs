@@ -229,7 +229,7 @@ public class NextLevelTrigger : MonoBehaviour
         if (IncreaseLoop)
         {
             // The spicy difficulty unlocks once a loop ends on Firestorm difficulty or higher.
-            if (Singleton<GlobalGameInfo>.Instance.GetDifficulty() >= GameDifficulty.Firestorm && !Singleton<GlobalGameInfo>.Instance.GameControllerInstance.GameSaveFile.SpicyUnlocked)
+            if (Singleton<GlobalGameInfo>.Instance.GetDifficulty() >= GlobalGameInfo.Difficulty.Hard && !Singleton<GlobalGameInfo>.Instance.GameControllerInstance.GameSaveFile.SpicyUnlocked)
             {
                 Singleton<GlobalGameInfo>.Instance.GameControllerInstance.GameSaveFile.SetSpicyUnlocked();
                 Singleton<GlobalGameInfo>.Instance.GameControllerInstance.MessageSystem.AddMessage("Spicy Difficulty Unlocked");

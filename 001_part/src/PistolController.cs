@@ -1,6 +1,5 @@
 using UnityEngine;
 using Valve.VR;
-using Valve.VR.Extras;
 
 /// <summary>
 /// Pistol whose firing is limited by the player's shared weapon battery heat rather than by

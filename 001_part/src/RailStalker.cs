@@ -212,18 +212,18 @@ public class RailStalker : Stalker
             MainBodyRotator.enabled = true;
             RightGunRotator.enabled = true;
             LeftGunRotator.enabled = true;
-            MainBodyRotator.CurrentRotationMode = RotatorMode.RotateTowardsTarget;
-            RightGunRotator.CurrentRotationMode = RotatorMode.RotateTowardsTarget;
-            LeftGunRotator.CurrentRotationMode = RotatorMode.RotateTowardsTarget;
+            MainBodyRotator.CurrentRotationMode = RotateTowards.RotatorMode.TargetAssignment;
+            RightGunRotator.CurrentRotationMode = RotateTowards.RotatorMode.TargetAssignment;
+            LeftGunRotator.CurrentRotationMode = RotateTowards.RotatorMode.TargetAssignment;
             MainBodyRotator.AssignTarget(LastKnownPlayerPosition);
             RightGunRotator.AssignTarget(LastKnownPlayerPosition);
             LeftGunRotator.AssignTarget(LastKnownPlayerPosition);
         }
         else
         {
-            MainBodyRotator.CurrentRotationMode = RotatorMode.RotateTowardsOrignalFacing;
-            RightGunRotator.CurrentRotationMode = RotatorMode.RotateTowardsOrignalFacing;
-            LeftGunRotator.CurrentRotationMode = RotatorMode.RotateTowardsOrignalFacing;
+            MainBodyRotator.CurrentRotationMode = RotateTowards.RotatorMode.RotateTowardsOrignalFacing;
+            RightGunRotator.CurrentRotationMode = RotateTowards.RotatorMode.RotateTowardsOrignalFacing;
+            LeftGunRotator.CurrentRotationMode = RotateTowards.RotatorMode.RotateTowardsOrignalFacing;
         }
 
         if (IsAwareOfPlayer)

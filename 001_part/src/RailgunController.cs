@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using Valve.VR;
-using Valve.VR.Extras;
 
 /// <summary>
 /// Bolt-action rifle loaded by a four-round stripper clip; the clip sits on top after loading and

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using Valve.VR;
-using Valve.VR.Extras;
 
 /// <summary>
 /// Six-shot revolver whose cylinder swings open to dump all rounds and accept a speed loader, with

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using Valve.VR;
-using Valve.VR.Extras;
 
 /// <summary>
 /// Single-shot launcher: the rocket is the current magazine, and firing destroys it and empties the

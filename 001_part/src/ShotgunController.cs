@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityStandardAssets.CrossPlatformInput;
 
 /// <summary>
 /// Break-open double barrel: each barrel moves Loaded -&gt; Spent on firing, Spent -&gt; Empty when

@@ -75,7 +75,7 @@ public class SoldierController : EnemyController
         // Seeding from the ID before spawning drops presumably makes the loot roll depend on this
         // enemy's ID.
         SetIDAsSeed();
-        GameControllerBehaviour controller = Singleton<GlobalGameInfo>.Instance.GameControllerInstance;
+        GameController controller = Singleton<GlobalGameInfo>.Instance.GameControllerInstance;
         controller.SpawnDrops(DropChanceModifier, NumberOfDrops, transform.position);
         if (!Singleton<GlobalGameInfo>.Instance.GameSettings.GoreEnabled && SleepAnimation != null)
         {

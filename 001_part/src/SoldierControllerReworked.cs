@@ -168,7 +168,7 @@ public class SoldierControllerReworked : EnemyController
         SetRagdollEnableState(true);
         GetComponent<CapsuleCollider>().enabled = false;
         SetIDAsSeed();
-        GameControllerBehaviour controller = Singleton<GlobalGameInfo>.Instance.GameControllerInstance;
+        GameController controller = Singleton<GlobalGameInfo>.Instance.GameControllerInstance;
         controller.SpawnDrops(DropChanceModifier, NumberOfDrops, transform.position);
         if (!Singleton<GlobalGameInfo>.Instance.GameSettings.GoreEnabled && SleepAnimation != null)
         {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityStandardAssets.CrossPlatformInput;
 
 /// <summary>
 /// Battery gun with 9 shots per battery. A shot spawns a cone that is removed after a set time, and

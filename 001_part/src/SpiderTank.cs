@@ -1,4 +1,3 @@
-using SensorToolkit;
 using UnityEngine;
 
 /// <summary>
@@ -222,7 +221,7 @@ public class SpiderTank : EnemyController
     private void SetGunMode()
     {
         // Don't switch to gun mode on easy difficulty
-        if (Singleton<GlobalGameInfo>.Instance.GetDifficulty() == GameDifficulty.Easy)
+        if (Singleton<GlobalGameInfo>.Instance.GetDifficulty() == GlobalGameInfo.Difficulty.Easy)
         {
             SetCanonMode();
             return;
@@ -332,16 +331,16 @@ public class SpiderTank : EnemyController
             {
                 SwivelRotator.AssignTarget(LastKnownPlayerPosition);
                 TiltRotator.AssignTarget(LastKnownPlayerPosition);
-                SwivelRotator.CurrentRotationMode = RotatorMode.RotateTowardsTarget;
-                TiltRotator.CurrentRotationMode = RotatorMode.RotateTowardsTarget;
+                SwivelRotator.CurrentRotationMode = RotateTowards.RotatorMode.TargetAssignment;
+                TiltRotator.CurrentRotationMode = RotateTowards.RotatorMode.TargetAssignment;
             }
             else
             {
                 Vector3 newPos = transform.position + transform.forward * 5;
                 SwivelRotator.AssignTarget(newPos);
                 TiltRotator.AssignTarget(newPos);
-                SwivelRotator.CurrentRotationMode = RotatorMode.RotateTowardsTarget;
-                TiltRotator.CurrentRotationMode = RotatorMode.RotateTowardsTarget;
+                SwivelRotator.CurrentRotationMode = RotateTowards.RotatorMode.TargetAssignment;
+                TiltRotator.CurrentRotationMode = RotateTowards.RotatorMode.TargetAssignment;
             }
 
             // stand still if you are close and inn attack range

@@ -282,9 +282,9 @@ public class Stalker : EnemyController
             LeftGunRotator.enabled = true;
             RightGunRotator.enabled = true;
 
-            MainBodyRotator.CurrentRotationMode = RotatorMode.RotateTowardsTarget;
-            LeftGunRotator.CurrentRotationMode = RotatorMode.RotateTowardsTarget;
-            RightGunRotator.CurrentRotationMode = RotatorMode.RotateTowardsTarget;
+            MainBodyRotator.CurrentRotationMode = RotateTowards.RotatorMode.TargetAssignment;
+            LeftGunRotator.CurrentRotationMode = RotateTowards.RotatorMode.TargetAssignment;
+            RightGunRotator.CurrentRotationMode = RotateTowards.RotatorMode.TargetAssignment;
 
             MainBodyRotator.AssignTarget(Player.transform.position);
             LeftGunRotator.AssignTarget(Player.transform.position);
@@ -292,9 +292,9 @@ public class Stalker : EnemyController
         }
         else
         {
-            MainBodyRotator.CurrentRotationMode = RotatorMode.RotateTowardsOrignalFacing;
-            LeftGunRotator.CurrentRotationMode = RotatorMode.RotateTowardsOrignalFacing;
-            RightGunRotator.CurrentRotationMode = RotatorMode.RotateTowardsOrignalFacing;
+            MainBodyRotator.CurrentRotationMode = RotateTowards.RotatorMode.RotateTowardsOrignalFacing;
+            LeftGunRotator.CurrentRotationMode = RotateTowards.RotatorMode.RotateTowardsOrignalFacing;
+            RightGunRotator.CurrentRotationMode = RotateTowards.RotatorMode.RotateTowardsOrignalFacing;
         }
 
         if (IsAwareOfPlayer == true)

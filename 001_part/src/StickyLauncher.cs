@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UnityStandardAssets.CrossPlatformInput;
 
 // This class exists because we need to track how many bullets are fired but still in the air at any time
 public class StickyLauncher : GunController

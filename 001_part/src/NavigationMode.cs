@@ -1,0 +1,6 @@
+public enum NavigationMode
+{
+	Frozen,
+	Moving,
+	PhysicsFree
+}

@@ -1,0 +1,5 @@
+public enum SoundSpace
+{
+	WorldSoundSpace,
+	PlayerSoundSpace
+}

@@ -1,0 +1,162 @@
+// Stand-in for the engine's UnityEngine.ParticleSystem (the engine is not rebuilt here): no simulation; it keeps its
+// settings and play state, and a non-looping system stops after its duration plus the particles' lifetime.
+namespace UnityEngine
+{
+    public class ParticleSystem : Component
+    {
+        // Stand-in-only settings the engine keeps in the main module: emitting time, looping, playing on creation.
+        public float duration = 1f;
+        public bool loop;
+        public bool playOnAwake = true;
+        public float startLifetime = 5f;
+        internal int MaxParticles = 1000;
+        internal float ShapeRadius = 1f;
+        internal Burst[] Bursts = new Burst[0];
+        private ParticlePlayback playback;
+
+        // The play state belongs to this component: a clone (fields copied by Instantiate) starts as new.
+        private ParticlePlayback Playback
+        {
+            get
+            {
+                if (playback == null || playback.Owner != this)
+                {
+                    playback = new ParticlePlayback { Owner = this, Playing = playOnAwake, StartedAt = Time.time };
+                }
+                return playback;
+            }
+        }
+
+        public MainModule main { get { return new MainModule(this); } }
+        public EmissionModule emission { get { return new EmissionModule(this); } }
+        public ShapeModule shape { get { return new ShapeModule(this); } }
+
+        public bool isStopped
+        {
+            get { return !Playback.Playing || (!loop && Time.time - Playback.StartedAt >= duration + startLifetime); }
+        }
+
+        public float time
+        {
+            get { return Time.time - Playback.StartedAt; }
+            set { Playback.StartedAt = Time.time - value; }
+        }
+
+        public void Play(bool withChildren = true)
+        {
+            foreach (ParticleSystem system in withChildren ? GetComponentsInChildren<ParticleSystem>() : new[] { this })
+            {
+                if (system.isStopped)
+                {
+                    system.Playback.Playing = true;
+                    system.Playback.StartedAt = Time.time;
+                }
+            }
+        }
+
+        public void Stop(bool withChildren = true)
+        {
+            foreach (ParticleSystem system in withChildren ? GetComponentsInChildren<ParticleSystem>() : new[] { this })
+            {
+                system.Playback.Playing = false;
+            }
+        }
+
+        public int GetParticles(Particle[] particles)
+        {
+            return 0;
+        }
+
+        public struct MainModule
+        {
+            private readonly ParticleSystem system;
+
+            internal MainModule(ParticleSystem system)
+            {
+                this.system = system;
+            }
+
+            public int maxParticles
+            {
+                get { return system.MaxParticles; }
+                set { system.MaxParticles = value; }
+            }
+        }
+
+        public struct EmissionModule
+        {
+            private readonly ParticleSystem system;
+
+            internal EmissionModule(ParticleSystem system)
+            {
+                this.system = system;
+            }
+
+            public Burst GetBurst(int index)
+            {
+                return system.Bursts[index];
+            }
+
+            public void SetBursts(Burst[] bursts)
+            {
+                system.Bursts = (Burst[])bursts.Clone();
+            }
+        }
+
+        public struct ShapeModule
+        {
+            private readonly ParticleSystem system;
+
+            internal ShapeModule(ParticleSystem system)
+            {
+                this.system = system;
+            }
+
+            public float radius
+            {
+                get { return system.ShapeRadius; }
+                set { system.ShapeRadius = value; }
+            }
+        }
+
+        public struct MinMaxCurve
+        {
+            public MinMaxCurve(float constant)
+            {
+                this.constant = constant;
+            }
+
+            public float constant { get; set; }
+        }
+
+        public struct Burst
+        {
+            // The engine's count is a range (min, max) whose constant reads as the max.
+            public Burst(float time, short minCount, short maxCount)
+            {
+                this.time = time;
+                count = new MinMaxCurve(maxCount);
+            }
+
+            public float time { get; set; }
+            public MinMaxCurve count { get; set; }
+        }
+
+        public struct Particle
+        {
+            public Vector3 position { get; set; }
+
+            public float GetCurrentSize(ParticleSystem system)
+            {
+                return 0f;
+            }
+        }
+    }
+
+    internal class ParticlePlayback
+    {
+        internal ParticleSystem Owner;
+        internal bool Playing;
+        internal float StartedAt;
+    }
+}
