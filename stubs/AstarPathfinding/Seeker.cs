@@ -18,7 +18,7 @@ public class Seeker : MonoBehaviour
         {
             NavGraph[] graphs = AstarPath.active.graphs;
             float best = float.PositiveInfinity;
-            for (int i = 0; i < graphs.Length && i < 32; i++)
+            for (int i = 0; i < graphs.Length; i++)
             {
                 GridGraph candidate = graphs[i] as GridGraph;
                 if (candidate == null || ((graphMask >> i) & 1) == 0)

@@ -128,17 +128,17 @@ namespace UnityEngine
             return default;
         }
 
+        internal override void LiveChanged()
+        {
+            if (!live && !keepAnimatorControllerStateOnDisable)
+            {
+                runtime = null;
+            }
+        }
+
         internal void Step(float dt)
         {
-            if (!isActiveAndEnabled)
-            {
-                if (!keepAnimatorControllerStateOnDisable)
-                {
-                    runtime = null;
-                }
-                return;
-            }
-            if (controller == null)
+            if (!isActiveAndEnabled || controller == null)
             {
                 return;
             }

@@ -95,6 +95,19 @@ namespace UnityEngine
             get { return Playback.StartOffset + (Time.time - Playback.StartedAt) * Mathf.Abs(pitch); }
         }
 
+        // Plays on enabling when playOnAwake is set; stops when disabled, as in the engine.
+        internal override void LiveChanged()
+        {
+            if (live && playOnAwake)
+            {
+                Play();
+            }
+            else if (!live)
+            {
+                Stop();
+            }
+        }
+
         public void Play()
         {
             PlayDelayed(0f);

@@ -4,7 +4,7 @@ namespace UnityEngine
 {
     public class ParticleSystem : Component
     {
-        // Stand-in-only settings the engine keeps in the main module: emitting time, looping, playing on creation.
+        // Stand-in-only settings the engine keeps in the main module: emitting time, looping, playing on activation.
         public float duration = 1f;
         public bool loop;
         public bool playOnAwake = true;
@@ -14,17 +14,24 @@ namespace UnityEngine
         internal Burst[] Bursts = new Burst[0];
         private ParticlePlayback playback;
 
-        // The play state belongs to this component: a clone (fields copied by Instantiate) starts as new.
+        // The play state belongs to this component: a clone (fields copied by Instantiate) starts stopped.
         private ParticlePlayback Playback
         {
             get
             {
                 if (playback == null || playback.Owner != this)
                 {
-                    playback = new ParticlePlayback { Owner = this, Playing = playOnAwake, StartedAt = Time.time };
+                    playback = new ParticlePlayback { Owner = this };
                 }
                 return playback;
             }
+        }
+
+        // Plays on activation when playOnAwake is set; deactivating clears it, as in the engine.
+        internal override void LiveChanged()
+        {
+            Playback.Playing = live && playOnAwake;
+            Playback.StartedAt = Time.time;
         }
 
         public MainModule main { get { return new MainModule(this); } }

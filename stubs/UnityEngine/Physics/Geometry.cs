@@ -146,9 +146,45 @@ namespace UnityEngine
         }
 
         // First entry of a ray (unit direction) into the shape; a ray that starts inside hits nothing.
-        public static bool Raycast(Shape s, Vector3 origin, Vector3 dir, out float t, out Vector3 normal)
+        public static bool Raycast(Shape s, Vector3 origin, Vector3 dir, float maxDistance, out float t, out Vector3 normal)
         {
+            t = 0f;
+            normal = Vector3.zero;
+            if (!RayMeetsAabb(s, origin, dir, maxDistance))
+            {
+                return false;
+            }
             return s.Box ? RayBox(s, origin, dir, out t, out normal) : RayCapsule(s, origin, dir, out t, out normal);
+        }
+
+        static bool RayMeetsAabb(Shape s, Vector3 origin, Vector3 dir, float maxDistance)
+        {
+            float near = 0f;
+            float far = maxDistance;
+            for (int k = 0; k < 3; k++)
+            {
+                float ok = C(origin, k);
+                float dk = C(dir, k);
+                float lo = C(s.Min, k);
+                float hi = C(s.Max, k);
+                if (Mathf.Abs(dk) < 1e-9f)
+                {
+                    if (ok < lo || ok > hi)
+                    {
+                        return false;
+                    }
+                    continue;
+                }
+                float t1 = (lo - ok) / dk;
+                float t2 = (hi - ok) / dk;
+                near = Mathf.Max(near, Mathf.Min(t1, t2));
+                far = Mathf.Min(far, Mathf.Max(t1, t2));
+                if (near > far)
+                {
+                    return false;
+                }
+            }
+            return true;
         }
 
         static bool RayBox(Shape s, Vector3 origin, Vector3 dir, out float t, out Vector3 normal)

@@ -83,7 +83,7 @@ namespace UnityEngine
             Vector3 dir = direction.normalized;
             foreach ((Collider c, Shape s) in Candidates(layerMask, QueryTriggerInteraction.UseGlobal))
             {
-                if (Geometry.Raycast(s, origin, dir, out float t, out Vector3 normal) && t <= maxDistance)
+                if (Geometry.Raycast(s, origin, dir, maxDistance, out float t, out Vector3 normal) && t <= maxDistance)
                 {
                     hits.Add(new RaycastHit { collider = c, distance = t, normal = normal, point = origin + dir * t });
                 }

@@ -1,0 +1,57 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Runs the game from the host's base scene with its files in a temporary folder
+/// (LocalApplicationData follows XDG_DATA_HOME), never the user's.
+/// </summary>
+public class GameRun : IDisposable
+{
+    public readonly string Folder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+
+    public GameRun()
+    {
+        Directory.CreateDirectory(Path.Combine(Folder, "data"));
+        Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Folder, "data"));
+    }
+
+    public GameController Game
+    {
+        get { return GlobalGameInfo.Instance.GameControllerInstance; }
+    }
+
+    /// <summary>
+    /// Builds the base scene and runs the frames in which the game starts and loads its first scene.
+    /// </summary>
+    public GameController Boot(int frames = 3)
+    {
+        BaseScene.Build();
+        Engine.Frames(frames);
+        return Game;
+    }
+
+    /// <summary>
+    /// The game's files: the folder name comes from the game's own path, the file by its name.
+    /// </summary>
+    public string GameFile(string name)
+    {
+        foreach (string file in Directory.GetFiles(Folder, "*", SearchOption.AllDirectories))
+        {
+            if (file.EndsWith(name))
+            {
+                return file;
+            }
+        }
+        return null;
+    }
+
+    public void Dispose()
+    {
+        Engine.Reset();
+        Directory.Delete(Folder, true);
+    }
+}
