@@ -4,7 +4,7 @@ using UnityEngine;
 using Valve.VR;
 using Valve.VR.InteractionSystem;
 
-public static class BaseScene
+public static partial class BaseScene
 {
     public static GameController Controller;
 
@@ -78,10 +78,21 @@ public static class BaseScene
         controller.ShieldPowerupEffect = Child(eye, "ShieldPowerupEffect", false);
         controller.BrokenHelmetEffect = Child(eye, "BrokenHelmetEffect", false);
 
+        BuildWristMenu(controller.LeftController, controller.RightController);
+        BuildWeapons(controller);
+        BuildEnemies(controller);
+
         Controller = controller;
         gameObject.SetActive(true);
         return controller;
     }
+
+    // Filled by the parts of the game that the base scene holds, each in its own file.
+    static partial void BuildWristMenu(GameObject leftHand, GameObject rightHand);
+
+    static partial void BuildWeapons(GameController controller);
+
+    static partial void BuildEnemies(GameController controller);
 
     public static GameObject Child(GameObject parent, string name, bool active = true)
     {
