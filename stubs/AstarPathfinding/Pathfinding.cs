@@ -100,6 +100,7 @@ namespace Pathfinding
             float radius = nodeSize * 0.45f;
             Vector3 low = Vector3.up * (StepClearance + radius);
             Vector3 high = Vector3.up * Mathf.Max(collision.fromHeight - radius, StepClearance + radius);
+            List<(Collider, Shape)> solids = Physics.Snapshot(mask, QueryTriggerInteraction.Ignore);
             for (int z = 0; z < laidDepth; z++)
             {
                 for (int x = 0; x < laidWidth; x++)
@@ -109,7 +110,8 @@ namespace Pathfinding
                     node.x = x;
                     node.z = z;
                     node.position = corner + new Vector3((x + 0.5f) * nodeSize, 0, (z + 0.5f) * nodeSize);
-                    node.Walkable = !Physics.CheckCapsule(node.position + low, node.position + high, radius, mask, QueryTriggerInteraction.Ignore);
+                    Shape probe = Shape.Capsule(node.position + low, node.position + high, radius);
+                    node.Walkable = !solids.Exists(solid => Geometry.Overlap(probe, solid.Item2));
                     nodes[z * laidWidth + x] = node;
                 }
             }

@@ -73,6 +73,12 @@ namespace UnityEngine
             }
         }
 
+        // The same, taken once for many overlap tests against an unchanging world (a graph scan).
+        internal static List<(Collider, Shape)> Snapshot(int layerMask, QueryTriggerInteraction triggers)
+        {
+            return new List<(Collider, Shape)>(Candidates(layerMask, triggers));
+        }
+
         static List<RaycastHit> RayHits(Vector3 origin, Vector3 direction, float maxDistance, int layerMask)
         {
             List<RaycastHit> hits = new List<RaycastHit>();

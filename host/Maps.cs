@@ -1,0 +1,227 @@
+// The start: the map scenes that NextLevelTrigger names (levels, J16-J19), with blank placeholder art:
+// generated maps (MapGenerator with its MapAssetManager, placeholder room tile sets, props, simple enemies)
+// and the hand-built ones (MapStatic): the boss map and "the_end".
+using UnityEngine;
+
+public static partial class Scenes
+{
+    static partial void Map(string name)
+    {
+        Levels.PlayerBody();
+        if (name == "map08_bossbattle")
+        {
+            Levels.BossBattle(name);
+        }
+        else if (name == "the_end")
+        {
+            Levels.TheEnd(name);
+        }
+        else
+        {
+            Levels.Generated(name);
+        }
+    }
+}
+
+public static class Levels
+{
+    public const float TileSize = 2f;
+
+    static readonly string[] Titles = {
+        "Underground Sewers 1", "Underground Sewers 2", "Lobby 1", "Lobby 2", "Distribution 1", "Distribution 2",
+        "Offices 1", "Offices 2", "Chemical Plant 1", "Chemical Plant 2", "Labs 1", "Labs 2", "Executive 1",
+        "Executive 2", "Boss Battle", "The End" };
+
+    static string NextOf(string name)
+    {
+        int index = System.Array.IndexOf(Scenes.Maps, name);
+        return index + 1 < Scenes.Maps.Length ? Scenes.Maps[index + 1] : "map00_headquaters";
+    }
+
+    // The player's body capsule (VRPlayerCapsule, which maps reset), where the base scene has none yet.
+    public static void PlayerBody()
+    {
+        GameController controller = BaseScene.Controller;
+        GameObject body = controller.player.gameObject;
+        if (body.GetComponent<VRPlayerCapsule>() != null)
+        {
+            return;
+        }
+        body.AddComponent<Rigidbody>().isKinematic = true;
+        VRPlayerCapsule capsule = body.AddComponent<VRPlayerCapsule>();
+        capsule.HeadLocation = controller.MainCamera.transform;
+        capsule.VRCameraRig = controller.MainCamera.transform.parent.gameObject;
+    }
+
+    public static void Generated(string name)
+    {
+        int index = System.Array.IndexOf(Scenes.Maps, name);
+        GameObject map = new GameObject(name);
+        map.AddComponent<AudioSource>().loop = true;
+        MapAssetManager assets = map.AddComponent<MapAssetManager>();
+        assets.TileSize = TileSize;
+        assets.TileSetPrefabs = new[] { TileSet("Office", index), TileSet("Lab", index) };
+        assets.TileSetConnectorDoors = new[] { Door() };
+
+        MapGenerator generator = map.AddComponent<MapGenerator>();
+        generator.MapName = Titles[index];
+        generator.NextMapName = NextOf(name);
+        generator.MapScale = 24;
+        generator.MaxRoomSize = 6;
+        generator.EnemySpawnRate = 0.25f;
+        generator.SpawnWeapons = true;
+        generator.CommonEnemies = new[] { Enemy("SoldierDummy", 2, false) };
+        generator.UncommonEnemies = new[] { Enemy("SoldierHeavyDummy", 4, false) };
+        generator.RandomCompatibleEnemies = new[] { generator.CommonEnemies[0], generator.UncommonEnemies[0],
+            Enemy("DroneDummy", 1, false), Enemy("SoldierRunnerDummy", 1, false) };
+        generator.EasyBosses = new[] { Enemy("SoldierBossDummy", 6, true) };
+        generator.MediumBosses = generator.EasyBosses;
+        generator.HardBosses = generator.EasyBosses;
+    }
+
+    // A blank enemy of the game's DummyEnemy, with the Damageable the map counts.
+    public static GameObject Enemy(string name, int health, bool boss)
+    {
+        GameObject enemy = Engine.CreatePrefab(name);
+        enemy.layer = LayerMask.NameToLayer("EnemyCollider");
+        CapsuleCollider body = enemy.AddComponent<CapsuleCollider>();
+        body.center = new Vector3(0, 1, 0);
+        Damageable damageable = enemy.AddComponent<Damageable>();
+        damageable.MaxHealth = health;
+        damageable.IsBoss = boss;
+        enemy.AddComponent<DummyEnemy>();
+        return enemy;
+    }
+
+    static GameObject Piece(GameObject group, string name, Vector3 colliderCenter, Vector3 colliderSize, string layer = "Default")
+    {
+        GameObject piece = BaseScene.Child(group, name);
+        piece.AddComponent<Commonness>();
+        piece.AddComponent<MeshRenderer>();
+        if (colliderSize != Vector3.zero)
+        {
+            piece.layer = LayerMask.NameToLayer(layer);
+            BoxCollider solid = piece.AddComponent<BoxCollider>();
+            solid.center = colliderCenter;
+            solid.size = colliderSize;
+        }
+        return piece;
+    }
+
+    // The groups MapAssetManager reads from a tile-set prefab, one blank piece each; walls face +z.
+    static GameObject TileSet(string style, int map)
+    {
+        GameObject set = Engine.CreatePrefab(style + "TileSet");
+        float half = TileSize * 0.5f;
+        Piece(BaseScene.Child(set, "FloorTiles"), "Floor", new Vector3(0, -0.1f, 0), new Vector3(TileSize, 0.2f, TileSize));
+        Piece(BaseScene.Child(set, "RoofTiles"), "Roof", Vector3.zero, Vector3.zero);
+        Piece(BaseScene.Child(set, "WallTiles"), "Wall", new Vector3(0, 1.25f, half), new Vector3(TileSize, 2.5f, 0.2f), "MapPathSolid");
+        Piece(BaseScene.Child(set, "ConvexCornerTiles"), "ConvexCorner", Vector3.zero, Vector3.zero);
+        Piece(BaseScene.Child(set, "ConcaveCornerTiles"), "ConcaveCorner", Vector3.zero, Vector3.zero);
+        Piece(BaseScene.Child(set, "ConnectorTiles"), "DoorFrame", Vector3.zero, Vector3.zero);
+        Piece(BaseScene.Child(set, "SetConnectorTiles"), "SetDoorFrame", Vector3.zero, Vector3.zero);
+        Piece(BaseScene.Child(set, "WallCoverProps"), "Crate", new Vector3(0, 0.5f, half - 0.5f), new Vector3(1, 1, 1), "MapPathSolid");
+        GameObject cover = Piece(BaseScene.Child(set, "OpenCoverProps"), "Desk", new Vector3(0, 0.5f, 0), new Vector3(1.2f, 1, 0.6f), "MapPathSolid");
+        RandomProp prop = cover.AddComponent<RandomProp>();
+        prop.AllowInFrontOfElevator = false;
+        prop.Props = new[] { new RandomProp.Prop { PropToSpawn = Engine.CreatePrefab("Monitor") }, new RandomProp.Prop { PropToSpawn = Engine.CreatePrefab("Plant") } };
+        Piece(BaseScene.Child(set, "WallCosmetics"), "Poster", Vector3.zero, Vector3.zero);
+        Piece(BaseScene.Child(set, "OpenCosmetics"), "Puddle", Vector3.zero, Vector3.zero);
+        Elevator(BaseScene.Child(set, "Elevators"), map);
+        return set;
+    }
+
+    static GameObject Door()
+    {
+        GameObject door = Engine.CreatePrefab("ConnectorDoor");
+        door.AddComponent<Commonness>();
+        GameObject leaf = BaseScene.Child(door, "DoorLeaf");
+        leaf.AddComponent<BoxCollider>().size = new Vector3(TileSize, 2.5f, 0.1f);
+        leaf.layer = LayerMask.NameToLayer("MapPathInvisible");
+        return door;
+    }
+
+    // Placed at the spawn-room tile in front of the lift, facing it: sliding doors that open once the map is
+    // cleared (ElevatorDoorOpener), and the exit trigger one tile further in.
+    static void Elevator(GameObject group, int map)
+    {
+        GameObject elevator = BaseScene.Child(group, "Elevator");
+        elevator.AddComponent<Commonness>();
+        ElevatorDoorOpener opener = elevator.AddComponent<ElevatorDoorOpener>();
+        opener.Arrow = BaseScene.Child(elevator, "Arrow", false);
+        opener.ElevatorFloor = BaseScene.Child(elevator, "ElevatorFloor");
+        opener.ElevatorFloor.transform.localPosition = new Vector3(0, 0, TileSize);
+        GameObject doors = BaseScene.Child(elevator, "Doors");
+        doors.transform.localPosition = new Vector3(0, 0, TileSize * 0.5f);
+        opener.Doors = new[] { SlidingDoor(doors, "LeftDoor", -1), SlidingDoor(doors, "RightDoor", 1) };
+
+        GameObject exit = BaseScene.Child(elevator, "ExitTrigger");
+        exit.transform.localPosition = new Vector3(0, 1, TileSize);
+        exit.AddComponent<BoxCollider>().isTrigger = true;
+        exit.GetComponent<BoxCollider>().size = new Vector3(TileSize * 0.8f, 2, TileSize * 0.8f);
+        exit.AddComponent<Rigidbody>().isKinematic = true;
+        NextLevelTrigger trigger = exit.AddComponent<NextLevelTrigger>();
+        trigger.RequireAllEnemiesDead = true;
+    }
+
+    static SlidingDoor SlidingDoor(GameObject doors, string name, float side)
+    {
+        GameObject leaf = BaseScene.Child(doors, name);
+        leaf.transform.localPosition = new Vector3(side * TileSize * 0.25f, 1.25f, 0);
+        leaf.AddComponent<BoxCollider>().size = new Vector3(TileSize * 0.5f, 2.5f, 0.1f);
+        GameObject target = BaseScene.Child(doors, name + "Open");
+        target.transform.localPosition = new Vector3(side * TileSize * 0.75f, 1.25f, 0);
+        SlidingDoor door = leaf.AddComponent<SlidingDoor>();
+        door.SlideTarget = target.transform;
+        return door;
+    }
+
+    static MapStatic Static(string name, int scale)
+    {
+        GameObject root = new GameObject(name);
+        root.SetActive(false);
+        root.AddComponent<AudioSource>().loop = true;
+        MapStatic map = root.AddComponent<MapStatic>();
+        map.MapName = Titles[System.Array.IndexOf(Scenes.Maps, name)];
+        map.MapScale = scale;
+        map.ManuallyCreatedDropContainer = BaseScene.Child(root, "DropContainer");
+        map.ManuallyCreatedDropContainer.transform.localPosition = new Vector3(0, 0, 2);
+        map.MapScanOrigin = root.transform;
+        GameObject floor = BaseScene.Child(root, "Floor");
+        floor.transform.localPosition = new Vector3(0, -0.1f, 0);
+        floor.AddComponent<BoxCollider>().size = new Vector3(scale, 0.2f, scale);
+        return map;
+    }
+
+    static NextLevelTrigger Exit(GameObject root, string name, Vector3 position, string next)
+    {
+        GameObject exit = BaseScene.Child(root, name);
+        exit.transform.localPosition = position;
+        exit.AddComponent<BoxCollider>().isTrigger = true;
+        exit.GetComponent<BoxCollider>().size = new Vector3(1.6f, 2, 1.6f);
+        exit.AddComponent<Rigidbody>().isKinematic = true;
+        NextLevelTrigger trigger = exit.AddComponent<NextLevelTrigger>();
+        trigger.NextMapName = next;
+        return trigger;
+    }
+
+    // The boss arena: the boss in the middle; once it is dead the lift ahead starts the next loop (harder),
+    // the one behind ends the run with the comic.
+    public static void BossBattle(string name)
+    {
+        MapStatic map = Static(name, 20);
+        map.NextMapName = "map01_sewers";
+        map.IncreaseDifficultyOnExit = true;
+        Exit(map.gameObject, "LoopExit", new Vector3(0, 1, 8), "map01_sewers").RequireAllEnemiesDead = true;
+        Exit(map.gameObject, "EndExit", new Vector3(0, 1, -8), "the_end").RequireAllEnemiesDead = true;
+        GameObject boss = Object.Instantiate(Enemy("SoldierBossDummy", 6, true));
+        boss.transform.parent = map.transform;
+        boss.transform.localPosition = new Vector3(0, 0, 5);
+        map.Enemies.Add(boss.GetComponent<Damageable>());
+        map.gameObject.SetActive(true);
+    }
+
+    public static void TheEnd(string name)
+    {
+    }
+}
