@@ -38,7 +38,8 @@ public static class Levels
         return index + 1 < Scenes.Maps.Length ? Scenes.Maps[index + 1] : "map00_headquaters";
     }
 
-    // The player's body capsule (VRPlayerCapsule, which maps reset), where the base scene has none yet.
+    // The player's body capsule (VRPlayerCapsule, which maps reset), where the base scene has none yet; it
+    // floats (no gravity) since the base scene's capsule is centred on the floor.
     public static void PlayerBody()
     {
         GameController controller = BaseScene.Controller;
@@ -47,7 +48,7 @@ public static class Levels
         {
             return;
         }
-        body.AddComponent<Rigidbody>().isKinematic = true;
+        body.AddComponent<Rigidbody>().useGravity = false;
         VRPlayerCapsule capsule = body.AddComponent<VRPlayerCapsule>();
         capsule.HeadLocation = controller.MainCamera.transform;
         capsule.VRCameraRig = controller.MainCamera.transform.parent.gameObject;

@@ -1,4 +1,6 @@
 using System.Linq;
+using Steamworks;
+using Valve.VR;
 using System.Text;
 using UnityEngine;
 using Xunit;
@@ -18,7 +20,9 @@ public class LevelTests
         exit.transform.position = Info.PlayerControllerInstance.transform.position;
         exit.AddComponent<BoxCollider>().isTrigger = true;
         exit.AddComponent<Rigidbody>().isKinematic = true;
-        exit.AddComponent<NextLevelTrigger>().NextMapName = map;
+        NextLevelTrigger trigger = exit.AddComponent<NextLevelTrigger>();
+        trigger.NextMapName = map;
+        trigger.IncreaseCompletedMapCount = false;
         for (int i = 0; i < 300 && Info.Map != null; i++)
         {
             Engine.Frame();
@@ -30,6 +34,40 @@ public class LevelTests
         Object.Destroy(exit);
         Engine.Frame();
         return Info.Map;
+    }
+
+    static void Pull(SteamVR_Input_Sources hand)
+    {
+        SteamVR_Actions.default_Fire.SetState(hand, true);
+        Engine.Frame();
+        SteamVR_Actions.default_Fire.SetState(hand, false);
+        Engine.Frame();
+    }
+
+    // The player walks there in the play space: the headset moves and the body follows it.
+    static void Walk(Vector3 position, int frames = 120)
+    {
+        Transform eye = Info.VRCameraEye.transform;
+        eye.position = new Vector3(position.x, eye.position.y, position.z);
+        for (int i = 0; i < frames && Info.Map != null; i++)
+        {
+            Engine.Frame();
+        }
+    }
+
+    static bool Achieved(string id)
+    {
+        bool achieved;
+        SteamUserStats.GetAchievement(id, out achieved);
+        return achieved;
+    }
+
+    static void KillAll(MapBase map)
+    {
+        foreach (Damageable enemy in map.Enemies)
+        {
+            enemy.TakeDamage(100);
+        }
     }
 
     static string Layout(MapInfo info)
@@ -88,6 +126,51 @@ public class LevelTests
 
             MapBase boss = Enter("map08_bossbattle");
             Assert.IsType<MapStatic>(boss);
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void ClearingAMapOpensTheLiftToTheNextMapAndTheBossLiftStartsTheNextLoop()
+    {
+        using (GameRun run = new GameRun())
+        {
+            run.Boot();
+            MapGenerator map = (MapGenerator)Enter("map01_sewers_b");
+            ElevatorButton button = run.Game.LeftController.GetComponentInChildren<ElevatorButton>();
+            ElevatorDoorOpener lift = map.GetComponentInChildren<ElevatorDoorOpener>();
+            Engine.Frames(200);
+            Assert.False(button.ButtonReady.activeSelf);
+            Assert.False(lift.Arrow.activeSelf);
+            Assert.Null(Info.VRCameraEye.transform.Find("WinScreen(Clone)"));
+
+            KillAll(map);
+            Engine.Frames(200);
+            Assert.NotNull(Info.VRCameraEye.transform.Find("WinScreen(Clone)"));
+            Assert.True(lift.Arrow.activeSelf);
+            Assert.Equal("TeleportPlane", lift.ElevatorFloor.tag);
+            Assert.True(button.ButtonReady.activeSelf);
+
+            // The wrist button brings the player back to the spawn room, facing the lift.
+            run.Game.RightController.transform.position = button.ButtonReady.transform.position;
+            Pull(SteamVR_Input_Sources.RightHand);
+            Transform eye = Info.VRCameraEye.transform;
+            Assert.True(map.IsInsideSpawnRoom(eye.position));
+            Vector3 toLift = lift.ElevatorFloor.transform.position - eye.position;
+            Assert.True(Vector3.Dot(new Vector3(toLift.x, 0, toLift.z).normalized, eye.forward) > 0.9f);
+
+            Walk(lift.ElevatorFloor.transform.position);
+            Assert.NotNull(Enter("map02_lobby"));
+            Assert.Equal(1, run.Game.MapsCleared);
+            Assert.True(Achieved("ACH_SEWERS"));
+
+            MapBase boss = Enter("map08_bossbattle");
+            KillAll(boss);
+            Walk(boss.transform.Find("LoopExit").position);
+            Assert.IsType<MapGenerator>(Enter("map01_sewers"));
+            Assert.Equal(1, run.Game.Loop);
+            Assert.Equal(GlobalGameInfo.Difficulty.Medium, Info.GetDifficulty());
+            Assert.True(Achieved("ACH_ROOFTOP") && Achieved("ACH_LOOP") && Achieved("ACH_NODAMAGE"));
             Assert.Empty(Engine.Exceptions);
         }
     }
