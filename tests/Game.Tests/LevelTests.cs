@@ -23,15 +23,21 @@ public class LevelTests
         NextLevelTrigger trigger = exit.AddComponent<NextLevelTrigger>();
         trigger.NextMapName = map;
         trigger.IncreaseCompletedMapCount = false;
-        for (int i = 0; i < 300 && Info.Map != null; i++)
-        {
-            Engine.Frame();
-        }
-        for (int i = 0; i < 300 && !(Info.Map != null && Info.Map.FinishedLoading && Info.CurrentMapName == map); i++)
+        for (int i = 0; i < 300 && !(Info.Map == null && Info.CurrentMapName == map); i++)
         {
             Engine.Frame();
         }
         Object.Destroy(exit);
+        return Arrive();
+    }
+
+    // Runs frames until the map that a level change asked for has loaded.
+    static MapBase Arrive()
+    {
+        for (int i = 0; i < 300 && !(Info.Map != null && Info.Map.FinishedLoading); i++)
+        {
+            Engine.Frame();
+        }
         Engine.Frame();
         return Info.Map;
     }
@@ -70,6 +76,22 @@ public class LevelTests
         }
     }
 
+    // Blank weapon drops where the base scene has no weapons (the weapons' part fills BaseWeapons).
+    static void Weapons(GameController game)
+    {
+        if (game.BaseWeapons.Length == 0)
+        {
+            game.BaseWeapons = new[] { "PistolWeaponDrop", "BlastWeaponDrop", "LaserPistolWeaponDrop" }.Select(name =>
+            {
+                GameObject drop = Engine.CreatePrefab(name);
+                drop.AddComponent<WeaponPickup>();
+                BaseScene.Child(drop, "Stand");
+                BaseScene.Child(drop, "Gun");
+                return drop;
+            }).ToArray();
+        }
+    }
+
     static string Layout(MapInfo info)
     {
         StringBuilder text = new StringBuilder();
@@ -91,14 +113,7 @@ public class LevelTests
         using (GameRun run = new GameRun())
         {
             run.Boot();
-            if (run.Game.BaseWeapons.Length == 0)
-            {
-                GameObject drop = Engine.CreatePrefab("PistolWeaponDrop");
-                drop.AddComponent<WeaponPickup>();
-                BaseScene.Child(drop, "Stand");
-                BaseScene.Child(drop, "Pistol");
-                run.Game.BaseWeapons = new[] { drop };
-            }
+            Weapons(run.Game);
             run.Game.RandomSeedEnabled = true;
             run.Game.RandomSeed = TextToNumber.ConvertToSeedNumber("ABCD");
             MapGenerator map = (MapGenerator)Enter("map01_sewers");
@@ -160,17 +175,49 @@ public class LevelTests
             Assert.True(Vector3.Dot(new Vector3(toLift.x, 0, toLift.z).normalized, eye.forward) > 0.9f);
 
             Walk(lift.ElevatorFloor.transform.position);
-            Assert.NotNull(Enter("map02_lobby"));
+            Assert.NotNull(Arrive());
+            Assert.Equal("map02_lobby", Info.CurrentMapName);
             Assert.Equal(1, run.Game.MapsCleared);
             Assert.True(Achieved("ACH_SEWERS"));
 
             MapBase boss = Enter("map08_bossbattle");
             KillAll(boss);
             Walk(boss.transform.Find("LoopExit").position);
-            Assert.IsType<MapGenerator>(Enter("map01_sewers"));
+            Assert.IsType<MapGenerator>(Arrive());
+            Assert.Equal("map01_sewers", Info.CurrentMapName);
             Assert.Equal(1, run.Game.Loop);
             Assert.Equal(GlobalGameInfo.Difficulty.Medium, Info.GetDifficulty());
             Assert.True(Achieved("ACH_ROOFTOP") && Achieved("ACH_LOOP") && Achieved("ACH_NODAMAGE"));
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void ChaosCompoundDrawsMapsFromTheShuffleAndDealsTwoGunsAndAmmo()
+    {
+        using (GameRun run = new GameRun())
+        {
+            run.Boot();
+            Weapons(run.Game);
+            Info.GameSettings.ActiveMutator = Mutator.ChaosCompound;
+            MapGenerator map = (MapGenerator)Enter("map01_sewers");
+            string first = Info.CurrentMapName;
+            Assert.Contains(first, Scenes.Maps.Take(6));
+            Transform[] guns = map.DropContainer.GetComponentsInChildren<WeaponPickup>().Select(w => w.transform).ToArray();
+            Assert.Equal(2, guns.Length);
+            Assert.NotEqual(guns[0].name, guns[1].name);
+            Assert.All(guns, gun => Assert.True(map.IsInsideSpawnRoom(gun.position)));
+            InventoryManager inventory = Info.PlayerControllerInstance.Inventory;
+            Assert.All(InventoryManager.AmmoTypes, ammo => Assert.InRange(inventory.GetNumAmmo(ammo), inventory.StartAmmo(ammo) + 1, inventory.MaxAmmo(ammo) - 2));
+            Assert.InRange(map.UncommonEnemies.Length, 1, 2);
+            Assert.DoesNotContain(map.CommonEnemies[0], map.UncommonEnemies);
+
+            KillAll(map);
+            Engine.Frames(200);
+            Walk(map.GetComponentInChildren<ElevatorDoorOpener>().ElevatorFloor.transform.position);
+            Assert.NotNull(Arrive());
+            Assert.NotEqual(first, Info.CurrentMapName);
+            Assert.Contains(Info.CurrentMapName, Scenes.Maps.Take(7));
             Assert.Empty(Engine.Exceptions);
         }
     }
