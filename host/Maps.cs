@@ -222,7 +222,80 @@ public static class Levels
         map.gameObject.SetActive(true);
     }
 
+    static AudioClip[] Clips(string name, int count)
+    {
+        AudioClip[] clips = new AudioClip[count];
+        for (int i = 0; i < count; i++)
+        {
+            clips[i] = new AudioClip(name + (i + 1), 2f);
+        }
+        return clips;
+    }
+
+    // The end comic: six pages turned with the trigger; the placeholder animator opens the cover, turns
+    // pages and closes it, raising the comic's events (audio, text, ready to turn, finished).
     public static void TheEnd(string name)
     {
+        MapStatic map = Static(name, 8);
+        GameObject book = BaseScene.Child(map.gameObject, "Comic");
+        book.transform.localPosition = new Vector3(0, 1.2f, 0.6f);
+        book.AddComponent<AudioSource>();
+        book.AddComponent<Animator>().controller = new AnimatorController()
+            .State("Closed", 1f, true)
+            .State("Opening", 1f)
+            .Event("Opening", 0.1f, "PlayMoveAudio")
+            .Event("Opening", 0.5f, "PlayPageAudio")
+            .Event("Opening", 0.6f, "ShowText")
+            .Event("Opening", 1f, "SetReadyToTurnPage")
+            .State("OpenIdle", 1f, true)
+            .State("PageTurn", 1f)
+            .Event("PageTurn", 0.2f, "PlayPageAudio")
+            .Event("PageTurn", 0.6f, "ShowText")
+            .Event("PageTurn", 1f, "SetReadyToTurnPage")
+            .State("Closing", 1f)
+            .Event("Closing", 0.1f, "PlayMoveAudio")
+            .Event("Closing", 0.9f, "SetFinished")
+            .Event("Closing", 1f, "SetReadyToTurnPage")
+            .State("ClosedEnd", 1f, true)
+            .Transition("Closed", "Opening", "Open", true)
+            .Transition("Opening", "OpenIdle", null)
+            .Transition("OpenIdle", "PageTurn", "TurnPage")
+            .Transition("PageTurn", "OpenIdle", null)
+            .Transition("OpenIdle", "Closing", "Open", false)
+            .Transition("Closing", "ClosedEnd", null);
+        book.AddComponent<NextLevelTrigger>().NextMapName = "map00_headquaters";
+        GameObject pages = BaseScene.Child(book, "Pages");
+        pages.AddComponent<MeshRenderer>().material = new Material("ComicPages");
+        pages.AddComponent<AnimatedTexture>().Columns = 6;
+        GameObject voice = BaseScene.Child(book, "VoiceOver");
+        voice.AddComponent<AudioSource>();
+        VoiceOver voiceOver = voice.AddComponent<VoiceOver>();
+        voiceOver.EasyClips = Clips("VoiceEasy", 3);
+        voiceOver.MediumClips = Clips("VoiceMedium", 3);
+        voiceOver.HardClips = Clips("VoiceHard", 3);
+
+        Comic comic = book.AddComponent<Comic>();
+        comic.ComicRenderer = pages.GetComponent<MeshRenderer>();
+        foreach (string material in new[] { "EasyMaterial", "MediumMaterial", "HardMaterial", "EasyMaterialNoGore", "MediumMaterialNoGore", "HardMaterialNoGore" })
+        {
+            typeof(Comic).GetField(material).SetValue(comic, new Material("Comic" + material));
+        }
+        comic.StoryText = BaseScene.Text(book, "StoryText").gameObject;
+        comic.ContinuePrompt = BaseScene.Text(book, "ContinuePrompt").gameObject;
+        GameObject stats = BaseScene.Child(book, "StatsText", false);
+        StatsText statsText = stats.AddComponent<StatsText>();
+        statsText.ASCIITextObject = comic.StoryText.GetComponent<ASCIIText>().ASCIITextObject;
+        statsText.DisplayText = "#Difficulty # Time #Time # Loop #Loop # Kills #Kills # Hits #HitsTaken # Score #Score";
+        comic.StatsText = stats;
+        comic.EasyAudio = Clips("StoryEasy", 3);
+        comic.MediumAudio = Clips("StoryMedium", 3);
+        comic.HardAudio = Clips("StoryHard", 3);
+        comic.Silence = new AudioClip("Silence", 1f);
+        comic.PageTurnClips = Clips("PageTurn", 2);
+        comic.ComicMoveClips = Clips("ComicMove", 2);
+        comic.PageAudioSource = BaseScene.Child(book, "PageAudio").AddComponent<AudioSource>();
+        comic.MusicSource1 = BaseScene.Child(book, "Music1").AddComponent<AudioSource>();
+        comic.MusicSource2 = BaseScene.Child(book, "Music2").AddComponent<AudioSource>();
+        map.gameObject.SetActive(true);
     }
 }

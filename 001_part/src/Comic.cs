@@ -354,12 +354,12 @@ public class Comic : MonoBehaviour
         // late.
         if (LeftController == null)
         {
-            LeftController = Singleton<GlobalGameInfo>.Instance.LeftController.GetComponentInChildren<SteamVRWrapper>();
+            LeftController = Singleton<GlobalGameInfo>.Instance.LeftController.GetComponentInChildren<SteamVRWrapper>(true);
         }
 
         if (RightController == null)
         {
-            RightController = Singleton<GlobalGameInfo>.Instance.RightController.GetComponentInChildren<SteamVRWrapper>();
+            RightController = Singleton<GlobalGameInfo>.Instance.RightController.GetComponentInChildren<SteamVRWrapper>(true);
         }
 
         bool xboxControllerTriggerPressed = (RightController != null && RightController.JustTriggerPulled()) ||

@@ -1063,11 +1063,11 @@ public class GameController : MonoBehaviour
 
     public void GoBackToHQ()
     {
-        // The leaderboard is updated only when the rounded score is positive and the current map
-        // is headquarters.
+        // The leaderboard is updated only when the rounded score is positive and the run ends
+        // outside headquarters and the practice area.
         if (Mathf.RoundToInt(Singleton<GlobalGameInfo>.Instance.GameControllerInstance.TotalScore) > 0 &&
             Singleton<GlobalGameInfo>.Instance.Map != null &&
-            Singleton<GlobalGameInfo>.Instance.CurrentMapName == "map00_headquaters" &&
+            Singleton<GlobalGameInfo>.Instance.CurrentMapName != "map00_headquaters" &&
             Singleton<GlobalGameInfo>.Instance.CurrentMapName != "practice_area")
         {
             Singleton<GlobalGameInfo>.Instance.PlayerControllerInstance.UpdateLeaderboardsWithScore();

@@ -92,6 +92,29 @@ public class LevelTests
         }
     }
 
+    static string[] Board()
+    {
+        string board = "personal_best" + GlobalGameInfo.DifficultySuffix() + (Info.GameSettings.PreferredDifficulty == GlobalGameInfo.Difficulty.Spicy ? "2" : "");
+        string[] entries = null;
+        LeaderBoardWrapper.RequestLeaderboardResults(board, found => entries = found, 1, 10, LeaderBoardWrapper.RequestType.GlobalBest);
+        for (int i = 0; i < 30 && entries == null; i++)
+        {
+            Engine.Frame();
+        }
+        return entries;
+    }
+
+    static void Headquarters()
+    {
+        for (int i = 0; i < 300 && GameObject.Find("Headquarters") == null; i++)
+        {
+            Engine.Frame();
+        }
+        Engine.Frame();
+        Assert.Equal("map00_headquaters", Info.CurrentMapName);
+        Assert.NotNull(GameObject.Find("Headquarters"));
+    }
+
     static string Layout(MapInfo info)
     {
         StringBuilder text = new StringBuilder();
@@ -218,6 +241,72 @@ public class LevelTests
             Assert.NotNull(Arrive());
             Assert.NotEqual(first, Info.CurrentMapName);
             Assert.Contains(Info.CurrentMapName, Scenes.Maps.Take(7));
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void DeathShowsTheContinuePromptAndItsTriggerReturnsToHqWithTheScoreOnTheBoard()
+    {
+        using (GameRun run = new GameRun())
+        {
+            run.Boot();
+            MapBase map = Enter("map01_sewers");
+            foreach (Damageable enemy in map.Enemies.Skip(1))
+            {
+                enemy.TakeDamage(100);
+            }
+            Engine.Frames(90);
+            Info.PlayerControllerInstance.DamageableComponent.TakeDamage(100);
+            Assert.True(Info.PlayerControllerInstance.IsDead());
+            int score = Mathf.RoundToInt(run.Game.TotalScore);
+            Assert.True(score > 0);
+            Engine.Frames(200);
+            Assert.False(run.Game.PressToContinue.activeSelf);
+            Engine.Frames(100);
+            Assert.True(run.Game.PressToContinue.activeSelf);
+
+            Pull(SteamVR_Input_Sources.LeftHand);
+            Headquarters();
+            Assert.False(run.Game.PressToContinue.activeSelf);
+            Assert.False(Info.PlayerControllerInstance.IsDead());
+            Assert.Equal(0f, run.Game.RunTime);
+            Assert.Contains("1.Player - " + score + " pts", Board());
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void TheEndComicTurnsPagesOnTheTriggerThenRecordsTheEndingAndReturnsToHq()
+    {
+        using (GameRun run = new GameRun())
+        {
+            run.Boot();
+            MapBase boss = Enter("map08_bossbattle");
+            KillAll(boss);
+            Walk(boss.transform.Find("EndExit").position);
+            Comic comic = Arrive().GetComponentInChildren<Comic>();
+            Assert.Equal("the_end", Info.CurrentMapName);
+            ASCIIText prompt = comic.ContinuePrompt.GetComponent<ASCIIText>();
+            GlobalGameInfo.Difficulty difficulty = Info.GetDifficulty();
+            SaveFile.EndingFlags ending = difficulty == GlobalGameInfo.Difficulty.Easy ? SaveFile.EndingFlags.EasyEnding
+                : difficulty == GlobalGameInfo.Difficulty.Medium ? SaveFile.EndingFlags.MediumEnding : SaveFile.EndingFlags.HardEnding;
+            for (int page = 0; page < 6; page++)
+            {
+                Pull(SteamVR_Input_Sources.RightHand);
+                Engine.Frames(200);
+                Assert.Equal(page < 3, comic.StoryText.activeSelf);
+            }
+            Assert.True(comic.StatsText.activeSelf);
+            Assert.Equal("Press either trigger to return to HQ ...", prompt.DisplayText);
+            Assert.False(run.Game.GameSaveFile.HasSeenEnding(ending));
+
+            Pull(SteamVR_Input_Sources.RightHand);
+            int score = Mathf.RoundToInt(run.Game.TotalScore);
+            Assert.True(score > 0);
+            Assert.True(run.Game.GameSaveFile.HasSeenEnding(ending));
+            Headquarters();
+            Assert.Contains("1.Player - " + score + " pts", Board());
             Assert.Empty(Engine.Exceptions);
         }
     }
