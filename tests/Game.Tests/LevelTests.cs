@@ -115,6 +115,16 @@ public class LevelTests
         Assert.NotNull(GameObject.Find("Headquarters"));
     }
 
+    static Transform[] Icons(Transform parent, string name)
+    {
+        return parent.GetComponentsInChildren<Transform>(true).Where(t => t.name == "MiniMap" + name + "(Clone)").ToArray();
+    }
+
+    static Vector3 Flat(Vector3 v)
+    {
+        return new Vector3(v.x, 0, v.z).normalized;
+    }
+
     static string Layout(MapInfo info)
     {
         StringBuilder text = new StringBuilder();
@@ -307,6 +317,58 @@ public class LevelTests
             Assert.True(run.Game.GameSaveFile.HasSeenEnding(ending));
             Headquarters();
             Assert.Contains("1.Player - " + score + " pts", Board());
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void WristMiniMapShowsTilesVisitedRoomsPlayerExitBossNearestEnemyAndDrops()
+    {
+        using (GameRun run = new GameRun())
+        {
+            run.Boot();
+            Weapons(run.Game);
+            MapGenerator map = (MapGenerator)Enter("map01_sewers");
+            Transform mini = run.Game.LeftController.GetComponentInChildren<MiniMap>().transform;
+            MapInfo info = run.Game.CurrentMapInfo;
+            int open = info.MapTiles.Cast<MapTile>().Count(t => !t.IsSolid && t.x >= 1 && t.z >= 1 && t.x <= info.OuterSize.x && t.z <= info.OuterSize.z);
+            Assert.Equal(open, Icons(mini, "GreyFloorObject").Length);
+            Assert.Single(Icons(mini, "BlueFloorObject"), t => t.gameObject.activeSelf);
+            Assert.Equal(info.Rooms.Count, Icons(mini, "TeleportMarker").Length);
+            Assert.Single(Icons(mini, "TeleportMarker"), t => t.gameObject.activeSelf);
+            Assert.True(info.SpawnRoom.HasBeenVisitedByPlayer);
+            Assert.True(Icons(mini, "ElevatorUnavailableObject")[0].gameObject.activeSelf);
+            Assert.False(Icons(mini, "ElevatorObject")[0].gameObject.activeSelf);
+            Assert.Single(map.Enemies, e => e.IsBoss);
+            Transform bossIcon = Icons(mini, "EnemyObject")[0];
+            Assert.True(bossIcon.gameObject.activeSelf);
+            Assert.Single(Icons(mini, "GunObject"));
+
+            Transform player = Icons(mini, "PlayerObject")[0];
+            Room room = info.Rooms.First(r => r != info.SpawnRoom && r.IsConnected);
+            Vector3 before = player.localPosition;
+            Walk(new Vector3(room.xPosition * Levels.TileSize, 0, room.zPosition * Levels.TileSize), 3);
+            Assert.True(room.HasBeenVisitedByPlayer);
+            Assert.NotEqual(before, player.localPosition);
+            Assert.Equal(2, Icons(mini, "BlueFloorObject").Count(t => t.gameObject.activeSelf));
+
+            Damageable last = map.Enemies.First(e => !e.IsBoss);
+            foreach (Damageable enemy in map.Enemies.Where(e => e != last))
+            {
+                enemy.TakeDamage(100);
+            }
+            Engine.Frame();
+            Assert.False(bossIcon.gameObject.activeSelf);
+            Transform arrow = Icons(mini, "EnemyDirectionMarker")[0];
+            Assert.True(arrow.gameObject.activeSelf);
+            Vector3 toEnemy = Flat(last.transform.position - Info.PlayerControllerInstance.transform.position);
+            Assert.True(Vector3.Dot(toEnemy, Flat(arrow.localPosition - player.localPosition)) > 0.99f);
+
+            last.TakeDamage(100);
+            Engine.Frame();
+            Assert.False(arrow.gameObject.activeSelf);
+            Assert.True(Icons(mini, "ElevatorObject")[0].gameObject.activeSelf);
+            Assert.False(Icons(mini, "ElevatorUnavailableObject")[0].gameObject.activeSelf);
             Assert.Empty(Engine.Exceptions);
         }
     }
