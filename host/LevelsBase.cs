@@ -1,5 +1,6 @@
 // The start: what the base scene holds for the levels (J17-J20), blank art: the map-title and loop banners'
-// text, the left wrist's minimap and elevator button (both grow while the wrist faces the eye).
+// text, the left wrist's minimap and elevator button (both grow while the wrist faces the eye), the HUD's
+// health and ammo digits and bars, the death screen's points and the shield power-up's countdown.
 using UnityEngine;
 
 public static partial class BaseScene
@@ -18,6 +19,42 @@ public static partial class BaseScene
         grower.GrowRate = 4f;
         MiniMap(wrist, grower);
         ElevatorButton(wrist, grower);
+        Hud(controller.MainCamera.transform.Find("HUD").gameObject);
+        GameObject points = Child(controller.player.DeathScreen, "Points", false);
+        PointsText score = points.AddComponent<PointsText>();
+        score.ASCIITextObject = Glyphs;
+        score.DisplayText = "Score #Score";
+        points.SetActive(true);
+        if (controller.ShieldPowerupEffect.GetComponent<PowerupEffect>() == null)
+        {
+            PowerupEffect shield = controller.ShieldPowerupEffect.AddComponent<PowerupEffect>();
+            shield.BaseLabel = "SHIELD";
+            shield.GlowEffect = Child(controller.ShieldPowerupEffect, "Glow").AddComponent<MeshRenderer>();
+            Text(controller.ShieldPowerupEffect, "Countdown");
+        }
+    }
+
+    static T Digit<T>(GameObject hud, string name, int column = 0) where T : HUDNumber
+    {
+        GameObject digit = Child(hud, name);
+        digit.AddComponent<MeshRenderer>().material = new Material("HUDDigits");
+        T number = digit.AddComponent<T>();
+        number.ColumnIndex = column;
+        return number;
+    }
+
+    static void Hud(GameObject hud)
+    {
+        Digit<HUDCurrentHP>(hud, "Health");
+        Digit<HUDHeathBar>(hud, "HealthBar");
+        Digit<HUDCurrentLoopNumber>(hud, "Loop");
+        Digit<HUDCurrentMapNumber>(hud, "Map");
+        foreach (AmmoType ammo in InventoryManager.AmmoTypes)
+        {
+            Digit<HUDAmmoNumber>(hud, ammo + "AmmoTens", 1).AmmunitionType = ammo;
+            Digit<HUDAmmoNumber>(hud, ammo + "AmmoUnits").AmmunitionType = ammo;
+            Digit<HUDAmmoBar>(hud, ammo + "AmmoBar").AmmunitionType = ammo;
+        }
     }
 
     static GameObject Banner(string name)

@@ -38,9 +38,8 @@ public class HUDNumber : MonoBehaviour {
 	int GetModifiedValue (int value) {
 		int firstRightValue = (int)Mathf.Pow(10, ColumnIndex);
 		int firstLeftValue = (int)Mathf.Pow(10, ColumnIndex + 1);
-		// Example: 472 with ColumnIndex 1 gives 470, then 47, then 47 % 100 = 47; only values
-		// under ten land on a digit tile.
-		int roundedNumber = value - value %  firstRightValue;
+		// Example: 472 with ColumnIndex 1 keeps 72, drops to 70, then 7 % 100 = 7, the tens digit.
+		int roundedNumber = value % firstLeftValue - value %  firstRightValue;
 		int discardedRightOfDecimal = roundedNumber / firstRightValue;
 		return discardedRightOfDecimal  % firstLeftValue;
 	}

@@ -372,4 +372,83 @@ public class LevelTests
             Assert.Empty(Engine.Exceptions);
         }
     }
+
+    static float Tile(Transform hud, string name)
+    {
+        return hud.Find(name).GetComponent<Renderer>().material.mainTextureOffset.x * 16f;
+    }
+
+    [Fact]
+    public void HudShowsHealthAmmoWarningsMessagesPointsAndPowerupCountdown()
+    {
+        using (GameRun run = new GameRun())
+        {
+            run.Boot();
+            Transform hud = Info.HUD.transform;
+            Damageable body = Info.PlayerControllerInstance.DamageableComponent;
+            InventoryManager inventory = Info.PlayerControllerInstance.Inventory;
+            inventory.SetAmmo(AmmoType.Red, 29);
+            body.TakeDamage(1);
+            Engine.Frames(3);
+            int health = body.GetCurrentHealth();
+            Assert.Equal(health, Tile(hud, "Health"));
+            Assert.Equal(Mathf.RoundToInt(6f * health / body.MaxHealth), Tile(hud, "HealthBar"));
+            Assert.Equal(2f, Tile(hud, "RedAmmoTens"));
+            Assert.Equal(9f, Tile(hud, "RedAmmoUnits"));
+            Assert.Equal(6f, Tile(hud, "RedAmmoBar"));
+            Assert.Equal(health == 1, run.Game.LowHpIndicator.activeSelf);
+            while (body.GetCurrentHealth() > 1)
+            {
+                Engine.Frame();
+                body.TakeDamage(body.GetCurrentHealth() - 1);
+            }
+            Engine.Frame();
+            Assert.True(run.Game.LowHpIndicator.activeSelf);
+
+            // A counter of three columns (as a gun's ammo counter) shows each digit of 472.
+            GameObject counter = new GameObject("Counter");
+            HUDNumber[] digits = Enumerable.Range(0, 3).Select(column =>
+            {
+                GameObject digit = BaseScene.Child(counter, "Column" + column);
+                digit.AddComponent<MeshRenderer>().material = new Material("HUDDigits");
+                HUDNumber number = digit.AddComponent<HUDNumber>();
+                number.ColumnIndex = column;
+                number.SetToValue(472);
+                return number;
+            }).ToArray();
+            Assert.Equal(new[] { 2f, 7f, 4f }, digits.Select(d => Tile(counter.transform, d.name)));
+
+            MessageDisplay messages = run.Game.MessageSystem;
+            messages.AddMessage("Spicy # Unlocked");
+            messages.AddMessage("Dart Gun Unlocked");
+            Engine.Frames(2);
+            Assert.Equal("Spicy # Unlocked", messages.MainText.DisplayText);
+            Vector3[] glyphs = messages.MainText.GetComponent<MeshFilter>().mesh.vertices;
+            Assert.Equal(4 * ("Spicy".Length + "Unlocked".Length), glyphs.Length);
+            Assert.Equal(-1.5f, glyphs.Min(v => v.y));
+            Engine.Frames(200);
+            Assert.Equal("Dart Gun Unlocked", messages.MainText.DisplayText);
+            Engine.Frames(200);
+            Assert.False(messages.gameObject.activeSelf);
+
+            run.Game.ShieldPowerupEffect.SetActive(true);
+            ASCIIText countdown = run.Game.ShieldPowerupEffect.GetComponentInChildren<ASCIIText>();
+            Engine.Frames(2);
+            Assert.Equal("SHIELD 8.0", countdown.DisplayText);
+            Engine.Frames(360);
+            Assert.Equal("SHIELD 4.0", countdown.DisplayText);
+            Engine.Frames(360);
+            Assert.False(run.Game.ShieldPowerupEffect.activeSelf);
+
+            while (!body.IsDead())
+            {
+                Engine.Frame();
+                body.TakeDamage(1);
+            }
+            int score = Mathf.RoundToInt(run.Game.TotalScore);
+            Engine.Frame();
+            Assert.Equal("Score " + score, run.Game.player.DeathScreen.GetComponentInChildren<PointsText>().DisplayText);
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
 }
