@@ -168,6 +168,9 @@ public class LevelTests
             Enter("map01_sewers");
             Assert.Equal(layout, Layout(run.Game.CurrentMapInfo));
 
+            Enter("map01_sewers_b");
+            Assert.NotEqual(layout, Layout(run.Game.CurrentMapInfo));
+
             run.Game.RandomSeed = TextToNumber.ConvertToSeedNumber("WXYZ");
             Enter("map01_sewers");
             Assert.NotEqual(layout, Layout(run.Game.CurrentMapInfo));
@@ -191,6 +194,12 @@ public class LevelTests
             Assert.False(button.ButtonReady.activeSelf);
             Assert.False(lift.Arrow.activeSelf);
             Assert.Null(Info.VRCameraEye.transform.Find("WinScreen(Clone)"));
+
+            // The lift's exit waits for the map to be cleared.
+            Vector3 spawn = Info.VRCameraEye.transform.position;
+            Walk(lift.ElevatorFloor.transform.position, 60);
+            Assert.Same(map, Info.Map);
+            Walk(spawn, 2);
 
             KillAll(map);
             Engine.Frames(200);
