@@ -245,7 +245,7 @@ public class LevelTests
             MapGenerator map = (MapGenerator)Enter("map01_sewers");
             string first = Info.CurrentMapName;
             Assert.Contains(first, Scenes.Maps.Take(6));
-            Transform[] guns = map.DropContainer.GetComponentsInChildren<WeaponPickup>().Select(w => w.transform).ToArray();
+            Transform[] guns = map.DropContainer.GetComponentsInChildren<Transform>().Where(t => t.name.EndsWith("WeaponDrop(Clone)")).ToArray();
             Assert.Equal(2, guns.Length);
             Assert.NotEqual(guns[0].name, guns[1].name);
             Assert.All(guns, gun => Assert.True(map.IsInsideSpawnRoom(gun.position)));
