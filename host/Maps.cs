@@ -61,7 +61,7 @@ public static class Levels
         map.AddComponent<AudioSource>().loop = true;
         MapAssetManager assets = map.AddComponent<MapAssetManager>();
         assets.TileSize = TileSize;
-        assets.TileSetPrefabs = new[] { TileSet("Office", index), TileSet("Lab", index) };
+        assets.TileSetPrefabs = new[] { TileSet("Office"), TileSet("Lab") };
         assets.TileSetConnectorDoors = new[] { Door() };
 
         MapGenerator generator = map.AddComponent<MapGenerator>();
@@ -110,7 +110,7 @@ public static class Levels
     }
 
     // The groups MapAssetManager reads from a tile-set prefab, one blank piece each; walls face +z.
-    static GameObject TileSet(string style, int map)
+    static GameObject TileSet(string style)
     {
         GameObject set = Engine.CreatePrefab(style + "TileSet");
         float half = TileSize * 0.5f;
@@ -128,7 +128,7 @@ public static class Levels
         prop.Props = new[] { new RandomProp.Prop { PropToSpawn = Engine.CreatePrefab("Monitor") }, new RandomProp.Prop { PropToSpawn = Engine.CreatePrefab("Plant") } };
         Piece(BaseScene.Child(set, "WallCosmetics"), "Poster", Vector3.zero, Vector3.zero);
         Piece(BaseScene.Child(set, "OpenCosmetics"), "Puddle", Vector3.zero, Vector3.zero);
-        Elevator(BaseScene.Child(set, "Elevators"), map);
+        Elevator(BaseScene.Child(set, "Elevators"));
         return set;
     }
 
@@ -144,7 +144,7 @@ public static class Levels
 
     // Placed at the spawn-room tile in front of the lift, facing it: sliding doors that open once the map is
     // cleared (ElevatorDoorOpener), and the exit trigger one tile further in.
-    static void Elevator(GameObject group, int map)
+    static void Elevator(GameObject group)
     {
         GameObject elevator = BaseScene.Child(group, "Elevator");
         elevator.AddComponent<Commonness>();
