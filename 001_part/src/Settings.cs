@@ -199,8 +199,9 @@ public class Settings
         try
         {
             // Values are reset to defaults first, so any key that is missing, unknown or
-            // unparsable keeps its default rather than a value from an earlier load.
-            StreamReader streamReader = new StreamReader(System.IO.File.Open(SettingsFilename, System.IO.FileMode.Open));
+            // unparsable keeps its default rather than a value from an earlier load. The reader
+            // is closed when the try block is left, also by a throw, so Save can write the file.
+            using StreamReader streamReader = new StreamReader(System.IO.File.Open(SettingsFilename, System.IO.FileMode.Open));
             while (!streamReader.EndOfStream)
             {
                 // The line is split on spaces into at most 16 parts. Only ControllerOffset reads
