@@ -913,8 +913,9 @@ public class SaveFile {
     public void Load() {
         try {
 
-            // get the file
-            BinaryReader loadFile = new BinaryReader(File.Open(settingsFilename, FileMode.Open));
+            // get the file (closed when the try block is left, also by a throw, so Save can
+            // write it again)
+            using BinaryReader loadFile = new BinaryReader(File.Open(settingsFilename, FileMode.Open));
 
             // load the header
             if (!LoadHeader(loadFile))

@@ -74,10 +74,111 @@ public class PersistenceTests
             Assert.Empty(Engine.Exceptions);
             Engine.Quit();
 
+            // A bad number ends the load there: the keys before it are kept, the rest are defaults,
+            // and the next quit writes the file again.
             string file = run.GameFile("config_2.cfg");
+            File.WriteAllText(file, File.ReadAllText(file).Replace("MasterVolume 40", "MasterVolume loud"));
+            run.Boot();
+            Assert.Equal(new Vector3(0.01f, -0.02f, 0.03f), run.Game.GameSettings.ControllerOffset);
+            Assert.Equal((100, 100, 0), (run.Game.GameSettings.MasterVolume, run.Game.GameSettings.MusicVolume, run.Game.GameSettings.TargetFramerate));
+            run.Game.GameSettings.MasterVolume = 40;
+            Engine.Quit();
+            run.Boot();
+            Assert.Equal(40, run.Game.GameSettings.MasterVolume);
+            Engine.Quit();
+
             File.WriteAllText(file, File.ReadAllText(file).Replace("format_version 6", "format_version 5"));
             run.Boot();
             AssertSameSettings(new Settings(), run.Game.GameSettings);
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+    [Fact]
+    public void ProgressFileKeepsWhatPlayAddsAndADamagedFileKeepsWhatWasReadBeforeTheDamage()
+    {
+        using (GameRun run = new GameRun())
+        {
+            run.Boot();
+            SaveFile save = run.Game.GameSaveFile;
+            Assert.False(save.IsUnlocked(SaveFile.WeaponUnlockFlags.DartGun));
+            save.SetUnlocked(SaveFile.WeaponUnlockFlags.DartGun);
+            save.SetUnlocked(SaveFile.MutatorUnlockFlags.CompoundBow);
+            save.AddKill(SaveFile.EnemyIDCode.BlueGuard);
+            save.AddKill(SaveFile.EnemyIDCode.BlueGuard);
+            save.AddKill(SaveFile.WeaponUnlockFlags.SMG);
+            save.KilledBy(SaveFile.EnemyIDCode.Rat);
+            save.AddReload(SaveFile.WeaponUnlockFlags.Revolver);
+            save.SetBurgersEaten(7);
+            save.AddToCompletionCount();
+            save.SetMutatorProgress(SaveFile.MutatorUnlockFlags.ExtraArms, 2);
+            save.SetSpicyUnlocked();
+            save.ChallengeModeUnlocked = true;
+            save.SetRunTime(321.5f);
+            save.SetMapsCleared(3);
+            save.SetSeed(4242);
+            save.SaveBonusPoints = 12f;
+            save.SetMapList(new[] { "map02_lobby", "map05_chemical" });
+            save.SetSaveData(new SaveFile.GameSaveData
+            {
+                PlayerHP = 4, PurpleAmmo = 5, RedAmmo = 6, OrangeAmmo = 7, GreenAmmo = 8,
+                LeftHandGun = (ushort)SaveFile.WeaponUnlockFlags.SMG, RightHandGun = (ushort)SaveFile.WeaponUnlockFlags.Railgun,
+                StoredGun = (ushort)SaveFile.WeaponUnlockFlags.PlasmaPistol, SavedDifficulty = GlobalGameInfo.Difficulty.Hard,
+                Kills = 31, HitsTaken = 2, Loop = 1, NextMapName = "map03_distribution", SavedMutator = Mutator.ExtraArms,
+                ExtraStoredGunCount = 1, ExtraStoredGuns = new ushort[] { (ushort)SaveFile.WeaponUnlockFlags.GrenadePistol },
+                BlueWeaponTouched = 1, MinigunTouched = 1
+            });
+            save.AddToDeathCount();
+            Engine.Quit();
+
+            run.Boot(6);
+            save = run.Game.GameSaveFile;
+            Assert.True(save.IsUnlocked(SaveFile.WeaponUnlockFlags.DartGun));
+            Assert.True(save.IsUnlocked(SaveFile.MutatorUnlockFlags.CompoundBow));
+            Assert.Equal(2, save.GetKills(SaveFile.EnemyIDCode.BlueGuard));
+            Assert.Equal(1, save.GetKills(SaveFile.WeaponUnlockFlags.SMG));
+            Assert.Equal(1, save.GetKilledBy(SaveFile.EnemyIDCode.Rat));
+            Assert.Equal(1, save.GetReloads(SaveFile.WeaponUnlockFlags.Revolver));
+            Assert.Equal(7, save.NumberBurgersEaten);
+            Assert.Equal(1, save.TimesCompleted());
+            Assert.Equal(2, save.GetMutatorProgress(SaveFile.MutatorUnlockFlags.ExtraArms));
+            Assert.True(save.SpicyUnlocked && save.ChallengeModeUnlocked);
+            Assert.Equal(321.5f, save.RunTimeInSeconds);
+            Assert.Equal(3, save.MapsFullyCleared);
+            Assert.Equal(4242, save.MapGeneratorSeed);
+            Assert.Equal(12f, save.SaveBonusPoints);
+            Assert.Equal(new[] { "map02_lobby", "map05_chemical" }, save.GetMapList());
+            Assert.True(save.IsSaveDataAvailable);
+            SaveFile.GameSaveData run1 = save.GetSaveData();
+            Assert.Equal((4, 5, 6, 7, 8), (run1.PlayerHP, run1.PurpleAmmo, run1.RedAmmo, run1.OrangeAmmo, run1.GreenAmmo));
+            Assert.Equal(((ushort)SaveFile.WeaponUnlockFlags.SMG, (ushort)SaveFile.WeaponUnlockFlags.Railgun, (ushort)SaveFile.WeaponUnlockFlags.PlasmaPistol),
+                (run1.LeftHandGun, run1.RightHandGun, run1.StoredGun));
+            Assert.Equal((GlobalGameInfo.Difficulty.Hard, 31, 2, 1, "map03_distribution", Mutator.ExtraArms),
+                (run1.SavedDifficulty, (int)run1.Kills, (int)run1.HitsTaken, (int)run1.Loop, run1.NextMapName, run1.SavedMutator));
+            Assert.Equal(new ushort[] { (ushort)SaveFile.WeaponUnlockFlags.GrenadePistol }, run1.ExtraStoredGuns);
+            Assert.Equal((1, 1), (run1.BlueWeaponTouched, run1.MinigunTouched));
+            Assert.Equal(1, save.TimesDied());
+            // Load submits what was earned again: one completion gives the sewer map's achievement.
+            Assert.True(Steamworks.SteamUserStats.GetAchievement("ACH_SEWERS", out bool sewers) && sewers);
+            Assert.Empty(Engine.Exceptions);
+            Engine.Quit();
+
+            // The death count is the last chunk: cut into it, the file keeps what came before.
+            string file = run.GameFile("_2.sav");
+            byte[] bytes = File.ReadAllBytes(file);
+            File.WriteAllBytes(file, bytes[..^1]);
+            run.Boot();
+            save = run.Game.GameSaveFile;
+            Assert.NotNull(GameObject.Find("StartArea"));
+            Assert.Equal(2, save.GetKills(SaveFile.EnemyIDCode.BlueGuard));
+            Assert.Equal(0, save.TimesDied());
+            save.AddToDeathCount();
+            save.AddToDeathCount();
+            Assert.Empty(Engine.Exceptions);
+            Engine.Quit();
+
+            run.Boot();
+            Assert.Equal(2, run.Game.GameSaveFile.TimesDied());
+            Assert.Equal(2, run.Game.GameSaveFile.GetKills(SaveFile.EnemyIDCode.BlueGuard));
             Assert.Empty(Engine.Exceptions);
         }
     }
