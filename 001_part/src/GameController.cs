@@ -199,8 +199,8 @@ public class GameController : MonoBehaviour
     }
 
     /// <summary>
-    /// This overwrites BaseWeapons with the base weapons plus the unlocked ones. Calling it a
-    /// second time would append the unlocked weapons again. Start calls it once.
+    /// This overwrites BaseWeapons with the base weapons plus the unlocked ones. Start calls it,
+    /// and SaveFile.AddKill again after an unlock: a weapon already in the list is not added twice.
     /// </summary>
     public void BuildWeaponList()
     {
@@ -216,7 +216,7 @@ public class GameController : MonoBehaviour
             // Only the eight names mapped in GetWeaponUnlockFlag resolve to a flag. Every other
             // prefab gets NoWeapon.
             SaveFile.WeaponUnlockFlags CorrespondingWeaponUnlockFlag = GetWeaponUnlockFlag(unlockableWeapon);
-            if (GameSaveFile.IsUnlocked(CorrespondingWeaponUnlockFlag))
+            if (GameSaveFile.IsUnlocked(CorrespondingWeaponUnlockFlag) && !FinalWeaponList.Contains(unlockableWeapon))
             {
                 FinalWeaponList.Add(unlockableWeapon);
             }
