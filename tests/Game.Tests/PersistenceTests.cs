@@ -182,4 +182,84 @@ public class PersistenceTests
             Assert.Empty(Engine.Exceptions);
         }
     }
+    static GameObject WeaponDrop(GameController game, string name)
+    {
+        GameObject drop = System.Array.Find(game.UnlockableWeapons, w => w.name == name);
+        if (drop == null)
+        {
+            drop = Engine.CreatePrefab(name);
+            game.UnlockableWeapons = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Append(game.UnlockableWeapons, drop));
+        }
+        return drop;
+    }
+
+    [Fact]
+    public void AKillInPlayCountsAndItsUnlockShowsRebuildsTheWeaponListAndQueuesTheAchievement()
+    {
+        using (GameRun run = new GameRun())
+        {
+            run.Boot();
+            foreach (SaveFile.WeaponUnlockFlags weapon in System.Enum.GetValues<SaveFile.WeaponUnlockFlags>())
+            {
+                if (weapon != SaveFile.WeaponUnlockFlags.NoWeapon && weapon != SaveFile.WeaponUnlockFlags.AssaultRifle && weapon != SaveFile.WeaponUnlockFlags.Minigun)
+                {
+                    run.Game.GameSaveFile.SetUnlocked(weapon);
+                }
+            }
+            for (int i = 0; i < 49; i++)
+            {
+                run.Game.GameSaveFile.AddKill(SaveFile.EnemyIDCode.BlueGuard);
+            }
+            Engine.Quit();
+
+            GameController game = BaseScene.Build();
+            GameObject rifle = WeaponDrop(game, "AssaultRifleWeaponDrop");
+            GameObject bouncer = WeaponDrop(game, "BouncerWeaponDrop");
+            Engine.Frames(3);
+            Assert.DoesNotContain(rifle, game.BaseWeapons);
+            Assert.Single(game.BaseWeapons, bouncer);
+
+            // A guard with its back to the player, and the player's bullet fired at it as a gun fires.
+            GameObject guard = new GameObject("Guard");
+            guard.layer = LayerMask.NameToLayer("EnemyCollider");
+            guard.transform.position = new Vector3(500f, 1f, 0f);
+            guard.transform.forward = Vector3.right;
+            guard.AddComponent<BoxCollider>();
+            Damageable health = guard.AddComponent<Damageable>();
+            health.MaxHealth = 1;
+            health.AddToWeaponKillCount = true;
+            EnemyController enemy = guard.AddComponent<EnemyController>();
+            enemy.IDCode = SaveFile.EnemyIDCode.BlueGuard;
+            enemy.EyePosition = guard.transform;
+            enemy.field_of_view = -0.5f;
+            GameObject bulletPrefab = Engine.CreatePrefab("PlasmaBullet");
+            bulletPrefab.AddComponent<Rigidbody>().useGravity = false;
+            bulletPrefab.AddComponent<BulletController>().FromWeapon = SaveFile.WeaponUnlockFlags.PlasmaPistol;
+            Engine.Frame();
+            GameObject bullet = Object.Instantiate(bulletPrefab);
+            bullet.transform.position = new Vector3(495f, 1f, 0f);
+            bullet.transform.forward = Vector3.right;
+            bullet.GetComponent<Rigidbody>().velocity = Vector3.right * 50f;
+
+            System.Collections.Generic.List<string> shown = new System.Collections.Generic.List<string>();
+            for (int frame = 0; frame < 600; frame++)
+            {
+                Engine.Frame();
+                string text = game.MessageSystem.MainText.DisplayText;
+                if (game.MessageSystem.gameObject.activeSelf && text.EndsWith("Unlocked") && !shown.Contains(text))
+                {
+                    shown.Add(text);
+                }
+            }
+            Assert.True(health.IsDead());
+            Assert.Equal(50, game.GameSaveFile.GetKills(SaveFile.EnemyIDCode.BlueGuard));
+            Assert.Equal(1, game.GameSaveFile.GetKills(SaveFile.WeaponUnlockFlags.PlasmaPistol));
+            Assert.True(game.GameSaveFile.IsUnlocked(SaveFile.WeaponUnlockFlags.AssaultRifle));
+            Assert.Equal(new[] { "Gun Magnet Mutator Unlocked", "Assault Rifle Unlocked" }, shown);
+            Assert.Single(game.BaseWeapons, rifle);
+            Assert.Single(game.BaseWeapons, bouncer);
+            Assert.True(Steamworks.SteamUserStats.GetAchievement("ACH_ALLGUNS", out bool allGuns) && allGuns);
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
 }
