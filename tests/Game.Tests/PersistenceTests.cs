@@ -262,4 +262,39 @@ public class PersistenceTests
             Assert.Empty(Engine.Exceptions);
         }
     }
+    [Fact]
+    public void SaveDataCreatorInASceneFillsTheProgressFileWithItsSampleProgress()
+    {
+        using (GameRun run = new GameRun())
+        {
+            run.Boot();
+            new GameObject("SaveDataCreator").AddComponent<SaveDataCreator>();
+            Engine.Frames(2);
+            Engine.Quit();
+
+            run.Boot();
+            SaveFile save = run.Game.GameSaveFile;
+            foreach (SaveFile.WeaponUnlockFlags weapon in System.Enum.GetValues<SaveFile.WeaponUnlockFlags>())
+            {
+                bool sample = weapon != SaveFile.WeaponUnlockFlags.NoWeapon && weapon != SaveFile.WeaponUnlockFlags.Minigun;
+                Assert.True(save.IsUnlocked(weapon) == (sample && weapon != SaveFile.WeaponUnlockFlags.DartGun), weapon.ToString());
+                Assert.Equal(sample ? 99 : 0, save.GetKills(weapon));
+            }
+            foreach (Mutator mutator in System.Enum.GetValues<Mutator>())
+            {
+                if (mutator != Mutator.None)
+                {
+                    Assert.True(save.IsUnlocked(SaveFile.MutatorFlagFromMutator(mutator)), mutator.ToString());
+                    Assert.Equal(3, save.GetMutatorProgress(SaveFile.MutatorFlagFromMutator(mutator)));
+                }
+            }
+            foreach (SaveFile.EnemyIDCode enemy in System.Enum.GetValues<SaveFile.EnemyIDCode>())
+            {
+                Assert.Equal(99, save.GetKills(enemy));
+            }
+            Assert.Equal((1, 10, 99), ((int)save.TimesCompleted(), (int)save.TimesDied(), (int)save.NumberBurgersEaten));
+            Assert.True(save.SpicyUnlocked && save.ChallengeModeUnlocked);
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
 }
