@@ -1,4 +1,7 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -184,11 +187,11 @@ public class PersistenceTests
     }
     static GameObject WeaponDrop(GameController game, string name)
     {
-        GameObject drop = System.Array.Find(game.UnlockableWeapons, w => w.name == name);
+        GameObject drop = Array.Find(game.UnlockableWeapons, w => w.name == name);
         if (drop == null)
         {
             drop = Engine.CreatePrefab(name);
-            game.UnlockableWeapons = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Append(game.UnlockableWeapons, drop));
+            game.UnlockableWeapons = game.UnlockableWeapons.Append(drop).ToArray();
         }
         return drop;
     }
@@ -199,7 +202,7 @@ public class PersistenceTests
         using (GameRun run = new GameRun())
         {
             run.Boot();
-            foreach (SaveFile.WeaponUnlockFlags weapon in System.Enum.GetValues<SaveFile.WeaponUnlockFlags>())
+            foreach (SaveFile.WeaponUnlockFlags weapon in Enum.GetValues<SaveFile.WeaponUnlockFlags>())
             {
                 if (weapon != SaveFile.WeaponUnlockFlags.NoWeapon && weapon != SaveFile.WeaponUnlockFlags.AssaultRifle && weapon != SaveFile.WeaponUnlockFlags.Minigun)
                 {
@@ -236,12 +239,12 @@ public class PersistenceTests
             bulletPrefab.AddComponent<Rigidbody>().useGravity = false;
             bulletPrefab.AddComponent<BulletController>().FromWeapon = SaveFile.WeaponUnlockFlags.PlasmaPistol;
             Engine.Frame();
-            GameObject bullet = Object.Instantiate(bulletPrefab);
+            GameObject bullet = UnityEngine.Object.Instantiate(bulletPrefab);
             bullet.transform.position = new Vector3(495f, 1f, 0f);
             bullet.transform.forward = Vector3.right;
             bullet.GetComponent<Rigidbody>().velocity = Vector3.right * 50f;
 
-            System.Collections.Generic.List<string> shown = new System.Collections.Generic.List<string>();
+            List<string> shown = new List<string>();
             for (int frame = 0; frame < 600; frame++)
             {
                 Engine.Frame();
@@ -274,13 +277,13 @@ public class PersistenceTests
 
             run.Boot();
             SaveFile save = run.Game.GameSaveFile;
-            foreach (SaveFile.WeaponUnlockFlags weapon in System.Enum.GetValues<SaveFile.WeaponUnlockFlags>())
+            foreach (SaveFile.WeaponUnlockFlags weapon in Enum.GetValues<SaveFile.WeaponUnlockFlags>())
             {
                 bool sample = weapon != SaveFile.WeaponUnlockFlags.NoWeapon && weapon != SaveFile.WeaponUnlockFlags.Minigun;
                 Assert.True(save.IsUnlocked(weapon) == (sample && weapon != SaveFile.WeaponUnlockFlags.DartGun), weapon.ToString());
                 Assert.Equal(sample ? 99 : 0, save.GetKills(weapon));
             }
-            foreach (Mutator mutator in System.Enum.GetValues<Mutator>())
+            foreach (Mutator mutator in Enum.GetValues<Mutator>())
             {
                 if (mutator != Mutator.None)
                 {
@@ -288,7 +291,7 @@ public class PersistenceTests
                     Assert.Equal(3, save.GetMutatorProgress(SaveFile.MutatorFlagFromMutator(mutator)));
                 }
             }
-            foreach (SaveFile.EnemyIDCode enemy in System.Enum.GetValues<SaveFile.EnemyIDCode>())
+            foreach (SaveFile.EnemyIDCode enemy in Enum.GetValues<SaveFile.EnemyIDCode>())
             {
                 Assert.Equal(99, save.GetKills(enemy));
             }
