@@ -156,7 +156,7 @@ public static partial class BaseScene
 
     static GameObject Confirm<T>(GameObject entry, string label, string nextMap) where T : MenuOption
     {
-        GameObject confirm = Child(entry.transform.parent.gameObject, typeof(T).Name.Replace("MenuOption", ""), false);
+        GameObject confirm = Child(entry.transform.parent.gameObject, "Confirm" + typeof(T).Name.Replace("MenuOption", ""), false);
         confirm.layer = entry.layer;
         confirm.transform.localPosition = entry.transform.localPosition + new Vector3(0.3f, 0f, 0f);
         confirm.transform.localScale = entry.transform.localScale;

@@ -20,6 +20,43 @@ public class MenuTests
             bullet.GetComponent<Rigidbody>().velocity = Vector3.forward * 50f;
             Engine.Frames(6);
         }
+
+        // Boots into headquarters (setup done) and raises the left wrist in front of the eyes.
+        public static void BootInHeadquarters(GameRun run)
+        {
+            run.Boot();
+            run.Game.GameSettings.SetupComplete = true;
+            Engine.Quit();
+            run.Boot();
+            run.Game.LeftController.transform.position = new Vector3(0f, -0.4f, 0.3f);
+            Engine.Frames(10);
+        }
+
+        public static GameObject Menu
+        {
+            get { return GameObject.Find("MenuAnchor").transform.childCount > 0 ? GameObject.Find("MenuAnchor").transform.GetChild(0).gameObject : null; }
+        }
+
+        // Moves the right index finger to the object (a menu entry: one letter into its text).
+        public static void Point(GameObject target)
+        {
+            GlobalGameInfo.Instance.GameControllerInstance.RightController.transform.position = target.transform.position + target.transform.right * 0.01f;
+            Engine.Frame();
+        }
+
+        public static void PressOn(GameObject target)
+        {
+            Point(target);
+            SteamVR_Actions.default_Fire.SetState(SteamVR_Input_Sources.RightHand, true);
+            Engine.Frame();
+            SteamVR_Actions.default_Fire.SetState(SteamVR_Input_Sources.RightHand, false);
+            Engine.Frames(3);
+        }
+
+        public static GameObject Entry(string name)
+        {
+            return Menu.transform.Find(name).gameObject;
+        }
     }
 
     [Fact]
@@ -68,6 +105,45 @@ public class MenuTests
             run.Boot();
             Assert.NotNull(run.Game.LeftController.transform.Find("ModelVive"));
             Assert.Null(run.Game.LeftController.transform.Find("ModelIndex"));
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void TheWristButtonOpensTheMenuAndThePointingHandSelectsEntriesAndSwitchesSubmenus()
+    {
+        using (GameRun run = new GameRun())
+        {
+            Player.BootInHeadquarters(run);
+            GameObject button = GameObject.Find("ButtonReady");
+            Assert.Equal(21, button.layer);
+            Assert.Null(GameObject.Find("ButtonNotReady"));
+
+            Player.PressOn(button);
+            Assert.Equal("Menu(Clone)", Player.Menu.name);
+            Assert.True(run.Game.GameSaveFile.HasOpenedMenu());
+
+            GameObject audio = Player.Entry("Audio");
+            Player.Point(audio);
+            ASCIIText toolTip = run.Game.RightController.transform.Find("ToolTip").GetComponent<ASCIIText>();
+            Assert.Equal("Audio menu", toolTip.DisplayText);
+            Assert.Equal("MenuTextSelected", audio.GetComponent<MeshRenderer>().sharedMaterial.name);
+            Player.Point(Player.Entry("Game"));
+            Assert.Equal("MenuTextNormal", audio.GetComponent<MeshRenderer>().sharedMaterial.name);
+
+            Player.PressOn(Player.Entry("Game"));
+            Assert.Equal("GameMenu(Clone)", Player.Menu.name);
+            Assert.Equal(1, GameObject.Find("MenuAnchor").transform.childCount);
+            Assert.False(Player.Entry("ConfirmRestart").activeSelf);
+            Player.PressOn(Player.Entry("Restart"));
+            Assert.True(Player.Entry("ConfirmRestart").activeSelf);
+            Player.PressOn(Player.Entry("Restart"));
+            Assert.False(Player.Entry("ConfirmRestart").activeSelf);
+
+            Player.PressOn(Player.Entry("Back"));
+            Assert.Equal("Menu(Clone)", Player.Menu.name);
+            Player.PressOn(button);
+            Assert.Null(Player.Menu);
             Assert.Empty(Engine.Exceptions);
         }
     }
