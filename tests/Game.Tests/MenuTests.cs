@@ -147,4 +147,55 @@ public class MenuTests
             Assert.Empty(Engine.Exceptions);
         }
     }
+
+    [Fact]
+    public void EachOptionEntryCyclesItsSettingAppliesItAndTheConfigFileKeepsIt()
+    {
+        using (GameRun run = new GameRun())
+        {
+            Player.BootInHeadquarters(run);
+            Player.PressOn(GameObject.Find("ButtonReady"));
+            string[][] menus = {
+                new[] { "Game", "HMD WMR", "Handedness Left", "Tracking Frontfacing", "Gore False", "HoveringGuns:GunsFloat False",
+                    "DisableNeedles:NoNeedles True", "BowAimGuide:ArrowGuideSettings AlwaysOff", "DoubleTapDrop True", "DoubleTapSensitivity Slow" },
+                new[] { "Movement", "MovementStyle:Movement Teleport", "MovementBase HeadsetBased", "MovementSmoothing False",
+                    "ComfortMode False", "FixedSpeed:FixedMovementSpeed False", "ToggleRun:ToggleSprintMode True", "TeleportType:DashMode True",
+                    "SwapThumbsticks:SwapThumbpads True", "FrontArrow:FrontFacingArrowEnabled True" },
+                new[] { "Turning", "SnapTurningMode LeftHandRotates", "TurnAngle:SnapTurnAmount 60", "RotationSmoothing:FrontFacingRotationMode SteppedSmooth" },
+                new[] { "Audio", "MasterVolume 0", "MusicVolume 0" },
+                new[] { "Performance", "TargetFramerate 80", "AdaptiveQualityEnabled:ValveAdaptiveQualityEnabled False",
+                    "AdaptiveQualityLevel:ValveCameraMaxRenderTarget 1", "MSAA:ValveMSAAEnabled False" } };
+            foreach (string[] menu in menus)
+            {
+                Player.PressOn(Player.Entry(menu[0]));
+                for (int i = 1; i < menu.Length; i++)
+                {
+                    string entry = menu[i].Split(' ', ':')[0];
+                    string before = Player.Entry(entry).GetComponent<MenuOption>().DisplayText;
+                    Player.PressOn(Player.Entry(entry));
+                    Assert.NotEqual(before, Player.Entry(entry).GetComponent<MenuOption>().DisplayText);
+                }
+                Player.PressOn(Player.Entry("Back"));
+            }
+
+            // Applied at once: listener volume, frame rate, the headset camera's quality.
+            Assert.Equal(0f, AudioListener.volume);
+            Assert.Equal(80, Time.captureFramerate);
+            ValveCamera camera = run.Game.MainCamera.GetComponent<ValveCamera>();
+            Assert.False(camera.m_adaptiveQualityEnabled);
+            Assert.Equal(1, camera.m_maxRenderTargetScale);
+            Assert.Equal(0, camera.m_MSAALevel);
+
+            Engine.Quit();
+            string[] config = File.ReadAllLines(run.GameFile("config_2.cfg"));
+            foreach (string[] menu in menus)
+            {
+                for (int i = 1; i < menu.Length; i++)
+                {
+                    Assert.Contains(menu[i].Substring(menu[i].IndexOf(':') + 1), config);
+                }
+            }
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
 }
