@@ -198,4 +198,49 @@ public class MenuTests
             Assert.Empty(Engine.Exceptions);
         }
     }
+
+    [Fact]
+    public void MenuActionsResetTutorialsRestartToHeadquartersAndResetEverything()
+    {
+        using (GameRun run = new GameRun())
+        {
+            Player.BootInHeadquarters(run);
+            GameController game = run.Game;
+            InventoryManager inventory = game.player.Inventory;
+            game.GameSaveFile.AddToTeleportCount();
+            Player.PressOn(GameObject.Find("ButtonReady"));
+            Player.PressOn(Player.Entry("Game"));
+            Assert.True(game.GameSaveFile.HasOpenedMenu());
+
+            Player.PressOn(Player.Entry("Reset tutorials"));
+            Assert.False(game.GameSaveFile.HasOpenedMenu());
+            Assert.Equal(0, game.GameSaveFile.TimesTeleported());
+            Assert.Equal("Tutorials Reset!", Player.Entry("Reset tutorials").GetComponent<MenuOption>().DisplayText);
+
+            game.Loop = 3;
+            inventory.SetAmmo(AmmoType.Red, 25);
+            GameObject headquarters = GameObject.Find("Headquarters");
+            Player.PressOn(Player.Entry("Restart"));
+            Player.PressOn(Player.Entry("ConfirmRestart"));
+            Assert.True(game.MapFaderController.IsFading);
+            Engine.Frames(60);
+            Assert.False(game.MapFaderController.IsFading);
+            Assert.True(headquarters == null);
+            Assert.NotNull(GameObject.Find("Headquarters"));
+            Assert.Equal(0, game.Loop);
+            Assert.Equal(inventory.StartAmmo(AmmoType.Red), inventory.NumRedAmmo);
+
+            game.GameSettings.GoreEnabled = false;
+            game.GameSaveFile.SetSaveData(new SaveFile.GameSaveData { NextMapName = "map02_lobby" });
+            Player.PressOn(Player.Entry("Reset everything"));
+            Player.PressOn(Player.Entry("ConfirmResetEverything"));
+            Assert.Null(Player.Menu);
+            Assert.True(game.GameSettings.GoreEnabled);
+            Assert.False(game.GameSettings.SetupComplete);
+            Assert.False(game.GameSaveFile.IsSaveDataAvailable);
+            Assert.NotNull(GameObject.Find("StartArea"));
+            Assert.Null(GameObject.Find("Headquarters"));
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
 }
