@@ -69,6 +69,11 @@ public class MenuTests
             Assert.Equal(Settings.HeadMountedDisplay.Index, settings.HMD);
             Assert.NotNull(run.Game.LeftController.transform.Find("ModelIndex"));
             Assert.Null(run.Game.LeftController.transform.Find("ModelVive"));
+            // The wrist menu stays closed in the setup room, even when the player looks at it.
+            run.Game.LeftController.transform.position = new Vector3(0f, -0.4f, 0.3f);
+            Engine.Frames(10);
+            Assert.NotNull(GameObject.Find("ButtonNotReady"));
+            Assert.Null(GameObject.Find("ButtonReady"));
 
             foreach (string icon in new[] { "ViveIconController", "LeftHandIconController", "FontfacingIconController", "TeleportIconController", "TurningIconLeft" })
             {
@@ -185,6 +190,11 @@ public class MenuTests
             Assert.False(camera.m_adaptiveQualityEnabled);
             Assert.Equal(1, camera.m_maxRenderTargetScale);
             Assert.Equal(0, camera.m_MSAALevel);
+            // Left-handed, front-facing, thumbsticks swapped: the left hand walks, the right hand turns.
+            Assert.True(run.Game.LeftController.transform.Find("Locomoter").gameObject.activeSelf);
+            Assert.False(run.Game.LeftController.transform.Find("Rotator").gameObject.activeSelf);
+            Assert.True(run.Game.RightController.transform.Find("Rotator").gameObject.activeSelf);
+            Assert.False(run.Game.RightController.transform.Find("Locomoter").gameObject.activeSelf);
 
             Engine.Quit();
             string[] config = File.ReadAllLines(run.GameFile("config_2.cfg"));
