@@ -34,7 +34,11 @@ public class MenuTests
 
         public static GameObject Menu
         {
-            get { return GameObject.Find("MenuAnchor").transform.childCount > 0 ? GameObject.Find("MenuAnchor").transform.GetChild(0).gameObject : null; }
+            get
+            {
+                Transform anchor = GameObject.Find("MenuAnchor").transform;
+                return anchor.childCount > 0 ? anchor.GetChild(0).gameObject : null;
+            }
         }
 
         // Moves the right index finger to the object (a menu entry: one letter into its text).
@@ -97,7 +101,10 @@ public class MenuTests
             Player.Shoot("NoIcon");
             Assert.Null(GameObject.Find("YesIcon"));
             Player.Shoot("DoneIcon");
+            InventoryManager inventory = run.Game.player.Inventory;
+            inventory.SetAmmo(AmmoType.Red, 25);
             Player.Shoot("YesIcon");
+            Assert.Equal(inventory.StartAmmo(AmmoType.Red), inventory.NumRedAmmo);
             Assert.NotNull(GameObject.Find("Headquarters"));
             Assert.Null(GameObject.Find("StartArea"));
             string config = File.ReadAllText(run.GameFile("config_2.cfg"));
