@@ -35,11 +35,14 @@ public static partial class Scenes
         arrow.AddComponent<MeshRenderer>().material = new Material("Arrow");
         arrow.AddComponent<FrontFacingIndicator>();
 
+        // The pistol the player picks up here (a blank stand-in for the weapon) and the table
+        // area that puts it back.
         GameObject pistol = BaseScene.Child(room, "StartPistol");
         pistol.transform.position = new Vector3(0f, 1f, 0.5f);
         pistol.AddComponent<BoxCollider>().size = new Vector3(0.05f, 0.15f, 0.2f);
         pistol.AddComponent<Rigidbody>().isKinematic = true;
         GameObject restore = BaseScene.Child(room, "StartWeaponRestoreArea");
+        restore.transform.position = pistol.transform.position;
         restore.AddComponent<BoxCollider>().isTrigger = true;
         restore.AddComponent<StartWeaponRestoreArea>().StartPistol = pistol;
     }

@@ -7,12 +7,19 @@ using UnityEngine;
 
 public static partial class BaseScene
 {
-    public const float EntrySpacing = 0.05f;
     static GameObject TextNormal, TextSelected;
 
     static partial void BuildWristMenu(GameObject leftHand, GameObject rightHand)
     {
         GameObject rig = leftHand.transform.parent.gameObject;
+        BuildSetupFollowers(rig, leftHand, rightHand);
+        BuildWristMenuParts(rig, leftHand);
+    }
+
+    // What follows the setup choices: locomoter and rotator per hand switched by the
+    // HandednessManager, and one controller model per headset (HMDSpecificObject).
+    static void BuildSetupFollowers(GameObject rig, GameObject leftHand, GameObject rightHand)
+    {
         HandednessManager handedness = Child(rig, "HandednessManager").AddComponent<HandednessManager>();
         handedness.LeftLocomoter = Child(leftHand, "Locomoter");
         handedness.RightLocomoter = Child(rightHand, "Locomoter");
@@ -23,7 +30,10 @@ public static partial class BaseScene
             Child(leftHand, "Model" + hmd).AddComponent<HMDSpecificObject>().HMD = hmd;
             Child(rightHand, "Model" + hmd).AddComponent<HMDSpecificObject>().HMD = hmd;
         }
+    }
 
+    static void BuildWristMenuParts(GameObject rig, GameObject leftHand)
+    {
         TextNormal = Engine.CreatePrefab("MenuTextNormal");
         TextNormal.AddComponent<MeshRenderer>().material = new Material("MenuTextNormal");
         TextSelected = Engine.CreatePrefab("MenuTextSelected");
@@ -64,7 +74,7 @@ public static partial class BaseScene
             e => AreYouSure(e, "Reset everything", Confirm<MenuOptionResetEverything>(e, "Yes, reset everything", "StartArea")));
         button.MovementMenuPrefab = Menu("MovementMenu", Back,
             e => e.AddComponent<MenuOptionMovementStyle>(),
-            e => e.AddComponent<MenuOptionMovementMode>(),
+            e => Labelled(e, e.AddComponent<MenuOptionMovementMode>(), "MovementMode"),
             e => e.AddComponent<MenuoptionMovementBase>(),
             e => e.AddComponent<MenuOptionMovementSmoothing>(),
             e => e.AddComponent<MenuOptionComfortMode>(),
@@ -102,7 +112,7 @@ public static partial class BaseScene
         {
             GameObject entry = Child(menu, "Entry" + i, false);
             entry.layer = LayerMask.NameToLayer("Menu");
-            entry.transform.localPosition = new Vector3(0f, -i * EntrySpacing, 0f);
+            entry.transform.localPosition = new Vector3(0f, -i * 0.05f, 0f);
             entry.transform.localScale = Vector3.one * 0.01f;
             MenuOption option = entries[i](entry);
             option.ASCIITextNormal = TextNormal;
