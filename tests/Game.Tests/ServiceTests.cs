@@ -1,4 +1,7 @@
-using System.IO;
+using System;
+using System.Collections;
+using System.Reflection;
+using Steamworks;
 using UnityEngine;
 using Valve.VR;
 using Xunit;
@@ -49,6 +52,101 @@ public class ServiceTests
             run.Game.GameSettings.DisableForceFeedback = true;
             right.SendShortHapticPulse();
             Assert.Equal(pulses + 1, SteamVR_Actions.default_Haptic.Pulses(SteamVR_Input_Sources.RightHand).Count);
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+
+    // The Steam wrappers keep their state in statics, which a new game process starts without.
+    static void NewProcess()
+    {
+        foreach (Type type in new[] { typeof(AchievementWrapper), typeof(LeaderBoardWrapper) })
+        {
+            foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic))
+            {
+                if (field.FieldType == typeof(bool))
+                {
+                    field.SetValue(null, false);
+                }
+                else if (field.GetValue(null) is ICollection queue)
+                {
+                    queue.GetType().GetMethod("Clear").Invoke(queue, null);
+                }
+            }
+        }
+    }
+
+    static bool Achieved(string id)
+    {
+        bool done;
+        return SteamUserStats.GetAchievement(id, out done) && done;
+    }
+
+    // J35
+    [Fact]
+    public void AchievementsWaitForStatsAndEarnedOnesAreSubmittedAgainOnLoad()
+    {
+        using (GameRun run = new GameRun())
+        {
+            run.Boot();
+            run.Game.GameSaveFile.SetBurgersEaten(120);
+            Engine.Quit();
+
+            NewProcess();
+            BaseScene.Build();
+            AchievementWrapper.SubmitAchievementAsComplete(AchievementWrapper.AchievementName.NoU);
+            Engine.Frame();
+            Assert.False(Achieved("ACH_BURGER") || Achieved("ACH_REFLECTTANK"));
+            Engine.Frame();
+            Assert.True(Achieved("ACH_BURGER") && Achieved("ACH_REFLECTTANK"));
+            Assert.False(Achieved("ACH_KEBAB"));
+            Assert.Equal(2, AchievementWrapper.GetAchievementCount());
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+
+    static ASCIIText Scores(bool monthly)
+    {
+        ASCIIText text = BaseScene.Text(new GameObject("Leaderboard"), "Scores");
+        text.gameObject.AddComponent<LeaderboardScoresText>().Monthly = monthly;
+        return text;
+    }
+
+    // J36
+    [Fact]
+    public void RunScoresReachTheDifficultysBoardsKeepingTheBestAndShowRanked()
+    {
+        using (GameRun run = new GameRun())
+        {
+            NewProcess();
+            run.Boot();
+            GameController game = run.Game;
+            game.GameSettings.PreferredDifficulty = GlobalGameInfo.Difficulty.Medium;
+            GlobalGameInfo.Instance.ChangeDifficulty(GlobalGameInfo.Difficulty.Medium);
+            SteamUserStats.AddEntry("personal_best_medium", "Alice", 5000);
+            SteamUserStats.AddEntry("personal_best_medium", "Bob", 1000);
+            game.MonthlyChallengeMode = true;
+            game.MapsCleared = 2;
+            game.LoopHitsTaken = 4;
+            game.RunTime = 100f;
+            game.player.GetComponent<Damageable>().TakeDamage(100);
+            Engine.Frames(5);
+
+            game.RunTime = 400f;
+            game.player.UpdateLeaderboardsWithScore();
+            Engine.Frames(5);
+
+            ASCIIText best = Scores(false);
+            ASCIIText month = Scores(true);
+            Engine.Frames(8);
+            Assert.Equal("1.Alice - 5000 pts # # 2.Player - 3000 pts # # 3.Bob - 1000 pts # #", best.DisplayText);
+            Assert.Equal("1.Player - 3000 pts # #", month.DisplayText);
+
+            game.GameSettings.PreferredDifficulty = GlobalGameInfo.Difficulty.Hard;
+            GlobalGameInfo.Instance.ChangeDifficulty(GlobalGameInfo.Difficulty.Hard);
+            game.RunTime = 600f;
+            game.player.UpdateLeaderboardsWithScore();
+            Engine.Frames(8);
+            Assert.Equal("", best.DisplayText);
             Assert.Empty(Engine.Exceptions);
         }
     }
