@@ -133,4 +133,53 @@ public class PathfindingTests
             Assert.Empty(Engine.Exceptions);
         }
     }
+
+    static bool Walkable(GameController game, float x)
+    {
+        GridGraph graph = (GridGraph)game.PathFinder.graphs[0];
+        return graph.GetNodesInArea(new Bounds(new Vector3(x, 0, 8), new Vector3(1, 1, 1))).TrueForAll(n => n.Walkable);
+    }
+
+    [Fact]
+    public void DoorsCloseTheirDoorwaysToPathsUntilTheyOpen()
+    {
+        using (GameRun run = new GameRun())
+        {
+            run.Boot();
+            MapStatic map = Map(Wall(1.5f, 8, 3, 0.5f), Wall(8, 8, 6, 0.5f), Wall(14.5f, 8, 3, 0.5f));
+            GameObject sliding = BaseScene.Child(map.gameObject, "SlidingDoor");
+            sliding.transform.position = new Vector3(4, 1, 8);
+            SlidingDoor door = sliding.AddComponent<SlidingDoor>();
+            door.SlideTarget = BaseScene.Child(map.gameObject, "SlideTarget").transform;
+            door.SlideTarget.position = new Vector3(4, 3, 8);
+            DoorSensor sensor = Box(map.gameObject, "DoorSensor", new Vector3(4, 1, 8), new Vector3(2, 2, 1), "Sensor", true).gameObject.AddComponent<DoorSensor>();
+            sensor.Doors = new[] { door };
+            Animator animated = BaseScene.Child(map.gameObject, "AnimatedDoor").AddComponent<Animator>();
+            animated.controller = new AnimatorController().State("Closed", 0f, true).State("Open", 1f, true).Transition("Closed", "Open", "OpenDoor");
+            Box(map.gameObject, "AnimatedDoorSensor", new Vector3(12, 1, 8), new Vector3(2, 2, 1), "Sensor", true).gameObject.AddComponent<AnimatedDoorOpener>().DoorAnimators = new[] { animated };
+            MapNavigator enemy = Enemy(new Vector3(8, 0, 4));
+            Engine.Frames(60);
+            Assert.False(Walkable(run.Game, 4) || Walkable(run.Game, 12));
+
+            enemy.SetDestination(new Vector3(8, 0, 12));
+            Walk(enemy, 2);
+            Assert.False(enemy.IsPathValid);
+            Assert.Equal(new Vector3(8, 0, 4), enemy.transform.position);
+
+            Transform player = run.Game.player.transform;
+            player.position = new Vector3(12, 1, 8);
+            Engine.Frames(5);
+            Assert.True(Walkable(run.Game, 12) && !Walkable(run.Game, 4));
+            Assert.Equal(Animator.StringToHash("Open"), animated.GetCurrentAnimatorStateInfo(0).shortNameHash);
+
+            player.position = new Vector3(4, 1, 8);
+            Engine.Frames(5);
+            Assert.True(Walkable(run.Game, 4));
+            player.position = new Vector3(1, 1, 1);
+            Walk(enemy, 20);
+            Assert.True(enemy.IsAtTarget);
+            Assert.True(door.transform.position.y > 2.9f);
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
 }
