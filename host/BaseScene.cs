@@ -81,6 +81,7 @@ public static partial class BaseScene
         BuildWristMenu(controller.LeftController, controller.RightController);
         BuildWeapons(controller);
         BuildEnemies(controller);
+        BuildServices(controller);
 
         Controller = controller;
         gameObject.SetActive(true);
@@ -93,6 +94,8 @@ public static partial class BaseScene
     static partial void BuildWeapons(GameController controller);
 
     static partial void BuildEnemies(GameController controller);
+
+    static partial void BuildServices(GameController controller);
 
     public static GameObject Child(GameObject parent, string name, bool active = true)
     {

@@ -50,12 +50,12 @@ public class ScreenshotTool : MonoBehaviour {
         // and the camera then turns itself off.
         if (IsSecondFrame)
         {
-            string imagePath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments) + "\\" + "COMPOUND_SCREENSHOTS";
+            string imagePath = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments), "COMPOUND_SCREENSHOTS");
             if (!Directory.Exists(imagePath))
                 Directory.CreateDirectory(imagePath);
             // The name only goes down to the second, so two shots in the same second write the
             // same file.
-            string screenShotPath = imagePath + "\\" + "ScreenShot_" + System.DateTime.Now.Year + "_" + System.DateTime.Now.Month + "_" + System.DateTime.Now.Day + "_" + System.DateTime.Now.Hour + "_" + System.DateTime.Now.Minute + "_" + System.DateTime.Now.Second + ".png";
+            string screenShotPath = Path.Combine(imagePath, "ScreenShot_" + System.DateTime.Now.Year + "_" + System.DateTime.Now.Month + "_" + System.DateTime.Now.Day + "_" + System.DateTime.Now.Hour + "_" + System.DateTime.Now.Minute + "_" + System.DateTime.Now.Second + ".png");
             Debug.Log("Taking Screenshot: " + screenShotPath);
             // The size is fixed, so ScreenshotTexture has to be at least 3840 x 2160 for
             // ReadPixels.

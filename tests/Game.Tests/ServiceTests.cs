@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.IO;
 using System.Reflection;
 using Steamworks;
 using UnityEngine;
@@ -148,6 +149,46 @@ public class ServiceTests
             Engine.Frames(8);
             Assert.Equal("", best.DisplayText);
             Assert.Empty(Engine.Exceptions);
+        }
+    }
+
+    // J37
+    [Fact]
+    public void ScreenshotModeWritesA4kPngWhenTheTriggerIsPulledWithWeaponActionHeld()
+    {
+        using (GameRun run = new GameRun())
+        {
+            string home = Environment.GetEnvironmentVariable("HOME");
+            Environment.SetEnvironmentVariable("HOME", run.Folder);
+            Directory.CreateDirectory(Path.Combine(run.Folder, "Documents"));
+            try
+            {
+                string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "COMPOUND_SCREENSHOTS");
+                Assert.StartsWith(run.Folder, folder);
+                run.Boot();
+                Assert.Null(GameObject.Find("ScreenshotCamera"));
+                run.Game.GameSettings.ScreenshotMode = true;
+                Engine.Quit();
+
+                run.Boot();
+                Assert.NotNull(GameObject.Find("ScreenshotCamera"));
+                SteamVR_Actions.default_WeaponAction.SetState(SteamVR_Input_Sources.LeftHand, true);
+                Engine.Frame();
+                SteamVR_Actions.default_Fire.SetState(SteamVR_Input_Sources.LeftHand, true);
+                Engine.Frames(3);
+
+                string[] shots = Directory.GetFiles(folder, "ScreenShot_*.png");
+                byte[] png = File.ReadAllBytes(Assert.Single(shots));
+                Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, png[..4]);
+                Assert.Equal(3840, (png[16] << 24) | (png[17] << 16) | (png[18] << 8) | png[19]);
+                Assert.Equal(2160, (png[20] << 24) | (png[21] << 16) | (png[22] << 8) | png[23]);
+                Assert.False(GameObject.Find("ScreenshotCamera").GetComponent<Camera>().enabled);
+                Assert.Empty(Engine.Exceptions);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("HOME", home);
+            }
         }
     }
 }
