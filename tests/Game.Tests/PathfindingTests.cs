@@ -7,12 +7,14 @@ using Xunit;
 // close their doorways to paths until they open (J31, J33).
 public class PathfindingTests
 {
-    // A 16 x 16 static map centred on (8, 0, 8), entered as the engine enables a loaded map.
-    static MapStatic Map(params Vector3[][] walls)
+    // A 16 x 16 static map centred on (8, 0, 8) with its music source, entered as the engine
+    // enables a loaded map.
+    public static MapStatic Map(params Vector3[][] walls)
     {
         BasePartsForMaps();
         GameObject root = new GameObject("TestMap");
         root.SetActive(false);
+        root.AddComponent<AudioSource>().clip = new AudioClip("Music", 120f);
         MapStatic map = root.AddComponent<MapStatic>();
         map.MapScale = 10;
         map.MapScanOrigin = BaseScene.Child(root, "ScanOrigin").transform;

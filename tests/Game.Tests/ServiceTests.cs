@@ -191,4 +191,92 @@ public class ServiceTests
             }
         }
     }
+
+    static T Sound<T>(Vector3 parent, Vector3 position, string clip) where T : MonoBehaviour
+    {
+        GameObject root = new GameObject("Speaker");
+        root.transform.position = parent;
+        GameObject sound = BaseScene.Child(root, "Sound", false);
+        sound.transform.position = position;
+        sound.AddComponent<AudioSource>().clip = new AudioClip(clip, 5f);
+        return sound.AddComponent<T>();
+    }
+
+    static void Wav(string path, float seconds)
+    {
+        int data = (int)(seconds * 8000) * 2;
+        using (BinaryWriter wav = new BinaryWriter(File.Create(path)))
+        {
+            wav.Write("RIFF".ToCharArray());
+            wav.Write(36 + data);
+            wav.Write("WAVEfmt ".ToCharArray());
+            wav.Write(16);
+            wav.Write((short)1);
+            wav.Write((short)1);
+            wav.Write(8000);
+            wav.Write(16000);
+            wav.Write((short)2);
+            wav.Write((short)16);
+            wav.Write("data".ToCharArray());
+            wav.Write(data);
+            wav.Write(new byte[data]);
+        }
+    }
+
+    // J38
+    [Fact]
+    public void AmbientSoundsMoveAroundTheirCentreVolumesApplyAndStreamingAssetsReplaceClips()
+    {
+        using (GameRun run = new GameRun())
+        {
+            run.Boot();
+            run.Game.GameSettings.MasterVolume = 40;
+            run.Game.GameSettings.MusicVolume = 50;
+            Engine.Quit();
+            run.Boot();
+            Assert.Equal(0.4f, AudioListener.volume, 3);
+            MapStatic map = PathfindingTests.Map();
+            Assert.Equal(50 * 0.003f * 1.5f, map.GetComponent<AudioSource>().volume, 4);
+
+            AmbientSound world = Sound<AmbientSound>(new Vector3(10, 0, 0), new Vector3(13, 2, 0), "Drip");
+            AmbientSound near = Sound<AmbientSound>(new Vector3(0, 0, 0), new Vector3(0, 1, 2), "Hum");
+            near.AmbientSoundSpace = SoundSpace.PlayerSoundSpace;
+            foreach (AmbientSound ambient in new[] { world, near })
+            {
+                ambient.MinRepeatTime = ambient.MaxRepeatTime = 0.5f;
+                ambient.gameObject.SetActive(true);
+            }
+            Transform player = run.Game.player.transform;
+            player.position = new Vector3(5, 1, 5);
+            Engine.Frames(60);
+            Vector3 fromParent = world.transform.position - new Vector3(10, 0, 0);
+            Assert.Equal(3f, new Vector2(fromParent.x, fromParent.z).magnitude, 3);
+            Assert.Equal(2f, fromParent.y, 3);
+            Vector3 fromPlayer = near.transform.position - player.position;
+            Assert.Equal(2f, new Vector2(fromPlayer.x, fromPlayer.z).magnitude, 3);
+            Assert.Equal(1f, fromPlayer.y, 3);
+            Assert.True(world.GetComponent<AudioSource>().isPlaying && near.GetComponent<AudioSource>().isPlaying);
+
+            Directory.CreateDirectory(Application.streamingAssetsPath);
+            string file = Path.Combine(Application.streamingAssetsPath, "replacement_test.wav");
+            Wav(file, 2.5f);
+            try
+            {
+                AudioReplacer replaced = Sound<AudioReplacer>(Vector3.zero, Vector3.zero, "Original");
+                replaced.ReplacementFile = "replacement_test.wav";
+                AudioReplacer kept = Sound<AudioReplacer>(Vector3.zero, Vector3.zero, "Original");
+                kept.ReplacementFile = "missing.wav";
+                replaced.gameObject.SetActive(true);
+                kept.gameObject.SetActive(true);
+                Engine.Frames(2);
+                Assert.Equal(2.5f, replaced.GetComponent<AudioSource>().clip.length, 3);
+                Assert.Equal("Original", kept.GetComponent<AudioSource>().clip.name);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
 }
