@@ -72,8 +72,8 @@ public class AnimatedTexture : MonoBehaviour {
 
     // Use Texture Offset to Animate Frames
     TimeSinceSpawn += Time.deltaTime;
-    // The % binds before * here, so the time is wrapped by Columns and then multiplied by Rows.
-    FrameIndex = (int)((TimeSinceSpawn * FramesPerSecond) % Columns * Rows);
+    // The frame count wraps over the whole sheet of Columns * Rows frames.
+    FrameIndex = (int)((TimeSinceSpawn * FramesPerSecond) % (Columns * Rows));
     SetFrame(FrameIndex);
 
   }
