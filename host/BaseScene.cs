@@ -82,6 +82,7 @@ public static partial class BaseScene
         BuildWeapons(controller);
         BuildEnemies(controller);
         BuildLevels(controller);
+        BuildServices(controller);
 
         Controller = controller;
         gameObject.SetActive(true);
@@ -96,6 +97,8 @@ public static partial class BaseScene
     static partial void BuildEnemies(GameController controller);
 
     static partial void BuildLevels(GameController controller);
+
+    static partial void BuildServices(GameController controller);
 
     public static GameObject Child(GameObject parent, string name, bool active = true)
     {

@@ -107,8 +107,8 @@ public static partial class BaseScene
         GameObject holder = Child(wrist, "ElevatorButton", false);
         ElevatorButton button = holder.AddComponent<ElevatorButton>();
         button.Grower = grower;
-        button.ButtonNotReady = Child(holder, "ButtonNotReady");
-        button.ButtonReady = Child(holder, "ButtonReady", false);
+        button.ButtonNotReady = Child(holder, "ElevatorButtonNotReady");
+        button.ButtonReady = Child(holder, "ElevatorButtonReady", false);
         button.ButtonReady.layer = LayerMask.NameToLayer("Menu");
         button.ButtonReady.AddComponent<BoxCollider>().size = new Vector3(0.05f, 0.02f, 0.05f);
         button.ButtonReady.AddComponent<Pressable>();

@@ -1,4 +1,6 @@
+using System.Collections;
 using System.Linq;
+using System.Reflection;
 using Steamworks;
 using Valve.VR;
 using System.Text;
@@ -58,6 +60,26 @@ public class LevelTests
         for (int i = 0; i < frames && Info.Map != null; i++)
         {
             Engine.Frame();
+        }
+    }
+
+    // The Steam wrappers keep their queues in statics, which a new game process starts without (an
+    // earlier test may leave a call waiting on the reset client).
+    static void NewProcess()
+    {
+        foreach (System.Type type in new[] { typeof(AchievementWrapper), typeof(LeaderBoardWrapper) })
+        {
+            foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic))
+            {
+                if (field.FieldType == typeof(bool))
+                {
+                    field.SetValue(null, false);
+                }
+                else if (field.GetValue(null) is ICollection queue)
+                {
+                    queue.GetType().GetMethod("Clear").Invoke(queue, null);
+                }
+            }
         }
     }
 
@@ -186,6 +208,7 @@ public class LevelTests
     {
         using (GameRun run = new GameRun())
         {
+            NewProcess();
             run.Boot();
             MapGenerator map = (MapGenerator)Enter("map01_sewers_b");
             ElevatorButton button = run.Game.LeftController.GetComponentInChildren<ElevatorButton>();
@@ -269,6 +292,7 @@ public class LevelTests
     {
         using (GameRun run = new GameRun())
         {
+            NewProcess();
             run.Boot();
             MapBase map = Enter("map01_sewers");
             foreach (Damageable enemy in map.Enemies.Skip(1))
@@ -300,6 +324,7 @@ public class LevelTests
     {
         using (GameRun run = new GameRun())
         {
+            NewProcess();
             run.Boot();
             MapBase boss = Enter("map08_bossbattle");
             KillAll(boss);
@@ -339,6 +364,7 @@ public class LevelTests
             Weapons(run.Game);
             MapGenerator map = (MapGenerator)Enter("map01_sewers");
             Transform mini = run.Game.LeftController.GetComponentInChildren<MiniMap>().transform;
+            Engine.Frames(60);
             MapInfo info = run.Game.CurrentMapInfo;
             int open = info.MapTiles.Cast<MapTile>().Count(t => !t.IsSolid && t.x >= 1 && t.z >= 1 && t.x <= info.OuterSize.x && t.z <= info.OuterSize.z);
             Assert.Equal(open, Icons(mini, "GreyFloorObject").Length);

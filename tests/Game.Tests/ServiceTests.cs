@@ -1,0 +1,282 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Reflection;
+using Steamworks;
+using UnityEngine;
+using Valve.VR;
+using Xunit;
+
+public class ServiceTests
+{
+    // J34
+    [Fact]
+    public void ControllerInputReachesEachHandsWrapperAndHapticsFollowTheSetting()
+    {
+        using (GameRun run = new GameRun())
+        {
+            run.Boot();
+            SteamVRWrapper right = run.Game.RightController.GetComponent<SteamVRWrapper>();
+            SteamVRWrapper left = run.Game.LeftController.GetComponent<SteamVRWrapper>();
+            Assert.Same(left, right.OtherHandVRWrapper);
+            Assert.True(SteamVRWrapper.FireButtonAssigned);
+
+            SteamVR_Actions.default_Fire.SetState(SteamVR_Input_Sources.RightHand, true);
+            Engine.Frame();
+            Assert.True(right.JustTriggerPulled() && right.IsTriggerDown());
+            Assert.False(left.IsTriggerDown());
+            Engine.Frame();
+            Assert.False(right.JustTriggerPulled());
+            Assert.True(right.IsTriggerDown());
+            SteamVR_Actions.default_Fire.SetState(SteamVR_Input_Sources.RightHand, false);
+            Engine.Frame();
+            Assert.True(right.JustTriggerReleased() && !right.IsTriggerDown());
+
+            run.Game.GameSettings.DeadZoneMin = 0.2f;
+            run.Game.GameSettings.DeadZoneMax = 0.9f;
+            SteamVR_Actions.default_Locomotion.SetAxis(SteamVR_Input_Sources.RightHand, new Vector2(0.55f, -0.1f));
+            Engine.Frame();
+            Vector2 move = right.GetLocomotionDirectionRawModifiedMinMax();
+            Assert.Equal(0.5f, move.x, 3);
+            Assert.Equal(0f, move.y);
+            Assert.Equal(Vector2.zero, left.GetLocomotionDirectionRaw());
+
+            right.SetHandPoseFist();
+            Engine.Frames(30);
+            SteamVR_Skeleton_Poser poser = run.Game.RightController.GetComponent<SteamVR_Skeleton_Poser>();
+            Assert.Equal(1f, poser.GetBlendingBehaviour("Fist").influence);
+            Assert.Equal(0f, poser.GetBlendingBehaviour("Relax").influence);
+
+            int pulses = SteamVR_Actions.default_Haptic.Pulses(SteamVR_Input_Sources.RightHand).Count;
+            right.SendShortHapticPulse();
+            Assert.Equal(pulses + 1, SteamVR_Actions.default_Haptic.Pulses(SteamVR_Input_Sources.RightHand).Count);
+            run.Game.GameSettings.DisableForceFeedback = true;
+            right.SendShortHapticPulse();
+            Assert.Equal(pulses + 1, SteamVR_Actions.default_Haptic.Pulses(SteamVR_Input_Sources.RightHand).Count);
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+
+    // The Steam wrappers keep their state in statics, which a new game process starts without.
+    static void NewProcess()
+    {
+        foreach (Type type in new[] { typeof(AchievementWrapper), typeof(LeaderBoardWrapper) })
+        {
+            foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic))
+            {
+                if (field.FieldType == typeof(bool))
+                {
+                    field.SetValue(null, false);
+                }
+                else if (field.GetValue(null) is ICollection queue)
+                {
+                    queue.GetType().GetMethod("Clear").Invoke(queue, null);
+                }
+            }
+        }
+    }
+
+    static bool Achieved(string id)
+    {
+        bool done;
+        return SteamUserStats.GetAchievement(id, out done) && done;
+    }
+
+    // J35
+    [Fact]
+    public void AchievementsWaitForStatsAndEarnedOnesAreSubmittedAgainOnLoad()
+    {
+        using (GameRun run = new GameRun())
+        {
+            run.Boot();
+            run.Game.GameSaveFile.SetBurgersEaten(120);
+            Engine.Quit();
+
+            NewProcess();
+            BaseScene.Build();
+            AchievementWrapper.SubmitAchievementAsComplete(AchievementWrapper.AchievementName.NoU);
+            Engine.Frame();
+            Assert.False(Achieved("ACH_BURGER") || Achieved("ACH_REFLECTTANK"));
+            Engine.Frame();
+            Assert.True(Achieved("ACH_BURGER") && Achieved("ACH_REFLECTTANK"));
+            Assert.False(Achieved("ACH_KEBAB"));
+            Assert.Equal(2, AchievementWrapper.GetAchievementCount());
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+
+    static ASCIIText Scores(bool monthly)
+    {
+        ASCIIText text = BaseScene.Text(new GameObject("Leaderboard"), "Scores");
+        text.gameObject.AddComponent<LeaderboardScoresText>().Monthly = monthly;
+        return text;
+    }
+
+    // J36
+    [Fact]
+    public void RunScoresReachTheDifficultysBoardsKeepingTheBestAndShowRanked()
+    {
+        using (GameRun run = new GameRun())
+        {
+            NewProcess();
+            run.Boot();
+            GameController game = run.Game;
+            game.GameSettings.PreferredDifficulty = GlobalGameInfo.Difficulty.Medium;
+            GlobalGameInfo.Instance.ChangeDifficulty(GlobalGameInfo.Difficulty.Medium);
+            SteamUserStats.AddEntry("personal_best_medium", "Alice", 5000);
+            SteamUserStats.AddEntry("personal_best_medium", "Bob", 1000);
+            game.MonthlyChallengeMode = true;
+            game.MapsCleared = 2;
+            game.LoopHitsTaken = 4;
+            game.RunTime = 100f;
+            game.player.GetComponent<Damageable>().TakeDamage(100);
+            Engine.Frames(5);
+
+            game.RunTime = 400f;
+            game.player.UpdateLeaderboardsWithScore();
+            Engine.Frames(5);
+
+            ASCIIText best = Scores(false);
+            ASCIIText month = Scores(true);
+            Engine.Frames(8);
+            Assert.Equal("1.Alice - 5000 pts # # 2.Player - 3000 pts # # 3.Bob - 1000 pts # #", best.DisplayText);
+            Assert.Equal("1.Player - 3000 pts # #", month.DisplayText);
+
+            game.GameSettings.PreferredDifficulty = GlobalGameInfo.Difficulty.Hard;
+            GlobalGameInfo.Instance.ChangeDifficulty(GlobalGameInfo.Difficulty.Hard);
+            game.RunTime = 600f;
+            game.player.UpdateLeaderboardsWithScore();
+            Engine.Frames(8);
+            Assert.Equal("", best.DisplayText);
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+
+    // J37
+    [Fact]
+    public void ScreenshotModeWritesA4kPngWhenTheTriggerIsPulledWithWeaponActionHeld()
+    {
+        using (GameRun run = new GameRun())
+        {
+            string home = Environment.GetEnvironmentVariable("HOME");
+            Environment.SetEnvironmentVariable("HOME", run.Folder);
+            Directory.CreateDirectory(Path.Combine(run.Folder, "Documents"));
+            try
+            {
+                string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "COMPOUND_SCREENSHOTS");
+                Assert.StartsWith(run.Folder, folder);
+                run.Boot();
+                Assert.Null(GameObject.Find("ScreenshotCamera"));
+                run.Game.GameSettings.ScreenshotMode = true;
+                Engine.Quit();
+
+                run.Boot();
+                Assert.NotNull(GameObject.Find("ScreenshotCamera"));
+                SteamVR_Actions.default_WeaponAction.SetState(SteamVR_Input_Sources.LeftHand, true);
+                Engine.Frame();
+                SteamVR_Actions.default_Fire.SetState(SteamVR_Input_Sources.LeftHand, true);
+                Engine.Frames(3);
+
+                string[] shots = Directory.GetFiles(folder, "ScreenShot_*.png");
+                byte[] png = File.ReadAllBytes(Assert.Single(shots));
+                Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, png[..4]);
+                Assert.Equal(3840, (png[16] << 24) | (png[17] << 16) | (png[18] << 8) | png[19]);
+                Assert.Equal(2160, (png[20] << 24) | (png[21] << 16) | (png[22] << 8) | png[23]);
+                Assert.False(GameObject.Find("ScreenshotCamera").GetComponent<Camera>().enabled);
+                Assert.Empty(Engine.Exceptions);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("HOME", home);
+            }
+        }
+    }
+
+    static T Sound<T>(Vector3 parent, Vector3 position, string clip) where T : MonoBehaviour
+    {
+        GameObject root = new GameObject("Speaker");
+        root.transform.position = parent;
+        GameObject sound = BaseScene.Child(root, "Sound", false);
+        sound.transform.position = position;
+        sound.AddComponent<AudioSource>().clip = new AudioClip(clip, 5f);
+        return sound.AddComponent<T>();
+    }
+
+    static void Wav(string path, float seconds)
+    {
+        int data = (int)(seconds * 8000) * 2;
+        using (BinaryWriter wav = new BinaryWriter(File.Create(path)))
+        {
+            wav.Write("RIFF".ToCharArray());
+            wav.Write(36 + data);
+            wav.Write("WAVEfmt ".ToCharArray());
+            wav.Write(16);
+            wav.Write((short)1);
+            wav.Write((short)1);
+            wav.Write(8000);
+            wav.Write(16000);
+            wav.Write((short)2);
+            wav.Write((short)16);
+            wav.Write("data".ToCharArray());
+            wav.Write(data);
+            wav.Write(new byte[data]);
+        }
+    }
+
+    // J38
+    [Fact]
+    public void AmbientSoundsMoveAroundTheirCentreVolumesApplyAndStreamingAssetsReplaceClips()
+    {
+        using (GameRun run = new GameRun())
+        {
+            run.Boot();
+            run.Game.GameSettings.MasterVolume = 40;
+            run.Game.GameSettings.MusicVolume = 50;
+            Engine.Quit();
+            run.Boot();
+            Assert.Equal(0.4f, AudioListener.volume, 3);
+            MapStatic map = PathfindingTests.Map();
+            Assert.Equal(50 * 0.003f * 1.5f, map.GetComponent<AudioSource>().volume, 4);
+
+            AmbientSound world = Sound<AmbientSound>(new Vector3(10, 0, 0), new Vector3(13, 2, 0), "Drip");
+            AmbientSound near = Sound<AmbientSound>(new Vector3(0, 0, 0), new Vector3(0, 1, 2), "Hum");
+            near.AmbientSoundSpace = SoundSpace.PlayerSoundSpace;
+            foreach (AmbientSound ambient in new[] { world, near })
+            {
+                ambient.MinRepeatTime = ambient.MaxRepeatTime = 0.5f;
+                ambient.gameObject.SetActive(true);
+            }
+            Transform player = run.Game.player.transform;
+            player.position = new Vector3(5, 1, 5);
+            Engine.Frames(60);
+            Vector3 fromParent = world.transform.position - new Vector3(10, 0, 0);
+            Assert.Equal(3f, new Vector2(fromParent.x, fromParent.z).magnitude, 3);
+            Assert.Equal(2f, fromParent.y, 3);
+            Vector3 fromPlayer = near.transform.position - player.position;
+            Assert.Equal(2f, new Vector2(fromPlayer.x, fromPlayer.z).magnitude, 3);
+            Assert.Equal(1f, fromPlayer.y, 3);
+            Assert.True(world.GetComponent<AudioSource>().isPlaying && near.GetComponent<AudioSource>().isPlaying);
+
+            Directory.CreateDirectory(Application.streamingAssetsPath);
+            string file = Path.Combine(Application.streamingAssetsPath, "replacement_test.wav");
+            Wav(file, 2.5f);
+            try
+            {
+                AudioReplacer replaced = Sound<AudioReplacer>(Vector3.zero, Vector3.zero, "Original");
+                replaced.ReplacementFile = "replacement_test.wav";
+                AudioReplacer kept = Sound<AudioReplacer>(Vector3.zero, Vector3.zero, "Original");
+                kept.ReplacementFile = "missing.wav";
+                replaced.gameObject.SetActive(true);
+                kept.gameObject.SetActive(true);
+                Engine.Frames(2);
+                Assert.Equal(2.5f, replaced.GetComponent<AudioSource>().clip.length, 3);
+                Assert.Equal("Original", kept.GetComponent<AudioSource>().clip.name);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+}
