@@ -179,6 +179,9 @@ public class LevelTests
             Assert.True(Count(map, "ConnectorDoor(Clone)") > 0);
             Assert.True(Count(map, "Floor(Clone)") > 0);
             Assert.True(Count(map, "Elevator(Clone)") == 1);
+            Transform[] desks = map.GetComponentsInChildren<RandomProp>().Select(p => p.transform).ToArray();
+            Assert.NotEmpty(desks);
+            Assert.All(desks, desk => Assert.Contains(desk.GetChild(0).name, new[] { "Monitor(Clone)", "Plant(Clone)" }));
             Assert.NotEmpty(map.Enemies);
             Assert.True(map.IsInsideSpawnRoom(Info.VRCameraEye.transform.position));
             Assert.Contains(map.Enemies, e => !map.IsInsideSpawnRoom(e.transform.position));
