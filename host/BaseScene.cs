@@ -81,6 +81,7 @@ public static partial class BaseScene
         BuildWristMenu(controller.LeftController, controller.RightController);
         BuildWeapons(controller);
         BuildEnemies(controller);
+        BuildPlayer(controller);
 
         Controller = controller;
         gameObject.SetActive(true);

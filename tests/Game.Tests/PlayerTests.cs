@@ -1,0 +1,172 @@
+using System.Threading;
+using UnityEngine;
+using Valve.VR;
+using Xunit;
+
+// Blank grabbable things the player jobs need (a gun with its magazine, a plain object), and the device.
+static class Kit
+{
+    public static GameObject Body(string name, Vector3 at, GameObject parent = null)
+    {
+        GameObject go = new GameObject(name);
+        if (parent != null)
+        {
+            go.transform.parent = parent.transform;
+        }
+        go.transform.position = at;
+        go.AddComponent<BoxCollider>().size = Vector3.one * 0.04f;
+        return go;
+    }
+
+    public static GameObject Floor(float top)
+    {
+        GameObject floor = new GameObject("Floor");
+        floor.transform.position = new Vector3(0f, top - 0.5f, 0f);
+        floor.AddComponent<BoxCollider>().size = new Vector3(100f, 1f, 100f);
+        return floor;
+    }
+
+    public static Grabbable Thing(string name, Vector3 at)
+    {
+        GameObject go = Body(name, at);
+        go.AddComponent<Rigidbody>();
+        return go.AddComponent<Grabbable>();
+    }
+
+    // A machine pistol: a snapped grip, a second grip 0.2 m ahead, 14 cells and a clip that loads at its snap point.
+    public static MachinePistol Gun(Vector3 at)
+    {
+        GameObject go = Body("MachinePistol", at);
+        go.SetActive(false);
+        go.AddComponent<Rigidbody>();
+        Grabbable grip = go.AddComponent<Grabbable>();
+        grip.IsPhysicsBased = false;
+        grip.ReverseSecondaryGripDirection = true;
+        Grabbable second = Body("SecondaryGrip", at + new Vector3(0f, 0f, 0.2f), go).AddComponent<Grabbable>();
+        second.IsPhysicsBased = false;
+        second.ParentGripLocation = grip;
+        grip.SecondaryGripLocation = second;
+        MachinePistol gun = go.AddComponent<MachinePistol>();
+        gun.SecondaryGrip = second;
+        gun.SwitchSound = new AudioClip("Switch", 0.2f);
+        gun.GunAudioSource = go.AddComponent<AudioSource>();
+        gun.BulletSpawnPoint = new GameObject("Muzzle").transform;
+        gun.BulletSpawnPoint.parent = go.transform;
+        gun.MagazineSnapLocation = new GameObject("MagazineSnap").transform;
+        gun.MagazineSnapLocation.parent = go.transform;
+        gun.MagazineSnapLocation.localPosition = new Vector3(0f, -0.1f, 0f);
+        gun.Batteries = new GameObject[14];
+        for (int i = 0; i < 14; i++)
+        {
+            gun.Batteries[i] = new GameObject("Cell" + i);
+            gun.Batteries[i].transform.parent = go.transform;
+        }
+        GameObject clip = Engine.CreatePrefab("MachinePistolClip");
+        clip.AddComponent<BoxCollider>().size = Vector3.one * 0.04f;
+        clip.AddComponent<Rigidbody>();
+        clip.AddComponent<Grabbable>().IsPhysicsBased = false;
+        Loadable ammo = clip.AddComponent<Loadable>();
+        ammo.UsedAmmoType = AmmoType.Red;
+        ammo.enabled = false;
+        gun.MagazinePrefab = clip;
+        gun.enabled = false;
+        go.SetActive(true);
+        return gun;
+    }
+
+    // One press of a button: down for a frame, then up for a frame.
+    public static void Press(SteamVR_Action_Boolean action, SteamVR_Input_Sources hand)
+    {
+        action.SetState(hand, true);
+        Engine.Frame();
+        action.SetState(hand, false);
+        Engine.Frame();
+    }
+
+    public static void Hold(SteamVR_Action_Boolean action, SteamVR_Input_Sources hand, bool down)
+    {
+        action.SetState(hand, down);
+        Engine.Frame();
+    }
+}
+
+public class PlayerTests
+{
+    const SteamVR_Input_Sources Left = SteamVR_Input_Sources.LeftHand;
+    const SteamVR_Input_Sources Right = SteamVR_Input_Sources.RightHand;
+
+    [Fact]
+    public void GrabTakesTheGunFirstAimsWithBothHandsDropsOnADoubleTapAndThrows()
+    {
+        using (GameRun run = new GameRun())
+        {
+            GameController game = run.Boot();
+            InventoryManager inventory = game.player.Inventory;
+            Transform left = game.LeftController.transform;
+            Transform right = game.RightController.transform;
+            Vector3 table = new Vector3(5f, 1f, 5f);
+            Kit.Floor(0.97f);
+            left.position = table;
+            right.position = table + new Vector3(1f, 0f, 0f);
+            MachinePistol gun = Kit.Gun(table + new Vector3(0.06f, 0f, 0f));
+            GameObject clip = Object.Instantiate(gun.MagazinePrefab);
+            clip.transform.position = table + new Vector3(0.03f, 0f, 0f);
+            Grabbable box = Kit.Thing("Box", table + new Vector3(0.01f, 0f, 0f));
+            Engine.Frame();
+
+            Kit.Hold(SteamVR_Actions.default_Grab, Left, true);
+            Assert.Same(left, gun.transform.parent);
+            Assert.Same(gun, inventory.EquippedWeaponControllerLeft);
+
+            // The other hand takes the second grip; the gun then aims from the grip hand towards it.
+            right.position = gun.SecondaryGrip.transform.position;
+            Kit.Hold(SteamVR_Actions.default_Grab, Right, true);
+            Assert.True(gun.SecondaryGrip.IsGrabbed);
+            right.position = left.position + new Vector3(0.15f, 0f, 0.15f);
+            Engine.Frames(8);
+            Assert.True(Vector3.Angle(new Vector3(1f, 0f, 1f), gun.transform.forward) < 1f);
+            Kit.Hold(SteamVR_Actions.default_Grab, Right, false);
+            Assert.False(gun.SecondaryGrip.IsGrabbed);
+            Assert.Same(left, gun.transform.parent);
+
+            // With double-tap drop on, letting go of grab keeps the gun; two release presses within
+            // the window (0.215 s when Fast) drop it, two presses further apart do not.
+            game.GameSettings.DoubleTapDrop = true;
+            left.position = table + new Vector3(0f, 0.3f, 0f);
+            Kit.Hold(SteamVR_Actions.default_Grab, Left, false);
+            Kit.Press(SteamVR_Actions.default_ReleaseWeapon, Left);
+            Thread.Sleep(300);
+            Kit.Press(SteamVR_Actions.default_ReleaseWeapon, Left);
+            Assert.Same(gun, inventory.EquippedWeaponControllerLeft);
+            Kit.Press(SteamVR_Actions.default_ReleaseWeapon, Left);
+            Assert.Null(inventory.EquippedWeaponControllerLeft);
+            Assert.Equal("Weapon Pickup", gun.transform.parent.name);
+            Assert.Equal("DropContainer", gun.transform.parent.parent.name);
+
+            // Ammo comes before other things; let go of, a new pickup goes to the inventory.
+            int red = inventory.NumRedAmmo;
+            left.position = table;
+            Kit.Hold(SteamVR_Actions.default_Grab, Left, true);
+            Assert.Same(left.GetComponent<Grabber>().GetGrabbedAmmo().gameObject, clip);
+            Kit.Hold(SteamVR_Actions.default_Grab, Left, false);
+            Assert.True(clip == null);
+            Assert.Equal(red + 1, inventory.NumRedAmmo);
+
+            // The rest is thrown with the hand's velocity into the drop container.
+            Kit.Hold(SteamVR_Actions.default_Grab, Left, true);
+            Assert.Same(box.gameObject, left.GetComponent<Grabber>().GrabbedObject);
+            Vector3 step = new Vector3(0f, 0.01f, 0.02f);
+            for (int i = 0; i < 5; i++)
+            {
+                left.position += step;
+                Engine.Frame();
+            }
+            left.position += step;
+            Kit.Hold(SteamVR_Actions.default_Grab, Left, false);
+            Assert.Equal("DropContainer", box.transform.parent.name);
+            Vector3 velocity = box.GetComponent<Rigidbody>().velocity;
+            Assert.True((velocity - step / Time.deltaTime).magnitude < 0.01f, velocity.ToString());
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+}
