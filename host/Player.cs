@@ -3,14 +3,44 @@ using UnityEngine;
 
 public static partial class BaseScene
 {
+    // WeaponMenu's icon fields, in its rank order, with the names GrabWeaponFromInventory takes.
+    static readonly string[][] WeaponIcons = {
+        new[] { "PlasmaIcon", "PistolController" }, new[] { "BlastIcon", "BlastPistol" },
+        new[] { "LaserPistolIcon", "LaserPistol" }, new[] { "BowIcon", "CompoundBow" },
+        new[] { "SMGIcon", "MachinePistol" }, new[] { "ARIcon", "AssaultRifleController" },
+        new[] { "RevolverIcon", "Revolver" }, new[] { "ShotgunIcon", "NewDoubleShotgun" },
+        new[] { "BouncerIcon", "BouncerController" }, new[] { "DartIcon", "DartGun" },
+        new[] { "RailIcon", "RailgunController" }, new[] { "LaserRifleIcon", "LaserRifle" },
+        new[] { "SPGIcon", "SonicPulseGenerator" }, new[] { "GrenadeIcon", "GrenadeLaucher" },
+        new[] { "RocketIcon", "RocketLauncher" }, new[] { "StickyIcon", "StickyLauncher" },
+        new[] { "MinigunIcon", "Minigun" } };
+
     static partial void BuildPlayer(GameController controller);
 
     static partial void BuildPlayer(GameController controller)
     {
+        GameObject menu = Engine.CreatePrefab("WeaponMenu");
+        WeaponMenu weaponMenu = menu.AddComponent<WeaponMenu>();
+        foreach (string[] icon in WeaponIcons)
+        {
+            GameObject prefab = Engine.CreatePrefab(icon[0]);
+            prefab.layer = LayerMask.NameToLayer("Menu");
+            prefab.AddComponent<BoxCollider>().size = new Vector3(10f, 10f, 2f);
+            Child(prefab, "Icon").AddComponent<MeshRenderer>();
+            Text(prefab, "Ammo");
+            MenuOptionWeapon option = prefab.AddComponent<MenuOptionWeapon>();
+            option.WeaponType = icon[1];
+            option.ToolTipText = icon[1];
+            typeof(WeaponMenu).GetField(icon[0]).SetValue(weaponMenu, prefab);
+        }
         foreach (GameObject hand in new[] { controller.LeftController, controller.RightController })
         {
             // The smoothed hand point that two-handed aiming reads (Grabber.TwoHandGrabModeUpdate).
             Child(hand, "SmoothLocation").AddComponent<SmoothLocationTracker>();
+            Grabber grabber = hand.GetComponent<Grabber>();
+            grabber.WeaponMenuPrefab = menu;
+            grabber.WeaponMenuSpawnLocation = Child(hand, "WeaponMenuSpawn").transform;
+            grabber.WeaponMenuSpawnLocation.localPosition = new Vector3(0f, 0f, 0.08f);
         }
     }
 }

@@ -74,6 +74,19 @@ static class Kit
         return gun;
     }
 
+    public static PistolController Pistol(Vector3 at)
+    {
+        GameObject go = Body("PlasmaPistol", at);
+        go.SetActive(false);
+        go.AddComponent<Rigidbody>();
+        go.AddComponent<Grabbable>().IsPhysicsBased = false;
+        PistolController gun = go.AddComponent<PistolController>();
+        gun.SwitchSound = new AudioClip("Switch", 0.2f);
+        gun.enabled = false;
+        go.SetActive(true);
+        return gun;
+    }
+
     // One press of a button: down for a frame, then up for a frame.
     public static void Press(SteamVR_Action_Boolean action, SteamVR_Input_Sources hand)
     {
@@ -166,6 +179,53 @@ public class PlayerTests
             Assert.Equal("DropContainer", box.transform.parent.name);
             Vector3 velocity = box.GetComponent<Rigidbody>().velocity;
             Assert.True((velocity - step / Time.deltaTime).magnitude < 0.01f, velocity.ToString());
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void StoreHandsTheNextGunAndTheOldSchoolerMenuHandsTheChosenOne()
+    {
+        using (GameRun run = new GameRun())
+        {
+            GameController game = run.Boot();
+            game.GameSettings.SetupComplete = true;
+            InventoryManager inventory = game.player.Inventory;
+            Transform left = game.LeftController.transform;
+            Vector3 table = new Vector3(5f, 1f, 5f);
+            Kit.Floor(0.97f);
+            left.position = table;
+            MachinePistol smg = Kit.Gun(table);
+            Engine.Frame();
+            Kit.Hold(SteamVR_Actions.default_Grab, Left, true);
+            Kit.Press(SteamVR_Actions.default_StoreWeapon, Left);
+            Assert.Null(inventory.EquippedWeaponLeft);
+            Assert.Same(smg.gameObject, inventory.StoredWeapon);
+
+            PistolController pistol = Kit.Pistol(table);
+            Kit.Hold(SteamVR_Actions.default_Grab, Left, false);
+            Kit.Hold(SteamVR_Actions.default_Grab, Left, true);
+            Assert.Same(pistol, inventory.EquippedWeaponControllerLeft);
+            Kit.Press(SteamVR_Actions.default_StoreWeapon, Left);
+            Assert.Same(smg, inventory.EquippedWeaponControllerLeft);
+            Assert.Same(left, smg.transform.parent);
+            Assert.Equal(new[] { pistol.gameObject }, inventory.StoredWeapons);
+
+            // OldSchooler: the store button stores the held gun and opens the menu of stored guns, by
+            // rank, with loaded/reserve; the action button hands the gun used before the held one.
+            game.GameSettings.ActiveMutator = Mutator.OldSchooler;
+            Kit.Press(SteamVR_Actions.default_StoreWeapon, Left);
+            GameObject menu = WeaponMenu.LeftHandMenu;
+            Assert.NotNull(menu);
+            Assert.Null(inventory.EquippedWeaponLeft);
+            MenuOptionWeapon[] icons = menu.GetComponentsInChildren<MenuOptionWeapon>();
+            Assert.Equal(new[] { "MachinePistol", "PistolController" }, System.Array.ConvertAll(icons, i => i.WeaponType));
+            Assert.Equal("28/" + 28 * inventory.NumRedAmmo, icons[0].GetComponentInChildren<ASCIIText>().DisplayText);
+            Kit.Press(SteamVR_Actions.default_WeaponAction, Left);
+            Assert.Same(pistol, inventory.EquippedWeaponControllerLeft);
+            Assert.Same(left, pistol.transform.parent);
+            Assert.True(menu == null);
+            Assert.Equal(new[] { smg.gameObject }, inventory.StoredWeapons);
             Assert.Empty(Engine.Exceptions);
         }
     }
