@@ -67,11 +67,57 @@ static class Kit
         clip.AddComponent<Grabbable>().IsPhysicsBased = false;
         Loadable ammo = clip.AddComponent<Loadable>();
         ammo.UsedAmmoType = AmmoType.Red;
+        ammo.NewPickup = false;
         ammo.enabled = false;
         gun.MagazinePrefab = clip;
         gun.enabled = false;
         go.SetActive(true);
         return gun;
+    }
+
+    // An assault rifle that takes a red magazine at its snap point.
+    public static AssaultRifleController Rifle(Vector3 at)
+    {
+        GameObject go = Body("AssaultRifle", at);
+        go.SetActive(false);
+        go.AddComponent<Rigidbody>();
+        go.AddComponent<Grabbable>().IsPhysicsBased = false;
+        go.AddComponent<Animator>().controller = new AnimatorController().State("Idle", 0f, true);
+        AssaultRifleController gun = go.AddComponent<AssaultRifleController>();
+        gun.SwitchSound = new AudioClip("Switch", 0.2f);
+        gun.GunAudioSource = go.AddComponent<AudioSource>();
+        gun.BulletSpawnPoint = go.transform;
+        gun.MagazineSnapLocation = new GameObject("MagazineSnap").transform;
+        gun.MagazineSnapLocation.parent = go.transform;
+        gun.MagazineSnapLocation.localPosition = new Vector3(0f, -0.1f, 0.05f);
+        GameObject magazine = Engine.CreatePrefab("RifleMagazine");
+        magazine.AddComponent<BoxCollider>().size = Vector3.one * 0.04f;
+        magazine.AddComponent<Rigidbody>();
+        magazine.AddComponent<Grabbable>().IsPhysicsBased = false;
+        Loadable ammo = magazine.AddComponent<Loadable>();
+        ammo.UsedAmmoType = AmmoType.Red;
+        ammo.NewPickup = false;
+        ammo.enabled = false;
+        gun.MagazinePrefab = magazine;
+        gun.enabled = false;
+        go.SetActive(true);
+        return gun;
+    }
+
+    // A units digit on the HUD that follows the ammo of a type.
+    public static HUDAmmoNumber AmmoDigit(AmmoType type)
+    {
+        GameObject digit = new GameObject(type + "AmmoDigit");
+        digit.transform.parent = GlobalGameInfo.Instance.HUD.transform;
+        digit.AddComponent<MeshRenderer>().material = new Material("Digits");
+        HUDAmmoNumber number = digit.AddComponent<HUDAmmoNumber>();
+        number.AmmunitionType = type;
+        return number;
+    }
+
+    public static float Shown(Component digit)
+    {
+        return digit.GetComponent<Renderer>().material.mainTextureOffset.x * 16f;
     }
 
     public static PistolController Pistol(Vector3 at)
@@ -124,6 +170,7 @@ public class PlayerTests
             MachinePistol gun = Kit.Gun(table + new Vector3(0.06f, 0f, 0f));
             GameObject clip = Object.Instantiate(gun.MagazinePrefab);
             clip.transform.position = table + new Vector3(0.03f, 0f, 0f);
+            clip.GetComponent<Loadable>().NewPickup = true;
             Grabbable box = Kit.Thing("Box", table + new Vector3(0.01f, 0f, 0f));
             Engine.Frame();
 
@@ -226,6 +273,54 @@ public class PlayerTests
             Assert.Same(left, pistol.transform.parent);
             Assert.True(menu == null);
             Assert.Equal(new[] { smg.gameObject }, inventory.StoredWeapons);
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void SpawnedAmmoTakesFromTheInventoryAndLoadsAtTheSnapPointUnlessReloadsAreFree()
+    {
+        using (GameRun run = new GameRun())
+        {
+            GameController game = run.Boot();
+            InventoryManager inventory = game.player.Inventory;
+            Transform left = game.LeftController.transform;
+            Transform right = game.RightController.transform;
+            Vector3 table = new Vector3(5f, 1f, 5f);
+            Kit.Floor(0.97f);
+            left.position = table;
+            right.position = table + new Vector3(0.5f, 0f, 0f);
+            AssaultRifleController rifle = Kit.Rifle(table);
+            HUDAmmoNumber digit = Kit.AmmoDigit(AmmoType.Red);
+            Engine.Frame();
+            Kit.Hold(SteamVR_Actions.default_Grab, Left, true);
+            Assert.Equal(5f, Kit.Shown(digit));
+
+            // The off hand makes the held gun's magazine and pays for it.
+            Kit.Hold(SteamVR_Actions.default_SpawnAmmo, Right, true);
+            Loadable magazine = right.GetComponent<Grabber>().GetGrabbedAmmo();
+            Assert.Equal("RifleMagazine(Clone)", magazine.name);
+            Assert.Equal(4, inventory.NumRedAmmo);
+            Engine.Frames(2);
+            Assert.Equal(4f, Kit.Shown(digit));
+
+            // Brought to the snap point it loads, and the hand is free.
+            right.position = rifle.MagazineSnapLocation.position;
+            Engine.Frames(30);
+            Assert.Same(magazine.gameObject, rifle.CurrentMagazine);
+            Assert.Same(rifle.MagazineSnapLocation, rifle.CurrentMagazine.transform.parent);
+            Assert.Null(right.GetComponent<Grabber>().GrabbedObjectActual);
+            Assert.Equal(4, inventory.NumRedAmmo);
+            Kit.Hold(SteamVR_Actions.default_SpawnAmmo, Right, false);
+
+            // While the free-reload power-up runs, a magazine costs nothing.
+            game.FreeReloadPowerupEffect.SetActive(true);
+            right.position = table + new Vector3(0.5f, 0f, 0f);
+            Kit.Hold(SteamVR_Actions.default_SpawnAmmo, Right, true);
+            Assert.NotNull(right.GetComponent<Grabber>().GetGrabbedAmmo());
+            Kit.Hold(SteamVR_Actions.default_SpawnAmmo, Right, false);
+            Assert.Null(right.GetComponent<Grabber>().GrabbedObjectActual);
+            Assert.Equal(4, inventory.NumRedAmmo);
             Assert.Empty(Engine.Exceptions);
         }
     }
