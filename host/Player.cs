@@ -33,6 +33,17 @@ public static partial class BaseScene
             option.ToolTipText = icon[1];
             typeof(WeaponMenu).GetField(icon[0]).SetValue(weaponMenu, prefab);
         }
+        // The body that enemy bullets and sight rays hit (layer 8, EnemyController), and the mouth
+        // that eats food held to it.
+        controller.player.gameObject.layer = LayerMask.NameToLayer("PlayerDamageCollider");
+        controller.movecap.radius = 0.25f;
+        controller.movecap.height = 1.4f;
+        controller.movecap.center = new Vector3(0f, 0.7f, 0f);
+        GameObject mouth = controller.player.MouthTransform.gameObject;
+        SphereCollider bite = mouth.AddComponent<SphereCollider>();
+        bite.isTrigger = true;
+        bite.radius = 0.08f;
+        mouth.AddComponent<Mouth>().MouthOwner = controller.player.GetComponent<Damageable>();
         foreach (GameObject hand in new[] { controller.LeftController, controller.RightController })
         {
             // The smoothed hand point that two-handed aiming reads (Grabber.TwoHandGrabModeUpdate).

@@ -133,6 +133,18 @@ static class Kit
         return gun;
     }
 
+    // An enemy shot flying at a point from 3 m in front of it.
+    public static void Shoot(Vector3 at)
+    {
+        GameObject bullet = new GameObject("EnemyBullet");
+        bullet.transform.position = at + new Vector3(0f, 0f, 3f);
+        Rigidbody body = bullet.AddComponent<Rigidbody>();
+        body.useGravity = false;
+        body.velocity = new Vector3(0f, 0f, -30f);
+        bullet.AddComponent<BulletController>().NeverSpawnAnyHitObjects = true;
+        Engine.Frames(15);
+    }
+
     // One press of a button: down for a frame, then up for a frame.
     public static void Press(SteamVR_Action_Boolean action, SteamVR_Input_Sources hand)
     {
@@ -321,6 +333,60 @@ public class PlayerTests
             Kit.Hold(SteamVR_Actions.default_SpawnAmmo, Right, false);
             Assert.Null(right.GetComponent<Grabber>().GrabbedObjectActual);
             Assert.Equal(4, inventory.NumRedAmmo);
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void ShotsLowerHealthUnlessShieldedOrImmortalFoodHealsAndDeathEndsTheRun()
+    {
+        using (GameRun run = new GameRun())
+        {
+            GameController game = run.Boot();
+            Damageable health = game.player.DamageableComponent;
+            Transform left = game.LeftController.transform;
+            Vector3 body = game.player.transform.position + new Vector3(0f, 0.5f, 0f);
+            int max = health.MaxHealth;
+            Assert.Equal(max, health.GetCurrentHealth());
+
+            Kit.Shoot(body);
+            Assert.Equal(max - 1, health.GetCurrentHealth());
+            Assert.NotNull(GameObject.Find("PainPlane(Clone)"));
+
+            game.ShieldPowerupEffect.SetActive(true);
+            Kit.Shoot(body);
+            Assert.Equal(max - 1, health.GetCurrentHealth());
+            Assert.False(game.ShieldPowerupEffect.activeSelf);
+            Assert.True(game.BrokenHelmetEffect.activeSelf);
+
+            game.GameSettings.IMMORTAN = true;
+            Kit.Shoot(body);
+            Assert.Equal(max - 1, health.GetCurrentHealth());
+            game.GameSettings.IMMORTAN = false;
+
+            // A burger held to the mouth is eaten and heals.
+            game.MainCamera.transform.position = new Vector3(0f, 1.6f, 0f);
+            left.position = new Vector3(0.5f, 1f, 0.5f);
+            Grabbable burger = Kit.Thing("Burger", left.position);
+            burger.GetComponent<Rigidbody>().useGravity = false;
+            burger.gameObject.AddComponent<Food>();
+            Engine.Frame();
+            Kit.Hold(SteamVR_Actions.default_Grab, Left, true);
+            left.position = game.player.MouthTransform.position;
+            Engine.Frames(40);
+            Assert.True(burger == null);
+            Assert.Null(left.GetComponent<Grabber>().GrabbedObject);
+            Assert.Equal(max, health.GetCurrentHealth());
+
+            for (int i = 0; i < max; i++)
+            {
+                Kit.Shoot(body);
+            }
+            Assert.True(health.IsDead());
+            Assert.True(game.player.DeathScreen.activeSelf);
+            Assert.False(game.LeftController.activeSelf);
+            Assert.False(game.RightController.activeSelf);
+            Assert.Equal(1, game.GameSaveFile.TimesDied());
             Assert.Empty(Engine.Exceptions);
         }
     }
