@@ -20,9 +20,9 @@ public class ResetPlayerLocation : MonoBehaviour
         VRSpace.transform.position = Vector3.zero;
         VRSpace.transform.GetChild(0).localPosition = Vector3.zero;
 
-        Vector3 LocalOffset = new Vector3(Singleton<GlobalGameInfo>.Instance.VRCameraEye.transform.localPosition.x,
+        Vector3 LocalOffset = new Vector3(Singleton<GlobalGameInfo>.Instance.VRCameraEye.transform.position.x,
                                           0.0f,
-                                          Singleton<GlobalGameInfo>.Instance.VRCameraEye.transform.localPosition.z);
+                                          Singleton<GlobalGameInfo>.Instance.VRCameraEye.transform.position.z);
 
         if (this.KeepVRSpaceOffset)
         {
