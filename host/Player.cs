@@ -38,7 +38,8 @@ public static partial class BaseScene
         controller.player.gameObject.layer = LayerMask.NameToLayer("PlayerDamageCollider");
         controller.movecap.radius = 0.25f;
         controller.movecap.height = 1.4f;
-        controller.movecap.center = new Vector3(0f, 0.7f, 0f);
+        controller.movecap.center = new Vector3(0f, 0.705f, 0f);
+        BuildLocomotion(controller);
         GameObject mouth = controller.player.MouthTransform.gameObject;
         SphereCollider bite = mouth.AddComponent<SphereCollider>();
         bite.isTrigger = true;
@@ -52,6 +53,51 @@ public static partial class BaseScene
             grabber.WeaponMenuPrefab = menu;
             grabber.WeaponMenuSpawnLocation = Child(hand, "WeaponMenuSpawn").transform;
             grabber.WeaponMenuSpawnLocation.localPosition = new Vector3(0f, 0f, 0.08f);
+        }
+    }
+
+    // The body under the head (gravity on, so a ground of the play space holds it where a scene has
+    // no floor), walking by the stick with footsteps, snap turns and the teleport arc on each hand.
+    static void BuildLocomotion(GameController controller)
+    {
+        GameObject ground = new GameObject("PlayerGround");
+        ground.layer = LayerMask.NameToLayer("PlayerWorldCollider");
+        ground.transform.position = new Vector3(0f, -0.5f, 0f);
+        ground.AddComponent<BoxCollider>().size = new Vector3(1000f, 1f, 1000f);
+
+        GameObject player = controller.player.gameObject;
+        GameObject eye = controller.MainCamera.gameObject;
+        player.AddComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezeRotation;
+        VRPlayerCapsule capsule = player.AddComponent<VRPlayerCapsule>();
+        capsule.HeadLocation = eye.transform;
+        capsule.VRCameraRig = eye.transform.parent.gameObject;
+        ArtificialLocomotor locomotor = player.AddComponent<ArtificialLocomotor>();
+        locomotor.MaxSpeed = 2.5f;
+        locomotor.Acceleration = 10f;
+        locomotor.PlayerObject = capsule;
+        locomotor.LeftHand = controller.LeftController;
+        locomotor.RightHand = controller.RightController;
+        locomotor.Head = eye;
+        locomotor.LeftHandGrabber = controller.LeftController.GetComponent<Grabber>();
+        locomotor.RightHandGrabber = controller.RightController.GetComponent<Grabber>();
+        player.AddComponent<AudioSource>();
+        player.AddComponent<FootStepEmitter>().FootstepSounds = new[] { new AudioClip("Footstep", 0.3f) };
+
+        GameObject good = Engine.CreatePrefab("GoodArcMarker");
+        GameObject bad = Engine.CreatePrefab("BadArcMarker");
+        GameObject destination = Engine.CreatePrefab("DestinationMarker");
+        GameObject badDestination = Engine.CreatePrefab("BadDestinationMarker");
+        foreach (GameObject hand in new[] { controller.LeftController, controller.RightController })
+        {
+            hand.AddComponent<FrontFacingRotator>().VRWrapper = hand.GetComponent<SteamVRWrapper>();
+            ArcTeleporter arc = Child(hand, "ArcTeleporter").AddComponent<ArcTeleporter>();
+            arc.goodArcMarkerPrefab = good;
+            arc.badArcMarkerPrefab = bad;
+            arc.destinationMarkerPrefab = destination;
+            arc.badDestinationMarkerPrefab = badDestination;
+            arc.PlayerHead = eye;
+            arc.VRSpace = controller.VRSpace;
+            arc.PlayerCapsule = capsule;
         }
     }
 }

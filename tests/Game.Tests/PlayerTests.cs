@@ -18,12 +18,13 @@ static class Kit
         return go;
     }
 
-    public static GameObject Floor(float top)
+    // A table whose top is 3 cm under the point.
+    public static GameObject Table(Vector3 at)
     {
-        GameObject floor = new GameObject("Floor");
-        floor.transform.position = new Vector3(0f, top - 0.5f, 0f);
-        floor.AddComponent<BoxCollider>().size = new Vector3(100f, 1f, 100f);
-        return floor;
+        GameObject table = new GameObject("Table");
+        table.transform.position = at - new Vector3(0f, 0.53f, 0f);
+        table.AddComponent<BoxCollider>().size = new Vector3(1f, 1f, 1f);
+        return table;
     }
 
     public static Grabbable Thing(string name, Vector3 at)
@@ -176,7 +177,7 @@ public class PlayerTests
             Transform left = game.LeftController.transform;
             Transform right = game.RightController.transform;
             Vector3 table = new Vector3(5f, 1f, 5f);
-            Kit.Floor(0.97f);
+            Kit.Table(table);
             left.position = table;
             right.position = table + new Vector3(1f, 0f, 0f);
             MachinePistol gun = Kit.Gun(table + new Vector3(0.06f, 0f, 0f));
@@ -252,7 +253,7 @@ public class PlayerTests
             InventoryManager inventory = game.player.Inventory;
             Transform left = game.LeftController.transform;
             Vector3 table = new Vector3(5f, 1f, 5f);
-            Kit.Floor(0.97f);
+            Kit.Table(table);
             left.position = table;
             MachinePistol smg = Kit.Gun(table);
             Engine.Frame();
@@ -299,7 +300,7 @@ public class PlayerTests
             Transform left = game.LeftController.transform;
             Transform right = game.RightController.transform;
             Vector3 table = new Vector3(5f, 1f, 5f);
-            Kit.Floor(0.97f);
+            Kit.Table(table);
             left.position = table;
             right.position = table + new Vector3(0.5f, 0f, 0f);
             AssaultRifleController rifle = Kit.Rifle(table);
@@ -387,6 +388,95 @@ public class PlayerTests
             Assert.False(game.LeftController.activeSelf);
             Assert.False(game.RightController.activeSelf);
             Assert.Equal(1, game.GameSaveFile.TimesDied());
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void TheBodyFollowsTheHeadTheStickWalksTurnsSnapTheArcTeleportsAndAFallResets()
+    {
+        using (GameRun run = new GameRun())
+        {
+            GameController game = run.Boot();
+            game.GameSettings.SetupComplete = true;
+            Transform rig = GlobalGameInfo.Instance.VRCameraRig.transform;
+            Transform eye = game.MainCamera.transform;
+            Transform body = game.player.transform;
+            Transform left = game.LeftController.transform;
+            eye.localPosition = new Vector3(0.3f, 1.6f, 0.2f);
+            Engine.Frames(3);
+            Assert.Equal(eye.position.x, body.position.x, 3);
+            Assert.Equal(eye.position.z, body.position.z, 3);
+
+            // Controller based: with locomotion enabled, the left stick pushes along the left hand's
+            // flattened forward, speeding up to MaxSpeed, with footsteps; let go, the momentum dies away.
+            Kit.Hold(SteamVR_Actions.default_EnableLocomotion, Left, true);
+            left.rotation = Quaternion.Euler(30f, 90f, 0f);
+            Vector3 start = rig.position;
+            SteamVR_Actions.default_Locomotion.SetAxis(Left, new Vector2(0f, 1f));
+            Engine.Frames(90);
+            Vector3 walked = rig.position - start;
+            Assert.InRange(walked.x, 2.0f, 2.5f);
+            Assert.InRange(Mathf.Abs(walked.z) + Mathf.Abs(walked.y), 0f, 0.01f);
+            Assert.NotEmpty(game.player.GetComponent<AudioSource>().OneShots);
+            SteamVR_Actions.default_Locomotion.SetAxis(Left, Vector2.zero);
+            Engine.Frames(2);
+            Vector3 coast = rig.position;
+            Engine.Frame();
+            Assert.True(rig.position.x - coast.x > 0.01f);
+            Engine.Frames(90);
+            coast = rig.position;
+            Engine.Frame();
+            Assert.True(rig.position.x - coast.x < 0.001f);
+
+            // Head based: the head's facing leads.
+            game.GameSettings.MovementBasedOn = Settings.MovementBase.HeadsetBased;
+            eye.rotation = Quaternion.Euler(0f, 180f, 0f);
+            start = rig.position;
+            SteamVR_Actions.default_Locomotion.SetAxis(Left, new Vector2(0f, 1f));
+            Engine.Frames(45);
+            SteamVR_Actions.default_Locomotion.SetAxis(Left, Vector2.zero);
+            Engine.Frames(90);
+            Assert.True(start.z - rig.position.z > 0.5f);
+            Assert.Equal(start.x, rig.position.x, 2);
+
+            // The right hand's turn button turns the rig by SnapTurnAmount around the body.
+            Vector3 around = body.position;
+            Kit.Press(SteamVR_Actions.default_TurnRight, Right);
+            Assert.Equal(45f, rig.eulerAngles.y, 1);
+            Assert.Equal(around.x, body.position.x, 2);
+            Assert.Equal(around.z, body.position.z, 2);
+
+            // Teleport: the arc from the left hand onto a TeleportPlane floor shows a marker, and
+            // letting go puts the head over it.
+            game.GameSettings.PreferredMovementStyle = Settings.MovementStyle.Teleport;
+            left.position = body.position + new Vector3(0f, 1f, 0f);
+            GameObject plane = new GameObject("Floor");
+            plane.tag = "TeleportPlane";
+            plane.layer = LayerMask.NameToLayer("TeleportSurface");
+            plane.transform.position = left.position + new Vector3(0f, -left.position.y - 0.04f, 0f);
+            plane.AddComponent<BoxCollider>().size = new Vector3(20f, 0.1f, 20f);
+            left.rotation = Quaternion.Euler(0f, 0f, 0f);
+            Kit.Hold(SteamVR_Actions.default_Teleport, Left, true);
+            GameObject marker = GameObject.Find("DestinationMarker(Clone)");
+            Assert.NotNull(marker);
+            Vector3 target = marker.transform.position;
+            Assert.True(target.z - left.position.z > 2f);
+            Kit.Hold(SteamVR_Actions.default_Teleport, Left, false);
+            Engine.Frames(2);
+            Assert.Equal(target.x, eye.position.x, 2);
+            Assert.Equal(target.z, eye.position.z, 2);
+            Assert.Null(GameObject.Find("DestinationMarker(Clone)"));
+
+            // A scene's ResetPlayerLocation puts the head over the origin, and again after a fall.
+            new GameObject("ResetPlayerLocation").AddComponent<ResetPlayerLocation>();
+            Engine.Frame();
+            Assert.Equal(0f, eye.position.x, 2);
+            Assert.Equal(0f, eye.position.z, 2);
+            game.VRSpace.transform.position = new Vector3(3f, -20f, 3f);
+            Engine.Frames(2);
+            Assert.Equal(0f, eye.position.x, 2);
+            Assert.True(body.position.y > -1f);
             Assert.Empty(Engine.Exceptions);
         }
     }
