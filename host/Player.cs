@@ -19,6 +19,16 @@ public static partial class BaseScene
 
     static partial void BuildPlayer(GameController controller)
     {
+        // The power-ups that enemy deaths may spawn (GameController.SpawnDrops); VisiblePickup
+        // knows them by name and flies them to the player.
+        if (controller.FreeReloadPowerup == null)
+        {
+            controller.FreeReloadPowerup = PowerUp("FreeReloadPowerup");
+        }
+        if (controller.ShieldPowerup == null)
+        {
+            controller.ShieldPowerup = PowerUp("HelmetPowerup");
+        }
         GameObject menu = Engine.CreatePrefab("WeaponMenu");
         WeaponMenu weaponMenu = menu.AddComponent<WeaponMenu>();
         foreach (string[] icon in WeaponIcons)
@@ -54,6 +64,14 @@ public static partial class BaseScene
             grabber.WeaponMenuSpawnLocation = Child(hand, "WeaponMenuSpawn").transform;
             grabber.WeaponMenuSpawnLocation.localPosition = new Vector3(0f, 0f, 0.08f);
         }
+    }
+
+    static GameObject PowerUp(string name)
+    {
+        GameObject prefab = Engine.CreatePrefab(name);
+        Child(prefab, "Model");
+        prefab.AddComponent<VisiblePickup>().GrabbalePickup = false;
+        return prefab;
     }
 
     // The body under the head (gravity on, so a ground of the play space holds it where a scene has

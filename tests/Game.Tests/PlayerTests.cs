@@ -121,9 +121,13 @@ static class Kit
         return digit.GetComponent<Renderer>().material.mainTextureOffset.x * 16f;
     }
 
-    public static PistolController Pistol(Vector3 at)
+    public static PistolController Pistol(Vector3 at, bool prefab = false)
     {
-        GameObject go = Body("PlasmaPistol", at);
+        GameObject go = prefab ? Engine.CreatePrefab("PlasmaPistol") : Body("PlasmaPistol", at);
+        if (prefab)
+        {
+            go.AddComponent<BoxCollider>().size = Vector3.one * 0.04f;
+        }
         go.SetActive(false);
         go.AddComponent<Rigidbody>();
         go.AddComponent<Grabbable>().IsPhysicsBased = false;
@@ -132,6 +136,65 @@ static class Kit
         gun.enabled = false;
         go.SetActive(true);
         return gun;
+    }
+
+    // A hand-built map (MapStatic) with a floor and its drop container; the map registers itself.
+    public static MapStatic Arena()
+    {
+        GameController game = GlobalGameInfo.Instance.GameControllerInstance;
+        if (game.NewMaptext.GetComponentInChildren<ASCIIText>(true) == null)
+        {
+            game.NewMaptext = Engine.CreatePrefab("NewMaptext");
+            BaseScene.Text(game.NewMaptext, "Text");
+        }
+        GameObject arena = new GameObject("Arena");
+        arena.SetActive(false);
+        GameObject floor = BaseScene.Child(arena, "Floor");
+        floor.transform.position = new Vector3(0f, -0.1f, 0f);
+        floor.AddComponent<BoxCollider>().size = new Vector3(40f, 0.2f, 40f);
+        MapStatic map = arena.AddComponent<MapStatic>();
+        map.MapName = "Arena";
+        map.MapScale = 8;
+        map.ManuallyCreatedDropContainer = BaseScene.Child(arena, "DropContainer");
+        map.MapScanOrigin = arena.transform;
+        arena.SetActive(true);
+        return map;
+    }
+
+    // A drone of one hit point hovering at a point, facing away from the player.
+    public static Drone Drone(Vector3 at)
+    {
+        GameObject go = new GameObject("Drone");
+        go.SetActive(false);
+        go.layer = LayerMask.NameToLayer("EnemyDamageCollider");
+        go.transform.position = at;
+        go.AddComponent<SphereCollider>().radius = 0.3f;
+        Rigidbody body = go.AddComponent<Rigidbody>();
+        body.useGravity = false;
+        body.constraints = RigidbodyConstraints.FreezeRotation;
+        go.AddComponent<Damageable>().MaxHealth = 1;
+        go.AddComponent<Seeker>();
+        go.AddComponent<MapNavigator>();
+        Drone drone = go.AddComponent<Drone>();
+        drone.HoverSection = BaseScene.Child(go, "HoverSection");
+        drone.DeadDrone = Engine.CreatePrefab("DeadDrone");
+        drone.EyePosition = drone.HoverSection.transform;
+        go.SetActive(true);
+        GlobalGameInfo.Instance.Map.Enemies.Add(go.GetComponent<Damageable>());
+        return drone;
+    }
+
+    // A shot of the player's flying along +z from 1 m before a point.
+    public static void PlayerShot(Vector3 at)
+    {
+        GameObject bullet = new GameObject("PlayerBullet");
+        bullet.transform.position = at - new Vector3(0f, 0f, 1f);
+        Rigidbody body = bullet.AddComponent<Rigidbody>();
+        body.useGravity = false;
+        body.velocity = new Vector3(0f, 0f, 30f);
+        BulletController shot = bullet.AddComponent<BulletController>();
+        shot.NeverHitPlayer = true;
+        shot.NeverSpawnAnyHitObjects = true;
     }
 
     // An enemy shot flying at a point from 3 m in front of it.
@@ -209,6 +272,7 @@ public class PlayerTests
             Kit.Hold(SteamVR_Actions.default_Grab, Left, false);
             Kit.Press(SteamVR_Actions.default_ReleaseWeapon, Left);
             Thread.Sleep(300);
+            Engine.Frames(30);
             Kit.Press(SteamVR_Actions.default_ReleaseWeapon, Left);
             Assert.Same(gun, inventory.EquippedWeaponControllerLeft);
             Kit.Press(SteamVR_Actions.default_ReleaseWeapon, Left);
@@ -477,6 +541,88 @@ public class PlayerTests
             Engine.Frames(2);
             Assert.Equal(0f, eye.position.x, 2);
             Assert.True(body.position.y > -1f);
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void DeathsDropAmmoThatHomesInOrVanishesTheVenderOffersMagazinesAndTheCaseRefills()
+    {
+        using (GameRun run = new GameRun())
+        {
+            GameController game = run.Boot();
+            GlobalGameInfo.Instance.ChangeDifficulty(GlobalGameInfo.Difficulty.Hard);
+            InventoryManager inventory = game.player.Inventory;
+            Transform left = game.LeftController.transform;
+            Transform right = game.RightController.transform;
+            MapStatic map = Kit.Arena();
+            Engine.Frame();
+            left.position = new Vector3(-1f, 1f, 0f);
+            AssaultRifleController rifle = Kit.Rifle(left.position);
+            Engine.Frame();
+            Kit.Hold(SteamVR_Actions.default_Grab, Left, true);
+            game.Drops = new[] { new GameController.Drop { DropObject = rifle.MagazinePrefab, SpawnChance = 1f } };
+
+            // A near and a far drone die; each drops the held gun's magazine into the map's drops,
+            // set to vanish after 20 s on Hard.
+            Kit.Drone(new Vector3(0f, 1f, 2f));
+            Kit.Drone(new Vector3(0f, 1f, 9f));
+            Engine.Frame();
+            Kit.PlayerShot(new Vector3(0f, 1f, 2f));
+            Kit.PlayerShot(new Vector3(0f, 1f, 9f));
+            Engine.Frames(5);
+            Loadable[] drops = map.DropContainer.GetComponentsInChildren<Loadable>();
+            Assert.Equal(2, drops.Length);
+            Loadable near = drops[0].transform.position.z < 5f ? drops[0] : drops[1];
+            Loadable far = drops[0] == near ? drops[1] : drops[0];
+            Assert.True(near.NewPickup);
+            Assert.NotNull(near.GetComponent<VisiblePickup>());
+            Assert.Equal(20f, far.GetComponent<DisappearWithTime>().TimeUntilDisappear);
+
+            // The ammo vender offers a magazine for each gun the player has (one here).
+            GameObject vender = new GameObject("AmmoVender");
+            vender.SetActive(false);
+            vender.transform.position = new Vector3(2f, 1f, 0f);
+            AmmoVender slots = vender.AddComponent<AmmoVender>();
+            slots.AmmoSpawnLocation1 = BaseScene.Child(vender, "Slot1").transform;
+            slots.AmmoSpawnLocation2 = BaseScene.Child(vender, "Slot2").transform;
+            slots.AmmoSpawnLocation3 = BaseScene.Child(vender, "Slot3").transform;
+            vender.SetActive(true);
+
+            // The emergency case holds a pistol; taken away, a new one appears after 15 s.
+            GameObject glassCase = new GameObject("EmergencyFirearm");
+            glassCase.SetActive(false);
+            glassCase.transform.position = new Vector3(-3f, 0.05f, 0f);
+            EmergencyFirearm emergency = glassCase.AddComponent<EmergencyFirearm>();
+            emergency.FirearmPrefab = Kit.Pistol(Vector3.zero, true).gameObject;
+            emergency.CaseTransform = BaseScene.Child(glassCase, "Case").transform;
+            emergency.CaseInsides1 = Engine.CreatePrefab("CaseInsides");
+            glassCase.SetActive(true);
+            Engine.Frame();
+            Assert.Equal("RifleMagazine(Clone)", slots.AmmoSpawnLocation1.GetChild(0).name);
+            Assert.True(slots.AmmoSpawnLocation1.GetComponentInChildren<Loadable>().NewPickup);
+            Assert.Equal(0, slots.AmmoSpawnLocation2.childCount + slots.AmmoSpawnLocation3.childCount);
+            PistolController pistol = glassCase.GetComponentInChildren<PistolController>();
+            Vector3 spawn = pistol.transform.position;
+            right.position = spawn;
+            Kit.Hold(SteamVR_Actions.default_Grab, Right, true);
+            Assert.Same(pistol, inventory.EquippedWeaponControllerRight);
+            right.position = new Vector3(-3f, 1f, -3f);
+
+            // Under OldSchooler a drop near the player flies to it and goes to the inventory.
+            int red = inventory.NumRedAmmo;
+            game.GameSettings.ActiveMutator = Mutator.OldSchooler;
+            Engine.Frames(90);
+            Assert.True(near == null);
+            Assert.Equal(red + 1, inventory.NumRedAmmo);
+            game.GameSettings.ActiveMutator = Mutator.None;
+            Engine.Frames(90 * 17);
+            Assert.True(far != null);
+            Engine.Frames(90 * 2);
+            Assert.True(far == null);
+            Collider refill = System.Array.Find(Physics.OverlapSphere(spawn, 0.01f), c => c.GetComponent<PistolController>() != null);
+            Assert.NotNull(refill);
+            Assert.NotSame(pistol, refill.GetComponent<PistolController>());
             Assert.Empty(Engine.Exceptions);
         }
     }
