@@ -197,14 +197,14 @@ static class Kit
         shot.NeverSpawnAnyHitObjects = true;
     }
 
-    // An enemy shot flying at a point from 3 m in front of it.
+    // An enemy shot flying at a point from 3 m behind it.
     public static void Shoot(Vector3 at)
     {
         GameObject bullet = new GameObject("EnemyBullet");
-        bullet.transform.position = at + new Vector3(0f, 0f, 3f);
+        bullet.transform.position = at - new Vector3(0f, 0f, 3f);
         Rigidbody body = bullet.AddComponent<Rigidbody>();
         body.useGravity = false;
-        body.velocity = new Vector3(0f, 0f, -30f);
+        body.velocity = new Vector3(0f, 0f, 30f);
         bullet.AddComponent<BulletController>().NeverSpawnAnyHitObjects = true;
         Engine.Frames(15);
     }
@@ -431,7 +431,7 @@ public class PlayerTests
 
             // A burger held to the mouth is eaten and heals.
             game.MainCamera.transform.position = new Vector3(0f, 1.6f, 0f);
-            left.position = new Vector3(0.5f, 1f, 0.5f);
+            left.position = new Vector3(-0.5f, 1.2f, -0.5f);
             Grabbable burger = Kit.Thing("Burger", left.position);
             burger.GetComponent<Rigidbody>().useGravity = false;
             burger.gameObject.AddComponent<Food>();
@@ -565,11 +565,11 @@ public class PlayerTests
 
             // A near and a far drone die; each drops the held gun's magazine into the map's drops,
             // set to vanish after 20 s on Hard.
-            Kit.Drone(new Vector3(0f, 1f, 2f));
-            Kit.Drone(new Vector3(0f, 1f, 9f));
+            Kit.Drone(new Vector3(3f, 1f, 2f));
+            Kit.Drone(new Vector3(3f, 1f, 9f));
             Engine.Frame();
-            Kit.PlayerShot(new Vector3(0f, 1f, 2f));
-            Kit.PlayerShot(new Vector3(0f, 1f, 9f));
+            Kit.PlayerShot(new Vector3(3f, 1f, 2f));
+            Kit.PlayerShot(new Vector3(3f, 1f, 9f));
             Engine.Frames(5);
             Loadable[] drops = map.DropContainer.GetComponentsInChildren<Loadable>();
             Assert.Equal(2, drops.Length);
