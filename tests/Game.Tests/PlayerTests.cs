@@ -133,6 +133,11 @@ static class Kit
         go.AddComponent<Grabbable>().IsPhysicsBased = false;
         PistolController gun = go.AddComponent<PistolController>();
         gun.SwitchSound = new AudioClip("Switch", 0.2f);
+        gun.Barrel = BaseScene.Child(go, "Barrel");
+        gun.Slide = BaseScene.Child(go, "Slide");
+        gun.HeatIndicatorObjects = new[] { BaseScene.Child(go, "HeatIndicator") };
+        gun.EnergyParticles = BaseScene.Child(go, "Energy").AddComponent<ParticleSystem>();
+        gun.SmokeParticles = BaseScene.Child(go, "Smoke").AddComponent<ParticleSystem>();
         gun.enabled = false;
         go.SetActive(true);
         return gun;
