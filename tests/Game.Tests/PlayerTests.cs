@@ -34,7 +34,7 @@ static class Kit
         return go.AddComponent<Grabbable>();
     }
 
-    // A machine pistol: a snapped grip, a second grip 0.2 m ahead, 14 cells and a clip that loads at its snap point.
+    // A machine pistol: a snapped grip, a second grip 0.2 m ahead, and its clip.
     public static MachinePistol Gun(Vector3 at)
     {
         GameObject go = Body("MachinePistol", at);
@@ -51,17 +51,6 @@ static class Kit
         gun.SecondaryGrip = second;
         gun.SwitchSound = new AudioClip("Switch", 0.2f);
         gun.GunAudioSource = go.AddComponent<AudioSource>();
-        gun.BulletSpawnPoint = new GameObject("Muzzle").transform;
-        gun.BulletSpawnPoint.parent = go.transform;
-        gun.MagazineSnapLocation = new GameObject("MagazineSnap").transform;
-        gun.MagazineSnapLocation.parent = go.transform;
-        gun.MagazineSnapLocation.localPosition = new Vector3(0f, -0.1f, 0f);
-        gun.Batteries = new GameObject[14];
-        for (int i = 0; i < 14; i++)
-        {
-            gun.Batteries[i] = new GameObject("Cell" + i);
-            gun.Batteries[i].transform.parent = go.transform;
-        }
         GameObject clip = Engine.CreatePrefab("MachinePistolClip");
         clip.AddComponent<BoxCollider>().size = Vector3.one * 0.04f;
         clip.AddComponent<Rigidbody>();
@@ -395,9 +384,15 @@ public class PlayerTests
             Assert.Equal(4, inventory.NumRedAmmo);
             Kit.Hold(SteamVR_Actions.default_SpawnAmmo, Right, false);
 
+            // A magazine let go of unloaded goes back to the inventory.
+            right.position = table + new Vector3(0.5f, 0f, 0f);
+            Kit.Hold(SteamVR_Actions.default_SpawnAmmo, Right, true);
+            Assert.Equal(3, inventory.NumRedAmmo);
+            Kit.Hold(SteamVR_Actions.default_SpawnAmmo, Right, false);
+            Assert.Equal(4, inventory.NumRedAmmo);
+
             // While the free-reload power-up runs, a magazine costs nothing.
             game.FreeReloadPowerupEffect.SetActive(true);
-            right.position = table + new Vector3(0.5f, 0f, 0f);
             Kit.Hold(SteamVR_Actions.default_SpawnAmmo, Right, true);
             Assert.NotNull(right.GetComponent<Grabber>().GetGrabbedAmmo());
             Kit.Hold(SteamVR_Actions.default_SpawnAmmo, Right, false);
