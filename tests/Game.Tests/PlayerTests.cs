@@ -344,6 +344,16 @@ public class PlayerTests
             Assert.Same(left, pistol.transform.parent);
             Assert.True(menu == null);
             Assert.Equal(new[] { smg.gameObject }, inventory.StoredWeapons);
+
+            // Pointing at an icon shows its tooltip, and the trigger hands that gun.
+            Kit.Press(SteamVR_Actions.default_StoreWeapon, Left);
+            MenuOptionWeapon smgIcon = WeaponMenu.LeftHandMenu.GetComponentsInChildren<MenuOptionWeapon>()[0];
+            left.position = smgIcon.transform.position;
+            Engine.Frame();
+            Assert.Equal("MachinePistol", left.GetComponentInChildren<ASCIIText>().DisplayText);
+            Kit.Press(SteamVR_Actions.default_Fire, Left);
+            Assert.Same(smg, inventory.EquippedWeaponControllerLeft);
+            Assert.True(WeaponMenu.LeftHandMenu == null);
             Assert.Empty(Engine.Exceptions);
         }
     }
