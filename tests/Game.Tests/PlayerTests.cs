@@ -260,12 +260,13 @@ public class PlayerTests
             Assert.Same(left, gun.transform.parent);
 
             // With double-tap drop on, letting go of grab keeps the gun; two release presses within
-            // the window (0.215 s when Fast) drop it, two presses further apart do not.
+            // the window (0.215 s real time when Fast) drop it, two presses further apart do not.
+            // Dropped, the gun floats (GunsFloat) in the drop container.
             game.GameSettings.DoubleTapDrop = true;
             left.position = table + new Vector3(0f, 0.3f, 0f);
             Kit.Hold(SteamVR_Actions.default_Grab, Left, false);
             Kit.Press(SteamVR_Actions.default_ReleaseWeapon, Left);
-            Thread.Sleep(300);
+            Thread.Sleep(300); // real time, whether the clock runs by the machine or by the frames
             Engine.Frames(30);
             Kit.Press(SteamVR_Actions.default_ReleaseWeapon, Left);
             Assert.Same(gun, inventory.EquippedWeaponControllerLeft);
