@@ -233,6 +233,7 @@ public class PlayerTests
             InventoryManager inventory = game.player.Inventory;
             Transform left = game.LeftController.transform;
             Transform right = game.RightController.transform;
+            Transform drops = Kit.Arena().DropContainer.transform;
             Vector3 table = new Vector3(5f, 1f, 5f);
             Kit.Table(table);
             left.position = table;
@@ -273,7 +274,7 @@ public class PlayerTests
             Kit.Press(SteamVR_Actions.default_ReleaseWeapon, Left);
             Assert.Null(inventory.EquippedWeaponControllerLeft);
             Assert.Equal("Weapon Pickup", gun.transform.parent.name);
-            Assert.Equal("DropContainer", gun.transform.parent.parent.name);
+            Assert.Same(drops, gun.transform.parent.parent);
 
             // Ammo comes before other things; let go of, a new pickup goes to the inventory.
             int red = inventory.NumRedAmmo;
@@ -284,7 +285,7 @@ public class PlayerTests
             Assert.True(clip == null);
             Assert.Equal(red + 1, inventory.NumRedAmmo);
 
-            // The rest is thrown with the hand's velocity into the drop container.
+            // The rest is thrown with the hand's velocity into the map's drop container.
             Kit.Hold(SteamVR_Actions.default_Grab, Left, true);
             Assert.Same(box.gameObject, left.GetComponent<Grabber>().GrabbedObject);
             Vector3 step = new Vector3(0f, 0.01f, 0.02f);
@@ -295,7 +296,7 @@ public class PlayerTests
             }
             left.position += step;
             Kit.Hold(SteamVR_Actions.default_Grab, Left, false);
-            Assert.Equal("DropContainer", box.transform.parent.name);
+            Assert.Same(drops, box.transform.parent);
             Vector3 velocity = box.GetComponent<Rigidbody>().velocity;
             Assert.True((velocity - step / Time.deltaTime).magnitude < 0.01f, velocity.ToString());
             Assert.Empty(Engine.Exceptions);
