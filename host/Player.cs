@@ -48,7 +48,7 @@ public static partial class BaseScene
         controller.player.gameObject.layer = LayerMask.NameToLayer("PlayerDamageCollider");
         controller.movecap.radius = 0.25f;
         controller.movecap.height = 1.4f;
-        controller.movecap.center = new Vector3(0f, 0.705f, 0f);
+        controller.movecap.center = new Vector3(0f, 0.7f, 0f);
         BuildLocomotion(controller);
         GameObject mouth = controller.player.MouthTransform.gameObject;
         SphereCollider bite = mouth.AddComponent<SphereCollider>();
@@ -74,18 +74,16 @@ public static partial class BaseScene
         return prefab;
     }
 
-    // The body under the head (gravity on, so a ground of the play space holds it where a scene has
-    // no floor), walking by the stick with footsteps, snap turns and the teleport arc on each hand.
+    // The body under the head (no gravity: the placeholder scenes do not all have floors, so it keeps
+    // the height the maps give it), walking by the stick with footsteps, snap turns and the teleport
+    // arc on each hand.
     static void BuildLocomotion(GameController controller)
     {
-        GameObject ground = new GameObject("PlayerGround");
-        ground.layer = LayerMask.NameToLayer("PlayerWorldCollider");
-        ground.transform.position = new Vector3(0f, -0.5f, 0f);
-        ground.AddComponent<BoxCollider>().size = new Vector3(1000f, 1f, 1000f);
-
         GameObject player = controller.player.gameObject;
         GameObject eye = controller.MainCamera.gameObject;
-        player.AddComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezeRotation;
+        Rigidbody body = player.AddComponent<Rigidbody>();
+        body.useGravity = false;
+        body.constraints = RigidbodyConstraints.FreezeRotation;
         VRPlayerCapsule capsule = player.AddComponent<VRPlayerCapsule>();
         capsule.HeadLocation = eye.transform;
         capsule.VRCameraRig = eye.transform.parent.gameObject;
