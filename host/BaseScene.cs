@@ -83,6 +83,7 @@ public static partial class BaseScene
         BuildEnemies(controller);
         BuildLevels(controller);
         BuildServices(controller);
+        BuildPlayer(controller);
 
         Controller = controller;
         gameObject.SetActive(true);

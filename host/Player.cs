@@ -1,0 +1,119 @@
+// The start: the player's parts of the base scene that the grab, inventory and locomotion jobs need.
+using UnityEngine;
+
+public static partial class BaseScene
+{
+    // WeaponMenu's icon fields, in its rank order, with the names GrabWeaponFromInventory takes.
+    static readonly string[][] WeaponIcons = {
+        new[] { "PlasmaIcon", "PistolController" }, new[] { "BlastIcon", "BlastPistol" },
+        new[] { "LaserPistolIcon", "LaserPistol" }, new[] { "BowIcon", "CompoundBow" },
+        new[] { "SMGIcon", "MachinePistol" }, new[] { "ARIcon", "AssaultRifleController" },
+        new[] { "RevolverIcon", "Revolver" }, new[] { "ShotgunIcon", "NewDoubleShotgun" },
+        new[] { "BouncerIcon", "BouncerController" }, new[] { "DartIcon", "DartGun" },
+        new[] { "RailIcon", "RailgunController" }, new[] { "LaserRifleIcon", "LaserRifle" },
+        new[] { "SPGIcon", "SonicPulseGenerator" }, new[] { "GrenadeIcon", "GrenadeLaucher" },
+        new[] { "RocketIcon", "RocketLauncher" }, new[] { "StickyIcon", "StickyLauncher" },
+        new[] { "MinigunIcon", "Minigun" } };
+
+    static partial void BuildPlayer(GameController controller);
+
+    static partial void BuildPlayer(GameController controller)
+    {
+        // The power-ups that enemy deaths may spawn (GameController.SpawnDrops); VisiblePickup
+        // knows them by name and flies them to the player.
+        if (controller.FreeReloadPowerup == null)
+        {
+            controller.FreeReloadPowerup = PowerUp("FreeReloadPowerup");
+        }
+        if (controller.ShieldPowerup == null)
+        {
+            controller.ShieldPowerup = PowerUp("HelmetPowerup");
+        }
+        GameObject menu = Engine.CreatePrefab("WeaponMenu");
+        WeaponMenu weaponMenu = menu.AddComponent<WeaponMenu>();
+        foreach (string[] icon in WeaponIcons)
+        {
+            GameObject prefab = Engine.CreatePrefab(icon[0]);
+            prefab.layer = LayerMask.NameToLayer("Menu");
+            prefab.AddComponent<BoxCollider>().size = new Vector3(10f, 10f, 2f);
+            Child(prefab, "Icon").AddComponent<MeshRenderer>();
+            Text(prefab, "Ammo");
+            MenuOptionWeapon option = prefab.AddComponent<MenuOptionWeapon>();
+            option.WeaponType = icon[1];
+            option.ToolTipText = icon[1];
+            typeof(WeaponMenu).GetField(icon[0]).SetValue(weaponMenu, prefab);
+        }
+        // The body that enemy bullets and sight rays hit (layer 8, EnemyController), and the mouth
+        // that eats food held to it.
+        controller.player.gameObject.layer = LayerMask.NameToLayer("PlayerDamageCollider");
+        controller.movecap.radius = 0.25f;
+        controller.movecap.height = 1.4f;
+        controller.movecap.center = new Vector3(0f, 0.7f, 0f);
+        BuildLocomotion(controller);
+        GameObject mouth = controller.player.MouthTransform.gameObject;
+        SphereCollider bite = mouth.AddComponent<SphereCollider>();
+        bite.isTrigger = true;
+        bite.radius = 0.08f;
+        mouth.AddComponent<Mouth>().MouthOwner = controller.player.GetComponent<Damageable>();
+        foreach (GameObject hand in new[] { controller.LeftController, controller.RightController })
+        {
+            // The smoothed hand point that two-handed aiming reads (Grabber.TwoHandGrabModeUpdate).
+            Child(hand, "SmoothLocation").AddComponent<SmoothLocationTracker>();
+            Grabber grabber = hand.GetComponent<Grabber>();
+            grabber.WeaponMenuPrefab = menu;
+            grabber.WeaponMenuSpawnLocation = Child(hand, "WeaponMenuSpawn").transform;
+            grabber.WeaponMenuSpawnLocation.localPosition = new Vector3(0f, 0f, 0.08f);
+        }
+    }
+
+    static GameObject PowerUp(string name)
+    {
+        GameObject prefab = Engine.CreatePrefab(name);
+        Child(prefab, "Model");
+        prefab.AddComponent<VisiblePickup>().GrabbalePickup = false;
+        return prefab;
+    }
+
+    // The body under the head (no gravity: the placeholder scenes do not all have floors, so it keeps
+    // the height the maps give it), walking by the stick with footsteps, snap turns and the teleport
+    // arc on each hand.
+    static void BuildLocomotion(GameController controller)
+    {
+        GameObject player = controller.player.gameObject;
+        GameObject eye = controller.MainCamera.gameObject;
+        Rigidbody body = player.AddComponent<Rigidbody>();
+        body.useGravity = false;
+        body.constraints = RigidbodyConstraints.FreezeRotation;
+        VRPlayerCapsule capsule = player.AddComponent<VRPlayerCapsule>();
+        capsule.HeadLocation = eye.transform;
+        capsule.VRCameraRig = eye.transform.parent.gameObject;
+        ArtificialLocomotor locomotor = player.AddComponent<ArtificialLocomotor>();
+        locomotor.MaxSpeed = 2.5f;
+        locomotor.Acceleration = 10f;
+        locomotor.PlayerObject = capsule;
+        locomotor.LeftHand = controller.LeftController;
+        locomotor.RightHand = controller.RightController;
+        locomotor.Head = eye;
+        locomotor.LeftHandGrabber = controller.LeftController.GetComponent<Grabber>();
+        locomotor.RightHandGrabber = controller.RightController.GetComponent<Grabber>();
+        player.AddComponent<AudioSource>();
+        player.AddComponent<FootStepEmitter>().FootstepSounds = new[] { new AudioClip("Footstep", 0.3f) };
+
+        GameObject good = Engine.CreatePrefab("GoodArcMarker");
+        GameObject bad = Engine.CreatePrefab("BadArcMarker");
+        GameObject destination = Engine.CreatePrefab("DestinationMarker");
+        GameObject badDestination = Engine.CreatePrefab("BadDestinationMarker");
+        foreach (GameObject hand in new[] { controller.LeftController, controller.RightController })
+        {
+            hand.AddComponent<FrontFacingRotator>().VRWrapper = hand.GetComponent<SteamVRWrapper>();
+            ArcTeleporter arc = Child(hand, "ArcTeleporter").AddComponent<ArcTeleporter>();
+            arc.goodArcMarkerPrefab = good;
+            arc.badArcMarkerPrefab = bad;
+            arc.destinationMarkerPrefab = destination;
+            arc.badDestinationMarkerPrefab = badDestination;
+            arc.PlayerHead = eye;
+            arc.VRSpace = controller.VRSpace;
+            arc.PlayerCapsule = capsule;
+        }
+    }
+}

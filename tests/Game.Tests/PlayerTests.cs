@@ -1,0 +1,641 @@
+using System.Threading;
+using UnityEngine;
+using Valve.VR;
+using Xunit;
+
+// Blank grabbable things the player jobs need (a gun with its magazine, a plain object), and the device.
+static class Kit
+{
+    public static GameObject Body(string name, Vector3 at, GameObject parent = null)
+    {
+        GameObject go = new GameObject(name);
+        if (parent != null)
+        {
+            go.transform.parent = parent.transform;
+        }
+        go.transform.position = at;
+        go.AddComponent<BoxCollider>().size = Vector3.one * 0.04f;
+        return go;
+    }
+
+    // A table whose top is 3 cm under the point.
+    public static GameObject Table(Vector3 at)
+    {
+        GameObject table = new GameObject("Table");
+        table.transform.position = at - new Vector3(0f, 0.53f, 0f);
+        table.AddComponent<BoxCollider>().size = new Vector3(1f, 1f, 1f);
+        return table;
+    }
+
+    public static Grabbable Thing(string name, Vector3 at)
+    {
+        GameObject go = Body(name, at);
+        go.AddComponent<Rigidbody>();
+        return go.AddComponent<Grabbable>();
+    }
+
+    // A machine pistol: a snapped grip, a second grip 0.2 m ahead, and its clip.
+    public static MachinePistol Gun(Vector3 at)
+    {
+        GameObject go = Body("MachinePistol", at);
+        go.SetActive(false);
+        go.AddComponent<Rigidbody>();
+        Grabbable grip = go.AddComponent<Grabbable>();
+        grip.IsPhysicsBased = false;
+        grip.ReverseSecondaryGripDirection = true;
+        Grabbable second = Body("SecondaryGrip", at + new Vector3(0f, 0f, 0.2f), go).AddComponent<Grabbable>();
+        second.IsPhysicsBased = false;
+        second.ParentGripLocation = grip;
+        grip.SecondaryGripLocation = second;
+        MachinePistol gun = go.AddComponent<MachinePistol>();
+        gun.SecondaryGrip = second;
+        gun.SwitchSound = new AudioClip("Switch", 0.2f);
+        gun.GunAudioSource = go.AddComponent<AudioSource>();
+        GameObject clip = Engine.CreatePrefab("MachinePistolClip");
+        clip.AddComponent<BoxCollider>().size = Vector3.one * 0.04f;
+        clip.AddComponent<Rigidbody>();
+        clip.AddComponent<Grabbable>().IsPhysicsBased = false;
+        Loadable ammo = clip.AddComponent<Loadable>();
+        ammo.UsedAmmoType = AmmoType.Red;
+        ammo.NewPickup = false;
+        ammo.enabled = false;
+        gun.MagazinePrefab = clip;
+        gun.enabled = false;
+        go.SetActive(true);
+        return gun;
+    }
+
+    // An assault rifle that takes a red magazine at its snap point.
+    public static AssaultRifleController Rifle(Vector3 at)
+    {
+        GameObject go = Body("AssaultRifle", at);
+        go.SetActive(false);
+        go.AddComponent<Rigidbody>();
+        go.AddComponent<Grabbable>().IsPhysicsBased = false;
+        go.AddComponent<Animator>().controller = new AnimatorController().State("Idle", 0f, true);
+        AssaultRifleController gun = go.AddComponent<AssaultRifleController>();
+        gun.SwitchSound = new AudioClip("Switch", 0.2f);
+        gun.GunAudioSource = go.AddComponent<AudioSource>();
+        gun.BulletSpawnPoint = go.transform;
+        gun.MagazineSnapLocation = new GameObject("MagazineSnap").transform;
+        gun.MagazineSnapLocation.parent = go.transform;
+        gun.MagazineSnapLocation.localPosition = new Vector3(0f, -0.1f, 0.05f);
+        GameObject magazine = Engine.CreatePrefab("RifleMagazine");
+        magazine.AddComponent<BoxCollider>().size = Vector3.one * 0.04f;
+        magazine.AddComponent<Rigidbody>();
+        magazine.AddComponent<Grabbable>().IsPhysicsBased = false;
+        Loadable ammo = magazine.AddComponent<Loadable>();
+        ammo.UsedAmmoType = AmmoType.Red;
+        ammo.NewPickup = false;
+        ammo.enabled = false;
+        gun.MagazinePrefab = magazine;
+        gun.enabled = false;
+        go.SetActive(true);
+        return gun;
+    }
+
+    // A units digit on the HUD that follows the ammo of a type.
+    public static HUDAmmoNumber AmmoDigit(AmmoType type)
+    {
+        GameObject digit = new GameObject(type + "AmmoDigit");
+        digit.transform.parent = GlobalGameInfo.Instance.HUD.transform;
+        digit.AddComponent<MeshRenderer>().material = new Material("Digits");
+        HUDAmmoNumber number = digit.AddComponent<HUDAmmoNumber>();
+        number.AmmunitionType = type;
+        return number;
+    }
+
+    public static float Shown(Component digit)
+    {
+        return digit.GetComponent<Renderer>().material.mainTextureOffset.x * 16f;
+    }
+
+    public static PistolController Pistol(Vector3 at, bool prefab = false)
+    {
+        GameObject go = prefab ? Engine.CreatePrefab("PlasmaPistol") : Body("PlasmaPistol", at);
+        if (prefab)
+        {
+            go.AddComponent<BoxCollider>().size = Vector3.one * 0.04f;
+        }
+        go.SetActive(false);
+        go.AddComponent<Rigidbody>();
+        go.AddComponent<Grabbable>().IsPhysicsBased = false;
+        PistolController gun = go.AddComponent<PistolController>();
+        gun.SwitchSound = new AudioClip("Switch", 0.2f);
+        gun.Barrel = BaseScene.Child(go, "Barrel");
+        gun.Slide = BaseScene.Child(go, "Slide");
+        gun.HeatIndicatorObjects = new[] { BaseScene.Child(go, "HeatIndicator") };
+        gun.EnergyParticles = BaseScene.Child(go, "Energy").AddComponent<ParticleSystem>();
+        gun.SmokeParticles = BaseScene.Child(go, "Smoke").AddComponent<ParticleSystem>();
+        gun.enabled = false;
+        go.SetActive(true);
+        return gun;
+    }
+
+    // A hand-built map (MapStatic) with a floor and its drop container; the map registers itself.
+    public static MapStatic Arena()
+    {
+        GameController game = GlobalGameInfo.Instance.GameControllerInstance;
+        if (game.NewMaptext.GetComponentInChildren<ASCIIText>(true) == null)
+        {
+            game.NewMaptext = Engine.CreatePrefab("NewMaptext");
+            BaseScene.Text(game.NewMaptext, "Text");
+        }
+        GameObject arena = new GameObject("Arena");
+        arena.SetActive(false);
+        GameObject floor = BaseScene.Child(arena, "Floor");
+        floor.transform.position = new Vector3(0f, -0.1f, 0f);
+        floor.AddComponent<BoxCollider>().size = new Vector3(40f, 0.2f, 40f);
+        MapStatic map = arena.AddComponent<MapStatic>();
+        map.MapName = "Arena";
+        map.MapScale = 8;
+        map.ManuallyCreatedDropContainer = BaseScene.Child(arena, "DropContainer");
+        map.MapScanOrigin = arena.transform;
+        arena.SetActive(true);
+        return map;
+    }
+
+    // A drone of one hit point hovering at a point, facing away from the player.
+    public static Drone Drone(Vector3 at)
+    {
+        GameObject go = new GameObject("Drone");
+        go.SetActive(false);
+        go.layer = LayerMask.NameToLayer("EnemyDamageCollider");
+        go.transform.position = at;
+        go.AddComponent<SphereCollider>().radius = 0.3f;
+        Rigidbody body = go.AddComponent<Rigidbody>();
+        body.useGravity = false;
+        body.constraints = RigidbodyConstraints.FreezeRotation;
+        go.AddComponent<Damageable>().MaxHealth = 1;
+        go.AddComponent<Seeker>();
+        go.AddComponent<MapNavigator>();
+        Drone drone = go.AddComponent<Drone>();
+        drone.HoverSection = BaseScene.Child(go, "HoverSection");
+        drone.DeadDrone = Engine.CreatePrefab("DeadDrone");
+        drone.EyePosition = drone.HoverSection.transform;
+        go.SetActive(true);
+        GlobalGameInfo.Instance.Map.Enemies.Add(go.GetComponent<Damageable>());
+        return drone;
+    }
+
+    // A shot of the player's flying along +z from 1 m before a point.
+    public static void PlayerShot(Vector3 at)
+    {
+        GameObject bullet = new GameObject("PlayerBullet");
+        bullet.transform.position = at - new Vector3(0f, 0f, 1f);
+        Rigidbody body = bullet.AddComponent<Rigidbody>();
+        body.useGravity = false;
+        body.velocity = new Vector3(0f, 0f, 30f);
+        BulletController shot = bullet.AddComponent<BulletController>();
+        shot.NeverHitPlayer = true;
+        shot.NeverSpawnAnyHitObjects = true;
+    }
+
+    // An enemy shot flying at a point from 3 m behind it.
+    public static void Shoot(Vector3 at)
+    {
+        GameObject bullet = new GameObject("EnemyBullet");
+        bullet.transform.position = at - new Vector3(0f, 0f, 3f);
+        Rigidbody body = bullet.AddComponent<Rigidbody>();
+        body.useGravity = false;
+        body.velocity = new Vector3(0f, 0f, 30f);
+        bullet.AddComponent<BulletController>().NeverSpawnAnyHitObjects = true;
+        Engine.Frames(15);
+    }
+
+    // One press of a button: down for a frame, then up for a frame.
+    public static void Press(SteamVR_Action_Boolean action, SteamVR_Input_Sources hand)
+    {
+        action.SetState(hand, true);
+        Engine.Frame();
+        action.SetState(hand, false);
+        Engine.Frame();
+    }
+
+    public static void Hold(SteamVR_Action_Boolean action, SteamVR_Input_Sources hand, bool down)
+    {
+        action.SetState(hand, down);
+        Engine.Frame();
+    }
+}
+
+public class PlayerTests
+{
+    const SteamVR_Input_Sources Left = SteamVR_Input_Sources.LeftHand;
+    const SteamVR_Input_Sources Right = SteamVR_Input_Sources.RightHand;
+
+    [Fact]
+    public void GrabTakesTheGunFirstAimsWithBothHandsDropsOnADoubleTapAndThrows()
+    {
+        using (GameRun run = new GameRun())
+        {
+            GameController game = run.Boot();
+            InventoryManager inventory = game.player.Inventory;
+            Transform left = game.LeftController.transform;
+            Transform right = game.RightController.transform;
+            Transform drops = Kit.Arena().DropContainer.transform;
+            Vector3 table = new Vector3(5f, 1f, 5f);
+            Kit.Table(table);
+            left.position = table;
+            right.position = table + new Vector3(1f, 0f, 0f);
+            MachinePistol gun = Kit.Gun(table + new Vector3(0.06f, 0f, 0f));
+            GameObject clip = Object.Instantiate(gun.MagazinePrefab);
+            clip.transform.position = table + new Vector3(0.03f, 0f, 0f);
+            clip.GetComponent<Loadable>().NewPickup = true;
+            Grabbable box = Kit.Thing("Box", table + new Vector3(0.01f, 0f, 0f));
+            Engine.Frame();
+
+            Kit.Hold(SteamVR_Actions.default_Grab, Left, true);
+            Assert.Same(left, gun.transform.parent);
+            Assert.Same(gun, inventory.EquippedWeaponControllerLeft);
+
+            // The other hand takes the second grip; the gun then aims from the grip hand towards it.
+            right.position = gun.SecondaryGrip.transform.position;
+            Kit.Hold(SteamVR_Actions.default_Grab, Right, true);
+            Assert.True(gun.SecondaryGrip.IsGrabbed);
+            right.position = left.position + new Vector3(0.15f, 0f, 0.15f);
+            Engine.Frames(8);
+            Assert.True(Vector3.Angle(new Vector3(1f, 0f, 1f), gun.transform.forward) < 1f);
+            Kit.Hold(SteamVR_Actions.default_Grab, Right, false);
+            Assert.False(gun.SecondaryGrip.IsGrabbed);
+            Assert.Same(left, gun.transform.parent);
+
+            // With double-tap drop on, letting go of grab keeps the gun; two release presses within
+            // the window (0.215 s real time when Fast) drop it, two presses further apart do not.
+            // Dropped, the gun floats (GunsFloat) in the drop container.
+            game.GameSettings.DoubleTapDrop = true;
+            left.position = table + new Vector3(0f, 0.3f, 0f);
+            Kit.Hold(SteamVR_Actions.default_Grab, Left, false);
+            Kit.Press(SteamVR_Actions.default_ReleaseWeapon, Left);
+            Thread.Sleep(300); // real time, whether the clock runs by the machine or by the frames
+            Engine.Frames(30);
+            Kit.Press(SteamVR_Actions.default_ReleaseWeapon, Left);
+            Assert.Same(gun, inventory.EquippedWeaponControllerLeft);
+            Kit.Press(SteamVR_Actions.default_ReleaseWeapon, Left);
+            Assert.Null(inventory.EquippedWeaponControllerLeft);
+            Assert.Equal("Weapon Pickup", gun.transform.parent.name);
+            Assert.Same(drops, gun.transform.parent.parent);
+
+            // Ammo comes before other things; let go of, a new pickup goes to the inventory.
+            int red = inventory.NumRedAmmo;
+            left.position = table;
+            Kit.Hold(SteamVR_Actions.default_Grab, Left, true);
+            Assert.Same(left.GetComponent<Grabber>().GetGrabbedAmmo().gameObject, clip);
+            Kit.Hold(SteamVR_Actions.default_Grab, Left, false);
+            Assert.True(clip == null);
+            Assert.Equal(red + 1, inventory.NumRedAmmo);
+
+            // The rest is thrown with the hand's velocity into the map's drop container.
+            Kit.Hold(SteamVR_Actions.default_Grab, Left, true);
+            Assert.Same(box.gameObject, left.GetComponent<Grabber>().GrabbedObject);
+            Vector3 step = new Vector3(0f, 0.01f, 0.02f);
+            for (int i = 0; i < 5; i++)
+            {
+                left.position += step;
+                Engine.Frame();
+            }
+            left.position += step;
+            Kit.Hold(SteamVR_Actions.default_Grab, Left, false);
+            Assert.Same(drops, box.transform.parent);
+            Vector3 velocity = box.GetComponent<Rigidbody>().velocity;
+            Assert.True((velocity - step / Time.deltaTime).magnitude < 0.01f, velocity.ToString());
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void StoreHandsTheNextGunAndTheOldSchoolerMenuHandsTheChosenOne()
+    {
+        using (GameRun run = new GameRun())
+        {
+            GameController game = run.Boot();
+            game.GameSettings.SetupComplete = true;
+            InventoryManager inventory = game.player.Inventory;
+            Transform left = game.LeftController.transform;
+            Vector3 table = new Vector3(5f, 1f, 5f);
+            Kit.Table(table);
+            left.position = table;
+            MachinePistol smg = Kit.Gun(table);
+            Engine.Frame();
+            Kit.Hold(SteamVR_Actions.default_Grab, Left, true);
+            Kit.Press(SteamVR_Actions.default_StoreWeapon, Left);
+            Assert.Null(inventory.EquippedWeaponLeft);
+            Assert.Same(smg.gameObject, inventory.StoredWeapon);
+
+            PistolController pistol = Kit.Pistol(table);
+            Kit.Hold(SteamVR_Actions.default_Grab, Left, false);
+            Kit.Hold(SteamVR_Actions.default_Grab, Left, true);
+            Assert.Same(pistol, inventory.EquippedWeaponControllerLeft);
+            Kit.Press(SteamVR_Actions.default_StoreWeapon, Left);
+            Assert.Same(smg, inventory.EquippedWeaponControllerLeft);
+            Assert.Same(left, smg.transform.parent);
+            Assert.Equal(new[] { pistol.gameObject }, inventory.StoredWeapons);
+
+            // OldSchooler: the store button stores the held gun and opens the menu of stored guns, by
+            // rank, with loaded/reserve; the action button hands the gun used before the held one.
+            game.GameSettings.ActiveMutator = Mutator.OldSchooler;
+            Kit.Press(SteamVR_Actions.default_StoreWeapon, Left);
+            GameObject menu = WeaponMenu.LeftHandMenu;
+            Assert.NotNull(menu);
+            Assert.Null(inventory.EquippedWeaponLeft);
+            MenuOptionWeapon[] icons = menu.GetComponentsInChildren<MenuOptionWeapon>();
+            Assert.Equal(new[] { "MachinePistol", "PistolController" }, System.Array.ConvertAll(icons, i => i.WeaponType));
+            Assert.Equal("28/" + 28 * inventory.NumRedAmmo, icons[0].GetComponentInChildren<ASCIIText>().DisplayText);
+            Kit.Press(SteamVR_Actions.default_WeaponAction, Left);
+            Assert.Same(pistol, inventory.EquippedWeaponControllerLeft);
+            Assert.Same(left, pistol.transform.parent);
+            Assert.True(menu == null);
+            Assert.Equal(new[] { smg.gameObject }, inventory.StoredWeapons);
+
+            // Pointing at an icon shows its tooltip, and the trigger hands that gun.
+            Kit.Press(SteamVR_Actions.default_StoreWeapon, Left);
+            MenuOptionWeapon smgIcon = WeaponMenu.LeftHandMenu.GetComponentsInChildren<MenuOptionWeapon>()[0];
+            left.position = smgIcon.transform.position;
+            Engine.Frame();
+            Assert.Equal("MachinePistol", left.GetComponentInChildren<ASCIIText>().DisplayText);
+            Kit.Press(SteamVR_Actions.default_Fire, Left);
+            Assert.Same(smg, inventory.EquippedWeaponControllerLeft);
+            Assert.True(WeaponMenu.LeftHandMenu == null);
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void SpawnedAmmoTakesFromTheInventoryAndLoadsAtTheSnapPointUnlessReloadsAreFree()
+    {
+        using (GameRun run = new GameRun())
+        {
+            GameController game = run.Boot();
+            InventoryManager inventory = game.player.Inventory;
+            Transform left = game.LeftController.transform;
+            Transform right = game.RightController.transform;
+            Vector3 table = new Vector3(5f, 1f, 5f);
+            Kit.Table(table);
+            left.position = table;
+            right.position = table + new Vector3(0.5f, 0f, 0f);
+            AssaultRifleController rifle = Kit.Rifle(table);
+            HUDAmmoNumber digit = Kit.AmmoDigit(AmmoType.Red);
+            Engine.Frame();
+            Kit.Hold(SteamVR_Actions.default_Grab, Left, true);
+            Assert.Equal(5f, Kit.Shown(digit));
+
+            // The off hand makes the held gun's magazine and pays for it.
+            Kit.Hold(SteamVR_Actions.default_SpawnAmmo, Right, true);
+            Loadable magazine = right.GetComponent<Grabber>().GetGrabbedAmmo();
+            Assert.Equal("RifleMagazine(Clone)", magazine.name);
+            Assert.Equal(4, inventory.NumRedAmmo);
+            Engine.Frames(2);
+            Assert.Equal(4f, Kit.Shown(digit));
+
+            // Brought to the snap point it loads, and the hand is free.
+            right.position = rifle.MagazineSnapLocation.position;
+            Engine.Frames(30);
+            Assert.Same(magazine.gameObject, rifle.CurrentMagazine);
+            Assert.Same(rifle.MagazineSnapLocation, rifle.CurrentMagazine.transform.parent);
+            Assert.Null(right.GetComponent<Grabber>().GrabbedObjectActual);
+            Assert.Equal(4, inventory.NumRedAmmo);
+            Kit.Hold(SteamVR_Actions.default_SpawnAmmo, Right, false);
+
+            // A magazine let go of unloaded goes back to the inventory.
+            right.position = table + new Vector3(0.5f, 0f, 0f);
+            Kit.Hold(SteamVR_Actions.default_SpawnAmmo, Right, true);
+            Assert.Equal(3, inventory.NumRedAmmo);
+            Kit.Hold(SteamVR_Actions.default_SpawnAmmo, Right, false);
+            Assert.Equal(4, inventory.NumRedAmmo);
+
+            // While the free-reload power-up runs, a magazine costs nothing.
+            game.FreeReloadPowerupEffect.SetActive(true);
+            Kit.Hold(SteamVR_Actions.default_SpawnAmmo, Right, true);
+            Assert.NotNull(right.GetComponent<Grabber>().GetGrabbedAmmo());
+            Kit.Hold(SteamVR_Actions.default_SpawnAmmo, Right, false);
+            Assert.Null(right.GetComponent<Grabber>().GrabbedObjectActual);
+            Assert.Equal(4, inventory.NumRedAmmo);
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void ShotsLowerHealthUnlessShieldedOrImmortalFoodHealsAndDeathEndsTheRun()
+    {
+        using (GameRun run = new GameRun())
+        {
+            GameController game = run.Boot();
+            Damageable health = game.player.DamageableComponent;
+            Transform left = game.LeftController.transform;
+            Vector3 body = game.player.transform.position + new Vector3(0f, 0.5f, 0f);
+            int max = health.MaxHealth;
+            Assert.Equal(max, health.GetCurrentHealth());
+
+            Kit.Shoot(body);
+            Assert.Equal(max - 1, health.GetCurrentHealth());
+            Assert.NotNull(GameObject.Find("PainPlane(Clone)"));
+
+            game.ShieldPowerupEffect.SetActive(true);
+            Kit.Shoot(body);
+            Assert.Equal(max - 1, health.GetCurrentHealth());
+            Assert.False(game.ShieldPowerupEffect.activeSelf);
+            Assert.True(game.BrokenHelmetEffect.activeSelf);
+
+            game.GameSettings.IMMORTAN = true;
+            Kit.Shoot(body);
+            Assert.Equal(max - 1, health.GetCurrentHealth());
+            game.GameSettings.IMMORTAN = false;
+
+            // A burger held to the mouth is eaten and heals.
+            game.MainCamera.transform.position = new Vector3(0f, 1.6f, 0f);
+            left.position = new Vector3(-0.5f, 1.2f, -0.5f);
+            Grabbable burger = Kit.Thing("Burger", left.position);
+            burger.GetComponent<Rigidbody>().useGravity = false;
+            burger.gameObject.AddComponent<Food>();
+            Engine.Frame();
+            Kit.Hold(SteamVR_Actions.default_Grab, Left, true);
+            left.position = game.player.MouthTransform.position;
+            Engine.Frames(40);
+            Assert.True(burger == null);
+            Assert.Null(left.GetComponent<Grabber>().GrabbedObject);
+            Assert.Equal(max, health.GetCurrentHealth());
+
+            for (int i = 0; i < max; i++)
+            {
+                Kit.Shoot(body);
+            }
+            Assert.True(health.IsDead());
+            Assert.True(game.player.DeathScreen.activeSelf);
+            Assert.False(game.LeftController.activeSelf);
+            Assert.False(game.RightController.activeSelf);
+            Assert.Equal(1, game.GameSaveFile.TimesDied());
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void TheBodyFollowsTheHeadTheStickWalksTurnsSnapTheArcTeleportsAndAFallResets()
+    {
+        using (GameRun run = new GameRun())
+        {
+            GameController game = run.Boot();
+            game.GameSettings.SetupComplete = true;
+            Transform rig = GlobalGameInfo.Instance.VRCameraRig.transform;
+            Transform eye = game.MainCamera.transform;
+            Transform body = game.player.transform;
+            Transform left = game.LeftController.transform;
+            eye.localPosition = new Vector3(0.3f, 1.6f, 0.2f);
+            Engine.Frames(3);
+            Assert.Equal(eye.position.x, body.position.x, 3);
+            Assert.Equal(eye.position.z, body.position.z, 3);
+
+            // Controller based: with locomotion enabled, the left stick pushes along the left hand's
+            // flattened forward, speeding up to MaxSpeed, with footsteps; let go, the momentum dies away.
+            Kit.Hold(SteamVR_Actions.default_EnableLocomotion, Left, true);
+            left.rotation = Quaternion.Euler(30f, 90f, 0f);
+            Vector3 start = rig.position;
+            SteamVR_Actions.default_Locomotion.SetAxis(Left, new Vector2(0f, 1f));
+            Engine.Frames(90);
+            Vector3 walked = rig.position - start;
+            Assert.InRange(walked.x, 2.0f, 2.5f);
+            Assert.InRange(Mathf.Abs(walked.z) + Mathf.Abs(walked.y), 0f, 0.01f);
+            Assert.NotEmpty(game.player.GetComponent<AudioSource>().OneShots);
+            SteamVR_Actions.default_Locomotion.SetAxis(Left, Vector2.zero);
+            Engine.Frames(2);
+            Vector3 coast = rig.position;
+            Engine.Frame();
+            Assert.True(rig.position.x - coast.x > 0.01f);
+            Engine.Frames(90);
+            coast = rig.position;
+            Engine.Frame();
+            Assert.True(rig.position.x - coast.x < 0.001f);
+
+            // Head based: the head's facing leads.
+            game.GameSettings.MovementBasedOn = Settings.MovementBase.HeadsetBased;
+            eye.rotation = Quaternion.Euler(0f, 180f, 0f);
+            start = rig.position;
+            SteamVR_Actions.default_Locomotion.SetAxis(Left, new Vector2(0f, 1f));
+            Engine.Frames(45);
+            SteamVR_Actions.default_Locomotion.SetAxis(Left, Vector2.zero);
+            Engine.Frames(90);
+            Assert.True(start.z - rig.position.z > 0.5f);
+            Assert.Equal(start.x, rig.position.x, 2);
+
+            // The right hand's turn button turns the rig by SnapTurnAmount around the body.
+            Vector3 around = body.position;
+            Kit.Press(SteamVR_Actions.default_TurnRight, Right);
+            Assert.Equal(45f, rig.eulerAngles.y, 1);
+            Assert.Equal(around.x, body.position.x, 2);
+            Assert.Equal(around.z, body.position.z, 2);
+
+            // Teleport: the arc from the left hand onto a TeleportPlane floor shows a marker, and
+            // letting go puts the head over it.
+            game.GameSettings.PreferredMovementStyle = Settings.MovementStyle.Teleport;
+            left.position = body.position + new Vector3(0f, 1f, 0f);
+            GameObject plane = new GameObject("Floor");
+            plane.tag = "TeleportPlane";
+            plane.layer = LayerMask.NameToLayer("TeleportSurface");
+            plane.transform.position = left.position + new Vector3(0f, -left.position.y - 0.04f, 0f);
+            plane.AddComponent<BoxCollider>().size = new Vector3(20f, 0.1f, 20f);
+            left.rotation = Quaternion.Euler(0f, 0f, 0f);
+            Kit.Hold(SteamVR_Actions.default_Teleport, Left, true);
+            GameObject marker = GameObject.Find("DestinationMarker(Clone)");
+            Assert.NotNull(marker);
+            Vector3 target = marker.transform.position;
+            Assert.True(target.z - left.position.z > 2f);
+            Kit.Hold(SteamVR_Actions.default_Teleport, Left, false);
+            Engine.Frames(2);
+            Assert.Equal(target.x, eye.position.x, 2);
+            Assert.Equal(target.z, eye.position.z, 2);
+            Assert.Null(GameObject.Find("DestinationMarker(Clone)"));
+
+            // A scene's ResetPlayerLocation puts the head over the origin, and again after a fall.
+            new GameObject("ResetPlayerLocation").AddComponent<ResetPlayerLocation>();
+            Engine.Frame();
+            Assert.Equal(0f, eye.position.x, 2);
+            Assert.Equal(0f, eye.position.z, 2);
+            game.VRSpace.transform.position = new Vector3(3f, -20f, 3f);
+            Engine.Frames(2);
+            Assert.Equal(0f, eye.position.x, 2);
+            Assert.True(body.position.y > -1f);
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void DeathsDropAmmoThatHomesInOrVanishesTheVenderOffersMagazinesAndTheCaseRefills()
+    {
+        using (GameRun run = new GameRun())
+        {
+            GameController game = run.Boot();
+            GlobalGameInfo.Instance.ChangeDifficulty(GlobalGameInfo.Difficulty.Hard);
+            InventoryManager inventory = game.player.Inventory;
+            Transform left = game.LeftController.transform;
+            Transform right = game.RightController.transform;
+            MapStatic map = Kit.Arena();
+            Engine.Frame();
+            left.position = new Vector3(-1f, 1f, 0f);
+            AssaultRifleController rifle = Kit.Rifle(left.position);
+            Engine.Frame();
+            Kit.Hold(SteamVR_Actions.default_Grab, Left, true);
+            game.Drops = new[] { new GameController.Drop { DropObject = rifle.MagazinePrefab, SpawnChance = 1f } };
+
+            // A near and a far drone die; each drops the held gun's magazine into the map's drops,
+            // set to vanish after 20 s on Hard.
+            Kit.Drone(new Vector3(3f, 1f, 2f));
+            Kit.Drone(new Vector3(3f, 1f, 9f));
+            Engine.Frame();
+            Kit.PlayerShot(new Vector3(3f, 1f, 2f));
+            Kit.PlayerShot(new Vector3(3f, 1f, 9f));
+            Engine.Frames(5);
+            Loadable[] drops = map.DropContainer.GetComponentsInChildren<Loadable>();
+            Assert.Equal(2, drops.Length);
+            Loadable near = drops[0].transform.position.z < 5f ? drops[0] : drops[1];
+            Loadable far = drops[0] == near ? drops[1] : drops[0];
+            Assert.True(near.NewPickup);
+            Assert.NotNull(near.GetComponent<VisiblePickup>());
+            Assert.Equal(20f, far.GetComponent<DisappearWithTime>().TimeUntilDisappear);
+
+            // The ammo vender offers a magazine for each gun the player has (one here).
+            GameObject vender = new GameObject("AmmoVender");
+            vender.SetActive(false);
+            vender.transform.position = new Vector3(2f, 1f, 0f);
+            AmmoVender slots = vender.AddComponent<AmmoVender>();
+            slots.AmmoSpawnLocation1 = BaseScene.Child(vender, "Slot1").transform;
+            slots.AmmoSpawnLocation2 = BaseScene.Child(vender, "Slot2").transform;
+            slots.AmmoSpawnLocation3 = BaseScene.Child(vender, "Slot3").transform;
+            vender.SetActive(true);
+
+            // The emergency case holds a pistol; taken away, a new one appears after 15 s.
+            GameObject glassCase = new GameObject("EmergencyFirearm");
+            glassCase.SetActive(false);
+            glassCase.transform.position = new Vector3(-3f, 0.05f, 0f);
+            EmergencyFirearm emergency = glassCase.AddComponent<EmergencyFirearm>();
+            emergency.FirearmPrefab = Kit.Pistol(Vector3.zero, true).gameObject;
+            emergency.CaseTransform = BaseScene.Child(glassCase, "Case").transform;
+            emergency.CaseInsides1 = Engine.CreatePrefab("CaseInsides");
+            glassCase.SetActive(true);
+            Engine.Frame();
+            Assert.Equal("RifleMagazine(Clone)", slots.AmmoSpawnLocation1.GetChild(0).name);
+            Assert.True(slots.AmmoSpawnLocation1.GetComponentInChildren<Loadable>().NewPickup);
+            Assert.Equal(0, slots.AmmoSpawnLocation2.childCount + slots.AmmoSpawnLocation3.childCount);
+            PistolController pistol = glassCase.GetComponentInChildren<PistolController>();
+            Vector3 spawn = pistol.transform.position;
+            right.position = spawn;
+            Kit.Hold(SteamVR_Actions.default_Grab, Right, true);
+            Assert.Same(pistol, inventory.EquippedWeaponControllerRight);
+            right.position = new Vector3(-3f, 1f, -3f);
+
+            // Under OldSchooler a drop near the player flies to it and goes to the inventory.
+            int red = inventory.NumRedAmmo;
+            game.GameSettings.ActiveMutator = Mutator.OldSchooler;
+            Engine.Frames(90);
+            Assert.True(near == null);
+            Assert.Equal(red + 1, inventory.NumRedAmmo);
+            game.GameSettings.ActiveMutator = Mutator.None;
+            Engine.Frames(90 * 17);
+            Assert.True(far != null);
+            Engine.Frames(90 * 2);
+            Assert.True(far == null);
+            Collider refill = System.Array.Find(Physics.OverlapSphere(spawn, 0.01f), c => c.GetComponent<PistolController>() != null);
+            Assert.NotNull(refill);
+            Assert.NotSame(pistol, refill.GetComponent<PistolController>());
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+}
