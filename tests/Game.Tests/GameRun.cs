@@ -1,5 +1,7 @@
 using System;
+using System.Collections;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -17,6 +19,29 @@ public class GameRun : IDisposable
     {
         Directory.CreateDirectory(Path.Combine(Folder, "data"));
         Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Folder, "data"));
+        NewProcess();
+    }
+
+    /// <summary>
+    /// Starts the Steam wrappers' statics (flags, queues) as a new game process does: an earlier run may
+    /// leave a call waiting on the reset client.
+    /// </summary>
+    public static void NewProcess()
+    {
+        foreach (Type type in new[] { typeof(AchievementWrapper), typeof(LeaderBoardWrapper) })
+        {
+            foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic))
+            {
+                if (field.FieldType == typeof(bool))
+                {
+                    field.SetValue(null, false);
+                }
+                else if (field.GetValue(null) is ICollection queue)
+                {
+                    queue.GetType().GetMethod("Clear").Invoke(queue, null);
+                }
+            }
+        }
     }
 
     public GameController Game

@@ -1,6 +1,4 @@
-using System.Collections;
 using System.Linq;
-using System.Reflection;
 using Steamworks;
 using Valve.VR;
 using System.Text;
@@ -60,26 +58,6 @@ public class LevelTests
         for (int i = 0; i < frames && Info.Map != null; i++)
         {
             Engine.Frame();
-        }
-    }
-
-    // The Steam wrappers keep their queues in statics, which a new game process starts without (an
-    // earlier test may leave a call waiting on the reset client).
-    static void NewProcess()
-    {
-        foreach (System.Type type in new[] { typeof(AchievementWrapper), typeof(LeaderBoardWrapper) })
-        {
-            foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic))
-            {
-                if (field.FieldType == typeof(bool))
-                {
-                    field.SetValue(null, false);
-                }
-                else if (field.GetValue(null) is ICollection queue)
-                {
-                    queue.GetType().GetMethod("Clear").Invoke(queue, null);
-                }
-            }
         }
     }
 
@@ -211,7 +189,6 @@ public class LevelTests
     {
         using (GameRun run = new GameRun())
         {
-            NewProcess();
             run.Boot();
             MapGenerator map = (MapGenerator)Enter("map01_sewers_b");
             ElevatorButton button = run.Game.LeftController.GetComponentInChildren<ElevatorButton>();
@@ -295,7 +272,6 @@ public class LevelTests
     {
         using (GameRun run = new GameRun())
         {
-            NewProcess();
             run.Boot();
             MapBase map = Enter("map01_sewers");
             foreach (Damageable enemy in map.Enemies.Skip(1))
@@ -327,7 +303,6 @@ public class LevelTests
     {
         using (GameRun run = new GameRun())
         {
-            NewProcess();
             run.Boot();
             MapBase boss = Enter("map08_bossbattle");
             KillAll(boss);

@@ -1,7 +1,5 @@
 using System;
-using System.Collections;
 using System.IO;
-using System.Reflection;
 using Steamworks;
 using UnityEngine;
 using Valve.VR;
@@ -57,25 +55,6 @@ public class ServiceTests
         }
     }
 
-    // The Steam wrappers keep their state in statics, which a new game process starts without.
-    static void NewProcess()
-    {
-        foreach (Type type in new[] { typeof(AchievementWrapper), typeof(LeaderBoardWrapper) })
-        {
-            foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic))
-            {
-                if (field.FieldType == typeof(bool))
-                {
-                    field.SetValue(null, false);
-                }
-                else if (field.GetValue(null) is ICollection queue)
-                {
-                    queue.GetType().GetMethod("Clear").Invoke(queue, null);
-                }
-            }
-        }
-    }
-
     static bool Achieved(string id)
     {
         bool done;
@@ -92,7 +71,7 @@ public class ServiceTests
             run.Game.GameSaveFile.SetBurgersEaten(120);
             Engine.Quit();
 
-            NewProcess();
+            GameRun.NewProcess();
             BaseScene.Build();
             AchievementWrapper.SubmitAchievementAsComplete(AchievementWrapper.AchievementName.NoU);
             Engine.Frame();
@@ -118,7 +97,6 @@ public class ServiceTests
     {
         using (GameRun run = new GameRun())
         {
-            NewProcess();
             run.Boot();
             GameController game = run.Game;
             game.GameSettings.PreferredDifficulty = GlobalGameInfo.Difficulty.Medium;
