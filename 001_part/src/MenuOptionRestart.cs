@@ -37,9 +37,9 @@ public class MenuOptionRestart : MenuOption
         // The score is rounded first, so a total below 0.5 counts as zero and is not sent.
         if (Mathf.RoundToInt(Singleton<GlobalGameInfo>.Instance.GameControllerInstance.TotalScore) > 0)
         {
-            // A score is only sent while a map is loaded and the current map is the headquarters
-            // map.
-            if (Singleton<GlobalGameInfo>.Instance.Map != null && Singleton<GlobalGameInfo>.Instance.CurrentMapName == "map00_headquaters" && Singleton<GlobalGameInfo>.Instance.CurrentMapName != "practice_area")
+            // A score is only sent while a map is loaded and it is neither the headquarters nor the
+            // practice area.
+            if (Singleton<GlobalGameInfo>.Instance.Map != null && Singleton<GlobalGameInfo>.Instance.CurrentMapName != "map00_headquaters" && Singleton<GlobalGameInfo>.Instance.CurrentMapName != "practice_area")
             {
                 Singleton<GlobalGameInfo>.Instance.PlayerControllerInstance.UpdateLeaderboardsWithScore();
             }

@@ -14,7 +14,7 @@ public class LevelTests
 
     // Walks the player into an exit trigger to the given map, as the headquarters' elevator does, and runs
     // frames until the map has loaded.
-    static MapBase Enter(string map)
+    internal static MapBase Enter(string map)
     {
         GameObject exit = new GameObject("Exit to " + map);
         exit.transform.position = Info.PlayerControllerInstance.transform.position;
@@ -92,7 +92,7 @@ public class LevelTests
         }
     }
 
-    static string[] Board()
+    internal static string[] Board()
     {
         string board = "personal_best" + GlobalGameInfo.DifficultySuffix() + (Info.GameSettings.PreferredDifficulty == GlobalGameInfo.Difficulty.Spicy ? "2" : "");
         string[] entries = null;

@@ -247,6 +247,21 @@ public class MenuTests
             Assert.Equal(0, game.Loop);
             Assert.Equal(inventory.StartAmmo(AmmoType.Red), inventory.NumRedAmmo);
 
+            // From a generated map, with a save pending (the save lever pulled): the run's score goes to
+            // the board, no run is saved, and the player is back in headquarters.
+            MapBase map = LevelTests.Enter("map01_sewers");
+            map.Enemies[0].TakeDamage(100);
+            Engine.Frames(90);
+            int score = Mathf.RoundToInt(game.TotalScore);
+            Assert.True(score > 0);
+            game.TriggerSaveOnNextMapChange = true;
+            Assert.True(Player.Entry("ConfirmRestart").activeSelf);
+            Player.PressOn(Player.Entry("ConfirmRestart"));
+            Engine.Frames(120);
+            Assert.NotNull(GameObject.Find("Headquarters"));
+            Assert.False(game.GameSaveFile.IsSaveDataAvailable);
+            Assert.Contains("1.Player - " + score + " pts", LevelTests.Board());
+
             game.GameSettings.GoreEnabled = false;
             game.GameSaveFile.SetSaveData(new SaveFile.GameSaveData { NextMapName = "map02_lobby" });
             Player.PressOn(Player.Entry("Reset everything"));
