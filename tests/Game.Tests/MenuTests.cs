@@ -166,6 +166,8 @@ public class MenuTests
         using (GameRun run = new GameRun())
         {
             Player.BootInHeadquarters(run);
+            AudioSource music = LevelTests.Enter("map01_sewers").GetComponent<AudioSource>();
+            Assert.Equal(0.3f, music.volume, 3);
             Player.PressOn(GameObject.Find("ButtonReady"));
             string[][] menus = {
                 new[] { "Game", "HMD WMR", "Handedness Left", "Tracking Frontfacing", "Gore False", "HoveringGuns:GunsFloat False",
@@ -190,8 +192,9 @@ public class MenuTests
                 Player.PressOn(Player.Entry("Back"));
             }
 
-            // Applied at once: listener volume, frame rate, the headset camera's quality.
+            // Applied at once: listener volume, the map's music, frame rate, the headset camera's quality.
             Assert.Equal(0f, AudioListener.volume);
+            Assert.Equal(0f, music.volume);
             Assert.Equal(80, Time.captureFramerate);
             ValveCamera camera = run.Game.MainCamera.GetComponent<ValveCamera>();
             Assert.False(camera.m_adaptiveQualityEnabled);
