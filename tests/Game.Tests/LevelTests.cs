@@ -1,6 +1,4 @@
-using System.Collections;
 using System.Linq;
-using System.Reflection;
 using Steamworks;
 using Valve.VR;
 using System.Text;
@@ -16,7 +14,7 @@ public class LevelTests
 
     // Walks the player into an exit trigger to the given map, as the headquarters' elevator does, and runs
     // frames until the map has loaded.
-    static MapBase Enter(string map)
+    internal static MapBase Enter(string map)
     {
         GameObject exit = new GameObject("Exit to " + map);
         exit.transform.position = Info.PlayerControllerInstance.transform.position;
@@ -63,26 +61,6 @@ public class LevelTests
         }
     }
 
-    // The Steam wrappers keep their queues in statics, which a new game process starts without (an
-    // earlier test may leave a call waiting on the reset client).
-    static void NewProcess()
-    {
-        foreach (System.Type type in new[] { typeof(AchievementWrapper), typeof(LeaderBoardWrapper) })
-        {
-            foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic))
-            {
-                if (field.FieldType == typeof(bool))
-                {
-                    field.SetValue(null, false);
-                }
-                else if (field.GetValue(null) is ICollection queue)
-                {
-                    queue.GetType().GetMethod("Clear").Invoke(queue, null);
-                }
-            }
-        }
-    }
-
     static bool Achieved(string id)
     {
         bool achieved;
@@ -114,7 +92,7 @@ public class LevelTests
         }
     }
 
-    static string[] Board()
+    internal static string[] Board()
     {
         string board = "personal_best" + GlobalGameInfo.DifficultySuffix() + (Info.GameSettings.PreferredDifficulty == GlobalGameInfo.Difficulty.Spicy ? "2" : "");
         string[] entries = null;
@@ -211,7 +189,6 @@ public class LevelTests
     {
         using (GameRun run = new GameRun())
         {
-            NewProcess();
             run.Boot();
             MapGenerator map = (MapGenerator)Enter("map01_sewers_b");
             ElevatorButton button = run.Game.LeftController.GetComponentInChildren<ElevatorButton>();
@@ -295,7 +272,6 @@ public class LevelTests
     {
         using (GameRun run = new GameRun())
         {
-            NewProcess();
             run.Boot();
             MapBase map = Enter("map01_sewers");
             foreach (Damageable enemy in map.Enemies.Skip(1))
@@ -327,7 +303,6 @@ public class LevelTests
     {
         using (GameRun run = new GameRun())
         {
-            NewProcess();
             run.Boot();
             MapBase boss = Enter("map08_bossbattle");
             KillAll(boss);

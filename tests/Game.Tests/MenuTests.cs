@@ -166,6 +166,8 @@ public class MenuTests
         using (GameRun run = new GameRun())
         {
             Player.BootInHeadquarters(run);
+            AudioSource music = LevelTests.Enter("map01_sewers").GetComponent<AudioSource>();
+            Assert.Equal(0.3f, music.volume, 3);
             Player.PressOn(GameObject.Find("ButtonReady"));
             string[][] menus = {
                 new[] { "Game", "HMD WMR", "Handedness Left", "Tracking Frontfacing", "Gore False", "HoveringGuns:GunsFloat False",
@@ -190,8 +192,9 @@ public class MenuTests
                 Player.PressOn(Player.Entry("Back"));
             }
 
-            // Applied at once: listener volume, frame rate, the headset camera's quality.
+            // Applied at once: listener volume, the map's music, frame rate, the headset camera's quality.
             Assert.Equal(0f, AudioListener.volume);
+            Assert.Equal(0f, music.volume);
             Assert.Equal(80, Time.captureFramerate);
             ValveCamera camera = run.Game.MainCamera.GetComponent<ValveCamera>();
             Assert.False(camera.m_adaptiveQualityEnabled);
@@ -246,6 +249,21 @@ public class MenuTests
             Assert.NotNull(GameObject.Find("Headquarters"));
             Assert.Equal(0, game.Loop);
             Assert.Equal(inventory.StartAmmo(AmmoType.Red), inventory.NumRedAmmo);
+
+            // From a generated map, with a save pending (the save lever pulled): the run's score goes to
+            // the board, no run is saved, and the player is back in headquarters.
+            MapBase map = LevelTests.Enter("map01_sewers");
+            map.Enemies[0].TakeDamage(100);
+            Engine.Frames(90);
+            int score = Mathf.RoundToInt(game.TotalScore);
+            Assert.True(score > 0);
+            game.TriggerSaveOnNextMapChange = true;
+            Assert.True(Player.Entry("ConfirmRestart").activeSelf);
+            Player.PressOn(Player.Entry("ConfirmRestart"));
+            Engine.Frames(120);
+            Assert.NotNull(GameObject.Find("Headquarters"));
+            Assert.False(game.GameSaveFile.IsSaveDataAvailable);
+            Assert.Contains("1.Player - " + score + " pts", LevelTests.Board());
 
             game.GameSettings.GoreEnabled = false;
             game.GameSaveFile.SetSaveData(new SaveFile.GameSaveData { NextMapName = "map02_lobby" });
