@@ -49,6 +49,14 @@ public static partial class BaseScene
         controller.movecap.radius = 0.25f;
         controller.movecap.height = 1.4f;
         controller.movecap.center = new Vector3(0f, 0.7f, 0f);
+        // The head on top of the body (a trigger that shots hit, food held to the mouth does not bump),
+        // by the name BulletController credits the killing enemy for.
+        GameObject head = Child(controller.player.gameObject, "PlayerHeadSphere");
+        head.layer = LayerMask.NameToLayer("PlayerDamageCollider");
+        head.transform.localPosition = new Vector3(0f, 1.55f, 0f);
+        SphereCollider skull = head.AddComponent<SphereCollider>();
+        skull.radius = 0.15f;
+        skull.isTrigger = true;
         BuildLocomotion(controller);
         GameObject mouth = controller.player.MouthTransform.gameObject;
         SphereCollider bite = mouth.AddComponent<SphereCollider>();

@@ -191,15 +191,17 @@ static class Kit
         shot.NeverSpawnAnyHitObjects = true;
     }
 
-    // An enemy shot flying at a point from 3 m behind it.
-    public static void Shoot(Vector3 at)
+    // An enemy shot flying at a point from 3 m behind it (fired by the enemy, as EnemyController.TakeShot sets).
+    public static void Shoot(Vector3 at, Damageable enemy = null)
     {
         GameObject bullet = new GameObject("EnemyBullet");
         bullet.transform.position = at - new Vector3(0f, 0f, 3f);
         Rigidbody body = bullet.AddComponent<Rigidbody>();
         body.useGravity = false;
         body.velocity = new Vector3(0f, 0f, 30f);
-        bullet.AddComponent<BulletController>().NeverSpawnAnyHitObjects = true;
+        BulletController shot = bullet.AddComponent<BulletController>();
+        shot.NeverSpawnAnyHitObjects = true;
+        shot.Owner = enemy;
         Engine.Frames(15);
     }
 
@@ -455,11 +457,18 @@ public class PlayerTests
             Assert.Null(left.GetComponent<Grabber>().GrabbedObject);
             Assert.Equal(max, health.GetCurrentHealth());
 
-            for (int i = 0; i < max; i++)
+            // A drone's shot to the head kills, and the save file counts the drone's kind as the killer.
+            Kit.Arena();
+            Drone drone = Kit.Drone(new Vector3(0f, 1f, 20f));
+            Engine.Frame();
+            for (int i = 1; i < max; i++)
             {
                 Kit.Shoot(body);
             }
+            Assert.Equal(0, game.GameSaveFile.GetKilledBy(drone.IDCode));
+            Kit.Shoot(game.player.transform.position + new Vector3(0f, 1.6f, 0f), drone.GetComponent<Damageable>());
             Assert.True(health.IsDead());
+            Assert.Equal(1, game.GameSaveFile.GetKilledBy(drone.IDCode));
             Assert.True(game.player.DeathScreen.activeSelf);
             Assert.False(game.LeftController.activeSelf);
             Assert.False(game.RightController.activeSelf);
