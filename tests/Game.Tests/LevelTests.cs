@@ -16,7 +16,7 @@ public class LevelTests
 
     // Walks the player into an exit trigger to the given map, as the headquarters' elevator does, and runs
     // frames until the map has loaded.
-    static MapBase Enter(string map)
+    internal static MapBase Enter(string map)
     {
         GameObject exit = new GameObject("Exit to " + map);
         exit.transform.position = Info.PlayerControllerInstance.transform.position;

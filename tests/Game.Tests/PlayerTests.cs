@@ -477,6 +477,14 @@ public class PlayerTests
         }
     }
 
+    // Whether a point is over one of the room's tiles.
+    static bool InRoom(Room room, Vector3 at)
+    {
+        int x = Mathf.RoundToInt(at.x / Levels.TileSize);
+        int z = Mathf.RoundToInt(at.z / Levels.TileSize);
+        return x >= room.xPosition && x < room.xPosition + room.xDimention && z >= room.zPosition && z < room.zPosition + room.zDimention;
+    }
+
     [Fact]
     public void TheBodyFollowsTheHeadTheStickWalksTurnsSnapTheArcTeleportsAndAFallResets()
     {
@@ -488,6 +496,7 @@ public class PlayerTests
             Transform eye = game.MainCamera.transform;
             Transform body = game.player.transform;
             Transform left = game.LeftController.transform;
+            Transform right = game.RightController.transform;
             eye.localPosition = new Vector3(0.3f, 1.6f, 0.2f);
             Engine.Frames(3);
             Assert.Equal(eye.position.x, body.position.x, 3);
@@ -562,6 +571,31 @@ public class PlayerTests
             Engine.Frames(2);
             Assert.Equal(0f, eye.position.x, 2);
             Assert.True(body.position.y > -1f);
+
+            // On a generated map, the minimap's marker of a visited room, pressed with the other hand's
+            // trigger while the wrist faces the eye, takes the player to that room.
+            game.RandomSeedEnabled = true;
+            game.RandomSeed = TextToNumber.ConvertToSeedNumber("ABCD");
+            LevelTests.Enter("map01_sewers");
+            MapInfo info = game.CurrentMapInfo;
+            Room room = System.Linq.Enumerable.First(info.Rooms, r => r != info.SpawnRoom && r.IsConnected);
+            Vector3 spawn = eye.position;
+            eye.position = new Vector3(room.xPosition * Levels.TileSize, spawn.y, room.zPosition * Levels.TileSize);
+            Engine.Frames(3);
+            eye.position = spawn;
+            Engine.Frames(3);
+            Assert.True(room.HasBeenVisitedByPlayer);
+            left.rotation = Quaternion.identity;
+            left.position = eye.position + new Vector3(0f, -0.3f, 0.3f);
+            Engine.Frames(90);
+            TeleportMarker roomMarker = System.Array.Find(game.LeftController.GetComponentsInChildren<TeleportMarker>(), m => m.TargetRoom == room);
+            Assert.NotNull(roomMarker);
+            Assert.False(InRoom(room, eye.position));
+            int teleports = game.GameSaveFile.TimesTeleported();
+            right.position = roomMarker.transform.position;
+            Kit.Press(SteamVR_Actions.default_Fire, Right);
+            Assert.True(InRoom(room, eye.position));
+            Assert.Equal(teleports + 1, game.GameSaveFile.TimesTeleported());
             Assert.Empty(Engine.Exceptions);
         }
     }
