@@ -1,6 +1,7 @@
 // Stand-in for the engine's UnityEngine.Object (the engine is not rebuilt here): names, destroyed objects
 // comparing equal to null, Instantiate and Destroy.
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -69,6 +70,20 @@ namespace UnityEngine
                 throw new ArgumentException("The Object you want to instantiate is null.");
             }
             return Serializer.Clone(original);
+        }
+
+        // The loaded objects of a type, on active game objects only, as the engine gives them.
+        public static T[] FindObjectsOfType<T>() where T : Object
+        {
+            List<T> found = new List<T>();
+            foreach (T t in Engine.FindAll<T>())
+            {
+                if (!(t is Component c) || c.gameObject.activeInHierarchy)
+                {
+                    found.Add(t);
+                }
+            }
+            return found.ToArray();
         }
 
         public static void Destroy(Object obj)

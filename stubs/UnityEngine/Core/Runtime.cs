@@ -11,7 +11,8 @@ namespace UnityEngine
         internal static double now;
         internal static bool inFixed;
         static float frameDelta = 1f / 90f;
-        static Stopwatch clock = Stopwatch.StartNew();
+        // Real time goes by with the frames the host runs (unscaled), as on a machine that shows each frame.
+        static double real;
 
         public static float time
         {
@@ -37,7 +38,7 @@ namespace UnityEngine
 
         public static float realtimeSinceStartup
         {
-            get { return (float)clock.Elapsed.TotalSeconds; }
+            get { return (float)real; }
         }
 
         public static float timeScale { get; set; } = 1f;
@@ -48,6 +49,7 @@ namespace UnityEngine
         {
             frameDelta = (captureFramerate > 0 ? 1f / captureFramerate : Engine.FrameTime) * timeScale;
             now += frameDelta;
+            real += captureFramerate > 0 ? 1f / captureFramerate : Engine.FrameTime;
         }
 
         internal static void Reset()
@@ -58,7 +60,7 @@ namespace UnityEngine
             timeScale = 1f;
             captureFramerate = 0;
             frameDelta = Engine.FrameTime;
-            clock = Stopwatch.StartNew();
+            real = 0;
         }
     }
 
