@@ -22,9 +22,11 @@ public static partial class BaseScene
         PlasmaPistol();
         BlastPistol();
         LaserPistol();
+        Shotgun();
         controller.MinigunPrefab = Minigun();
-        controller.BaseWeapons = new[] { MachinePistol() };
-        controller.UnlockableWeapons = new[] { AssaultRifle(), Bouncer(), DartGun() };
+        controller.BaseWeapons = new[] { MachinePistol(), DoubleShotgun(), Railgun(), GrenadeLauncher() };
+        controller.UnlockableWeapons = new[] { AssaultRifle(), Bouncer(), DartGun(), LaserRifle(), Revolver(), RocketLauncher(),
+            SonicPulseGenerator(), StickyLauncher() };
     }
 
     static ObjectPooler.PooledObject Pool(ObjectPooler.PooledObjectID id, GameObject prefab)
@@ -83,6 +85,13 @@ public static partial class BaseScene
         return controller;
     }
 
+    static T Reloaded<T>(T gun, GameObject magazine) where T : GunController
+    {
+        gun.MagazinePrefab = magazine;
+        ReloadRig(gun);
+        return gun;
+    }
+
     // A bullet prefab that flies by its body and credits its kills to the weapon.
     static GameObject Bullet(string name, SaveFile.WeaponUnlockFlags id, int damage)
     {
@@ -98,13 +107,42 @@ public static partial class BaseScene
     // An ammo prefab (magazine, cell, shell...) that a hand can take from the inventory and load.
     static GameObject Ammo(string name, AmmoType type)
     {
+        return Ammo<Loadable>(name, type);
+    }
+
+    static GameObject Ammo<T>(string name, AmmoType type) where T : Loadable
+    {
         GameObject ammo = Body(Engine.CreatePrefab(name), 0.05f);
         ammo.AddComponent<MeshFilter>();
         ammo.AddComponent<Grabbable>().IsPhysicsBased = false;
-        Loadable loadable = ammo.AddComponent<Loadable>();
+        Loadable loadable = ammo.AddComponent<T>();
         loadable.UsedAmmoType = type;
         loadable.NewPickup = false;
         return ammo;
+    }
+
+    // An explosion prefab for a weapon's rockets and grenades: damage falls off with distance, walls block it.
+    static GameObject Blast(string name, SaveFile.WeaponUnlockFlags id, float range, float damage)
+    {
+        GameObject blast = Engine.CreatePrefab(name);
+        Explosion explosion = blast.AddComponent<Explosion>();
+        explosion.FromWeapon = id;
+        explosion.Range = range;
+        explosion.Damage = damage;
+        blast.AddComponent<DisappearWithTime>().TimeUntilDisappear = 2f;
+        return blast;
+    }
+
+    // The auto-reload rig (ExtraArms): the extra hand brings the ammo to the snap point; its clip then ends with
+    // DisableSelf.
+    static void ReloadRig(GunController gun)
+    {
+        GameObject holder = Child(gun.gameObject, "ReloadRigHolder");
+        GameObject rig = Child(holder, "ReloadRig", false);
+        rig.transform.localPosition = gun.MagazineSnapLocation.localPosition;
+        rig.AddComponent<AnimationObjectDisabler>();
+        rig.AddComponent<Animator>().controller = new AnimatorController().State("Reload", 0.6f).Event("Reload", 0.6f, "DisableSelf");
+        gun.ReloadAnimObject = rig;
     }
 
     // A magazine already in the gun, as the game's prefabs come loaded.
@@ -165,7 +203,7 @@ public static partial class BaseScene
     {
         LaserPistol pistol = Gun<LaserPistol>("LaserPistolWeaponDrop", SaveFile.WeaponUnlockFlags.LaserPistol, 80f, new AnimatorController()
             .State("Idle", 0f, true).State("Fire", 0.1f).Transition("Any", "Fire", "Fire").Transition("Fire", "Idle", null));
-        pistol.BulletPrefab = Bullet("LaserPistolBullet", SaveFile.WeaponUnlockFlags.LaserPistol, 1);
+        pistol.BulletPrefab = Laser("LaserPistolBullet", SaveFile.WeaponUnlockFlags.LaserPistol, 1, true);
         pistol.Charge0Objects = Parts(pistol.gameObject, "Charge0", 1);
         pistol.Charge1Objects = Parts(pistol.gameObject, "Charge1", 1);
         pistol.Charge2Objects = Parts(pistol.gameObject, "Charge2", 1);
@@ -180,7 +218,7 @@ public static partial class BaseScene
         pistol.IsRepeating = true;
         pistol.MinRepeatFireTime = 0.05f;
         pistol.Randomness = 0.02f;
-        pistol.MagazinePrefab = Ammo("SMGClip", AmmoType.Red);
+        Reloaded(pistol, Ammo("SMGClip", AmmoType.Red));
         pistol.Batteries = Parts(pistol.gameObject, "Cell", 14);
         pistol.FrontClamp = Child(pistol.gameObject, "FrontClamp");
         pistol.BackClamp = Child(pistol.gameObject, "BackClamp");
@@ -212,7 +250,7 @@ public static partial class BaseScene
         rifle.BulletPrefab = Bullet("RifleBullet", SaveFile.WeaponUnlockFlags.AssaultRifle, 1);
         rifle.IsRepeating = true;
         rifle.MinRepeatFireTime = 0.08f;
-        rifle.MagazinePrefab = Ammo("RifleMagazine", AmmoType.Red);
+        Reloaded(rifle, Ammo("RifleMagazine", AmmoType.Red));
         rifle.CurrentMagazine = Loaded(rifle);
         rifle.SpentMagMesh = new Mesh();
         rifle.CaseExitPoint = Point(rifle.gameObject, "CaseExit", new Vector3(0.05f, 0f, 0f));
@@ -233,7 +271,7 @@ public static partial class BaseScene
         bouncer.BulletPrefab = bullet;
         bouncer.ShotsPerPull = 5;
         bouncer.Randomness = 0.08f;
-        bouncer.MagazinePrefab = Ammo("BouncerClip", AmmoType.Orange);
+        Reloaded(bouncer, Ammo("BouncerClip", AmmoType.Orange));
         bouncer.CurrentMagazine = Loaded(bouncer);
         bouncer.SpentMagMesh = new Mesh();
         bouncer.SpentShell = Engine.CreatePrefab("BouncerShell");
@@ -260,7 +298,7 @@ public static partial class BaseScene
         dartGun.BulletPrefab = bullet;
         dartGun.IsRepeating = true;
         dartGun.MinRepeatFireTime = 0.1f;
-        dartGun.MagazinePrefab = Ammo("DartClip", AmmoType.Red);
+        Reloaded(dartGun, Ammo("DartClip", AmmoType.Red));
         dartGun.FullBulletPrefab = Engine.CreatePrefab("Dart");
         dartGun.DartPos = Point(dartGun.gameObject, "DartPos", Vector3.zero);
         dartGun.FrontClip = Child(dartGun.gameObject, "FrontClip");
@@ -294,5 +332,298 @@ public static partial class BaseScene
         barrel.StopSpin = Clip("StopSpin");
         minigun.GetComponent<Grabbable>().Heavy = true;
         return minigun.gameObject;
+    }
+
+    static HUDNumber Counter(GameObject gun, string name)
+    {
+        GameObject counter = Child(gun, name);
+        counter.AddComponent<MeshRenderer>().material = new Material(name);
+        return counter.AddComponent<HUDNumber>();
+    }
+
+    static GameObject Pellets(string name, SaveFile.WeaponUnlockFlags id)
+    {
+        return Bullet(name, id, 1);
+    }
+
+    // Both shotguns: OpenClose opens the barrels (StartOpening, SpitShells, Open) and closes them (StartClosing,
+    // Close or Closed); Fire plays the shot; each barrel takes one shell at its load point.
+    static AnimatorController BreakAction(string open, bool spit, string closed)
+    {
+        AnimatorController animator = new AnimatorController()
+            .State("Closed", 0f, true).State("Fire", 0.1f).State("Opening", 0.3f).State("Open", 0f, true).State("Closing", 0.3f)
+            .Event("Opening", 0f, "StartOpening").Event("Opening", 0.3f, open).Event("Closing", 0f, "StartClosing").Event("Closing", 0.3f, closed)
+            .Transition("Closed", "Fire", "Fire").Transition("Fire", "Closed", null)
+            .Transition("Closed", "Opening", "OpenClose").Transition("Opening", "Open", null)
+            .Transition("Open", "Closing", "OpenClose").Transition("Closing", "Closed", null)
+            .Transition("Any", "Open", "InstantOpen").Transition("Any", "Closed", "InstantClose");
+        return spit ? animator.Event("Opening", 0.2f, "SpitShells") : animator;
+    }
+
+    static GameObject DoubleShotgun()
+    {
+        NewDoubleShotgun shotgun = Gun<NewDoubleShotgun>("NewShotgunWeaponDrop", SaveFile.WeaponUnlockFlags.DoubleShotgun, 35f, BreakAction("Open", true, "Close"));
+        Reloaded(shotgun, Ammo<ShotgunShellNew>("ShotgunShell", AmmoType.Red));
+        shotgun.BulletPrefab = Pellets("ShotgunPellet", SaveFile.WeaponUnlockFlags.DoubleShotgun);
+        shotgun.ShotsPerPull = 8;
+        shotgun.Randomness = 0.1f;
+        shotgun.LeftBulletSpawnPoint = Point(shotgun.gameObject, "LeftMuzzle", new Vector3(-0.02f, 0f, 0.3f));
+        shotgun.RightBulletSpawnPoint = Point(shotgun.gameObject, "RightMuzzle", new Vector3(0.02f, 0f, 0.3f));
+        shotgun.LeftShellLoadLocation = Point(shotgun.gameObject, "LeftShellLoad", new Vector3(-0.02f, 0f, 0.05f));
+        shotgun.RightShellLoadLocation = Point(shotgun.gameObject, "RightShellLoad", new Vector3(0.02f, 0f, 0.05f));
+        shotgun.LeftShellAutoLoadLocation = shotgun.LeftShellLoadLocation;
+        shotgun.RightShellAutoLoadLocation = shotgun.RightShellLoadLocation;
+        shotgun.LeftShell = Child(shotgun.LeftShellLoadLocation.gameObject, "LeftShell");
+        shotgun.RightShell = Child(shotgun.RightShellLoadLocation.gameObject, "RightShell");
+        GameObject[] indicators = Parts(shotgun.gameObject, "ShellIndicator", 4);
+        shotgun.LeftShellIndicatorLoaded = indicators[0];
+        shotgun.RightShellIndicatorLoaded = indicators[1];
+        shotgun.LeftShellIndicatorSpent = indicators[2];
+        shotgun.RightShellIndicatorSpent = indicators[3];
+        shotgun.ShellPrefabSpent = Body(Engine.CreatePrefab("ShotgunShellSpent"), 0.02f);
+        shotgun.gameObject.AddComponent<TrackedObjectPhysicsCalculator>();
+        shotgun.OpenSound = Clip("Open");
+        shotgun.CloseSound = Clip("Close");
+        return shotgun.gameObject;
+    }
+
+    // The older shotgun (no drop name): its shells are ShotgunShell.
+    static GameObject Shotgun()
+    {
+        ShotgunController shotgun = Gun<ShotgunController>("ShotgunWeaponDrop", SaveFile.WeaponUnlockFlags.DoubleShotgun, 35f, BreakAction("Open", false, "Closed"));
+        shotgun.MagazinePrefab = Ammo<ShotgunShell>("OldShotgunShell", AmmoType.Red);
+        shotgun.BulletPrefab = Pellets("OldShotgunPellet", SaveFile.WeaponUnlockFlags.DoubleShotgun);
+        shotgun.ShotsPerPull = 8;
+        shotgun.Randomness = 0.1f;
+        shotgun.LeftBulletSpawnPoint = Point(shotgun.gameObject, "LeftMuzzle", new Vector3(-0.02f, 0f, 0.3f));
+        shotgun.RightBulletSpawnPoint = Point(shotgun.gameObject, "RightMuzzle", new Vector3(0.02f, 0f, 0.3f));
+        shotgun.LeftShellLoadLocation = Point(shotgun.gameObject, "LeftShellLoad", new Vector3(-0.02f, 0f, 0.05f));
+        shotgun.RightShellLoadLocation = Point(shotgun.gameObject, "RightShellLoad", new Vector3(0.02f, 0f, 0.05f));
+        shotgun.LeftShell = Child(shotgun.LeftShellLoadLocation.gameObject, "LeftShell");
+        shotgun.RightShell = Child(shotgun.RightShellLoadLocation.gameObject, "RightShell");
+        shotgun.LeftShellIndicator = Counter(shotgun.gameObject, "LeftShellIndicator");
+        shotgun.RightShellIndicator = Counter(shotgun.gameObject, "RightShellIndicator");
+        shotgun.ShellPrefabSpent = Body(Engine.CreatePrefab("OldShotgunShellSpent"), 0.02f);
+        shotgun.gameObject.AddComponent<TrackedObjectPhysicsCalculator>();
+        return shotgun.gameObject;
+    }
+
+    // Open (bool) swings the cylinder out (StartOpen, SetFullyOpen drops the shells) and back (StartClose,
+    // SetFullyClosed); InsertBullets plays the speed loader; Fire turns the cylinder.
+    static GameObject Revolver()
+    {
+        Revolver revolver = Gun<Revolver>("RevolverWeaponDrop", SaveFile.WeaponUnlockFlags.Revolver, 60f, new AnimatorController()
+            .State("Closed", 0f, true).State("Fire", 0.15f).State("Opening", 0.3f).State("Open", 0f, true).State("Insert", 0.2f).State("Closing", 0.3f)
+            .Event("Opening", 0f, "StartOpen").Event("Opening", 0.3f, "SetFullyOpen").Event("Closing", 0f, "StartClose").Event("Closing", 0.3f, "SetFullyClosed")
+            .Transition("Closed", "Fire", "Fire").Transition("Fire", "Closed", null)
+            .Transition("Closed", "Opening", "Open", true).Transition("Opening", "Open", null)
+            .Transition("Open", "Insert", "InsertBullets").Transition("Insert", "Open", null)
+            .Transition("Open", "Closing", "Open", false).Transition("Closing", "Closed", null));
+        Reloaded(revolver, Ammo("SpeedLoader", AmmoType.Red));
+        revolver.BulletPrefab = Bullet("RevolverBullet", SaveFile.WeaponUnlockFlags.Revolver, 3);
+        revolver.Bullets = Parts(revolver.gameObject, "Round", 6);
+        revolver.SpentBullets = Parts(revolver.gameObject, "SpentRound", 6);
+        foreach (GameObject spent in revolver.SpentBullets)
+        {
+            spent.SetActive(false);
+        }
+        revolver.UnfiredBulletPrefab = Body(Engine.CreatePrefab("RevolverRound"), 0.01f);
+        revolver.SpentBulletPrefab = Body(Engine.CreatePrefab("RevolverCase"), 0.01f);
+        revolver.SpeedLoaderEmpty = Body(Engine.CreatePrefab("SpeedLoaderEmpty"), 0.03f);
+        revolver.Reversible = Child(revolver.gameObject, "Cylinder").AddComponent<ReverseIfLeftHanded>();
+        revolver.AmmoCounterReversible = Child(revolver.gameObject, "CounterHolder").AddComponent<ReverseIfLeftHanded>();
+        revolver.AmmoCount = Counter(revolver.gameObject, "AmmoCount");
+        revolver.gameObject.AddComponent<TrackedObjectPhysicsCalculator>();
+        revolver.LockSound = Clip("Lock");
+        revolver.UnlockSound = Clip("Unlock");
+        return revolver.gameObject;
+    }
+
+    // The bolt: ready on start (SetReadyToFire); Fire cycles it (EjectCasing, ReadyForClip, SetReadyToFire);
+    // OpenBolt opens it for a clip; StripBullets strips the clip (PingOffStripper) and closes it.
+    static GameObject Railgun()
+    {
+        RailgunController railgun = Gun<RailgunController>("RailgunWeaponDrop", SaveFile.WeaponUnlockFlags.Railgun, 200f, new AnimatorController()
+            .State("Ready", 0f, true).State("Fire", 0.4f).State("BoltOpen", 0.2f).State("BoltOpened", 0f, true).State("Strip", 0.3f)
+            .Event("Ready", 0f, "SetReadyToFire")
+            .Event("Fire", 0.1f, "BoltSlideOpen").Event("Fire", 0.15f, "EjectCasing").Event("Fire", 0.2f, "ReadyForClip")
+            .Event("Fire", 0.3f, "BoltSlideClosed").Event("Fire", 0.4f, "SetReadyToFire")
+            .Event("BoltOpen", 0.1f, "BoltSlideOpen").Event("BoltOpen", 0.2f, "ReadyForClip")
+            .Event("Strip", 0.1f, "PingOffStripper").Event("Strip", 0.2f, "BoltSlideClosed").Event("Strip", 0.3f, "SetReadyToFire")
+            .Transition("Any", "Fire", "Fire").Transition("Fire", "BoltOpened", null)
+            .Transition("Any", "BoltOpen", "OpenBolt").Transition("BoltOpen", "BoltOpened", null)
+            .Transition("Any", "Strip", "StripBullets").Transition("Strip", "BoltOpened", null));
+        Reloaded(railgun, Ammo("RailgunClip", AmmoType.Purple));
+        GameObject bullet = Engine.CreatePrefab("RailgunBullet");
+        bullet.AddComponent<Rigidbody>().useGravity = false;
+        HitscanBulletController hitscan = bullet.AddComponent<HitscanBulletController>();
+        hitscan.FromWeapon = SaveFile.WeaponUnlockFlags.Railgun;
+        hitscan.BaseDamage = 5;
+        hitscan.NeverHitPlayer = true;
+        hitscan.Penetrating = true;
+        railgun.BulletPrefab = bullet;
+        railgun.StripperClip = Child(railgun.gameObject, "StripperClip", false);
+        railgun.StripperClip.AddComponent<RailgunClip>().enabled = false;
+        railgun.Bullets = Parts(railgun.gameObject, "Round", 4);
+        railgun.BulletBones = Parts(railgun.gameObject, "RoundBone", 4);
+        railgun.SpentClip = Body(Engine.CreatePrefab("RailgunSpentClip"), 0.03f);
+        GameObject spent = Body(Engine.CreatePrefab("RailgunCase"), 0.01f);
+        spent.GetComponent<Rigidbody>().isKinematic = true;
+        spent.AddComponent<DisappearWithTime>().IsCountingDown = false;
+        railgun.SpentBullet = spent;
+        railgun.UnspentBullet = Body(Engine.CreatePrefab("RailgunRound"), 0.01f);
+        railgun.BoltTransform = Point(railgun.gameObject, "Bolt", Vector3.zero);
+        railgun.BulletsRemainingIndicator = Counter(railgun.gameObject, "BulletsRemaining");
+        railgun.BoltSlideOpenSound = Clip("BoltOpen");
+        railgun.BoltSlideClosedSound = Clip("BoltClosed");
+        railgun.PingClipSound = Clip("PingClip");
+        railgun.InsertClipSound = Clip("InsertClip");
+        return railgun.gameObject;
+    }
+
+    static GameObject Laser(string name, SaveFile.WeaponUnlockFlags id, int damage, bool pistol)
+    {
+        GameObject bullet = Engine.CreatePrefab(name);
+        bullet.AddComponent<Rigidbody>().useGravity = false;
+        LaserBulletController laser = pistol ? bullet.AddComponent<LaserPistolBullet>() : bullet.AddComponent<LaserBulletController>();
+        laser.FromWeapon = id;
+        laser.BaseDamage = damage;
+        laser.NeverHitPlayer = true;
+        laser.LaserObject = Engine.CreatePrefab(name + "Beam");
+        laser.LaserObject.AddComponent<DisappearWithTime>().TimeUntilDisappear = 0.2f;
+        laser.LaserSegment = Engine.CreatePrefab(name + "Segment");
+        return bullet;
+    }
+
+    // Open and Close triggers: StartOpening, FinishOpening (drops a used cell), StartClosing, FinishClosing.
+    static GameObject LaserRifle()
+    {
+        LaserRifle rifle = Gun<LaserRifle>("LaserRifleWeaponDrop", SaveFile.WeaponUnlockFlags.LaserRifle, 100f, new AnimatorController()
+            .State("Closed", 0f, true).State("Opening", 0.3f).State("Open", 0f, true).State("Closing", 0.3f)
+            .Event("Opening", 0f, "StartOpening").Event("Opening", 0.3f, "FinishOpening").Event("Closing", 0f, "StartClosing").Event("Closing", 0.3f, "FinishClosing")
+            .Transition("Closed", "Opening", "Open").Transition("Opening", "Open", null)
+            .Transition("Open", "Closing", "Close").Transition("Closing", "Closed", null).Transition("Any", "Closed", "InstaClose"));
+        rifle.gameObject.AddComponent<AnimationStateManager>();
+        Reloaded(rifle, Ammo("LaserRifleCell", AmmoType.Purple));
+        rifle.CurrentMagazine = Loaded(rifle);
+        rifle.BulletPrefab = Laser("LaserRifleBullet", SaveFile.WeaponUnlockFlags.LaserRifle, 1, false);
+        rifle.IsRepeating = true;
+        rifle.MinRepeatFireTime = 0.05f;
+        rifle.Chargeinfo = Counter(rifle.gameObject, "Chargeinfo");
+        rifle.Batteryinfo = Counter(rifle.gameObject, "Batteryinfo");
+        rifle.ChargeAudio = Child(rifle.gameObject, "ChargeAudio").AddComponent<AudioSource>();
+        rifle.ShotSound = Clip("LaserShot");
+        rifle.ShotRepeatSound = Clip("LaserRepeat");
+        rifle.gameObject.AddComponent<TrackedObjectPhysicsCalculator>();
+        return rifle.gameObject;
+    }
+
+    // Fire empties the tube; Load slides a rocket in and ends with FinishLoading.
+    static GameObject RocketLauncher()
+    {
+        RocketLauncher launcher = Gun<RocketLauncher>("RocketLauncherWeaponDrop", SaveFile.WeaponUnlockFlags.RocketLauncher, 20f, new AnimatorController()
+            .State("Idle", 0f, true).State("Fire", 0.2f).State("Load", 0.4f)
+            .Event("Load", 0.1f, "PlaySlideSound").Event("Load", 0.4f, "FinishLoading")
+            .Transition("Any", "Fire", "Fire").Transition("Fire", "Idle", null).Transition("Any", "Load", "Load").Transition("Load", "Idle", null));
+        Reloaded(launcher, Ammo("Rocket", AmmoType.Green));
+        launcher.CurrentMagazine = Loaded(launcher);
+        GameObject rocket = Bullet("RocketProjectile", SaveFile.WeaponUnlockFlags.RocketLauncher, 0);
+        rocket.GetComponent<BulletController>().HitObject = Blast("RocketExploded", SaveFile.WeaponUnlockFlags.RocketLauncher, 3f, 10f);
+        rocket.GetComponent<BulletController>().OverrideTargetHitObject = true;
+        launcher.BulletPrefab = rocket;
+        launcher.Light1 = Child(launcher.gameObject, "Light1");
+        launcher.Light2 = Child(launcher.gameObject, "Light2");
+        launcher.ReversableSight = Child(launcher.gameObject, "Sight").AddComponent<ReverseIfLeftHanded>();
+        launcher.SlideSound = Clip("Slide");
+        launcher.FinishSlideSound = Clip("FinishSlide");
+        // The code turns the spawn point on the rig; the rig's end pose turns the rocket back into line.
+        launcher.ReloadAnimObject.transform.localRotation = Quaternion.Inverse(Quaternion.Euler(0f, 21.527f, 90f));
+        launcher.AutoReloadSpawnPos = Point(launcher.ReloadAnimObject, "SpawnPos", Vector3.zero);
+        return launcher.gameObject;
+    }
+
+    // OpenClose breaks the barrel open (BeginOpen, Eject drops the spent shell) and shut (BeginClose, Closed).
+    static GameObject GrenadeLauncher()
+    {
+        GrenadeLaucher launcher = Gun<GrenadeLaucher>("GrenadeLauncherWeaponDrop", SaveFile.WeaponUnlockFlags.GrenadePistol, 15f, new AnimatorController()
+            .State("Closed", 0f, true).State("Opening", 0.3f).State("Open", 0f, true).State("Closing", 0.3f)
+            .Event("Opening", 0f, "BeginOpen").Event("Opening", 0.3f, "Eject").Event("Closing", 0f, "BeginClose").Event("Closing", 0.3f, "Closed")
+            .Transition("Closed", "Opening", "OpenClose").Transition("Opening", "Open", null)
+            .Transition("Open", "Closing", "OpenClose").Transition("Closing", "Closed", null));
+        Reloaded(launcher, Ammo("Grenade", AmmoType.Green));
+        launcher.CurrentMagazine = Loaded(launcher);
+        GameObject grenade = Bullet("GrenadeProjectile", SaveFile.WeaponUnlockFlags.GrenadePistol, 0);
+        grenade.GetComponent<Rigidbody>().useGravity = true;
+        grenade.GetComponent<BulletController>().HitObject = Blast("GrenadeExploded", SaveFile.WeaponUnlockFlags.GrenadePistol, 3f, 8f);
+        grenade.GetComponent<BulletController>().OverrideTargetHitObject = true;
+        launcher.BulletPrefab = grenade;
+        launcher.SpentShellPrefab = Body(Engine.CreatePrefab("GrenadeShellSpent"), 0.02f);
+        launcher.FullIndicator = Child(launcher.gameObject, "FullIndicator");
+        launcher.EmptyIndicator = Child(launcher.gameObject, "EmptyIndicator", false);
+        launcher.gameObject.AddComponent<TrackedObjectPhysicsCalculator>();
+        launcher.OpenSound = Clip("Open");
+        launcher.CloseSound = Clip("Close");
+        return launcher.gameObject;
+    }
+
+    // Open (bool) swings the cylinder out (StartOpen, DropUsedAmmo, SetFullyOpen) and back (StartClose,
+    // SetFullyClosed); Load and Fire play in place.
+    static GameObject StickyLauncher()
+    {
+        StickyLauncher launcher = Gun<StickyLauncher>("StickyLauncherWeaponDrop", SaveFile.WeaponUnlockFlags.StickyLauncher, 12f, new AnimatorController()
+            .State("Closed", 0f, true).State("Opening", 0.3f).State("Open", 0f, true).State("Closing", 0.3f)
+            .Event("Opening", 0f, "StartOpen").Event("Opening", 0.15f, "DropUsedAmmo").Event("Opening", 0.3f, "SetFullyOpen")
+            .Event("Closing", 0f, "StartClose").Event("Closing", 0.3f, "SetFullyClosed")
+            .Transition("Closed", "Opening", "Open", true).Transition("Opening", "Open", null)
+            .Transition("Open", "Closing", "Open", false).Transition("Closing", "Closed", null)
+            .Transition("Any", "Open", "InstantOpen"));
+        Reloaded(launcher, Ammo("StickyCartridge", AmmoType.Green));
+        GameObject sticky = Bullet("StickyGrenade", SaveFile.WeaponUnlockFlags.StickyLauncher, 0);
+        sticky.GetComponent<BulletController>().IsSticky = true;
+        launcher.BulletPrefab = sticky;
+        launcher.GrenadeExplosionPrefab = Blast("StickyExplosion", SaveFile.WeaponUnlockFlags.StickyLauncher, 3f, 8f);
+        launcher.SpentGrenadeCartridgePrefab = Body(Engine.CreatePrefab("StickyCartridgeSpent"), 0.03f);
+        launcher.GrenadeCartridge = Child(launcher.gameObject, "GrenadeCartridge");
+        launcher.SecondaryGrip = SecondaryGrip(launcher.gameObject);
+        launcher.SecondaryGrip.Disabled = false;
+        launcher.Reversible = Child(launcher.gameObject, "Cylinder").AddComponent<ReverseIfLeftHanded>();
+        launcher.AmmoCounterReversible = Child(launcher.gameObject, "CounterHolder").AddComponent<ReverseIfLeftHanded>();
+        launcher.AmmoCount = Counter(launcher.gameObject, "AmmoCount");
+        launcher.gameObject.AddComponent<TrackedObjectPhysicsCalculator>();
+        launcher.OpenSound = Clip("Open");
+        launcher.CloseSound = Clip("Close");
+        launcher.DetonateSound = Clip("Detonate");
+        return launcher.gameObject;
+    }
+
+    // Fire and Fire2 play the pulse; the pulse itself is a cone of spheres in front of the muzzle.
+    static GameObject SonicPulseGenerator()
+    {
+        SonicPulseGenerator spg = Gun<SonicPulseGenerator>("SPGWeaponDrop", SaveFile.WeaponUnlockFlags.SonicPulseGenerator, 0f, new AnimatorController()
+            .State("Idle", 0f, true).State("Fire", 0.2f).State("Fire2", 0.2f)
+            .Transition("Any", "Fire", "Fire").Transition("Any", "Fire2", "Fire2").Transition("Fire", "Idle", null).Transition("Fire2", "Idle", null));
+        Reloaded(spg, Ammo("SPGBattery", AmmoType.Purple));
+        spg.CurrentMagazine = Loaded(spg);
+        GameObject pulse = Engine.CreatePrefab("ConePulse");
+        pulse.AddComponent<Rigidbody>().isKinematic = true;
+        ConePulse cone = pulse.AddComponent<ConePulse>();
+        cone.PulseCollisionSpheres = new GameObject[3];
+        for (int i = 0; i < 3; i++)
+        {
+            cone.PulseCollisionSpheres[i] = Child(pulse, "Sphere" + i);
+            cone.PulseCollisionSpheres[i].transform.localPosition = new Vector3(0f, 0f, 0.5f + 1.2f * i);
+            cone.PulseCollisionSpheres[i].transform.localScale = Vector3.one * (1f + i);
+        }
+        pulse.AddComponent<DisappearWithTime>().TimeUntilDisappear = 1f;
+        spg.BulletPrefab = pulse;
+        spg.RedirectConeTransform = spg.BulletSpawnPoint;
+        spg.RedirectConePrefab = Engine.CreatePrefab("RedirectCone");
+        spg.AmmoCountLower = Counter(spg.gameObject, "AmmoCount");
+        spg.InsertedBattery = Child(spg.gameObject, "InsertedBattery");
+        spg.EmptyBattery = Body(Engine.CreatePrefab("SPGBatteryEmpty"), 0.03f);
+        spg.LowAmmo1 = Clip("LowAmmo1");
+        spg.LowAmmo2 = Clip("LowAmmo2");
+        spg.LowAmmo3 = Clip("LowAmmo3");
+        return spg.gameObject;
     }
 }

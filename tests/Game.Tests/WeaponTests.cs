@@ -11,6 +11,13 @@ class Hands
     public const SteamVR_Input_Sources Left = SteamVR_Input_Sources.LeftHand;
     readonly HashSet<BulletController> seen = new HashSet<BulletController>();
 
+    // The hands are held out in front of the body, clear of the player's own collider.
+    public Hands()
+    {
+        RightHand.transform.position = new Vector3(0.2f, 1.2f, 1f);
+        LeftHand.transform.position = new Vector3(-0.5f, 1.2f, 1f);
+    }
+
     public GameObject RightHand { get { return BaseScene.Controller.RightController; } }
     public GameObject LeftHand { get { return BaseScene.Controller.LeftController; } }
 
@@ -46,9 +53,13 @@ class Hands
         Shots();
         Muzzle = RightHand.GetComponent<Grabber>().GrabbedObject.GetComponent<GunController>().BulletSpawnPoint.position;
         SteamVR_Actions.default_Fire.SetState(Right, true);
-        Engine.Frames(frames);
+        List<BulletController> shots = new List<BulletController>();
+        for (int i = 0; i < frames; i++)
+        {
+            Engine.Frame();
+            shots.AddRange(Shots());
+        }
         SteamVR_Actions.default_Fire.SetState(Right, false);
-        List<BulletController> shots = Shots();
         Engine.Frame();
         return shots;
     }
@@ -70,20 +81,21 @@ class Hands
     }
 
     // Takes ammo from the inventory into the left hand and brings it to the gun's snap point.
-    public bool Reload(GunController gun)
+    public bool Reload(GunController gun, Transform at = null)
     {
+        at = at ?? gun.MagazineSnapLocation;
         SteamVR_Actions.default_SpawnAmmo.SetState(Left, true);
         Engine.Frames(2);
         bool loaded = false;
         for (int i = 0; i < 20 && !loaded; i++)
         {
-            LeftHand.transform.position = gun.MagazineSnapLocation.position;
-            LeftHand.transform.rotation = gun.MagazineSnapLocation.rotation;
+            LeftHand.transform.position = at.position;
+            LeftHand.transform.rotation = at.rotation;
             Engine.Frame();
             loaded = !BaseScene.Controller.LeftController.GetComponent<Grabber>().HasAmmoInHand;
         }
         SteamVR_Actions.default_SpawnAmmo.SetState(Left, false);
-        LeftHand.transform.position = new Vector3(-0.5f, 0f, 0f);
+        LeftHand.transform.position = new Vector3(-0.5f, 1.2f, 1f);
         Engine.Frames(2);
         return loaded;
     }
@@ -221,6 +233,161 @@ public class WeaponTests
             Assert.Empty(hands.Pull());
             hands.Action();
             AssertFired(dartGun, hands.Pull(), 1);
+
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void BreakActionAndSpecialGunsFireOpenLoadAndClose()
+    {
+        using (GameRun run = new GameRun())
+        {
+            run.Boot();
+            Hands hands = new Hands();
+            InventoryManager inventory = run.Game.player.Inventory;
+            inventory.SetMaxAmmo();
+
+            // Double shotgun: a spread from each barrel; open spits the shells, a red shell into each barrel, close.
+            NewDoubleShotgun shotgun = (NewDoubleShotgun)hands.Hold("NewShotgunWeaponDrop");
+            AssertFired(shotgun, hands.Pull(), 8);
+            AssertFired(shotgun, hands.Pull(), 8);
+            Assert.Empty(hands.Pull());
+            hands.Action();
+            Engine.Frames(60);
+            Assert.Equal(GunController.BarrelState.Empty, shotgun.LeftBarrelState);
+            int red = inventory.GetNumAmmo(AmmoType.Red);
+            Assert.True(hands.Reload(shotgun, shotgun.LeftShellLoadLocation));
+            Assert.True(hands.Reload(shotgun, shotgun.RightShellLoadLocation));
+            Assert.Equal(red - 2, inventory.GetNumAmmo(AmmoType.Red));
+            hands.Action();
+            Engine.Frames(60);
+            AssertFired(shotgun, hands.Pull(), 8);
+            hands.Drop();
+
+            // The older shotgun, the same steps with its own shells.
+            ShotgunController oldShotgun = (ShotgunController)hands.Hold("ShotgunWeaponDrop");
+            AssertFired(oldShotgun, hands.Pull(), 8);
+            AssertFired(oldShotgun, hands.Pull(), 8);
+            hands.Action();
+            Engine.Frames(60);
+            Assert.True(hands.Reload(oldShotgun, oldShotgun.LeftShellLoadLocation));
+            Assert.True(hands.Reload(oldShotgun, oldShotgun.RightShellLoadLocation));
+            hands.Action();
+            Engine.Frames(60);
+            AssertFired(oldShotgun, hands.Pull(), 8);
+            hands.Drop();
+
+            // Revolver: six rounds; the cylinder swings out dropping the cases, a speed loader fills it, it swings back.
+            GunController revolver = hands.Hold("RevolverWeaponDrop");
+            for (int i = 0; i < 6; i++)
+            {
+                AssertFired(revolver, hands.Pull(), 1);
+            }
+            Assert.Empty(hands.Pull());
+            hands.Action();
+            Engine.Frames(60);
+            Assert.True(hands.Reload(revolver));
+            Assert.Equal(6, revolver.GetCurrentlyLoadedAmmoCount());
+            hands.Action();
+            Engine.Frames(60);
+            AssertFired(revolver, hands.Pull(), 1);
+            hands.Drop();
+
+            // Railgun: the bolt cycles after each of four shots; a purple clip goes on top and is stripped in.
+            GunController railgun = hands.Hold("RailgunWeaponDrop");
+            for (int i = 0; i < 4; i++)
+            {
+                AssertFired(railgun, hands.Pull(), 1);
+                Engine.Frames(45);
+            }
+            Assert.Empty(hands.Pull());
+            int purple = inventory.GetNumAmmo(AmmoType.Purple);
+            Assert.True(hands.Reload(railgun));
+            Assert.Equal(purple - 1, inventory.GetNumAmmo(AmmoType.Purple));
+            hands.Action();
+            Engine.Frames(60);
+            AssertFired(railgun, hands.Pull(), 1);
+            hands.Drop();
+
+            // Laser rifle: the beam charges while the trigger is held and drains the cell; open drops the cell, a new one, close.
+            GunController laserRifle = hands.Hold("LaserRifleWeaponDrop");
+            Assert.Empty(hands.Pull(60));
+            Assert.InRange(hands.Pull(450).Count, 50, 51);
+            Assert.True(laserRifle.IsEmpty);
+            hands.Action();
+            Engine.Frames(60);
+            Assert.Null(laserRifle.CurrentMagazine);
+            Assert.True(hands.Reload(laserRifle));
+            hands.Action();
+            Engine.Frames(60);
+            Assert.NotEmpty(hands.Pull(200));
+            hands.Drop();
+
+            // Rocket launcher: one rocket; a green rocket slides in (FinishLoading).
+            GunController rocketLauncher = hands.Hold("RocketLauncherWeaponDrop");
+            AssertFired(rocketLauncher, hands.Pull(), 1);
+            Assert.Empty(hands.Pull());
+            Assert.True(hands.Reload(rocketLauncher));
+            Engine.Frames(60);
+            AssertFired(rocketLauncher, hands.Pull(), 1);
+            hands.Drop();
+
+            // Grenade launcher: one grenade; break it open (the spent shell drops), load, close.
+            GunController grenadeLauncher = hands.Hold("GrenadeLauncherWeaponDrop");
+            AssertFired(grenadeLauncher, hands.Pull(), 1);
+            Assert.Empty(hands.Pull());
+            hands.Action();
+            Engine.Frames(60);
+            Assert.Null(grenadeLauncher.CurrentMagazine);
+            Assert.True(hands.Reload(grenadeLauncher));
+            hands.Action();
+            Engine.Frames(60);
+            AssertFired(grenadeLauncher, hands.Pull(), 1);
+            hands.Drop();
+
+            // Sticky launcher: three stickies; opening detonates them and drops the cartridge; load, close.
+            GunController stickyLauncher = hands.Hold("StickyLauncherWeaponDrop");
+            for (int i = 0; i < 3; i++)
+            {
+                AssertFired(stickyLauncher, hands.Pull(), 1);
+            }
+            Assert.Empty(hands.Pull());
+            Engine.Frames(60);
+            hands.Action();
+            Engine.Frames(60);
+            Assert.Equal(3, Object.FindObjectsOfType<Explosion>().Length);
+            Assert.True(hands.Reload(stickyLauncher));
+            hands.Action();
+            Engine.Frames(60);
+            AssertFired(stickyLauncher, hands.Pull(), 1);
+            hands.Drop();
+
+            // Sonic pulse generator: nine pulses; the spent battery comes out on the action button, a new one goes in.
+            GunController spg = hands.Hold("SPGWeaponDrop");
+            for (int i = 0; i < 9; i++)
+            {
+                hands.Pull();
+            }
+            Assert.Equal(9, Object.FindObjectsOfType<ConePulse>().Length);
+            hands.Pull();
+            Assert.Equal(9, Object.FindObjectsOfType<ConePulse>().Length);
+            hands.Action();
+            Assert.True(hands.Reload(spg));
+            hands.Pull();
+            Assert.Equal(10, Object.FindObjectsOfType<ConePulse>().Length);
+            hands.Drop();
+
+            // ExtraArms: the extra hand reloads by itself from the inventory.
+            run.Game.GameSettings.ActiveMutator = Mutator.ExtraArms;
+            GunController autoLauncher = hands.Hold("RocketLauncherWeaponDrop");
+            int green = inventory.GetNumAmmo(AmmoType.Green);
+            AssertFired(autoLauncher, hands.Pull(), 1);
+            Engine.Frames(120);
+            Assert.Equal(green - 1, inventory.GetNumAmmo(AmmoType.Green));
+            AssertFired(autoLauncher, hands.Pull(), 1);
+            Engine.Frames(120);
+            AssertFired(autoLauncher, hands.Pull(), 1);
 
             Assert.Empty(Engine.Exceptions);
         }
