@@ -24,6 +24,7 @@ public static partial class BaseScene
         LaserPistol();
         Shotgun();
         controller.MinigunPrefab = Minigun();
+        controller.CompoundBowPrefab = CompoundBow();
         controller.BaseWeapons = new[] { MachinePistol(), DoubleShotgun(), Railgun(), GrenadeLauncher() };
         controller.UnlockableWeapons = new[] { AssaultRifle(), Bouncer(), DartGun(), LaserRifle(), Revolver(), RocketLauncher(),
             SonicPulseGenerator(), StickyLauncher() };
@@ -625,5 +626,75 @@ public static partial class BaseScene
         spg.LowAmmo2 = Clip("LowAmmo2");
         spg.LowAmmo3 = Clip("LowAmmo3");
         return spg.gameObject;
+    }
+
+    static GameObject Arrow(string name, int damage)
+    {
+        GameObject arrow = Engine.CreatePrefab(name);
+        arrow.AddComponent<Rigidbody>();
+        arrow.AddComponent<ParticleSystem>();
+        CompoundBowArrow controller = arrow.AddComponent<CompoundBowArrow>();
+        controller.FromWeapon = SaveFile.WeaponUnlockFlags.NoWeapon;
+        controller.BaseDamage = damage;
+        controller.NeverHitPlayer = true;
+        controller.IsSticky = true;
+        Child(arrow, "Shaft");
+        controller.Wobbler = arrow.AddComponent<ArrowWobbler>();
+        controller.Wobbler.enabled = false;
+        return arrow;
+    }
+
+    // The bow (model units are centimetres, its z axis points back at the archer): the other hand takes the
+    // string (BowSecondaryGripLocation) and draws it back; Draw is scrubbed by the draw, Fire plays on release.
+    static GameObject CompoundBow()
+    {
+        GameObject holder = Engine.CreatePrefab("CompoundBowWeaponDrop");
+        GameObject gameObject = Body(Child(holder, "CompoundBow"), 20f);
+        gameObject.transform.localScale = Vector3.one * 0.01f;
+        Grabbable grabbable = gameObject.AddComponent<Grabbable>();
+        grabbable.IsPhysicsBased = false;
+        grabbable.SnapRotation = new Vector3(0f, 180f, 0f);
+        gameObject.AddComponent<Animator>().controller = new AnimatorController()
+            .State("Draw", 1f).State("Fire", 0.2f).Transition("Any", "Fire", "Fire").Transition("Fire", "Draw", null);
+        gameObject.AddComponent<AnimationStateManager>();
+        CompoundBow bow = gameObject.AddComponent<CompoundBow>();
+        bow.enabled = false;
+        bow.GrabComponent = grabbable;
+        bow.ArrowSpawnLocation = Point(gameObject, "ArrowSpawn", Vector3.zero);
+        bow.BulletSpawnPoint = Point(bow.ArrowSpawnLocation.gameObject, "Nock", Vector3.zero);
+        bow.BulletSpawnPoint.localRotation = Quaternion.Euler(0f, 180f, 0f);
+        bow.MagazineSnapLocation = bow.ArrowSpawnLocation;
+        bow.GrabMimicTransform = Point(gameObject, "StringMimic", Vector3.zero);
+        GameObject stringGrip = Child(gameObject, "BowSecondaryGripLocation");
+        bow.ArrowGrabLocation = stringGrip.AddComponent<Grabbable>();
+        bow.ArrowGrabLocation.ParentGripLocation = grabbable;
+        bow.GrabHelperCollider = stringGrip.AddComponent<SphereCollider>();
+        bow.GrabHelperCollider.radius = 5f;
+        bow.GrabHelperCollider.enabled = false;
+        stringGrip.layer = gameObject.layer;
+        bow.StandardArrowPrefab = Arrow("Arrow", 4);
+        GameObject explosive = Arrow("ExplosiveArrow", 1);
+        explosive.GetComponent<BulletController>().IsSticky = false;
+        explosive.GetComponent<BulletController>().HitObject = Blast("ArrowExploded", SaveFile.WeaponUnlockFlags.NoWeapon, 3f, 8f);
+        explosive.GetComponent<BulletController>().OverrideTargetHitObject = true;
+        bow.ExplosiveStandardArrowPrefab = explosive;
+        bow.ArrowGuideMarker = Engine.CreatePrefab("ArrowGuideMarker");
+        bow.ArrowOnBow = Child(gameObject, "ArrowOnBow", false);
+        bow.ExplosiveArrowOnBow = Child(gameObject, "ExplosiveArrowOnBow", false);
+        bow.Arrowtexture = Child(bow.ArrowOnBow, "Texture").AddComponent<AnimatedTexture>();
+        bow.Arrowtexture.gameObject.AddComponent<MeshRenderer>().material = new Material("Arrow");
+        bow.ExplosveArrowtexture = Child(bow.ExplosiveArrowOnBow, "Texture").AddComponent<AnimatedTexture>();
+        bow.ExplosveArrowtexture.gameObject.AddComponent<MeshRenderer>().material = new Material("ExplosiveArrow");
+        Child(gameObject, "Sight").AddComponent<BowSight>();
+        bow.Reversible = Child(gameObject, "Riser").AddComponent<ReverseIfLeftHanded>();
+        bow.StringStretchSound = gameObject.AddComponent<AudioSource>();
+        bow.ActionSoundSource = Child(gameObject, "ActionAudio").AddComponent<AudioSource>();
+        bow.GunAudioSource = bow.StringStretchSound;
+        bow.SwitchSound = Clip("Switch");
+        bow.SetAmmoSound = Clip("Nock");
+        bow.KnockBack = 0f;
+        bow.RockBack = 0f;
+        Weapons["CompoundBowWeaponDrop"] = holder;
+        return holder;
     }
 }

@@ -303,7 +303,7 @@ public class CompoundBow : GunController
                     BulletController controller = bullet.GetComponent<BulletController>();
                     // Standard arrow damage scales with the square of normalized draw; half draw
                     // gives a quarter of base damage, rounded up.
-                    controller.BaseDamage =  Mathf.CeilToInt(controller.BaseDamage * (DrawOffset * 1.33334f) * (DrawOffset * 1.33334f));
+                    controller.BaseDamage =  Mathf.CeilToInt(controller.BaseDamage * (DrawOffset / 0.75f) * (DrawOffset / 0.75f));
                 }
                 float speed = Singleton<GlobalGameInfo>.Instance.GameSettings.ActiveMutator == Mutator.PeoplePopulator ? BulletSpeed * 2 : BulletSpeed;
                 bullet.transform.forward = BulletSpawnPoint.forward;

@@ -34,9 +34,10 @@ class Hands
     {
         GameObject gun = Object.Instantiate(BaseScene.Weapons[name]);
         gun.transform.position = RightHand.transform.position;
+        GunController controller = gun.GetComponentInChildren<GunController>();
         Press(SteamVR_Actions.default_Grab, Right);
         Engine.Frames(30);
-        return gun.GetComponent<GunController>();
+        return controller;
     }
 
     // The bullets that came out since the last call.
@@ -388,6 +389,78 @@ public class WeaponTests
             AssertFired(autoLauncher, hands.Pull(), 1);
             Engine.Frames(120);
             AssertFired(autoLauncher, hands.Pull(), 1);
+
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+
+    // Takes the bow's string with the left hand, draws it back by the distance given and lets go.
+    static List<BulletController> Draw(Hands hands, CompoundBow bow, float distance, out int guides)
+    {
+        Transform grip = bow.ArrowGrabLocation.transform;
+        Vector3 forward = bow.BulletSpawnPoint.forward;
+        hands.LeftHand.transform.position = grip.position;
+        SteamVR_Actions.default_Grab.SetState(Hands.Left, true);
+        Engine.Frames(2);
+        Assert.Equal(grip.gameObject, hands.LeftHand.GetComponent<Grabber>().GrabbedObjectActual);
+        hands.LeftHand.transform.position -= forward * distance;
+        Engine.Frames(5);
+        guides = GameObject.FindObjectsOfType<Transform>().Count(t => t.name.StartsWith("ArrowGuideMarker"));
+        hands.Shots();
+        SteamVR_Actions.default_Grab.SetState(Hands.Left, false);
+        Engine.Frame();
+        List<BulletController> arrows = hands.Shots();
+        Engine.Frames(40);
+        return arrows;
+    }
+
+    [Fact]
+    public void BowDrawnPastHalfLaunchesArrowsByTheDraw()
+    {
+        using (GameRun run = new GameRun())
+        {
+            run.Boot();
+            Hands hands = new Hands();
+            run.Game.GameSettings.ArrowGuideSettings = Settings.ArrowGuideMode.AlwaysOn;
+            CompoundBow bow = (CompoundBow)hands.Hold("CompoundBowWeaponDrop");
+            int guides;
+
+            // Under half draw the string goes back without an arrow or a guide.
+            Assert.Empty(Draw(hands, bow, 0.2f, out guides));
+            Assert.Equal(0, guides);
+
+            // Full draw: the fastest arrow with full damage, the aim guide shown.
+            int pulses = SteamVR_Actions.default_Haptic.Pulses(Hands.Left).Count;
+            List<BulletController> arrows = Draw(hands, bow, 0.7f, out guides);
+            Assert.Equal(49, guides);
+            Assert.True(SteamVR_Actions.default_Haptic.Pulses(Hands.Left).Count > pulses);
+            BulletController arrow = Assert.Single(arrows);
+            Assert.IsType<CompoundBowArrow>(arrow);
+            Assert.Equal(65f, arrow.GetComponent<Rigidbody>().velocity.magnitude, 0);
+            Assert.Equal(4, arrow.BaseDamage);
+
+            // Three quarters of the draw: 0.75 of the speed, 0.5625 of the damage (rounded up).
+            arrow = Assert.Single(Draw(hands, bow, 0.45f, out guides));
+            Assert.Equal(65f * 0.75f, arrow.GetComponent<Rigidbody>().velocity.magnitude, 0);
+            Assert.Equal(3, arrow.BaseDamage);
+
+            // The action button of the hand on the string nocks an explosive arrow, which takes green ammo.
+            InventoryManager inventory = run.Game.player.Inventory;
+            int green = inventory.GetNumAmmo(AmmoType.Green);
+            hands.LeftHand.transform.position = bow.ArrowGrabLocation.transform.position;
+            SteamVR_Actions.default_Grab.SetState(Hands.Left, true);
+            Engine.Frames(2);
+            Hands.Press(SteamVR_Actions.default_WeaponAction, Hands.Left);
+            SteamVR_Actions.default_Grab.SetState(Hands.Left, false);
+            Engine.Frames(40);
+            arrow = Assert.Single(Draw(hands, bow, 0.7f, out guides));
+            Assert.StartsWith("ExplosiveArrow", arrow.name);
+            Assert.Equal(green - 1, inventory.GetNumAmmo(AmmoType.Green));
+
+            // With the guide set off, none is drawn.
+            run.Game.GameSettings.ArrowGuideSettings = Settings.ArrowGuideMode.AlwaysOff;
+            Assert.Single(Draw(hands, bow, 0.7f, out guides));
+            Assert.Equal(0, guides);
 
             Assert.Empty(Engine.Exceptions);
         }
