@@ -465,4 +465,112 @@ public class WeaponTests
             Assert.Empty(Engine.Exceptions);
         }
     }
+
+    static Damageable Target(Vector3 at, int health, string layer = "EnemyCollider")
+    {
+        GameObject target = new GameObject("Target");
+        target.layer = LayerMask.NameToLayer(layer);
+        target.transform.position = at;
+        target.AddComponent<BoxCollider>().size = new Vector3(0.5f, 1f, 0.3f);
+        Damageable damageable = target.AddComponent<Damageable>();
+        damageable.MaxHealth = health;
+        damageable.AddToWeaponKillCount = true;
+        return damageable;
+    }
+
+    static void Wall(Vector3 at)
+    {
+        GameObject wall = new GameObject("Wall");
+        wall.layer = LayerMask.NameToLayer("MapPathSolid");
+        wall.transform.position = at;
+        wall.AddComponent<BoxCollider>().size = new Vector3(6f, 4f, 0.2f);
+    }
+
+    [Fact]
+    public void ProjectilesDamageByTheRulesAndCreditKills()
+    {
+        using (GameRun run = new GameRun())
+        {
+            run.Boot();
+            Hands hands = new Hands();
+            SaveFile save = run.Game.GameSaveFile;
+            GlobalGameInfo.Instance.ChangeDifficulty(GlobalGameInfo.Difficulty.Hard);
+            Vector3 ahead = new Vector3(0.2f, 1.2f, 6f);
+
+            // A plasma bolt takes its base damage on Hard, twice that on Easy; the kill counts for the pistol.
+            Damageable target = Target(ahead, 3);
+            GunController plasma = hands.Hold("PlasmaPistolWeaponDrop");
+            int kills = save.GetKills(SaveFile.WeaponUnlockFlags.PlasmaPistol);
+            hands.Pull();
+            Engine.Frames(30);
+            Assert.Equal(2, target.GetCurrentHealth());
+            GlobalGameInfo.Instance.ChangeDifficulty(GlobalGameInfo.Difficulty.Easy);
+            hands.Pull();
+            Engine.Frames(30);
+            Assert.True(target.IsDead());
+            Assert.Equal(kills + 1, save.GetKills(SaveFile.WeaponUnlockFlags.PlasmaPistol));
+            Object.Destroy(target.gameObject);
+            GlobalGameInfo.Instance.ChangeDifficulty(GlobalGameInfo.Difficulty.Hard);
+
+            // A critical area multiplies the damage and shows the crit marker.
+            target = Target(ahead, 3);
+            Damageable.DamageModifiedArea head = new Damageable.DamageModifiedArea();
+            head.CollisionAreas = new Collider[] { target.GetComponent<Collider>() };
+            head.IsCritArea = true;
+            head.DamageModifier = 2f;
+            target.DamageModifiedAreas = new[] { head };
+            Engine.Frames(300);
+            hands.Pull();
+            Engine.Frames(30);
+            Assert.Equal(1, target.GetCurrentHealth());
+            Assert.Contains(Object.FindObjectsOfType<Transform>(), t => t.name == "Crit(Clone)");
+            Object.Destroy(target.gameObject);
+
+            // DamageAmplifier: any hit takes all the health.
+            run.Game.GameSettings.ActiveMutator = Mutator.DamageAmplifier;
+            target = Target(ahead, 10);
+            Engine.Frames(300);
+            hands.Pull();
+            Engine.Frames(30);
+            Assert.True(target.IsDead());
+            Object.Destroy(target.gameObject);
+            run.Game.GameSettings.ActiveMutator = Mutator.None;
+            hands.Drop();
+
+            // The railgun's hitscan shot goes through three enemies in a row (ShishKebab) and stops at a wall.
+            Damageable[] row = { Target(ahead, 5), Target(ahead + Vector3.forward, 5), Target(ahead + Vector3.forward * 2f, 5) };
+            Wall(ahead + Vector3.forward * 3f);
+            Damageable behind = Target(ahead + Vector3.forward * 4f, 5);
+            kills = save.GetKills(SaveFile.WeaponUnlockFlags.Railgun);
+            hands.Hold("RailgunWeaponDrop");
+            hands.Pull();
+            Engine.Frames(60);
+            Assert.All(row, d => Assert.True(d.IsDead()));
+            Assert.Equal(5, behind.GetCurrentHealth());
+            Assert.Equal(kills + 3, save.GetKills(SaveFile.WeaponUnlockFlags.Railgun));
+            bool kebab;
+            Assert.True(Steamworks.SteamUserStats.GetAchievement("ACH_KEBAB", out kebab) && kebab);
+            hands.Drop();
+
+            // A rocket bursts on the wall: damage falls off with distance, and the wall shields what is behind it.
+            foreach (Damageable d in row)
+            {
+                Object.Destroy(d.gameObject);
+            }
+            Object.Destroy(behind.gameObject);
+            Vector3 burst = ahead + Vector3.forward * 2.35f;
+            Damageable near = Target(burst + Vector3.right * 1f, 20);
+            Damageable far = Target(burst - Vector3.right * 2f, 20);
+            Damageable shielded = Target(ahead + Vector3.forward * 3.5f, 20);
+            hands.Hold("RocketLauncherWeaponDrop");
+            kills = save.GetKills(SaveFile.WeaponUnlockFlags.RocketLauncher);
+            hands.Pull();
+            Engine.Frames(60);
+            Assert.Equal(20 - 7, near.GetCurrentHealth());
+            Assert.Equal(20 - 4, far.GetCurrentHealth());
+            Assert.Equal(20, shielded.GetCurrentHealth());
+
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
 }
