@@ -9,9 +9,14 @@ public static partial class BaseScene
     // Every gun prefab by its drop name (the pistols are in no list of GameController).
     public static readonly Dictionary<string, GameObject> Weapons = new Dictionary<string, GameObject>();
 
+    // The enemies' thrown and dropped projectiles, for whoever throws them.
+    public static readonly Dictionary<string, GameObject> Projectiles = new Dictionary<string, GameObject>();
+
     static partial void BuildWeapons(GameController controller)
     {
         Weapons.Clear();
+        Projectiles.Clear();
+        EnemyProjectiles();
         controller.player.Battery = controller.player.gameObject.AddComponent<WeaponBattery>();
         controller.GameObjectPooler.PooledObjects = new[] {
             Pool(ObjectPooler.PooledObjectID.MinigunEmptyCase, Body(Engine.CreatePrefab("MinigunEmptyCase"), 0.02f)),
@@ -696,5 +701,43 @@ public static partial class BaseScene
         bow.RockBack = 0f;
         Weapons["CompoundBowWeaponDrop"] = holder;
         return holder;
+    }
+
+    static DisappearWithTime Timer(GameObject gameObject, float time, bool counting, GameObject replaceWith)
+    {
+        DisappearWithTime timer = gameObject.AddComponent<DisappearWithTime>();
+        timer.TimeUntilDisappear = time;
+        timer.IsCountingDown = counting;
+        timer.ReplaceWith = replaceWith;
+        return timer;
+    }
+
+    // The hazmat grenade sticks where it lands and goes after its time; a breakable grenade is shot apart
+    // (its fuse cut short); the helicopter's bomb beeps before it blows up.
+    static void EnemyProjectiles()
+    {
+        GameObject hazmat = Body(Engine.CreatePrefab("HazmatGrenade"), 0.1f);
+        hazmat.layer = 0;
+        hazmat.AddComponent<AudioSource>().clip = Clip("GrenadeLand");
+        hazmat.AddComponent<HazmatGrenade>();
+        Timer(hazmat, 3f, false, null);
+        Projectiles["HazmatGrenade"] = hazmat;
+
+        GameObject grenade = Engine.CreatePrefab("ThrownGrenade");
+        grenade.AddComponent<ParticleSystem>();
+        grenade.AddComponent<Rigidbody>();
+        Timer(grenade, 4f, true, Blast("GrenadeExplosion", SaveFile.WeaponUnlockFlags.NoWeapon, 3f, 2f));
+        GameObject shell = Child(grenade, "Breakable");
+        shell.layer = LayerMask.NameToLayer("EnemyDamageCollider");
+        shell.AddComponent<SphereCollider>().radius = 0.1f;
+        shell.AddComponent<Damageable>().MaxHealth = 1;
+        shell.AddComponent<BreakableGrenade>();
+        Projectiles["BreakableGrenade"] = grenade;
+
+        GameObject bomb = Body(Engine.CreatePrefab("HeliBomb"), 0.3f);
+        bomb.AddComponent<AudioSource>().clip = new AudioClip("Beep", 1.25f);
+        Timer(bomb, 3f, true, Blast("HeliBombExplosion", SaveFile.WeaponUnlockFlags.NoWeapon, 4f, 3f));
+        bomb.AddComponent<HeliBomb>();
+        Projectiles["HeliBomb"] = bomb;
     }
 }

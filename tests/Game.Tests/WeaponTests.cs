@@ -48,11 +48,13 @@ class Hands
     }
 
     public static Vector3 Muzzle;
+    public static int PulsesInPull;
 
     public List<BulletController> Pull(int frames = 1)
     {
         Shots();
         Muzzle = RightHand.GetComponent<Grabber>().GrabbedObject.GetComponent<GunController>().BulletSpawnPoint.position;
+        int pulses = Pulses;
         SteamVR_Actions.default_Fire.SetState(Right, true);
         List<BulletController> shots = new List<BulletController>();
         for (int i = 0; i < frames; i++)
@@ -61,6 +63,7 @@ class Hands
             shots.AddRange(Shots());
         }
         SteamVR_Actions.default_Fire.SetState(Right, false);
+        PulsesInPull = Pulses - pulses;
         Engine.Frame();
         return shots;
     }
@@ -111,10 +114,12 @@ public class WeaponTests
 {
     static string V(Vector3 v) { return "(" + v.x + "," + v.y + "," + v.z + ")"; }
 
-    // Each bullet flies from the muzzle (where it was before the recoil) at the gun's speed, within its spread.
+    // Each bullet flies from the muzzle (where it was before the recoil) at the gun's speed, within its spread,
+    // and the hand feels each shot.
     static void AssertFired(GunController gun, List<BulletController> shots, int count, bool oneFrame = true)
     {
         Assert.Equal(count, shots.Count);
+        Assert.True(Hands.PulsesInPull > 0);
         foreach (BulletController shot in shots)
         {
             Vector3 velocity = shot.GetComponent<Rigidbody>().velocity;
@@ -569,6 +574,45 @@ public class WeaponTests
             Assert.Equal(20 - 7, near.GetCurrentHealth());
             Assert.Equal(20 - 4, far.GetCurrentHealth());
             Assert.Equal(20, shielded.GetCurrentHealth());
+            hands.Drop();
+
+            // Enemy projectiles: a hazmat grenade sticks where it lands and then goes.
+            GameObject floor = new GameObject("Floor");
+            floor.AddComponent<BoxCollider>().size = new Vector3(20f, 0.2f, 20f);
+            GameObject hazmat = Object.Instantiate(BaseScene.Projectiles["HazmatGrenade"]);
+            hazmat.transform.position = new Vector3(3f, 1f, 3f);
+            Engine.Frames(60);
+            Assert.Null(hazmat.GetComponent<Rigidbody>());
+            Assert.Equal(0.1f + 0.05f, hazmat.transform.position.y, 2);
+            Engine.Frames(300);
+            Assert.True(hazmat == null);
+
+            // A thrown grenade shot in the air has its fuse cut to two seconds.
+            GameObject grenade = Object.Instantiate(BaseScene.Projectiles["BreakableGrenade"]);
+            grenade.GetComponent<Rigidbody>().isKinematic = true;
+            grenade.transform.position = ahead;
+            hands.Hold("PlasmaPistolWeaponDrop");
+            hands.Pull();
+            Engine.Frames(30);
+            Assert.True(grenade.GetComponentInChildren<Damageable>().IsDead());
+            Assert.True(grenade.GetComponent<DisappearWithTime>().GetRemainingTime() <= 2f);
+            Engine.Frames(200);
+            Assert.True(grenade == null);
+            Assert.Contains(Object.FindObjectsOfType<Explosion>(), e => e.name == "GrenadeExplosion(Clone)");
+
+            // The helicopter's bomb beeps in its last second and blows up on the player nearby.
+            Damageable player = run.Game.player.GetComponent<Damageable>();
+            int health = player.GetCurrentHealth();
+            GameObject bomb = Object.Instantiate(BaseScene.Projectiles["HeliBomb"]);
+            bomb.GetComponent<Rigidbody>().isKinematic = true;
+            bomb.transform.position = run.Game.player.transform.position + Vector3.right * 1.5f;
+            Engine.Frames(150);
+            Assert.False(bomb.GetComponent<AudioSource>().isPlaying);
+            Engine.Frames(30);
+            Assert.True(bomb.GetComponent<AudioSource>().isPlaying);
+            Engine.Frames(120);
+            Assert.True(bomb == null);
+            Assert.True(player.GetCurrentHealth() < health);
 
             Assert.Empty(Engine.Exceptions);
         }
