@@ -221,6 +221,7 @@ public static partial class BaseScene
     {
         MachinePistol pistol = Gun<MachinePistol>("SMGWeaponDrop", SaveFile.WeaponUnlockFlags.SMG, 40f);
         pistol.BulletPrefab = Bullet("SMGBullet", SaveFile.WeaponUnlockFlags.SMG, 1);
+        pistol.BulletPrefab.GetComponent<BulletController>().HitObjectPooledID = ObjectPooler.PooledObjectID.SMGBulletHit;
         pistol.IsRepeating = true;
         pistol.MinRepeatFireTime = 0.05f;
         pistol.Randomness = 0.02f;
@@ -274,6 +275,7 @@ public static partial class BaseScene
             .Transition("Fire", "Closed", null));
         GameObject bullet = Bullet("BouncerBullet", SaveFile.WeaponUnlockFlags.Bouncer, 1);
         bullet.GetComponent<BulletController>().BounceFactor = 0.8f;
+        bullet.GetComponent<BulletController>().NumberOfBouncesMax = 3;
         bouncer.BulletPrefab = bullet;
         bouncer.ShotsPerPull = 5;
         bouncer.Randomness = 0.08f;

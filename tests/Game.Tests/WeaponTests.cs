@@ -11,11 +11,23 @@ class Hands
     public const SteamVR_Input_Sources Left = SteamVR_Input_Sources.LeftHand;
     readonly HashSet<BulletController> seen = new HashSet<BulletController>();
 
-    // The hands are held out in front of the body, clear of the player's own collider.
+    // The hands are held out in front of the body, clear of the player's own collider, in a range whose floor
+    // and end walls stop what flies.
     public Hands()
     {
         RightHand.transform.position = new Vector3(0.2f, 1.2f, 1f);
         LeftHand.transform.position = new Vector3(-0.5f, 1.2f, 1f);
+        Block("RangeFloor", "Default", new Vector3(0f, -0.1f, 0f), new Vector3(60f, 0.2f, 60f));
+        Block("RangeBackstop", "MapPathSolid", new Vector3(0f, 5f, 25f), new Vector3(60f, 10f, 0.2f));
+        Block("RangeRearWall", "MapPathSolid", new Vector3(0f, 5f, -25f), new Vector3(60f, 10f, 0.2f));
+    }
+
+    public static void Block(string name, string layer, Vector3 at, Vector3 size)
+    {
+        GameObject block = new GameObject(name);
+        block.layer = LayerMask.NameToLayer(layer);
+        block.transform.position = at;
+        block.AddComponent<BoxCollider>().size = size;
     }
 
     public GameObject RightHand { get { return BaseScene.Controller.RightController; } }
@@ -362,7 +374,7 @@ public class WeaponTests
             Engine.Frames(60);
             hands.Action();
             Engine.Frames(60);
-            Assert.Equal(3, Object.FindObjectsOfType<Explosion>().Length);
+            Assert.Equal(3, Object.FindObjectsOfType<Explosion>().Count(e => e.name == "StickyExplosion(Clone)"));
             Assert.True(hands.Reload(stickyLauncher));
             hands.Action();
             Engine.Frames(60);
@@ -384,16 +396,36 @@ public class WeaponTests
             Assert.Equal(10, Object.FindObjectsOfType<ConePulse>().Length);
             hands.Drop();
 
-            // ExtraArms: the extra hand reloads by itself from the inventory.
+            // ExtraArms: once a gun is spent, the extra hand reloads it by itself from the inventory (the sticky
+            // launcher's cylinder still opens on the action button).
             run.Game.GameSettings.ActiveMutator = Mutator.ExtraArms;
-            GunController autoLauncher = hands.Hold("RocketLauncherWeaponDrop");
-            int green = inventory.GetNumAmmo(AmmoType.Green);
-            AssertFired(autoLauncher, hands.Pull(), 1);
-            Engine.Frames(120);
-            Assert.Equal(green - 1, inventory.GetNumAmmo(AmmoType.Green));
-            AssertFired(autoLauncher, hands.Pull(), 1);
-            Engine.Frames(120);
-            AssertFired(autoLauncher, hands.Pull(), 1);
+            foreach (string name in new[] { "RocketLauncherWeaponDrop", "AssaultRifleWeaponDrop", "BouncerWeaponDrop", "DartWeaponDrop",
+                "SMGWeaponDrop", "NewShotgunWeaponDrop", "RevolverWeaponDrop", "RailgunWeaponDrop", "LaserRifleWeaponDrop",
+                "GrenadeLauncherWeaponDrop", "StickyLauncherWeaponDrop", "SPGWeaponDrop" })
+            {
+                inventory.SetMaxAmmo();
+                GunController gun = hands.Hold(name);
+                AmmoType type = gun.GetAmmoType();
+                int stock = inventory.GetNumAmmo(type);
+                int frames = name.StartsWith("LaserRifle") ? 400 : 20;
+                for (int i = 0; i < 40 && inventory.GetNumAmmo(type) == stock; i++)
+                {
+                    hands.Pull(frames);
+                    if (gun.GetCurrentlyLoadedAmmoCount() == 0)
+                    {
+                        if (name.StartsWith("Sticky"))
+                        {
+                            hands.Action();
+                        }
+                        Engine.Frames(300);
+                    }
+                }
+                Assert.True(inventory.GetNumAmmo(type) < stock, name);
+                Engine.Frames(120);
+                Assert.True(gun.GetCurrentlyLoadedAmmoCount() > 0, name);
+                Assert.True(hands.Pull(frames).Count > 0 || name.StartsWith("SPG"), name);
+                hands.Drop();
+            }
 
             Assert.Empty(Engine.Exceptions);
         }
@@ -402,6 +434,7 @@ public class WeaponTests
     // Takes the bow's string with the left hand, draws it back by the distance given and lets go.
     static List<BulletController> Draw(Hands hands, CompoundBow bow, float distance, out int guides)
     {
+        Engine.Frames(40);
         Transform grip = bow.ArrowGrabLocation.transform;
         Vector3 forward = bow.BulletSpawnPoint.forward;
         hands.LeftHand.transform.position = grip.position;
@@ -414,9 +447,7 @@ public class WeaponTests
         hands.Shots();
         SteamVR_Actions.default_Grab.SetState(Hands.Left, false);
         Engine.Frame();
-        List<BulletController> arrows = hands.Shots();
-        Engine.Frames(40);
-        return arrows;
+        return hands.Shots();
     }
 
     [Fact]
@@ -485,10 +516,7 @@ public class WeaponTests
 
     static void Wall(Vector3 at)
     {
-        GameObject wall = new GameObject("Wall");
-        wall.layer = LayerMask.NameToLayer("MapPathSolid");
-        wall.transform.position = at;
-        wall.AddComponent<BoxCollider>().size = new Vector3(6f, 4f, 0.2f);
+        Hands.Block("Wall", "MapPathSolid", at, new Vector3(6f, 4f, 0.2f));
     }
 
     [Fact]
@@ -577,13 +605,11 @@ public class WeaponTests
             hands.Drop();
 
             // Enemy projectiles: a hazmat grenade sticks where it lands and then goes.
-            GameObject floor = new GameObject("Floor");
-            floor.AddComponent<BoxCollider>().size = new Vector3(20f, 0.2f, 20f);
             GameObject hazmat = Object.Instantiate(BaseScene.Projectiles["HazmatGrenade"]);
             hazmat.transform.position = new Vector3(3f, 1f, 3f);
             Engine.Frames(60);
             Assert.Null(hazmat.GetComponent<Rigidbody>());
-            Assert.Equal(0.1f + 0.05f, hazmat.transform.position.y, 2);
+            Assert.Equal(0.05f, hazmat.transform.position.y, 2);
             Engine.Frames(300);
             Assert.True(hazmat == null);
 
