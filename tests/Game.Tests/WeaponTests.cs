@@ -570,6 +570,18 @@ public class WeaponTests
             run.Game.GameSettings.ActiveMutator = Mutator.None;
             hands.Drop();
 
+            // Darts hurt more with each one a target has taken, red darts one more on Hard: 2, 3, 4.
+            target = Target(ahead, 10);
+            hands.Hold("DartWeaponDrop");
+            for (int i = 0; i < 3; i++)
+            {
+                hands.Pull();
+                Engine.Frames(30);
+            }
+            Assert.Equal(1, target.GetCurrentHealth());
+            Object.Destroy(target.gameObject);
+            hands.Drop();
+
             // The railgun's hitscan shot goes through three enemies in a row (ShishKebab) and stops at a wall.
             Damageable[] row = { Target(ahead, 5), Target(ahead + Vector3.forward, 5), Target(ahead + Vector3.forward * 2f, 5) };
             Wall(ahead + Vector3.forward * 3f);
