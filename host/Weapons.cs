@@ -349,11 +349,6 @@ public static partial class BaseScene
         return counter.AddComponent<HUDNumber>();
     }
 
-    static GameObject Pellets(string name, SaveFile.WeaponUnlockFlags id)
-    {
-        return Bullet(name, id, 1);
-    }
-
     // Both shotguns: OpenClose opens the barrels (StartOpening, SpitShells, Open) and closes them (StartClosing,
     // Close or Closed); Fire plays the shot; each barrel takes one shell at its load point.
     static AnimatorController BreakAction(string open, bool spit, string closed)
@@ -372,7 +367,7 @@ public static partial class BaseScene
     {
         NewDoubleShotgun shotgun = Gun<NewDoubleShotgun>("NewShotgunWeaponDrop", SaveFile.WeaponUnlockFlags.DoubleShotgun, 35f, BreakAction("Open", true, "Close"));
         Reloaded(shotgun, Ammo<ShotgunShellNew>("ShotgunShell", AmmoType.Red));
-        shotgun.BulletPrefab = Pellets("ShotgunPellet", SaveFile.WeaponUnlockFlags.DoubleShotgun);
+        shotgun.BulletPrefab = Bullet("ShotgunPellet", SaveFile.WeaponUnlockFlags.DoubleShotgun, 1);
         shotgun.ShotsPerPull = 8;
         shotgun.Randomness = 0.1f;
         shotgun.LeftBulletSpawnPoint = Point(shotgun.gameObject, "LeftMuzzle", new Vector3(-0.02f, 0f, 0.3f));
@@ -400,7 +395,7 @@ public static partial class BaseScene
     {
         ShotgunController shotgun = Gun<ShotgunController>("ShotgunWeaponDrop", SaveFile.WeaponUnlockFlags.DoubleShotgun, 35f, BreakAction("Open", false, "Closed"));
         shotgun.MagazinePrefab = Ammo<ShotgunShell>("OldShotgunShell", AmmoType.Red);
-        shotgun.BulletPrefab = Pellets("OldShotgunPellet", SaveFile.WeaponUnlockFlags.DoubleShotgun);
+        shotgun.BulletPrefab = Bullet("OldShotgunPellet", SaveFile.WeaponUnlockFlags.DoubleShotgun, 1);
         shotgun.ShotsPerPull = 8;
         shotgun.Randomness = 0.1f;
         shotgun.LeftBulletSpawnPoint = Point(shotgun.gameObject, "LeftMuzzle", new Vector3(-0.02f, 0f, 0.3f));

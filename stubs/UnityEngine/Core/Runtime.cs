@@ -1,7 +1,6 @@
 // Stand-in for the engine's UnityEngine.Time, Application, Debug and Gizmos (the engine is not rebuilt here):
 // the frame clock, fixed application facts, logging to standard output.
 using System;
-using System.Diagnostics;
 using System.IO;
 
 namespace UnityEngine
