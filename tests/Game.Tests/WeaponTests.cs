@@ -173,7 +173,8 @@ public class WeaponTests
             AssertFired(plasma, hands.Pull(), 1);
             hands.Drop();
 
-            // Blast pistol: three spreads of pellets, then it vents open and closes full again.
+            // Blast pistol: three spreads of pellets, then it vents open and closes full again; the action button
+            // vents it early.
             GunController blast = hands.Hold("BlastPistolWeaponDrop");
             for (int i = 0; i < 3; i++)
             {
@@ -182,6 +183,13 @@ public class WeaponTests
             Assert.Empty(hands.Pull());
             Engine.Frames(180);
             AssertFired(blast, hands.Pull(), 6);
+            hands.Action();
+            Assert.Empty(hands.Pull());
+            Engine.Frames(180);
+            for (int i = 0; i < 3; i++)
+            {
+                AssertFired(blast, hands.Pull(), 6);
+            }
             hands.Drop();
 
             // Laser pistol: three charges that come back with time.
