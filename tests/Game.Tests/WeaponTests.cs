@@ -473,7 +473,7 @@ public class WeaponTests
             Assert.Empty(Draw(hands, bow, 0.2f, out guides));
             Assert.Equal(0, guides);
 
-            // Full draw: the fastest arrow with full damage, the aim guide shown.
+            // Full draw: the fastest arrow with full damage, the aim guide shown; the arrow sticks where it hits.
             int pulses = SteamVR_Actions.default_Haptic.Pulses(Hands.Left).Count;
             List<BulletController> arrows = Draw(hands, bow, 0.7f, out guides);
             Assert.Equal(49, guides);
@@ -482,6 +482,9 @@ public class WeaponTests
             Assert.IsType<CompoundBowArrow>(arrow);
             Assert.Equal(65f, arrow.GetComponent<Rigidbody>().velocity.magnitude, 0);
             Assert.Equal(4, arrow.BaseDamage);
+            Engine.Frames(45);
+            Assert.Equal("RangeBackstop", arrow.transform.parent.name);
+            Assert.True(arrow.GetComponent<ArrowWobbler>().enabled);
 
             // Three quarters of the draw: 0.75 of the speed, 0.5625 of the damage (rounded up).
             arrow = Assert.Single(Draw(hands, bow, 0.45f, out guides));
