@@ -55,8 +55,7 @@ class Hands
     // The bullets that came out since the last call.
     public List<BulletController> Shots()
     {
-        List<BulletController> shots = Object.FindObjectsOfType<BulletController>().Where(b => seen.Add(b)).ToList();
-        return shots;
+        return Object.FindObjectsOfType<BulletController>().Where(b => seen.Add(b)).ToList();
     }
 
     public static Vector3 Muzzle;
@@ -100,15 +99,16 @@ class Hands
     public bool Reload(GunController gun, Transform at = null)
     {
         at = at ?? gun.MagazineSnapLocation;
+        Grabber grabber = LeftHand.GetComponent<Grabber>();
         SteamVR_Actions.default_SpawnAmmo.SetState(Left, true);
         Engine.Frames(2);
         bool loaded = false;
-        for (int i = 0; i < 20 && !loaded; i++)
+        for (int i = 0; i < 20 && !loaded && grabber.HasAmmoInHand; i++)
         {
             LeftHand.transform.position = at.position;
             LeftHand.transform.rotation = at.rotation;
             Engine.Frame();
-            loaded = !BaseScene.Controller.LeftController.GetComponent<Grabber>().HasAmmoInHand;
+            loaded = !grabber.HasAmmoInHand;
         }
         SteamVR_Actions.default_SpawnAmmo.SetState(Left, false);
         LeftHand.transform.position = new Vector3(-0.5f, 1.2f, 1f);
