@@ -208,6 +208,8 @@ public class WeaponTests
             List<BulletController> burst = hands.Pull(90);
             Assert.InRange(burst.Count, 25, 40);
             AssertFired(minigun, burst, burst.Count, false);
+            Assert.Contains(Object.FindObjectsOfType<Transform>(), t => t.name == "MinigunEmptyCase(Clone)");
+            Assert.Contains(Object.FindObjectsOfType<Transform>(), t => t.name == "MinigunMuzzleFlash(Clone)");
             hands.Drop();
 
             // SMG: 28 shots from 14 cells; a clip from the red ammo goes in, the action button breaks its frame off.
