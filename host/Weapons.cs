@@ -33,6 +33,18 @@ public static partial class BaseScene
         controller.BaseWeapons = new[] { MachinePistol(), DoubleShotgun(), Railgun(), GrenadeLauncher() };
         controller.UnlockableWeapons = new[] { AssaultRifle(), Bouncer(), DartGun(), LaserRifle(), Revolver(), RocketLauncher(),
             SonicPulseGenerator(), StickyLauncher() };
+
+        // Enemies drop ammo for the guns the player holds (more drops, such as food, may be added after these).
+        List<GameController.Drop> drops = new List<GameController.Drop>(controller.Drops);
+        foreach (GameObject gun in Weapons.Values)
+        {
+            GunController gunController = gun.GetComponentInChildren<GunController>(true);
+            if (gunController.MagazinePrefab != null && !drops.Exists(d => d.DropObject == gunController.MagazinePrefab))
+            {
+                drops.Add(new GameController.Drop { DropObject = gunController.MagazinePrefab, SpawnChance = 0.25f });
+            }
+        }
+        controller.Drops = drops.ToArray();
     }
 
     static ObjectPooler.PooledObject Pool(ObjectPooler.PooledObjectID id, GameObject prefab)
