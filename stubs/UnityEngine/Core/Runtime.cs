@@ -1,7 +1,6 @@
 // Stand-in for the engine's UnityEngine.Time, Application, Debug and Gizmos (the engine is not rebuilt here):
 // the frame clock, fixed application facts, logging to standard output.
 using System;
-using System.Diagnostics;
 using System.IO;
 
 namespace UnityEngine
@@ -11,7 +10,8 @@ namespace UnityEngine
         internal static double now;
         internal static bool inFixed;
         static float frameDelta = 1f / 90f;
-        static Stopwatch clock = Stopwatch.StartNew();
+        // Real time goes by with the frames the host runs (unscaled), as on a machine that shows each frame.
+        static double real;
 
         public static float time
         {
@@ -37,7 +37,7 @@ namespace UnityEngine
 
         public static float realtimeSinceStartup
         {
-            get { return (float)clock.Elapsed.TotalSeconds; }
+            get { return (float)real; }
         }
 
         public static float timeScale { get; set; } = 1f;
@@ -48,6 +48,7 @@ namespace UnityEngine
         {
             frameDelta = (captureFramerate > 0 ? 1f / captureFramerate : Engine.FrameTime) * timeScale;
             now += frameDelta;
+            real += captureFramerate > 0 ? 1f / captureFramerate : Engine.FrameTime;
         }
 
         internal static void Reset()
@@ -58,7 +59,7 @@ namespace UnityEngine
             timeScale = 1f;
             captureFramerate = 0;
             frameDelta = Engine.FrameTime;
-            clock = Stopwatch.StartNew();
+            real = 0;
         }
     }
 
