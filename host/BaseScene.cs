@@ -47,9 +47,9 @@ public static partial class BaseScene
         controller.LeftController.GetComponent<Grabber>().OtherGrabber = controller.RightController.GetComponent<Grabber>();
         controller.RightController.GetComponent<Grabber>().OtherGrabber = controller.LeftController.GetComponent<Grabber>();
 
-        GameObject player = Child(vrSpace, "PlayerCapsule");
+        controller.movecap = Child(vrSpace, "PlayerCapsule").AddComponent<CapsuleCollider>();
+        GameObject player = Child(eye, "PlayerHeadSphere");
         player.tag = "Player";
-        controller.movecap = player.AddComponent<CapsuleCollider>();
         player.AddComponent<Damageable>();
         player.AddComponent<InventoryManager>();
         controller.player = player.AddComponent<PlayerController>();

@@ -43,7 +43,7 @@ public static class Levels
     public static void PlayerBody()
     {
         GameController controller = BaseScene.Controller;
-        GameObject body = controller.player.gameObject;
+        GameObject body = controller.movecap.gameObject;
         if (body.GetComponent<VRPlayerCapsule>() != null)
         {
             return;

@@ -43,20 +43,20 @@ public static partial class BaseScene
             option.ToolTipText = icon[1];
             typeof(WeaponMenu).GetField(icon[0]).SetValue(weaponMenu, prefab);
         }
-        // The body that enemy bullets and sight rays hit (layer 8, EnemyController), and the mouth
-        // that eats food held to it.
-        controller.player.gameObject.layer = LayerMask.NameToLayer("PlayerDamageCollider");
-        controller.movecap.radius = 0.25f;
-        controller.movecap.height = 1.4f;
-        controller.movecap.center = new Vector3(0f, 0.7f, 0f);
-        // The head on top of the body (a trigger that shots hit, food held to the mouth does not bump),
-        // by the name BulletController credits the killing enemy for.
-        GameObject head = Child(controller.player.gameObject, "PlayerHeadSphere");
+        // The head that enemy bullets and sight rays hit (layer 8, EnemyController), named as
+        // BulletController credits the killing enemy: a trigger (held food does not bump it) with a
+        // kinematic body, so level triggers meet the PlayerController on it.
+        GameObject head = controller.player.gameObject;
         head.layer = LayerMask.NameToLayer("PlayerDamageCollider");
-        head.transform.localPosition = new Vector3(0f, 1.55f, 0f);
         SphereCollider skull = head.AddComponent<SphereCollider>();
         skull.radius = 0.15f;
         skull.isTrigger = true;
+        head.AddComponent<Rigidbody>().isKinematic = true;
+        // The body under the head, pushed by explosions (Explosion) and never hit by bullets.
+        controller.movecap.gameObject.layer = LayerMask.NameToLayer("PlayerWorldCollider");
+        controller.movecap.radius = 0.25f;
+        controller.movecap.height = 1.4f;
+        controller.movecap.center = new Vector3(0f, 0.7f, 0f);
         BuildLocomotion(controller);
         GameObject mouth = controller.player.MouthTransform.gameObject;
         SphereCollider bite = mouth.AddComponent<SphereCollider>();
@@ -87,7 +87,7 @@ public static partial class BaseScene
     // arc on each hand.
     static void BuildLocomotion(GameController controller)
     {
-        GameObject player = controller.player.gameObject;
+        GameObject player = controller.movecap.gameObject;
         GameObject eye = controller.MainCamera.gameObject;
         Rigidbody body = player.AddComponent<Rigidbody>();
         body.useGravity = false;

@@ -494,7 +494,7 @@ public class BulletController : MonoBehaviour
                             if (wasAlive && targetDamageInfo.IsDead())
                             {
                                 // check for transfer statistics
-                                if (Owner != null && hitObjectComponent.name == "PlayerHeadSphere")
+                                if (Owner != null && targetDamageInfo.gameObject.name == "PlayerHeadSphere")
                                 {
                                     var enemyController = (Owner as Component).gameObject.GetComponent<EnemyController>();
                                     if (enemyController != null)

@@ -26,7 +26,7 @@ public class CosmeticTests
             run.Boot();
             root = new GameObject("Props");
             root.SetActive(false);
-            Transform player = run.Game.player.transform;
+            Transform player = run.Game.MainCamera.transform;
             Bobbing bob = Add<Bobbing>("Bobbing", new Vector3(0, 1, 0));
             Throbbing throb = Add<Throbbing>("Throbbing", Vector3.zero);
             Spinner spin = Add<Spinner>("Spinner", Vector3.zero, s => s.spinSpeed = new Vector3(0, 90, 0));

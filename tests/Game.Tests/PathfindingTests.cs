@@ -33,7 +33,7 @@ public class PathfindingTests
     static void BasePartsForMaps()
     {
         GameController game = GlobalGameInfo.Instance.GameControllerInstance;
-        GameObject player = game.player.gameObject;
+        GameObject player = game.movecap.gameObject;
         if (player.GetComponent<VRPlayerCapsule>() == null)
         {
             player.AddComponent<Rigidbody>().useGravity = false;
@@ -168,7 +168,7 @@ public class PathfindingTests
             Assert.False(enemy.IsPathValid);
             Assert.Equal(new Vector3(8, 0, 4), enemy.transform.position);
 
-            Transform player = run.Game.player.transform;
+            Transform player = run.Game.MainCamera.transform;
             player.position = new Vector3(12, 1, 8);
             Engine.Frames(5);
             Assert.True(Walkable(run.Game, 12) && !Walkable(run.Game, 4));

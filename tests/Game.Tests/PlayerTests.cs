@@ -424,22 +424,22 @@ public class PlayerTests
             GameController game = run.Boot();
             Damageable health = game.player.DamageableComponent;
             Transform left = game.LeftController.transform;
-            Vector3 body = game.player.transform.position + new Vector3(0f, 0.5f, 0f);
+            Transform head = game.player.transform;
             int max = health.MaxHealth;
             Assert.Equal(max, health.GetCurrentHealth());
 
-            Kit.Shoot(body);
+            Kit.Shoot(head.position);
             Assert.Equal(max - 1, health.GetCurrentHealth());
             Assert.NotNull(GameObject.Find("PainPlane(Clone)"));
 
             game.ShieldPowerupEffect.SetActive(true);
-            Kit.Shoot(body);
+            Kit.Shoot(head.position);
             Assert.Equal(max - 1, health.GetCurrentHealth());
             Assert.False(game.ShieldPowerupEffect.activeSelf);
             Assert.True(game.BrokenHelmetEffect.activeSelf);
 
             game.GameSettings.IMMORTAN = true;
-            Kit.Shoot(body);
+            Kit.Shoot(head.position);
             Assert.Equal(max - 1, health.GetCurrentHealth());
             game.GameSettings.IMMORTAN = false;
 
@@ -463,10 +463,10 @@ public class PlayerTests
             Engine.Frame();
             for (int i = 1; i < max; i++)
             {
-                Kit.Shoot(body);
+                Kit.Shoot(head.position);
             }
             Assert.Equal(0, game.GameSaveFile.GetKilledBy(drone.IDCode));
-            Kit.Shoot(game.player.transform.position + new Vector3(0f, 1.6f, 0f), drone.GetComponent<Damageable>());
+            Kit.Shoot(head.position, drone.GetComponent<Damageable>());
             Assert.True(health.IsDead());
             Assert.Equal(1, game.GameSaveFile.GetKilledBy(drone.IDCode));
             Assert.True(game.player.DeathScreen.activeSelf);
@@ -494,7 +494,7 @@ public class PlayerTests
             game.GameSettings.SetupComplete = true;
             Transform rig = GlobalGameInfo.Instance.VRCameraRig.transform;
             Transform eye = game.MainCamera.transform;
-            Transform body = game.player.transform;
+            Transform body = game.movecap.transform;
             Transform left = game.LeftController.transform;
             Transform right = game.RightController.transform;
             eye.localPosition = new Vector3(0.3f, 1.6f, 0.2f);
@@ -512,7 +512,7 @@ public class PlayerTests
             Vector3 walked = rig.position - start;
             Assert.InRange(walked.x, 2.0f, 2.5f);
             Assert.InRange(Mathf.Abs(walked.z) + Mathf.Abs(walked.y), 0f, 0.01f);
-            Assert.NotEmpty(game.player.GetComponent<AudioSource>().OneShots);
+            Assert.NotEmpty(game.movecap.GetComponent<AudioSource>().OneShots);
             SteamVR_Actions.default_Locomotion.SetAxis(Left, Vector2.zero);
             Engine.Frames(2);
             Vector3 coast = rig.position;

@@ -224,7 +224,7 @@ public class ServiceTests
                 ambient.MinRepeatTime = ambient.MaxRepeatTime = 0.5f;
                 ambient.gameObject.SetActive(true);
             }
-            Transform player = run.Game.player.transform;
+            Transform player = run.Game.MainCamera.transform;
             player.position = new Vector3(5, 1, 5);
             Engine.Frames(60);
             Vector3 fromParent = world.transform.position - new Vector3(10, 0, 0);
