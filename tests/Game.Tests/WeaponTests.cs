@@ -22,6 +22,17 @@ class Hands
         Block("RangeRearWall", "MapPathSolid", new Vector3(0f, 5f, -25f), new Vector3(60f, 10f, 0.2f));
     }
 
+    // Boots past the first-run setup room (its shootable icons stand in the line of fire) into headquarters.
+    public static Hands InRange(GameRun run)
+    {
+        run.Boot();
+        run.Game.GameSettings.SetupComplete = true;
+        Engine.Quit();
+        run.Boot();
+        Assert.NotNull(GameObject.Find("Headquarters"));
+        return new Hands();
+    }
+
     public static void Block(string name, string layer, Vector3 at, Vector3 size)
     {
         GameObject block = new GameObject(name);
@@ -151,8 +162,7 @@ public class WeaponTests
     {
         using (GameRun run = new GameRun())
         {
-            run.Boot();
-            Hands hands = new Hands();
+            Hands hands = Hands.InRange(run);
             InventoryManager inventory = run.Game.player.Inventory;
 
             // Plasma pistol: heat from the player's battery, the slide opens when it overheats and closes when cool.
@@ -271,8 +281,7 @@ public class WeaponTests
     {
         using (GameRun run = new GameRun())
         {
-            run.Boot();
-            Hands hands = new Hands();
+            Hands hands = Hands.InRange(run);
             InventoryManager inventory = run.Game.player.Inventory;
             inventory.SetMaxAmmo();
 
@@ -465,8 +474,7 @@ public class WeaponTests
     {
         using (GameRun run = new GameRun())
         {
-            run.Boot();
-            Hands hands = new Hands();
+            Hands hands = Hands.InRange(run);
             run.Game.GameSettings.ArrowGuideSettings = Settings.ArrowGuideMode.AlwaysOn;
             CompoundBow bow = (CompoundBow)hands.Hold("CompoundBowWeaponDrop");
             int guides;
@@ -537,8 +545,7 @@ public class WeaponTests
     {
         using (GameRun run = new GameRun())
         {
-            run.Boot();
-            Hands hands = new Hands();
+            Hands hands = Hands.InRange(run);
             SaveFile save = run.Game.GameSaveFile;
             GlobalGameInfo.Instance.ChangeDifficulty(GlobalGameInfo.Difficulty.Hard);
             Vector3 ahead = new Vector3(0.2f, 1.2f, 6f);
