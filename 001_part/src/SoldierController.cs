@@ -27,6 +27,7 @@ public class SoldierController : EnemyController
         DamageableComponent = GetComponent<Damageable>();
         DamageableComponent.OnDamageHandler += OnDamage;
         DamageableComponent.OnDeathHandler += OnDeath;
+        DamageableComponent.OnDeathHandler += UpdateDeathStats;
         AnimatorComponent = GetComponent<Animator>();
         MapNavigatorComponent = GetComponent<MapNavigator>();
         // Limbs start kinematic without gravity so the animator drives them until death.

@@ -1,0 +1,215 @@
+// The start: enemy, boss and hazard prefabs (J31-J33) with blank placeholder art, and a small
+// hand-built arena (MapStatic) to fight them in. Public factories so the maps can reuse them.
+using UnityEngine;
+
+public static partial class BaseScene
+{
+    // The drops and power-ups enemies spawn on death (GameController.SpawnDrops), where none are set.
+    static partial void BuildEnemies(GameController controller)
+    {
+        if (controller.Drops.Length == 0)
+        {
+            controller.Drops = new[] { new GameController.Drop { DropObject = Enemies.Pickup("Burger", true), SpawnChance = 1f } };
+        }
+        if (controller.FreeReloadPowerup == null)
+        {
+            controller.FreeReloadPowerup = Enemies.Pickup("FreeReloadPowerup", false);
+        }
+        if (controller.ShieldPowerup == null)
+        {
+            controller.ShieldPowerup = Enemies.Pickup("ShieldPowerup", false);
+        }
+    }
+}
+
+public static class Enemies
+{
+    public static int Layer(string name)
+    {
+        return LayerMask.NameToLayer(name);
+    }
+
+    public static GameObject Pickup(string name, bool food)
+    {
+        GameObject pickup = Engine.CreatePrefab(name);
+        pickup.AddComponent<Rigidbody>();
+        pickup.AddComponent<BoxCollider>().size = Vector3.one * 0.2f;
+        pickup.AddComponent<Grabbable>();
+        if (food)
+        {
+            pickup.AddComponent<Food>();
+        }
+        BaseScene.Child(pickup, "Model");
+        return pickup;
+    }
+
+    // A hand-built arena: floor, drop container and scan origin at the centre; the map registers
+    // itself (MapStatic.OnEnable) and the game scans its grids on the next frame.
+    public static MapStatic Arena(string name = "EnemyArena")
+    {
+        PlayerBody();
+        GameObject arena = new GameObject(name);
+        arena.SetActive(false);
+        GameObject floor = BaseScene.Child(arena, "Floor");
+        floor.transform.position = new Vector3(0, -0.1f, 0);
+        floor.AddComponent<BoxCollider>().size = new Vector3(40f, 0.2f, 40f);
+        MapStatic map = arena.AddComponent<MapStatic>();
+        map.MapName = name;
+        map.MapScale = 12;
+        map.AddToTime = false;
+        map.ManuallyCreatedDropContainer = BaseScene.Child(arena, "Drops");
+        map.MapScanOrigin = BaseScene.Child(arena, "ScanOrigin").transform;
+        arena.SetActive(true);
+        return map;
+    }
+
+    // The map-title banner and the player's body capsule (VRPlayerCapsule, which maps reset), where
+    // the base scene has none yet.
+    public static void PlayerBody()
+    {
+        GameController controller = BaseScene.Controller;
+        if (controller.NewMaptext.GetComponentInChildren<ASCIIText>(true) == null)
+        {
+            controller.NewMaptext = Engine.CreatePrefab("NewMaptext");
+            BaseScene.Text(controller.NewMaptext, "Text");
+        }
+        GameObject body = controller.player.gameObject;
+        if (controller.movecap.center == Vector3.zero)
+        {
+            // Stands on the floor rather than half through it.
+            controller.movecap.center = new Vector3(0, controller.movecap.height * 0.5f, 0);
+        }
+        if (body.GetComponent<VRPlayerCapsule>() != null)
+        {
+            return;
+        }
+        body.AddComponent<Rigidbody>().isKinematic = true;
+        VRPlayerCapsule capsule = body.AddComponent<VRPlayerCapsule>();
+        capsule.HeadLocation = controller.MainCamera.transform;
+        capsule.VRCameraRig = controller.MainCamera.transform.parent.gameObject;
+    }
+
+    // Places an enemy as the map generator does: a clone, listed in the map's enemies.
+    public static GameObject Spawn(GameObject prefab, Vector3 position, Vector3 lookAt)
+    {
+        GameObject enemy = Object.Instantiate(prefab);
+        enemy.transform.position = position;
+        Vector3 facing = lookAt - position;
+        facing.y = 0;
+        enemy.transform.forward = facing.normalized;
+        Damageable damageable = enemy.GetComponent<Damageable>();
+        if (damageable != null)
+        {
+            GlobalGameInfo.Instance.Map.Enemies.Add(damageable);
+        }
+        return enemy;
+    }
+
+    public static GameObject Bullet(string name, int damage = 1)
+    {
+        GameObject bullet = Engine.CreatePrefab(name);
+        bullet.AddComponent<Rigidbody>().useGravity = false;
+        bullet.AddComponent<BulletController>().BaseDamage = damage;
+        return bullet;
+    }
+
+    public static GameObject Part(GameObject parent, string name, Vector3 localPosition)
+    {
+        GameObject part = BaseScene.Child(parent, name);
+        part.transform.localPosition = localPosition;
+        return part;
+    }
+
+    // A walking body: capsule on the navigation layer (what sight rays and steering see), a hit box
+    // for the player's bullets, Rigidbody, Damageable, MapNavigator with Seeker, voice, eye, muzzle.
+    public static GameObject Body<T>(string name, SaveFile.EnemyIDCode id, int health, int graph = 1) where T : EnemyController
+    {
+        GameObject enemy = Engine.CreatePrefab(name);
+        enemy.layer = Layer("NavigationCollider");
+        CapsuleCollider body = enemy.AddComponent<CapsuleCollider>();
+        body.center = new Vector3(0, 1, 0);
+        body.radius = 0.4f;
+        body.height = 2f;
+        enemy.AddComponent<Rigidbody>();
+        GameObject hitBox = Part(enemy, "HitBox", new Vector3(0, 1, 0));
+        hitBox.layer = Layer("EnemyDamageCollider");
+        hitBox.AddComponent<BoxCollider>().size = new Vector3(0.6f, 1.8f, 0.6f);
+        Damageable damageable = enemy.AddComponent<Damageable>();
+        damageable.MaxHealth = health;
+        damageable.Audio = enemy.AddComponent<AudioSource>();
+        damageable.DeathSounds = new[] { new AudioClip(name + "Death", 1f) };
+        enemy.AddComponent<Seeker>();
+        MapNavigator navigator = enemy.AddComponent<MapNavigator>();
+        navigator.GraphIndex = graph;
+        T controller = enemy.AddComponent<T>();
+        controller.IDCode = id;
+        controller.VoiceAudio = enemy.GetComponent<AudioSource>();
+        controller.AgroSounds = new[] { new AudioClip(name + "Agro", 1f) };
+        controller.IdleSounds = new[] { new AudioClip(name + "Idle", 1f) };
+        controller.AngryIdleSounds = controller.IdleSounds;
+        controller.EyePosition = Part(enemy, "Eye", new Vector3(0, 1.6f, 0.3f)).transform;
+        controller.BulletExitPoint = Part(enemy, "Muzzle", new Vector3(0, 1.3f, 0.5f)).transform;
+        controller.BulletObject = Bullet(name + "Bullet");
+        controller.BulletSpeed = 20f;
+        controller.MissFactor = 0f;
+        controller.InitialReactionTime = 0.2f;
+        controller.ReactionTime = 0.2f;
+        controller.BonusPointsOnDeath = 100f;
+        return enemy;
+    }
+
+    public static GameObject SecurityRobot()
+    {
+        GameObject robot = Body<SecurityRobotController>("SecurityRobot", SaveFile.EnemyIDCode.BlueSecurity, 4);
+        SecurityRobotController controller = robot.GetComponent<SecurityRobotController>();
+        controller.TurretBase = Part(robot, "TurretBase", new Vector3(0, 1f, 0));
+        controller.TurretGun = Part(controller.TurretBase, "TurretGun", new Vector3(0, 0.3f, 0));
+        controller.BulletExitPoint.parent = controller.TurretGun.transform;
+        controller.Electricity = Part(robot, "Electricity", Vector3.zero).AddComponent<ParticleSystem>();
+        GameObject gib = Engine.CreatePrefab("RobotGib");
+        gib.AddComponent<Rigidbody>();
+        GameObject gibSpot = Part(robot, "GibSpot", new Vector3(0, 1f, 0));
+        controller.RobotGibs = new[] { new SecurityRobotController.RobotGib { SpawnTransform = gibSpot.transform, GibObject = gib } };
+        return robot;
+    }
+
+    // A soldier's animator: idle, aim (ShootReady once aiming), shoot, pain and walk states.
+    static AnimatorController SoldierAnimator()
+    {
+        return new AnimatorController()
+            .State("Idle", 1f, true)
+            .State("ShootReady", 0.5f, true)
+            .State("ShootReadyCrouch", 0.5f, true)
+            .State("TakeDamage1", 0.5f)
+            .State("Walk", 1f, true)
+            .Transition("Any", "TakeDamage1", "TakeDamage1")
+            .Transition("TakeDamage1", "Idle", null)
+            .Transition("Idle", "ShootReady", "TakingAim", true)
+            .Transition("Idle", "ShootReadyCrouch", "TakingAimCrouching", true)
+            .Transition("Idle", "Walk", "Walking", true)
+            .Transition("Walk", "Idle", "Walking", false)
+            .Transition("ShootReady", "Idle", "TakingAim", false)
+            .Transition("ShootReadyCrouch", "Idle", "TakingAimCrouching", false);
+    }
+
+    // Ragdoll limbs: bodies under the root that the soldier switches to physics on death.
+    static void Limbs(GameObject enemy)
+    {
+        foreach (string limb in new[] { "Head", "Chest", "Legs" })
+        {
+            GameObject part = Part(enemy, limb, new Vector3(0, limb == "Head" ? 1.7f : limb == "Chest" ? 1.2f : 0.5f, 0));
+            part.AddComponent<Rigidbody>();
+            part.AddComponent<SphereCollider>().radius = 0.2f;
+        }
+    }
+
+    public static GameObject Soldier()
+    {
+        GameObject soldier = Body<SoldierController>("Soldier", SaveFile.EnemyIDCode.BlueGuard, 3);
+        soldier.AddComponent<Animator>().controller = SoldierAnimator();
+        SoldierController controller = soldier.GetComponent<SoldierController>();
+        controller.Weapon = Part(soldier, "Weapon", new Vector3(0.3f, 1.2f, 0.3f));
+        Limbs(soldier);
+        return soldier;
+    }
+}

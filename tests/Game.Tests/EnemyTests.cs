@@ -1,0 +1,72 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+public class EnemyTests
+{
+    static GameController InArena(GameRun run)
+    {
+        GameController game = run.Boot();
+        Enemies.Arena();
+        Engine.Frames(2);
+        return game;
+    }
+
+    static Damageable PlayerHealth { get { return GlobalGameInfo.Instance.PlayerControllerInstance.DamageableComponent; } }
+
+    // One kind at a time in front of the player with an ally behind it that cannot see the player.
+    static void Fight(GameController game, GameObject prefab, SaveFile.EnemyIDCode id, int frames = 300)
+    {
+        PlayerHealth.Revive();
+        GameObject enemy = Enemies.Spawn(prefab, new Vector3(0, 0, 6), Vector3.zero);
+        GameObject ally = Enemies.Spawn(prefab, new Vector3(2, 0, 8), new Vector3(2, 0, 20));
+        int health = PlayerHealth.GetCurrentHealth();
+        int kills = game.GameSaveFile.GetKills(id);
+        int loopKills = game.LoopKills;
+        float bonus = game.ScoreBonus;
+        for (int i = 0; i < frames && PlayerHealth.GetCurrentHealth() == health; i++)
+        {
+            Engine.Frame();
+            if (i % 20 == 0) Console.WriteLine(i + " enemy " + V(enemy.transform.position) + " fwd " + V(enemy.transform.forward) + " player " + V(PlayerHealth.transform.position) + " alert " + enemy.GetComponent<EnemyController>().IsAlert + " bullets " + (GameObject.Find(prefab.name + "Bullet(Clone)") != null) + " ex " + Engine.Exceptions.Count);
+        }
+        foreach (var e in Engine.Exceptions) Console.WriteLine(e);
+        string kind = prefab.name;
+        Assert.True(enemy.GetComponent<EnemyController>().IsAlert, kind + " saw the player");
+        Assert.True(PlayerHealth.GetCurrentHealth() < health, kind + " hurt the player");
+
+        PlayerHealth.Revive();
+        PlayerHealth.ChangeHealth(1 - PlayerHealth.MaxHealth);
+        Transform drops = GlobalGameInfo.Instance.Map.DropContainer.transform;
+        int dropCount = drops.childCount;
+        enemy.GetComponent<Damageable>().TakeDamage(100);
+        Engine.Frames(3);
+        Assert.True(ally == null || ally.GetComponent<EnemyController>().IsAlert, kind + " alerted its ally");
+        Assert.Equal(kills + 1, game.GameSaveFile.GetKills(id));
+        Assert.Equal(loopKills + 1, game.LoopKills);
+        Assert.Equal(bonus + prefab.GetComponent<EnemyController>().BonusPointsOnDeath, game.ScoreBonus);
+        Assert.True(drops.childCount > dropCount, kind + " dropped");
+        foreach (Transform drop in drops)
+        {
+            UnityEngine.Object.Destroy(drop.gameObject);
+        }
+        if (ally != null)
+        {
+            UnityEngine.Object.Destroy(ally);
+        }
+        Engine.Frames(2);
+    }
+
+    static string V(Vector3 v) { return "(" + v.x.ToString("0.00") + "," + v.y.ToString("0.00") + "," + v.z.ToString("0.00") + ")"; }
+
+    [Fact]
+    public void EachEnemyKindSeesAlertsAttacksHurtsAndDiesWithDropsAndStats()
+    {
+        using (GameRun run = new GameRun())
+        {
+            GameController game = InArena(run);
+            Fight(game, Enemies.SecurityRobot(), SaveFile.EnemyIDCode.BlueSecurity);
+            Fight(game, Enemies.Soldier(), SaveFile.EnemyIDCode.BlueGuard);
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+}
