@@ -122,15 +122,23 @@ public static class Enemies
 
     // A walking body: capsule on the navigation layer (what sight rays and steering see), a hit box
     // for the player's bullets, Rigidbody, Damageable, MapNavigator with Seeker, voice, eye, muzzle.
-    public static GameObject Body<T>(string name, SaveFile.EnemyIDCode id, int health, int graph = 1) where T : EnemyController
+    // A flying one has a sphere and no gravity.
+    public static GameObject Body<T>(string name, SaveFile.EnemyIDCode id, int health, bool flying = false, int graph = 1) where T : EnemyController
     {
         GameObject enemy = Engine.CreatePrefab(name);
         enemy.layer = Layer("NavigationCollider");
-        CapsuleCollider body = enemy.AddComponent<CapsuleCollider>();
-        body.center = new Vector3(0, 1, 0);
-        body.radius = 0.4f;
-        body.height = 2f;
-        enemy.AddComponent<Rigidbody>();
+        if (flying)
+        {
+            enemy.AddComponent<SphereCollider>().radius = 0.4f;
+        }
+        else
+        {
+            CapsuleCollider body = enemy.AddComponent<CapsuleCollider>();
+            body.center = new Vector3(0, 1, 0);
+            body.radius = 0.4f;
+            body.height = 2f;
+        }
+        enemy.AddComponent<Rigidbody>().useGravity = !flying;
         GameObject hitBox = Part(enemy, "HitBox", new Vector3(0, 1, 0));
         hitBox.layer = Layer("EnemyDamageCollider");
         hitBox.AddComponent<BoxCollider>().size = new Vector3(0.6f, 1.8f, 0.6f);
@@ -141,6 +149,7 @@ public static class Enemies
         enemy.AddComponent<Seeker>();
         MapNavigator navigator = enemy.AddComponent<MapNavigator>();
         navigator.GraphIndex = graph;
+        navigator.NoGravity = flying;
         T controller = enemy.AddComponent<T>();
         controller.IDCode = id;
         controller.VoiceAudio = enemy.GetComponent<AudioSource>();
@@ -209,6 +218,78 @@ public static class Enemies
         soldier.AddComponent<Animator>().controller = SoldierAnimator();
         SoldierController controller = soldier.GetComponent<SoldierController>();
         controller.Weapon = Part(soldier, "Weapon", new Vector3(0.3f, 1.2f, 0.3f));
+        Limbs(soldier);
+        return soldier;
+    }
+
+    public static GameObject Drone()
+    {
+        GameObject drone = Body<Drone>("Drone", SaveFile.EnemyIDCode.BlueDrone, 2, true);
+        Drone controller = drone.GetComponent<Drone>();
+        controller.EyePosition.localPosition = new Vector3(0, 0, 0.3f);
+        controller.BulletExitPoint.localPosition = new Vector3(0, 0, 0.5f);
+        controller.HoverSection = Part(drone, "HoverSection", Vector3.zero);
+        controller.DeadDrone = Engine.CreatePrefab("DeadDrone");
+        return drone;
+    }
+
+    public static GameObject Explosion(string name, float range, float damage)
+    {
+        GameObject explosion = Engine.CreatePrefab(name);
+        Explosion blast = explosion.AddComponent<Explosion>();
+        blast.Range = range;
+        blast.Damage = damage;
+        return explosion;
+    }
+
+    // Flies at the player and blows up beside it.
+    public static GameObject GreenDrone()
+    {
+        GameObject drone = Body<DroneGreen>("GreenDrone", SaveFile.EnemyIDCode.GreenDrone, 2, true);
+        DroneGreen controller = drone.GetComponent<DroneGreen>();
+        controller.EyePosition.localPosition = new Vector3(0, 0, 0.3f);
+        controller.HoverSection = Part(drone, "HoverSection", Vector3.zero);
+        controller.DeadDrone = Explosion("GreenDroneExplosion", 3f, 1f);
+        controller.BlowupSound = new AudioClip("Blowup", 2f);
+        drone.GetComponent<MapNavigator>().TravelSpeed = 4f;
+        return drone;
+    }
+
+    // The pistol soldier: aims (IsReady), fires (Fire), reloads with its events, flinches in pain.
+    static AnimatorController PistolSoldierAnimator()
+    {
+        AnimatorController animator = new AnimatorController()
+            .State("Idle", 1f, true)
+            .State("ShootReadyPistol", 0.5f, true)
+            .State("FirePistol", 0.3f)
+            .State("Reload", 1f)
+            .Event("Reload", 0.2f, "PlayReloadSound")
+            .Event("Reload", 0.9f, "FinishReloading")
+            .State("WalkPistol", 1f, true);
+        foreach (string pain in new[] { "TakeDamage1", "TakeDamage2" })
+        {
+            animator.State(pain, 0.5f).Event(pain, 0f, "SetInPain", 1).Event(pain, 0.45f, "SetInPain", 0)
+                .Transition("Any", pain, pain).Transition(pain, "Idle", null);
+        }
+        return animator
+            .Transition("Idle", "ShootReadyPistol", "IsReady", true)
+            .Transition("ShootReadyPistol", "Idle", "IsReady", false)
+            .Transition("ShootReadyPistol", "FirePistol", "Fire")
+            .Transition("FirePistol", "ShootReadyPistol", null)
+            .Transition("ShootReadyPistol", "Reload", "Reload")
+            .Transition("Reload", "ShootReadyPistol", null)
+            .Transition("Idle", "WalkPistol", "IsWalking", true)
+            .Transition("WalkPistol", "Idle", "IsWalking", false);
+    }
+
+    public static GameObject PistolSoldier()
+    {
+        GameObject soldier = Body<SoldierControllerReworked>("PistolSoldier", SaveFile.EnemyIDCode.PurpleGuard, 3);
+        soldier.AddComponent<Animator>().controller = PistolSoldierAnimator();
+        SoldierControllerReworked controller = soldier.GetComponent<SoldierControllerReworked>();
+        controller.Weapon = Part(soldier, "Weapon", new Vector3(0.3f, 1.2f, 0.3f));
+        controller.ReloadAfterShots = 2;
+        controller.ReloadSound = new AudioClip("Reload", 0.5f);
         Limbs(soldier);
         return soldier;
     }

@@ -26,7 +26,6 @@ public class Drone : EnemyController
         // Fetched before base.Start, which sets up DamageableComponent that is used next.
         MapNav = GetComponent<MapNavigator>();
         base.Start();
-        DamageableComponent.OnDeathHandler += UpdateDeathStats;
         DamageableComponent.OnDeathHandler += OnDeath;
         TimeUntilNextHeightChange = Random.value * 1 + 2;
         TimeUntilNextRotationChange = Random.value * 3;

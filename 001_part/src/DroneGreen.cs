@@ -37,7 +37,6 @@ public class DroneGreen : EnemyController
         base.Start();
         DamageableComponent.OnDeathHandler += OnDeath;
         DamageableComponent.OnDamageHandler += OnDamage;
-        DamageableComponent.OnDeathHandler += UpdateDeathStats;
         TimeUntilNextHeightChange = Random.value * 1 + 2;
         TimeUntilNextRotationChange = Random.value * 3;
         TimeSinceStart = Random.value * 2;

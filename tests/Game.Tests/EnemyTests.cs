@@ -15,12 +15,17 @@ public class EnemyTests
     static Damageable PlayerHealth { get { return GlobalGameInfo.Instance.PlayerControllerInstance.DamageableComponent; } }
 
     // One kind at a time in front of the player with an ally behind it that cannot see the player.
-    static void Fight(GameController game, GameObject prefab, SaveFile.EnemyIDCode id, int frames = 300)
+    static void Fight(GameController game, GameObject prefab, SaveFile.EnemyIDCode id, int frames = 600)
     {
+        // Low enough that a dropped burger is sure, whoever ends the enemy.
         PlayerHealth.Revive();
-        GameObject enemy = Enemies.Spawn(prefab, new Vector3(0, 0, 6), Vector3.zero);
-        GameObject ally = Enemies.Spawn(prefab, new Vector3(2, 0, 8), new Vector3(2, 0, 20));
+        PlayerHealth.ChangeHealth(2 - PlayerHealth.MaxHealth);
+        float y = prefab.GetComponent<SphereCollider>() != null ? 1f : 0f;
+        GameObject enemy = Enemies.Spawn(prefab, new Vector3(0, y, 6), Vector3.zero);
+        GameObject ally = Enemies.Spawn(prefab, new Vector3(2, y, 8), new Vector3(2, 0, 20));
         int health = PlayerHealth.GetCurrentHealth();
+        Transform drops = GlobalGameInfo.Instance.Map.DropContainer.transform;
+        int dropCount = drops.childCount;
         int kills = game.GameSaveFile.GetKills(id);
         int loopKills = game.LoopKills;
         float bonus = game.ScoreBonus;
@@ -34,16 +39,17 @@ public class EnemyTests
         Assert.True(enemy.GetComponent<EnemyController>().IsAlert, kind + " saw the player");
         Assert.True(PlayerHealth.GetCurrentHealth() < health, kind + " hurt the player");
 
-        PlayerHealth.Revive();
-        PlayerHealth.ChangeHealth(1 - PlayerHealth.MaxHealth);
-        Transform drops = GlobalGameInfo.Instance.Map.DropContainer.transform;
-        int dropCount = drops.childCount;
-        enemy.GetComponent<Damageable>().TakeDamage(100);
+        PlayerHealth.ChangeHealth(1 - PlayerHealth.GetCurrentHealth());
+        if (!enemy.GetComponent<Damageable>().IsDead())
+        {
+            enemy.GetComponent<Damageable>().TakeDamage(100);
+        }
         Engine.Frames(3);
         Assert.True(ally == null || ally.GetComponent<EnemyController>().IsAlert, kind + " alerted its ally");
         Assert.Equal(kills + 1, game.GameSaveFile.GetKills(id));
         Assert.Equal(loopKills + 1, game.LoopKills);
         Assert.Equal(bonus + prefab.GetComponent<EnemyController>().BonusPointsOnDeath, game.ScoreBonus);
+        Console.WriteLine(kind + " hp " + PlayerHealth.GetCurrentHealth() + "/" + PlayerHealth.MaxHealth + " diff " + GlobalGameInfo.Instance.GetDifficulty() + " drops " + drops.childCount);
         Assert.True(drops.childCount > dropCount, kind + " dropped");
         foreach (Transform drop in drops)
         {
@@ -66,6 +72,9 @@ public class EnemyTests
             GameController game = InArena(run);
             Fight(game, Enemies.SecurityRobot(), SaveFile.EnemyIDCode.BlueSecurity);
             Fight(game, Enemies.Soldier(), SaveFile.EnemyIDCode.BlueGuard);
+            Fight(game, Enemies.PistolSoldier(), SaveFile.EnemyIDCode.PurpleGuard);
+            Fight(game, Enemies.Drone(), SaveFile.EnemyIDCode.BlueDrone);
+            Fight(game, Enemies.GreenDrone(), SaveFile.EnemyIDCode.GreenDrone);
             Assert.Empty(Engine.Exceptions);
         }
     }
