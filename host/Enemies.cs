@@ -43,7 +43,7 @@ public static class Enemies
         return pickup;
     }
 
-    // A hand-built arena: floor, drop container and scan origin at the centre; the map registers
+    // A hand-built arena (after PlayerBody has started): floor, drop container and scan origin at the centre; the map registers
     // itself (MapStatic.OnEnable) and the game scans its grids on the next frame.
     public static MapStatic Arena(string name = "EnemyArena")
     {
@@ -74,15 +74,12 @@ public static class Enemies
             BaseScene.Text(controller.NewMaptext, "Text");
         }
         GameObject body = controller.player.gameObject;
-        if (controller.movecap.center == Vector3.zero)
-        {
-            // Stands on the floor rather than half through it.
-            controller.movecap.center = new Vector3(0, controller.movecap.height * 0.5f, 0);
-        }
         if (body.GetComponent<VRPlayerCapsule>() != null)
         {
             return;
         }
+        // Stands on the floor: its Start keeps this height above the rig.
+        body.transform.position += Vector3.up * controller.movecap.height * 0.5f;
         body.AddComponent<Rigidbody>().isKinematic = true;
         VRPlayerCapsule capsule = body.AddComponent<VRPlayerCapsule>();
         capsule.HeadLocation = controller.MainCamera.transform;

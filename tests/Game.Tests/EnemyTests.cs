@@ -7,6 +7,8 @@ public class EnemyTests
     static GameController InArena(GameRun run)
     {
         GameController game = run.Boot();
+        Enemies.PlayerBody();
+        Engine.Frame();
         Enemies.Arena();
         Engine.Frames(2);
         return game;
