@@ -290,4 +290,66 @@ public static class Enemies
         Limbs(soldier);
         return soldier;
     }
+
+    // Turns its part about the axis toward the Axis child so the Facing child points at the target.
+    public static RotateTowards Rotator(GameObject part, Vector3 axis)
+    {
+        RotateTowards rotator = part.AddComponent<RotateTowards>();
+        rotator.AxisDirection = Part(part, "Axis", axis).transform;
+        rotator.FacingDirection = Part(part, "Facing", Vector3.forward).transform;
+        rotator.RotationSpeed = 360f;
+        rotator.AutoUpdate = true;
+        return rotator;
+    }
+
+    // A walker with a turning upper body and two guns that pitch, firing from each in turn.
+    public static GameObject Stalker<T>(string name, SaveFile.EnemyIDCode id) where T : Stalker
+    {
+        GameObject stalker = Body<T>(name, id, 5);
+        stalker.AddComponent<Animator>().controller = new AnimatorController()
+            .State("Idle", 1f, true).State("Walk", 1f, true)
+            .Transition("Idle", "Walk", "IsWalking", true).Transition("Walk", "Idle", "IsWalking", false);
+        T controller = stalker.GetComponent<T>();
+        GameObject upper = Part(stalker, "Upper", new Vector3(0, 1.3f, 0));
+        controller.MainBodyRotator = Rotator(upper, Vector3.up);
+        GameObject left = Part(upper, "LeftGun", new Vector3(-0.4f, 0, 0));
+        GameObject right = Part(upper, "RightGun", new Vector3(0.4f, 0, 0));
+        controller.LeftGunRotator = Rotator(left, Vector3.right);
+        controller.RightGunRotator = Rotator(right, Vector3.right);
+        controller.BulletExitPointLeft = Part(left, "MuzzleLeft", new Vector3(0, 0, 0.5f)).transform;
+        controller.BulletExitPointRight = Part(right, "MuzzleRight", new Vector3(0, 0, 0.5f)).transform;
+        controller.Smoke = Part(stalker, "Smoke", Vector3.up);
+        controller.Sparks = Part(stalker, "Sparks", Vector3.up);
+        controller.Electricity = Part(stalker, "Electricity", Vector3.up);
+        foreach (GameObject effect in new[] { controller.Smoke, controller.Sparks, controller.Electricity })
+        {
+            effect.SetActive(false);
+        }
+        upper.AddComponent<MeshRenderer>();
+        controller.BustedMaterialChanger = upper.AddComponent<MaterialChanger>();
+        controller.BustedMaterialChanger.NewMaterial = new Material("Busted");
+        Limbs(stalker);
+        return stalker;
+    }
+
+    public static GameObject Stalker()
+    {
+        return Stalker<Stalker>("Stalker", SaveFile.EnemyIDCode.BlueStalker);
+    }
+
+    // Holds its targeting laser on the player, beeping faster, then fires its rail shot.
+    public static GameObject RailStalker()
+    {
+        GameObject stalker = Stalker<RailStalker>("RailStalker", SaveFile.EnemyIDCode.OrangeStalker);
+        RailStalker controller = stalker.GetComponent<RailStalker>();
+        controller.TargetLaserOrigin = controller.BulletExitPointRight;
+        controller.TargetAudioSource = Part(stalker, "TargetBeep", Vector3.up).AddComponent<AudioSource>();
+        controller.TargetLaserPrefab = Engine.CreatePrefab("TargetLaser");
+        LaserBeam beam = controller.TargetLaserPrefab.AddComponent<LaserBeam>();
+        beam.LaserObject = Engine.CreatePrefab("TargetLaserBeam");
+        beam.LaserSegment = Engine.CreatePrefab("TargetLaserSegment");
+        controller.ReactTime = 1f;
+        controller.BulletObject.GetComponent<BulletController>().BaseDamage = 2;
+        return stalker;
+    }
 }

@@ -77,6 +77,8 @@ public class EnemyTests
             Fight(game, Enemies.PistolSoldier(), SaveFile.EnemyIDCode.PurpleGuard);
             Fight(game, Enemies.Drone(), SaveFile.EnemyIDCode.BlueDrone);
             Fight(game, Enemies.GreenDrone(), SaveFile.EnemyIDCode.GreenDrone);
+            Fight(game, Enemies.Stalker(), SaveFile.EnemyIDCode.BlueStalker);
+            Fight(game, Enemies.RailStalker(), SaveFile.EnemyIDCode.OrangeStalker);
             Assert.Empty(Engine.Exceptions);
         }
     }
