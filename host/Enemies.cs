@@ -78,6 +78,12 @@ public static class Enemies
         {
             return;
         }
+        // What enemies' melee and sight checks look for on the player's layer (a trigger, no bump).
+        GameObject hurtBox = BaseScene.Child(body, "PlayerDamageCollider");
+        hurtBox.layer = Layer("PlayerDamageCollider");
+        CapsuleCollider hurtCapsule = hurtBox.AddComponent<CapsuleCollider>();
+        hurtCapsule.radius = 0.6f;
+        hurtCapsule.isTrigger = true;
         // Stands on the floor: its Start keeps this height above the rig.
         body.transform.position += Vector3.up * controller.movecap.height * 0.5f;
         body.AddComponent<Rigidbody>().isKinematic = true;
@@ -351,5 +357,101 @@ public static class Enemies
         controller.ReactTime = 1f;
         controller.BulletObject.GetComponent<BulletController>().BaseDamage = 2;
         return stalker;
+    }
+
+    // Walks up to the player and swings: the swing's events slide it forward into the player.
+    public static GameObject SlimeGuy()
+    {
+        GameObject slime = Body<SlimeGuy>("SlimeGuy", SaveFile.EnemyIDCode.KANi, 4);
+        slime.AddComponent<Animator>().controller = new AnimatorController()
+            .State("Idle", 1f, true)
+            .State("Swing", 1.2f)
+            .Event("Swing", 0.4f, "SlideForward")
+            .Event("Swing", 0.8f, "StopSliding")
+            .Event("Swing", 1.2f, "EndSwing")
+            .Transition("Any", "Swing", "Swing")
+            .Transition("Swing", "Idle", null)
+            .Transition("Any", "Idle", "Idle");
+        slime.GetComponent<SlimeGuy>().SleepAnimation = Part(slime, "Sleep", Vector3.zero);
+        slime.GetComponent<SlimeGuy>().SleepAnimation.SetActive(false);
+        Limbs(slime);
+        return slime;
+    }
+
+    // A ceiling camera (a bonus enemy): scans, turns to the player and fires bursts.
+    public static GameObject GunCamera()
+    {
+        GameObject camera = Engine.CreatePrefab("GunCamera");
+        camera.layer = Layer("NavigationCollider");
+        camera.AddComponent<SphereCollider>().radius = 0.3f;
+        camera.AddComponent<Damageable>().MaxHealth = 2;
+        camera.AddComponent<Animator>().controller = new AnimatorController()
+            .State("Scan", 4f, true)
+            .Event("Scan", 1f, "PlayTurnSound")
+            .Event("Scan", 2f, "PlayEndOfTravelSound")
+            .State("Fire", 0.1f)
+            .State("Die", 1f)
+            .Transition("Any", "Fire", "Fire")
+            .Transition("Fire", "Scan", null)
+            .Transition("Any", "Die", "Die");
+        camera.AddComponent<AnimationStateManager>();
+        GunCamera controller = camera.AddComponent<GunCamera>();
+        GameObject pivot = Part(camera, "Pivot", Vector3.zero);
+        controller.PivotRotator = Rotator(pivot, Vector3.up);
+        GameObject head = Part(pivot, "Head", Vector3.zero);
+        controller.CameraRotator = Rotator(head, Vector3.right);
+        controller.CameraRotator.AutoUpdate = false;
+        controller.PivotRotator.UpdateChildren = true;
+        controller.PivotRotator.ChildRotators = new[] { controller.CameraRotator };
+        controller.CameraEye = Part(head, "Eye", new Vector3(0, 0, 0.35f)).transform;
+        controller.BulletExitPoint = Part(head, "Muzzle", new Vector3(0, -0.1f, 0.4f)).transform;
+        controller.CameraEyeActual = Part(camera, "EyeActual", Vector3.zero).transform;
+        controller.BulletExitPointActual = Part(camera, "MuzzleActual", Vector3.zero).transform;
+        controller.BulletObject = Bullet("GunCameraBullet");
+        controller.BulletSpeed = 20f;
+        controller.GunCameraAudio = camera.AddComponent<AudioSource>();
+        controller.GunCameraAlarm = Part(camera, "Alarm", Vector3.zero).AddComponent<AudioSource>();
+        controller.GunCameraRenderer = head.AddComponent<MeshRenderer>();
+        controller.GreenLightRenderer = Part(head, "GreenLight", Vector3.zero).AddComponent<MeshRenderer>();
+        controller.RedLightRenderer = Part(head, "RedLight", Vector3.zero).AddComponent<MeshRenderer>();
+        controller.DeathMaterial = new Material("GunCameraDead");
+        foreach (string clip in new[] { "TurnSound", "EndOfTravelSound", "UnawareIdleSound", "AwareIdleSound", "NoticeSound", "DeathSound" })
+        {
+            typeof(GunCamera).GetField(clip).SetValue(controller, new AudioClip(clip, 0.5f));
+        }
+        foreach (string effect in new[] { "FlashingLight", "Smoke", "Sparks", "Electricity" })
+        {
+            typeof(GunCamera).GetField(effect).SetValue(controller, Part(camera, effect, Vector3.zero).AddComponent<ParticleSystem>());
+        }
+        return camera;
+    }
+
+    // Drives about, backs off what its scanner finds, turns; shot, it bursts (its Die clip's event).
+    public static GameObject CleanerBot()
+    {
+        GameObject bot = Engine.CreatePrefab("CleanerBot");
+        bot.layer = Layer("EnemyCollider");
+        bot.AddComponent<BoxCollider>().size = new Vector3(0.6f, 0.3f, 0.6f);
+        bot.AddComponent<Rigidbody>().useGravity = false;
+        bot.AddComponent<Damageable>().MaxHealth = 1;
+        bot.AddComponent<Animator>().controller = new AnimatorController()
+            .State("Drive", 1f, true)
+            .State("Die", 0.5f)
+            .Event("Die", 0.5f, "Explode")
+            .Transition("Any", "Die", "Die");
+        CleanerBot controller = bot.AddComponent<CleanerBot>();
+        GameObject scanner = Part(bot, "Scanner", new Vector3(0, 0, 0.8f));
+        scanner.layer = Layer("Ignore Raycast");
+        controller.ScannerBox = scanner.AddComponent<BoxCollider>();
+        controller.ScannerBox.size = new Vector3(30f, 10f, 10f);
+        controller.ScannerBox.isTrigger = true;
+        controller.BrokenSelf = Engine.CreatePrefab("BrokenCleanerBot");
+        controller.SpeakerAudio = bot.AddComponent<AudioSource>();
+        controller.CleanerAudio = scanner.AddComponent<AudioSource>();
+        controller.IdleSounds = new[] { new AudioClip("CleanerIdle", 1f) };
+        controller.BumpSounds = new[] { new AudioClip("CleanerBump", 1f) };
+        controller.SpeakerDeath = new AudioClip("SpeakerDeath", 1f);
+        controller.CleanerDeath = new AudioClip("CleanerDeath", 1f);
+        return bot;
     }
 }

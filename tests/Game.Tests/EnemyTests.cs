@@ -17,7 +17,7 @@ public class EnemyTests
     static Damageable PlayerHealth { get { return GlobalGameInfo.Instance.PlayerControllerInstance.DamageableComponent; } }
 
     // One kind at a time in front of the player with an ally behind it that cannot see the player.
-    static void Fight(GameController game, GameObject prefab, SaveFile.EnemyIDCode id, int frames = 600)
+    static void Fight(GameController game, GameObject prefab, SaveFile.EnemyIDCode id, bool alerts = true, int frames = 600)
     {
         // Low enough that a dropped burger is sure, whoever ends the enemy.
         PlayerHealth.Revive();
@@ -34,11 +34,11 @@ public class EnemyTests
         for (int i = 0; i < frames && PlayerHealth.GetCurrentHealth() == health; i++)
         {
             Engine.Frame();
-            if (i % 20 == 0) Console.WriteLine(i + " enemy " + V(enemy.transform.position) + " fwd " + V(enemy.transform.forward) + " player " + V(PlayerHealth.transform.position) + " alert " + enemy.GetComponent<EnemyController>().IsAlert + " bullets " + (GameObject.Find(prefab.name + "Bullet(Clone)") != null) + " ex " + Engine.Exceptions.Count);
+            if (i % 20 == 0) Console.WriteLine(i + " enemy " + V(enemy.transform.position) + " fwd " + V(enemy.transform.forward) + " player " + V(PlayerHealth.transform.position) + " alert " + enemy.GetComponent<EnemyController>().IsAlert + " v " + V(enemy.GetComponent<Rigidbody>().velocity) + " k " + enemy.GetComponent<Rigidbody>().isKinematic + " path " + enemy.GetComponent<MapNavigator>().IsPathValid + " bullets " + (GameObject.Find(prefab.name + "Bullet(Clone)") != null) + " ex " + Engine.Exceptions.Count);
         }
         foreach (var e in Engine.Exceptions) Console.WriteLine(e);
         string kind = prefab.name;
-        Assert.True(enemy.GetComponent<EnemyController>().IsAlert, kind + " saw the player");
+        Assert.True(enemy.GetComponent<EnemyController>().IsAlert || !alerts, kind + " saw the player");
         Assert.True(PlayerHealth.GetCurrentHealth() < health, kind + " hurt the player");
 
         PlayerHealth.ChangeHealth(1 - PlayerHealth.GetCurrentHealth());
@@ -57,10 +57,8 @@ public class EnemyTests
         {
             UnityEngine.Object.Destroy(drop.gameObject);
         }
-        if (ally != null)
-        {
-            UnityEngine.Object.Destroy(ally);
-        }
+        UnityEngine.Object.Destroy(enemy);
+        UnityEngine.Object.Destroy(ally);
         Engine.Frames(2);
     }
 
@@ -79,6 +77,36 @@ public class EnemyTests
             Fight(game, Enemies.GreenDrone(), SaveFile.EnemyIDCode.GreenDrone);
             Fight(game, Enemies.Stalker(), SaveFile.EnemyIDCode.BlueStalker);
             Fight(game, Enemies.RailStalker(), SaveFile.EnemyIDCode.OrangeStalker);
+            Fight(game, Enemies.SlimeGuy(), SaveFile.EnemyIDCode.KANi, false);
+
+            // The bonus enemies: the gun camera fires at the player and dies without a kill stat;
+            // the cleaner bot backs off the wall its scanner finds, turns, and bursts when shot.
+            PlayerHealth.Revive();
+            GameObject camera = Enemies.Spawn(Enemies.GunCamera(), new Vector3(0, 2.5f, 5), Vector3.zero);
+            for (int i = 0; i < 400 && PlayerHealth.GetCurrentHealth() == PlayerHealth.MaxHealth; i++)
+            {
+                Engine.Frame();
+            }
+            Assert.True(PlayerHealth.GetCurrentHealth() < PlayerHealth.MaxHealth, "the gun camera hurt the player");
+            camera.GetComponent<Damageable>().TakeDamage(100);
+            Engine.Frames(2);
+            Assert.Null(camera.GetComponent<GunCamera>());
+            Assert.Null(camera.GetComponent<RotateTowards>());
+
+            GameObject wall = new GameObject("Wall");
+            wall.layer = LayerMask.NameToLayer("MapPathSolid");
+            wall.transform.position = new Vector3(-5, 1, 3);
+            wall.AddComponent<BoxCollider>().size = new Vector3(0.2f, 2f, 4f);
+            GameObject bot = Enemies.Spawn(Enemies.CleanerBot(), new Vector3(-3, 0.2f, 3), new Vector3(-5, 0.2f, 3));
+            for (int i = 0; i < 600 && Vector3.Dot(bot.transform.forward, new Vector3(-1, 0, 0)) > 0.9f; i++)
+            {
+                Engine.Frame();
+            }
+            Assert.True(bot.transform.position.x > -4.6f && Vector3.Dot(bot.transform.forward, new Vector3(-1, 0, 0)) <= 0.9f, "the cleaner bot turned from the wall");
+            bot.GetComponent<Damageable>().TakeDamage(1);
+            Engine.Frames(100);
+            Assert.True(bot == null);
+            Assert.NotNull(GameObject.Find("BrokenCleanerBot(Clone)"));
             Assert.Empty(Engine.Exceptions);
         }
     }
