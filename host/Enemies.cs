@@ -126,13 +126,15 @@ public static class Enemies
     // A walking body: capsule on the navigation layer (what sight rays and steering see), a hit box
     // for the player's bullets, Rigidbody, Damageable, MapNavigator with Seeker, voice, eye, muzzle.
     // A flying one has a sphere and no gravity.
-    public static GameObject Body<T>(string name, SaveFile.EnemyIDCode id, int health, bool flying = false, int graph = 1) where T : EnemyController
+    public static GameObject Body<T>(string name, SaveFile.EnemyIDCode id, int health, bool flying = false, bool sphere = false) where T : EnemyController
     {
         GameObject enemy = Engine.CreatePrefab(name);
         enemy.layer = Layer("NavigationCollider");
-        if (flying)
+        if (flying || sphere)
         {
-            enemy.AddComponent<SphereCollider>().radius = 0.4f;
+            SphereCollider ball = enemy.AddComponent<SphereCollider>();
+            ball.radius = 0.4f;
+            ball.center = new Vector3(0, flying ? 0f : 0.4f, 0);
         }
         else
         {
@@ -151,7 +153,7 @@ public static class Enemies
         damageable.DeathSounds = new[] { new AudioClip(name + "Death", 1f) };
         enemy.AddComponent<Seeker>();
         MapNavigator navigator = enemy.AddComponent<MapNavigator>();
-        navigator.GraphIndex = graph;
+        navigator.GraphIndex = 1;
         navigator.NoGravity = flying;
         T controller = enemy.AddComponent<T>();
         controller.IDCode = id;
@@ -453,5 +455,95 @@ public static class Enemies
         controller.SpeakerDeath = new AudioClip("SpeakerDeath", 1f);
         controller.CleanerDeath = new AudioClip("CleanerDeath", 1f);
         return bot;
+    }
+
+    // A spray of particles that hurts what it reaches (SlimeDamage), off until played.
+    public static ParticleSystem Spray(GameObject parent, string name, Vector3 localPosition, float range)
+    {
+        GameObject spray = Part(parent, name, localPosition);
+        ParticleSystem particles = spray.AddComponent<ParticleSystem>();
+        particles.playOnAwake = false;
+        particles.loop = true;
+        particles.sendCollisionMessages = true;
+        particles.startLifetime = 1f;
+        particles.startSpeed = range;
+        spray.AddComponent<SlimeDamage>();
+        return particles;
+    }
+
+    // Runs at the player and, close by, spits: its model's Spit clip starts and ends the vomit.
+    public static GameObject SewerRat()
+    {
+        GameObject rat = Body<SewerRat>("SewerRat", SaveFile.EnemyIDCode.Rat, 2, false, true);
+        rat.AddComponent<PitchRandomizer>();
+        SewerRat controller = rat.GetComponent<SewerRat>();
+        controller.EyePosition.localPosition = new Vector3(0, 0.5f, 0.3f);
+        GameObject model = Part(rat, "Model", Vector3.zero);
+        model.AddComponent<SkinnedMeshRenderer>();
+        model.AddComponent<Animator>().controller = new AnimatorController()
+            .State("Idle", 1f, true)
+            .State("Run", 0.5f, true)
+            .State("Spit", 1.5f)
+            .Event("Spit", 0.3f, "StartVomit")
+            .Event("Spit", 1.2f, "StopVomit")
+            .Event("Spit", 1.5f, "ResumeHunt")
+            .Transition("Any", "Spit", "Spit")
+            .Transition("Spit", "Run", null)
+            .Transition("Idle", "Run", "IsRunning", true)
+            .Transition("Run", "Idle", "IsRunning", false);
+        VomitController vomit = model.AddComponent<VomitController>();
+        vomit.VomitEffects = new[] { Spray(model, "RatSlime", new Vector3(0, 0.4f, 0.4f), 4f) };
+        controller.InnerMouth = Part(model, "InnerMouth", new Vector3(0, 0.4f, 0.3f));
+        controller.SleepAnimation = Part(rat, "Sleep", Vector3.zero);
+        controller.SleepAnimation.SetActive(false);
+        controller.VomitSounds = new[] { new AudioClip("Vomit", 1f) };
+        foreach (string level in new[] { "DamageLevel1", "DamageLevel2", "DamageLevel3", "BloodDrool" })
+        {
+            typeof(SewerRat).GetField(level).SetValue(controller, new Material(level));
+        }
+        Limbs(rat);
+        return rat;
+    }
+
+    // Closes in and sprays its virus from the right side (Ready's events); further off, on Hard and
+    // up, it throws grenades (Throw's events).
+    public static GameObject HazmatGuy()
+    {
+        GameObject hazmat = Body<HazmatGuy>("HazmatGuy", SaveFile.EnemyIDCode.Hazmat, 4);
+        hazmat.AddComponent<Animator>().controller = new AnimatorController()
+            .State("Idle", 1f, true)
+            .State("Walk", 1f, true)
+            .State("Run", 0.6f, true)
+            .State("Ready", 1f, true)
+            .Event("Ready", 0.2f, "VirusOn")
+            .State("Unready", 0.3f)
+            .Event("Unready", 0f, "VirusOff")
+            .State("Throw", 1f)
+            .Event("Throw", 0.2f, "ShowGrenade")
+            .Event("Throw", 0.6f, "ThrowGrenade")
+            .State("Damage1", 0.6f).Event("Damage1", 0f, "Freeze").Event("Damage1", 0.6f, "Unfreeze")
+            .State("Damage2", 0.6f).Event("Damage2", 0f, "Freeze").Event("Damage2", 0.6f, "Unfreeze")
+            .Transition("Any", "Throw", "Throw").Transition("Throw", "Idle", null)
+            .Transition("Any", "Damage1", "Damage1").Transition("Damage1", "Idle", null)
+            .Transition("Any", "Damage2", "Damage2").Transition("Damage2", "Idle", null)
+            .Transition("Idle", "Ready", "IsReady", true).Transition("Ready", "Unready", "IsReady", false)
+            .Transition("Unready", "Idle", null)
+            .Transition("Idle", "Walk", "IsWalking", true).Transition("Walk", "Idle", "IsWalking", false)
+            .Transition("Idle", "Run", "IsRunning", true).Transition("Run", "Idle", "IsRunning", false);
+        HazmatGuy controller = hazmat.GetComponent<HazmatGuy>();
+        controller.RightSide = Part(hazmat, "RightSide", new Vector3(0.3f, 1.3f, 0.3f)).transform;
+        controller.Virus = new[] { Spray(controller.RightSide.gameObject, "HazmatSlime", Vector3.zero, 6f) };
+        controller.SprayAudio = controller.RightSide.gameObject.AddComponent<AudioSource>();
+        controller.GrenadeModel = Part(hazmat, "GrenadeModel", new Vector3(0.3f, 1.5f, 0));
+        controller.GrenadePrefab = Engine.CreatePrefab("HazmatGrenade");
+        controller.GrenadePrefab.AddComponent<Rigidbody>();
+        controller.PainOverrideSounds = new[] { new AudioClip("HazmatPain", 1f) };
+        controller.DeathMaterial = new Material("HazmatDead");
+        Part(hazmat, "Suit", Vector3.zero).AddComponent<SkinnedMeshRenderer>();
+        GameObject tank = Part(hazmat, "Tank", new Vector3(0, 1.2f, -0.3f));
+        tank.AddComponent<Rigidbody>();
+        tank.AddComponent<FixedJoint>();
+        Limbs(hazmat);
+        return hazmat;
     }
 }

@@ -9,6 +9,9 @@ namespace UnityEngine
         public bool loop;
         public bool playOnAwake = true;
         public float startLifetime = 5f;
+        // Stand-in-only: the collision module's "send collision messages", and the particles' start speed.
+        public bool sendCollisionMessages;
+        public float startSpeed = 5f;
         internal int MaxParticles = 1000;
         internal float ShapeRadius = 1f;
         internal Burst[] Bursts = new Burst[0];
@@ -66,6 +69,29 @@ namespace UnityEngine
             foreach (ParticleSystem system in withChildren ? GetComponentsInChildren<ParticleSystem>() : new[] { this })
             {
                 system.Playback.Playing = false;
+            }
+        }
+
+        // Each physics step, a playing system whose collision module sends messages throws its particles along
+        // its forward as far as they live; the first collider they reach, outside its own object, gets
+        // OnParticleCollision sent to the system's object, as the engine does (its own hierarchy aside).
+        internal static void Collide()
+        {
+            foreach (ParticleSystem system in System.Linq.Enumerable.ToList(Engine.FindAll<ParticleSystem>()))
+            {
+                if (system == null || !system.sendCollisionMessages || system.isStopped || !system.gameObject.activeInHierarchy)
+                {
+                    continue;
+                }
+                Transform t = system.transform;
+                foreach (RaycastHit hit in Physics.RaycastAll(t.position, t.forward, system.startSpeed * system.startLifetime, ~(1 << 2)))
+                {
+                    if (hit.collider.transform.root != t.root)
+                    {
+                        system.gameObject.Send("OnParticleCollision", hit.collider.gameObject);
+                        break;
+                    }
+                }
             }
         }
 

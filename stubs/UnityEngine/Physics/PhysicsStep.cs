@@ -103,6 +103,7 @@ namespace UnityEngine
                 e.Shape = e.Collider.WorldShape();
             }
             Triggers(entries);
+            ParticleSystem.Collide();
         }
 
         // Integrates one body, then sweeps its solid colliders along the move (up to three slides), stopping at
