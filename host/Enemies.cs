@@ -287,6 +287,29 @@ public static class Enemies
             .Transition("WalkPistol", "Idle", "IsWalking", false);
     }
 
+    // Hovers on its jet pack at a wandering height and fires its pistol like the pistol soldier.
+    public static GameObject JetPacker()
+    {
+        GameObject jetPacker = Body<JetPacker>("JetPacker", SaveFile.EnemyIDCode.BoosterBruce, 3);
+        jetPacker.GetComponent<Rigidbody>().useGravity = false;
+        jetPacker.GetComponent<MapNavigator>().NoGravity = true;
+        jetPacker.AddComponent<Animator>().controller = PistolSoldierAnimator();
+        JetPacker controller = jetPacker.GetComponent<JetPacker>();
+        controller.Weapon = Part(jetPacker, "Weapon", new Vector3(0.3f, 1.2f, 0.3f));
+        controller.ReloadAfterShots = 3;
+        controller.ReloadSound = new AudioClip("Reload", 0.5f);
+        controller.HeightModulator.Speed = 1.5f;
+        controller.HeightModulator.Variation = 0.5f;
+        GameObject pack = Part(jetPacker, "JetPack", new Vector3(0, 1.2f, -0.3f));
+        pack.AddComponent<AudioSource>();
+        pack.AddComponent<Rigidbody>();
+        Part(pack, "Flame", Vector3.zero).AddComponent<ParticleSystem>();
+        controller.AttachedJetPack = pack.AddComponent<JetPack>();
+        controller.AttachedJetPack.ShutDownClip = new AudioClip("JetPackOff", 1f);
+        Limbs(jetPacker);
+        return jetPacker;
+    }
+
     public static GameObject PistolSoldier()
     {
         GameObject soldier = Body<SoldierControllerReworked>("PistolSoldier", SaveFile.EnemyIDCode.PurpleGuard, 3);

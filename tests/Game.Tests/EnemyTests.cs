@@ -80,6 +80,7 @@ public class EnemyTests
             Fight(game, Enemies.SlimeGuy(), SaveFile.EnemyIDCode.KANi, false);
             Fight(game, Enemies.SewerRat(), SaveFile.EnemyIDCode.Rat);
             Fight(game, Enemies.HazmatGuy(), SaveFile.EnemyIDCode.Hazmat);
+            Fight(game, Enemies.JetPacker(), SaveFile.EnemyIDCode.BoosterBruce);
 
             // The bonus enemies: the gun camera fires at the player and dies without a kill stat;
             // the cleaner bot backs off the wall its scanner finds, turns, and bursts when shot.
