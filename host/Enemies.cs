@@ -569,4 +569,38 @@ public static class Enemies
         Limbs(hazmat);
         return hazmat;
     }
+
+    // Walks on its legs, swivels and tilts its turret; charges and fires its cannon (on Easy), or
+    // bursts its gun, turn about.
+    public static GameObject SpiderTank()
+    {
+        GameObject tank = Body<SpiderTank>("SpiderTank", SaveFile.EnemyIDCode.SpiderTank, 6, false, true);
+        tank.GetComponent<SphereCollider>().radius = 0.6f;
+        tank.GetComponent<SphereCollider>().center = new Vector3(0, 0.6f, 0);
+        GameObject model = Part(tank, "Model", Vector3.zero);
+        model.AddComponent<Animator>().controller = new AnimatorController()
+            .State("Idle", 1f, true).State("Walk", 1f, true)
+            .Transition("Idle", "Walk", "IsWalking", true).Transition("Walk", "Idle", "IsWalking", false);
+        SpiderTank controller = tank.GetComponent<SpiderTank>();
+        controller.EyePosition.localPosition = new Vector3(0, 0.8f, 0.3f);
+        GameObject swivel = Part(tank, "Swivel", new Vector3(0, 0.9f, 0));
+        controller.SwivelRotator = Rotator(swivel, Vector3.up);
+        GameObject tilt = Part(swivel, "Tilt", Vector3.zero);
+        controller.TiltRotator = Rotator(tilt, Vector3.right);
+        controller.CanonExitPoint = Part(tilt, "Canon", new Vector3(0, 0, 0.6f)).transform;
+        controller.GunExitPoint = Part(tilt, "Gun", new Vector3(0.2f, 0, 0.5f)).transform;
+        controller.BulletExitPoint.localPosition = new Vector3(0, 0.9f, 0.6f);
+        controller.CanonBulletObject = Bullet("TankShell");
+        controller.GunBulletObject = Bullet("TankBullet");
+        controller.FloorSmoke = Engine.CreatePrefab("FloorSmoke");
+        controller.ChargeEffect = Part(tilt, "Charge", Vector3.zero).AddComponent<ParticleSystem>();
+        controller.ChargeSound = controller.ChargeEffect.gameObject.AddComponent<AudioSource>();
+        controller.ChargeSound.clip = new AudioClip("Charge", 1.5f);
+        controller.SmokeEffect = Part(tank, "Smoke", Vector3.up);
+        controller.ElectricityEffect = Part(tank, "Electricity", Vector3.up);
+        controller.SmokeEffect.SetActive(false);
+        controller.ElectricityEffect.SetActive(false);
+        Limbs(tank);
+        return tank;
+    }
 }

@@ -22,7 +22,7 @@ public class EnemyTests
         // Low enough that a dropped burger is sure, whoever ends the enemy.
         PlayerHealth.Revive();
         PlayerHealth.ChangeHealth(2 - PlayerHealth.MaxHealth);
-        float y = prefab.GetComponent<SphereCollider>() != null ? 1f : 0f;
+        float y = prefab.GetComponent<Rigidbody>().useGravity ? 0f : 1f;
         GameObject enemy = Enemies.Spawn(prefab, new Vector3(0, y, 6), Vector3.zero);
         GameObject ally = Enemies.Spawn(prefab, new Vector3(2, y, 8), new Vector3(2, 0, 20));
         int health = PlayerHealth.GetCurrentHealth();
@@ -81,6 +81,7 @@ public class EnemyTests
             Fight(game, Enemies.SewerRat(), SaveFile.EnemyIDCode.Rat);
             Fight(game, Enemies.HazmatGuy(), SaveFile.EnemyIDCode.Hazmat);
             Fight(game, Enemies.JetPacker(), SaveFile.EnemyIDCode.BoosterBruce);
+            Fight(game, Enemies.SpiderTank(), SaveFile.EnemyIDCode.SpiderTank);
 
             // The bonus enemies: the gun camera fires at the player and dies without a kill stat;
             // the cleaner bot backs off the wall its scanner finds, turns, and bursts when shot.
