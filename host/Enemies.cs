@@ -603,4 +603,55 @@ public static class Enemies
         Limbs(tank);
         return tank;
     }
+
+    // Shoots from behind its shield at range; close in, it drops the shield and leaps (Leap's events).
+    public static GameObject LobbySecurityBot()
+    {
+        GameObject bot = Body<LobbySecurityBot>("LobbySecurityBot", SaveFile.EnemyIDCode.KANi, 5, false, true);
+        bot.AddComponent<Animator>().controller = new AnimatorController()
+            .State("Folded", 0.5f)
+            .State("Idle", 1f, true)
+            .State("Walk", 1f, true)
+            .State("Leap", 0.6f)
+            .Event("Leap", 0.1f, "JumpReady")
+            .Event("Leap", 0.5f, "Leap")
+            .State("InAir", 1f, true)
+            .State("Land", 0.3f)
+            .State("Aim", 1f, true, 1)
+            .Transition("Folded", "Idle", "UnFold")
+            .Transition("Idle", "Walk", "IsWalking", true).Transition("Walk", "Idle", "IsWalking", false)
+            .Transition("Any", "Leap", "Leap").Transition("Leap", "InAir", null)
+            .Transition("Any", "Land", "Land").Transition("Land", "Idle", null);
+        LobbySecurityBot controller = bot.GetComponent<LobbySecurityBot>();
+        controller.EyePosition.localPosition = new Vector3(0, 0.7f, 0.2f);
+        controller.LeftEye = Part(bot, "LeftEye", new Vector3(-0.2f, 0.9f, 0.4f)).transform;
+        controller.RightEye = Part(bot, "RightEye", new Vector3(0.2f, 0.9f, 0.4f)).transform;
+        GameObject swivel = Part(bot, "Swivel", new Vector3(0, 0.9f, 0));
+        controller.SwivelRotator = Rotator(swivel, Vector3.up);
+        GameObject tilt = Part(swivel, "Tilt", Vector3.zero);
+        controller.TiltRotator = Rotator(tilt, Vector3.right);
+        controller.GunExitPoint = Part(tilt, "Gun", new Vector3(0, 0, 0.7f)).transform;
+        controller.BulletExitPoint.localPosition = new Vector3(0, 0.9f, 0.7f);
+        controller.Shield = Part(bot, "Shield", new Vector3(0, 0.6f, 0));
+        controller.Shield.layer = Layer("EnemyShield");
+        controller.Shield.AddComponent<SphereCollider>().radius = 0.8f;
+        controller.Shield.AddComponent<MeshRenderer>();
+        controller.Shield.AddComponent<Damageable>().MaxHealth = 5;
+        LobbyBotShield shield = controller.Shield.AddComponent<LobbyBotShield>();
+        shield.DamageLevels = new[] { new Material("ShieldWhole"), new Material("ShieldCracked") };
+        shield.DamageFlashMaterial = new Material("ShieldFlash");
+        controller.Shield.SetActive(false);
+        controller.SmokeEffect = Part(bot, "Smoke", Vector3.up);
+        controller.ElectricityEffect = Part(bot, "Electricity", Vector3.up);
+        controller.SmokeEffect.SetActive(false);
+        controller.ElectricityEffect.SetActive(false);
+        controller.JumpReadySounds = new[] { new AudioClip("JumpReady", 0.5f) };
+        controller.JumpScreams = new[] { new AudioClip("JumpScream", 0.5f) };
+        controller.ShieldUp = new AudioClip("ShieldUp", 0.5f);
+        controller.ShieldDown = new AudioClip("ShieldDown", 0.5f);
+        GameObject antenna = Part(bot, "Antenna", new Vector3(0, 1.3f, 0));
+        antenna.AddComponent<Rigidbody>();
+        antenna.AddComponent<FixedJoint>();
+        return bot;
+    }
 }

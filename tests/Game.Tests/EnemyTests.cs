@@ -82,6 +82,7 @@ public class EnemyTests
             Fight(game, Enemies.HazmatGuy(), SaveFile.EnemyIDCode.Hazmat);
             Fight(game, Enemies.JetPacker(), SaveFile.EnemyIDCode.BoosterBruce);
             Fight(game, Enemies.SpiderTank(), SaveFile.EnemyIDCode.SpiderTank);
+            Fight(game, Enemies.LobbySecurityBot(), SaveFile.EnemyIDCode.KANi);
 
             // The bonus enemies: the gun camera fires at the player and dies without a kill stat;
             // the cleaner bot backs off the wall its scanner finds, turns, and bursts when shot.
