@@ -654,4 +654,56 @@ public static class Enemies
         antenna.AddComponent<FixedJoint>();
         return bot;
     }
+
+    // The gold leader: aims (Aim's event readies the gun), strafes and ducks, fires a spread close
+    // in, or holds its laser on the player and fires a rail shot from behind its bubble far off.
+    public static GameObject Leader()
+    {
+        GameObject leader = Body<Leader>("Leader", SaveFile.EnemyIDCode.GoldLeader, 8);
+        leader.AddComponent<Animator>().controller = new AnimatorController()
+            .State("Idle", 1f, true)
+            .State("Aim", 0.5f, true)
+            .Event("Aim", 0.1f, "SetGunReady")
+            .State("Shoot", 0.2f)
+            .State("Run", 0.6f, true)
+            .State("Strafe", 0.6f, true)
+            .State("Duck", 1f, true)
+            .State("Pain", 0.5f, false, 1)
+            .Transition("Idle", "Aim", "IsAiming", true).Transition("Aim", "Idle", "IsAiming", false)
+            .Transition("Aim", "Shoot", "TakeShot").Transition("Shoot", "Aim", null)
+            .Transition("Aim", "Strafe", "StrafeSpeed", 1).Transition("Aim", "Strafe", "StrafeSpeed", 2)
+            .Transition("Strafe", "Aim", "StrafeSpeed", 0)
+            .Transition("Aim", "Duck", "DuckClose", true).Transition("Aim", "Duck", "DuckFar", true)
+            .Transition("Duck", "Aim", "DuckClose", false).When("DuckFar", false)
+            .Transition("Idle", "Run", "RunSpeed", 1).Transition("Idle", "Run", "RunSpeed", 2)
+            .Transition("Run", "Idle", "RunSpeed", 0)
+            .Transition("Any", "Pain", "TakePain");
+        Leader controller = leader.GetComponent<Leader>();
+        controller.LeftEye = Part(leader, "LeftEye", new Vector3(-0.3f, 1.5f, 0.3f)).transform;
+        controller.RightEye = Part(leader, "RightEye", new Vector3(0.3f, 1.5f, 0.3f)).transform;
+        controller.FarRightEye = Part(leader, "FarRightEye", new Vector3(0.8f, 1.5f, 0.3f)).transform;
+        controller.GroinEye = Part(leader, "GroinEye", new Vector3(0, 0.9f, 0.3f)).transform;
+        controller.CloseProjectile = Bullet("LeaderPellet");
+        controller.FarProjectile = Bullet("LeaderRail", 2);
+        controller.BulletObject = controller.CloseProjectile;
+        controller.LaserPrefab = Engine.CreatePrefab("LeaderLaser");
+        LaserBeam beam = controller.LaserPrefab.AddComponent<LaserBeam>();
+        beam.LaserObject = Engine.CreatePrefab("LeaderLaserBeam");
+        beam.LaserSegment = Engine.CreatePrefab("LeaderLaserSegment");
+        controller.LaserWarning = Part(leader, "LaserWarning", Vector3.up).AddComponent<AudioSource>();
+        controller.GunObject = Part(leader, "Gun", new Vector3(0.3f, 1.3f, 0.4f));
+        GameObject bubble = Part(leader, "Bubble", Vector3.up);
+        controller.ShieldBubbleAnimator = bubble.AddComponent<BubbleAnimation>();
+        controller.ShieldBubbleAnimator.AnimationObject = Part(bubble, "BubbleModel", Vector3.zero);
+        controller.LeaderBodyRenderer = Part(leader, "Model", Vector3.zero).AddComponent<SkinnedMeshRenderer>();
+        controller.LeaderPainMaterial = new Material("LeaderPain");
+        controller.PainSounds = new[] { new AudioClip("LeaderPain", 0.5f) };
+        CharacterFacePlayer facing = leader.AddComponent<CharacterFacePlayer>();
+        facing.FacingTransform = Part(leader, "Spine", new Vector3(0, 1.2f, 0)).transform;
+        GameObject belt = Part(leader, "Belt", new Vector3(0, 1f, 0));
+        belt.AddComponent<Rigidbody>();
+        belt.AddComponent<FixedJoint>();
+        Limbs(leader);
+        return leader;
+    }
 }

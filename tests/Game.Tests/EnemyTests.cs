@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 using Xunit;
 
@@ -34,9 +33,7 @@ public class EnemyTests
         for (int i = 0; i < frames && PlayerHealth.GetCurrentHealth() == health; i++)
         {
             Engine.Frame();
-            if (i % 20 == 0) Console.WriteLine(i + " enemy " + V(enemy.transform.position) + " fwd " + V(enemy.transform.forward) + " player " + V(PlayerHealth.transform.position) + " alert " + enemy.GetComponent<EnemyController>().IsAlert + " v " + V(enemy.GetComponent<Rigidbody>().velocity) + " k " + enemy.GetComponent<Rigidbody>().isKinematic + " path " + enemy.GetComponent<MapNavigator>().IsPathValid + " bullets " + (GameObject.Find(prefab.name + "Bullet(Clone)") != null) + " ex " + Engine.Exceptions.Count);
         }
-        foreach (var e in Engine.Exceptions) Console.WriteLine(e);
         string kind = prefab.name;
         Assert.True(enemy.GetComponent<EnemyController>().IsAlert || !alerts, kind + " saw the player");
         Assert.True(PlayerHealth.GetCurrentHealth() < health, kind + " hurt the player");
@@ -47,11 +44,12 @@ public class EnemyTests
             enemy.GetComponent<Damageable>().TakeDamage(100);
         }
         Engine.Frames(3);
+        Transform limb = enemy == null ? null : enemy.transform.Find("Head");
+        Assert.True(limb == null || !limb.GetComponent<Rigidbody>().isKinematic, kind + " went to ragdoll");
         Assert.True(ally == null || ally.GetComponent<EnemyController>().IsAlert, kind + " alerted its ally");
         Assert.Equal(kills + 1, game.GameSaveFile.GetKills(id));
         Assert.Equal(loopKills + 1, game.LoopKills);
         Assert.Equal(bonus + prefab.GetComponent<EnemyController>().BonusPointsOnDeath, game.ScoreBonus);
-        Console.WriteLine(kind + " hp " + PlayerHealth.GetCurrentHealth() + "/" + PlayerHealth.MaxHealth + " diff " + GlobalGameInfo.Instance.GetDifficulty() + " drops " + drops.childCount);
         Assert.True(drops.childCount > dropCount, kind + " dropped");
         foreach (Transform drop in drops)
         {
@@ -61,8 +59,6 @@ public class EnemyTests
         UnityEngine.Object.Destroy(ally);
         Engine.Frames(2);
     }
-
-    static string V(Vector3 v) { return "(" + v.x.ToString("0.00") + "," + v.y.ToString("0.00") + "," + v.z.ToString("0.00") + ")"; }
 
     [Fact]
     public void EachEnemyKindSeesAlertsAttacksHurtsAndDiesWithDropsAndStats()
@@ -83,6 +79,7 @@ public class EnemyTests
             Fight(game, Enemies.JetPacker(), SaveFile.EnemyIDCode.BoosterBruce);
             Fight(game, Enemies.SpiderTank(), SaveFile.EnemyIDCode.SpiderTank);
             Fight(game, Enemies.LobbySecurityBot(), SaveFile.EnemyIDCode.KANi);
+            Fight(game, Enemies.Leader(), SaveFile.EnemyIDCode.GoldLeader);
 
             // The bonus enemies: the gun camera fires at the player and dies without a kill stat;
             // the cleaner bot backs off the wall its scanner finds, turns, and bursts when shot.
