@@ -706,4 +706,28 @@ public static class Enemies
         Limbs(leader);
         return leader;
     }
+
+    // The accountant boss: a pistol soldier that keeps its distance behind a shield it carries.
+    public static GameObject Accountant()
+    {
+        GameObject boss = Body<AccountantBoss>("AccountantBoss", SaveFile.EnemyIDCode.Accountant, 10);
+        boss.GetComponent<Damageable>().IsBoss = true;
+        boss.AddComponent<Animator>().controller = PistolSoldierAnimator();
+        AccountantBoss controller = boss.GetComponent<AccountantBoss>();
+        controller.Weapon = Part(boss, "Weapon", new Vector3(0.3f, 1.2f, 0.3f));
+        controller.ReloadAfterShots = 3;
+        controller.ReloadSound = new AudioClip("Reload", 0.5f);
+        controller.RightEye = Part(boss, "RightEye", new Vector3(0.3f, 1.6f, 0.3f)).transform;
+        controller.Cigar = Part(boss, "Cigar", new Vector3(0, 1.6f, 0.35f));
+        controller.InflictSounds = new[] { new AudioClip("Inflict1", 1f), new AudioClip("Inflict2", 1f) };
+        controller.ShockSounds = new[] { new AudioClip("Shock", 1f) };
+        controller.Shield = Part(boss, "Shield", new Vector3(-0.3f, 1f, 0.6f));
+        GameObject plate = Part(controller.Shield, "Plate", Vector3.zero);
+        plate.layer = Layer("EnemyShield");
+        plate.AddComponent<BoxCollider>().size = new Vector3(0.6f, 1.2f, 0.1f);
+        plate.AddComponent<Damageable>().MaxHealth = 5;
+        controller.Shield.AddComponent<AccountantShiled>().Boss = controller;
+        Limbs(boss);
+        return boss;
+    }
 }

@@ -112,4 +112,34 @@ public class EnemyTests
             Assert.Empty(Engine.Exceptions);
         }
     }
+
+    [Fact]
+    public void BossesFightWithTheirShieldAndWaypointsAndTheirDeathsPayOff()
+    {
+        using (GameRun run = new GameRun())
+        {
+            GameController game = InArena(run);
+
+            // The accountant: its shield wakes it when hit and shocks it when broken; its death
+            // breaks what is left, counts the kill and sends its achievement.
+            GameObject accountant = Enemies.Spawn(Enemies.Accountant(), new Vector3(0, 0, 6), Vector3.zero);
+            accountant.transform.forward = new Vector3(0, 0, 1);
+            Engine.Frames(5);
+            Damageable shield = accountant.transform.Find("Shield/Plate").GetComponent<Damageable>();
+            shield.TakeDamage(1);
+            Assert.True(accountant.GetComponent<AccountantBoss>().IsAlert);
+            for (int i = 0; i < 1500 && PlayerHealth.IsAtMaxHealth(); i++)
+            {
+                Engine.Frame();
+            }
+            Assert.False(PlayerHealth.IsAtMaxHealth(), "the accountant hurt the player");
+            accountant.GetComponent<Damageable>().TakeDamage(100);
+            Engine.Frames(5);
+            Assert.True(shield.IsDead());
+            Assert.Null(accountant.transform.Find("Cigar"));
+            Assert.Equal(1, game.GameSaveFile.GetKills(SaveFile.EnemyIDCode.Accountant));
+            Assert.True(Steamworks.SteamUserStats.GetAchievement("ACH_ACCOUNTANT", out bool accounted) && accounted);
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
 }
