@@ -1,5 +1,6 @@
 // The start: enemy, boss and hazard prefabs (J31-J33) with blank placeholder art, and a small
 // hand-built arena (MapStatic) to fight them in. Public factories so the maps can reuse them.
+using System.Linq;
 using UnityEngine;
 
 public static partial class BaseScene
@@ -84,6 +85,10 @@ public static class Enemies
         CapsuleCollider hurtCapsule = hurtBox.AddComponent<CapsuleCollider>();
         hurtCapsule.radius = 0.6f;
         hurtCapsule.isTrigger = true;
+        // The body capsule that trigger areas (HeliStartArea, StaticMapArea) look for by name.
+        GameObject bodyCapsule = BaseScene.Child(body, "PlayerBodyCapsule");
+        bodyCapsule.layer = Layer("PlayerWorldCollider");
+        bodyCapsule.AddComponent<CapsuleCollider>().isTrigger = true;
         // Stands on the floor: its Start keeps this height above the rig.
         body.transform.position += Vector3.up * controller.movecap.height * 0.5f;
         body.AddComponent<Rigidbody>().isKinematic = true;
@@ -729,5 +734,109 @@ public static class Enemies
         controller.Shield.AddComponent<AccountantShiled>().Boss = controller;
         Limbs(boss);
         return boss;
+    }
+
+    static HeliWaypoint Waypoint(GameObject parent, string name, Vector3 position)
+    {
+        GameObject point = BaseScene.Child(parent, name);
+        point.transform.position = position;
+        return point.AddComponent<HeliWaypoint>();
+    }
+
+    static AudioClip[] Clips(string name)
+    {
+        return new[] { new AudioClip(name + "1", 1f), new AudioClip(name + "2", 1f) };
+    }
+
+    // The rooftop helicopter in the arena: it waits at its landing spot until the player walks into
+    // its start area, then circles a ring of waypoints about the player, strafes with bombs and
+    // shoots; each defeat sends it off to hide while guards come, and the third brings it down.
+    public static Helicopter Helicopter(MapStatic map)
+    {
+        GameObject area = map.gameObject;
+        GameObject heli = BaseScene.Child(area, "HelicopterBoss", false);
+        heli.transform.position = new Vector3(0, 6, 18);
+        heli.layer = Layer("NavigationCollider");
+        heli.AddComponent<SphereCollider>().radius = 1.5f;
+        Damageable damageable = heli.AddComponent<Damageable>();
+        damageable.MaxHealth = 3;
+        damageable.IsBoss = true;
+        heli.AddComponent<Animator>().controller = new AnimatorController()
+            .State("Closed", 1f, true).State("Open", 1f, true)
+            .Transition("Closed", "Open", "IsOpen", true).Transition("Open", "Closed", "IsOpen", false);
+        heli.AddComponent<TrackedObjectPhysicsCalculator>();
+        Helicopter controller = heli.AddComponent<Helicopter>();
+        controller.HeliEngineSource = heli.AddComponent<AudioSource>();
+        controller.PilotVoiceSource = Part(heli, "Pilot", Vector3.zero).AddComponent<AudioSource>();
+        foreach (string set in new[] { "StartClips", "GiveDamageClips", "TakeDamageClips", "DeathClips", "TauntClips", "SendGuardsClips", "DeadGuardsClips" })
+        {
+            typeof(Helicopter).GetField(set).SetValue(controller, Clips(set));
+        }
+        controller.HoverSection = Part(heli, "HoverSection", Vector3.zero).transform;
+        controller.EyePosition = Part(heli, "Eye", new Vector3(0, -0.5f, 1f)).transform;
+        controller.BulletExitPoint = Part(heli, "Gun", new Vector3(0, -1f, 1.7f)).transform;
+        controller.BulletObject = Bullet("HeliBullet");
+        controller.BulletSpeed = 25f;
+        controller.MissFactor = 0f;
+        controller.BombLocation = Part(heli, "BombHatch", new Vector3(0, -1.6f, 0)).transform;
+        controller.BombLocation.gameObject.AddComponent<AudioSource>();
+        controller.BombPrefab = Engine.CreatePrefab("HeliBomb");
+        controller.BombPrefab.AddComponent<Rigidbody>();
+        controller.BombPrefab.AddComponent<SphereCollider>().radius = 0.1f;
+        controller.BombPrefab.AddComponent<AudioSource>();
+        DisappearWithTime fuse = controller.BombPrefab.AddComponent<DisappearWithTime>();
+        fuse.TimeUntilDisappear = 2f;
+        fuse.ReplaceWith = Explosion("HeliBombExplosion", 2f, 1f);
+        controller.BombPrefab.AddComponent<HeliBomb>();
+        controller.ExplodedHelicopter = Engine.CreatePrefab("ExplodedHelicopter");
+        controller.SmokeObjects = new[] { Part(heli, "Smoke", Vector3.zero) };
+        controller.FireObjects = new[] { Part(heli, "Fire", Vector3.zero) };
+        controller.SmokeObjects[0].SetActive(false);
+        controller.FireObjects[0].SetActive(false);
+        controller.ExitClosed = BaseScene.Child(area, "ExitClosed");
+        controller.ExitOpen = BaseScene.Child(area, "ExitOpen", false);
+        controller.BackupEnemies = new[] { PistolSoldier() };
+        controller.BackupSpawnLocations = new[] { -6f, -2f, 2f, 6f }.Select(x => Part(area, "GuardSpawn", new Vector3(x, 0, 8)).transform).ToArray();
+
+        // A ring of four about the player, each linked to its neighbours; two run-away points, each
+        // leading on to a hiding place off the roof, which leads back to the ring.
+        HeliWaypoint[] ring = new HeliWaypoint[4];
+        for (int i = 0; i < 4; i++)
+        {
+            float angle = i * Mathf.PI * 0.5f;
+            ring[i] = Waypoint(area, "HeliWaypoint" + i, new Vector3(Mathf.Sin(angle) * 9f, 6f, Mathf.Cos(angle) * 9f));
+        }
+        for (int i = 0; i < 4; i++)
+        {
+            ring[i].LeftPoint = ring[(i + 3) % 4];
+            ring[i].RightPoint = ring[(i + 1) % 4];
+        }
+        controller.HeliWaypoints = ring;
+        controller.RunAwaypoints = new[] { Waypoint(area, "RunAway0", new Vector3(-14, 8, 14)), Waypoint(area, "RunAway1", new Vector3(14, 8, 14)) };
+        controller.HideAwaypoints = new[] { Waypoint(area, "Hide0", new Vector3(-18, 3, 18)), Waypoint(area, "Hide1", new Vector3(18, 3, 18)) };
+        for (int i = 0; i < 2; i++)
+        {
+            controller.RunAwaypoints[i].RightPoint = controller.HideAwaypoints[i];
+            controller.RunAwaypoints[i].LeftPoint = ring[0];
+            controller.HideAwaypoints[i].RightPoint = controller.HideAwaypoints[i];
+            controller.HideAwaypoints[i].LeftPoint = ring[0];
+        }
+        controller.MapCenterWaypoint = Waypoint(area, "MapCenter", new Vector3(0, 6, 0));
+        controller.MapCenterWaypoint.LeftPoint = ring[1];
+        controller.MapCenterWaypoint.RightPoint = ring[3];
+        controller.HeliLandWaypoint = Waypoint(area, "HeliLand", heli.transform.position);
+        controller.StrafeWaypoint = Waypoint(area, "Strafe", Vector3.zero);
+        heli.transform.forward = new Vector3(0, 0, -1);
+        heli.SetActive(true);
+        map.Enemies.Add(damageable);
+
+        GameObject start = BaseScene.Child(area, "HeliStartArea");
+        start.AddComponent<BoxCollider>().size = new Vector3(4, 4, 4);
+        start.GetComponent<BoxCollider>().isTrigger = true;
+        HeliStartArea trigger = start.AddComponent<HeliStartArea>();
+        trigger.HeliBoss = controller;
+        trigger.StartAreaContainer = start;
+        start.transform.position = new Vector3(0, 1, -6);
+        return controller;
     }
 }

@@ -139,6 +139,64 @@ public class EnemyTests
             Assert.Null(accountant.transform.Find("Cigar"));
             Assert.Equal(1, game.GameSaveFile.GetKills(SaveFile.EnemyIDCode.Accountant));
             Assert.True(Steamworks.SteamUserStats.GetAchievement("ACH_ACCOUNTANT", out bool accounted) && accounted);
+
+            // The helicopter waits at its landing spot until the player walks into its start area.
+            Helicopter heli = Enemies.Helicopter((MapStatic)GlobalGameInfo.Instance.Map);
+            Vector3 landing = heli.transform.position;
+            Engine.Frames(30);
+            Assert.Equal(landing, heli.transform.position);
+            PlayerHealth.Revive();
+            game.MainCamera.transform.localPosition += new Vector3(0, 0, -6);
+            bool bombed = false;
+            bool shot = false;
+            for (int i = 0; i < 3000 && !(bombed && shot && !PlayerHealth.IsAtMaxHealth()); i++)
+            {
+                Engine.Frame();
+                bombed |= GameObject.Find("HeliBomb(Clone)") != null;
+                shot |= GameObject.Find("HeliBullet(Clone)") != null;
+            }
+            Assert.False(PlayerHealth.IsAtMaxHealth(), "the helicopter hurt the player");
+            Assert.True(bombed && shot, "the helicopter bombed and shot");
+            Assert.NotEqual(landing, heli.transform.position);
+
+            // Each defeat sends it off to hide while guards come for the player; once they are down
+            // it comes back, and the third defeat brings it down for good.
+            game.GameSettings.IMMORTAN = true;
+            Damageable heliHealth = heli.GetComponent<Damageable>();
+            float bonus = 0f;
+            for (int round = 1; round <= 3; round++)
+            {
+                int enemies = GlobalGameInfo.Instance.Map.Enemies.Count;
+                bonus = game.ScoreBonus;
+                heliHealth.TakeDamage(100);
+                if (round == 3)
+                {
+                    break;
+                }
+                for (int i = 0; i < 3000 && GlobalGameInfo.Instance.Map.Enemies.Count < enemies + 3; i++)
+                {
+                    Engine.Frame();
+                }
+                Assert.Equal(enemies + 3, GlobalGameInfo.Instance.Map.Enemies.Count);
+                foreach (Damageable guard in GlobalGameInfo.Instance.Map.Enemies.GetRange(enemies, 3))
+                {
+                    Assert.True(guard.GetComponent<EnemyController>().IsAlert);
+                    Engine.Frame();
+                    guard.TakeDamage(100);
+                }
+                for (int i = 0; i < 600 && heliHealth.IsDead(); i++)
+                {
+                    Engine.Frame();
+                }
+                Assert.False(heliHealth.IsDead(), "the helicopter came back after its guards fell");
+                Assert.Equal(0, game.GameSaveFile.GetKills(SaveFile.EnemyIDCode.Helicopter));
+            }
+            Engine.Frames(2);
+            Assert.True(heli.IsTruelyDead);
+            Assert.Equal(bonus + 50000f, game.ScoreBonus);
+            Assert.Equal(1, game.GameSaveFile.GetKills(SaveFile.EnemyIDCode.Helicopter));
+            Assert.True(game.GameSaveFile.ChallengeModeUnlocked);
+            Assert.NotNull(GameObject.Find("ExitOpen"));
             Assert.Empty(Engine.Exceptions);
         }
     }
