@@ -839,4 +839,251 @@ public static class Enemies
         start.transform.position = new Vector3(0, 1, -6);
         return controller;
     }
+
+    static AnimatedTexture Light(GameObject parent, string name)
+    {
+        GameObject light = Part(parent, name, Vector3.zero);
+        light.AddComponent<MeshRenderer>().material = new Material(name);
+        AnimatedTexture texture = light.AddComponent<AnimatedTexture>();
+        texture.Columns = 2;
+        texture.PlayeOnAwake = false;
+        return texture;
+    }
+
+    static GameObject Laser(string name)
+    {
+        GameObject laser = Engine.CreatePrefab(name);
+        LaserBeam beam = laser.AddComponent<LaserBeam>();
+        beam.LaserObject = Engine.CreatePrefab(name + "Beam");
+        beam.LaserSegment = Engine.CreatePrefab(name + "Segment");
+        return laser;
+    }
+
+    // A claymore pair across a gap, 3 wide; its laser runs between the halves 0.3 above the floor,
+    // and both halves shoot into the gap.
+    public static ClaymoreTrap Claymore(GameObject parent, Vector3 position)
+    {
+        GameObject root = Part(parent, "ClaymoreTrap", Vector3.zero);
+        root.SetActive(false);
+        root.transform.position = position;
+        ClaymoreTrap trap = root.AddComponent<ClaymoreTrap>();
+        trap.BulletPrefab = Bullet("ClaymoreBullet");
+        trap.MuzzleFlashPrefab = Engine.CreatePrefab("ClaymoreFlash");
+        trap.MuzzleFlashPrefabAudio = Engine.CreatePrefab("ClaymoreFlashAudio");
+        trap.HumSound = root.AddComponent<AudioSource>();
+        trap.LaserPrefab = Laser("ClaymoreLaser");
+        trap.LaserStart = Part(root, "LaserStart", new Vector3(-1.2f, 0.3f, 0)).transform;
+        trap.LaserEnd = Part(root, "LaserEnd", new Vector3(1.2f, 0.3f, 0)).transform;
+        trap.LaserExit = trap.LaserStart;
+        trap.LaserExit.forward = new Vector3(1, 0, 0);
+        for (int half = 1; half <= 2; half++)
+        {
+            float side = half == 1 ? -1f : 1f;
+            GameObject body = Part(root, "Half" + half, new Vector3(side * 1.5f, 0.3f, 0));
+            body.layer = Layer("EnemyDamageCollider");
+            body.AddComponent<BoxCollider>().size = new Vector3(0.2f, 0.3f, 0.2f);
+            Damageable damageable = body.AddComponent<Damageable>();
+            damageable.MaxHealth = 1;
+            Transform[] exits = new Transform[3];
+            for (int i = 0; i < 3; i++)
+            {
+                exits[i] = Part(body, new[] { "Left", "Middle", "Right" }[i], new Vector3(-side * 0.2f, 0.4f, (i - 1) * 0.1f)).transform;
+                exits[i].forward = new Vector3(-side, 0, 0);
+            }
+            GameObject ok = Part(body, "OK", Vector3.zero);
+            GameObject broken = Part(body, "Broken", Vector3.zero);
+            GameObject effect = Part(body, "BrokenEffect", Vector3.zero);
+            broken.SetActive(false);
+            effect.SetActive(false);
+            AnimatedTexture light = Light(body, "LaserLight");
+            if (half == 1)
+            {
+                trap.TrapDamageable1 = damageable;
+                trap.Trap1ExitPoints = exits;
+                trap.BaseModelOK1 = ok;
+                trap.BaseModelBroken1 = broken;
+                trap.BrokenEffect1 = effect;
+                trap.LaserLight1 = light;
+            }
+            else
+            {
+                trap.TrapDamageable2 = damageable;
+                trap.Trap2ExitPoints = exits;
+                trap.BaseModelOK2 = ok;
+                trap.BaseModelBroken2 = broken;
+                trap.BrokenEffect2 = effect;
+                trap.LaserLight2 = light;
+            }
+        }
+        root.SetActive(true);
+        return trap;
+    }
+
+    // A trigger box of gas.
+    public static PoisonDamageArea PoisonArea(GameObject parent, Vector3 position, Vector3 size)
+    {
+        GameObject gas = Part(parent, "PoisonDamageArea", Vector3.zero);
+        gas.transform.position = position;
+        BoxCollider box = gas.AddComponent<BoxCollider>();
+        box.size = size;
+        box.isTrigger = true;
+        return gas.AddComponent<PoisonDamageArea>();
+    }
+
+    // A prop that breaks into its broken version when its Damageable dies or when it lands hard.
+    public static Breakable Breakable(GameObject parent, string name, Vector3 position, float breakForce)
+    {
+        GameObject prop = Part(parent, name, Vector3.zero);
+        prop.SetActive(false);
+        prop.transform.position = position;
+        prop.layer = Layer("PhysicsProp");
+        prop.AddComponent<BoxCollider>().size = Vector3.one * 0.3f;
+        prop.AddComponent<Rigidbody>();
+        Breakable breakable = prop.AddComponent<Breakable>();
+        breakable.BreakForce = breakForce;
+        breakable.BrokenVersion = Engine.CreatePrefab(name + "Broken");
+        prop.SetActive(true);
+        return breakable;
+    }
+
+    // A lab tank with a slime guy floating in it: its glass cracks with each hit and the fourth
+    // smashes it, letting the slime guy out.
+    public static LabTank LabTank(GameObject parent, Vector3 position)
+    {
+        GameObject root = Part(parent, "LabTank", Vector3.zero);
+        root.SetActive(false);
+        root.transform.position = position;
+        LabTank tank = root.AddComponent<LabTank>();
+        tank.Top = Part(root, "Top", new Vector3(0, 2.2f, 0));
+        GameObject glass = Part(root, "Glass", new Vector3(0, 1.1f, 0));
+        glass.layer = Layer("EnemyDamageCollider");
+        glass.AddComponent<BoxCollider>().size = new Vector3(1f, 2f, 1f);
+        tank.GlassDamageable = glass.AddComponent<Damageable>();
+        tank.GlassDamageable.MaxHealth = 4;
+        tank.GlassCracks = Light(root, "GlassCracks");
+        tank.GlassObjects = new[] { glass };
+        tank.SmashParticles = new[] { Part(root, "Splash", Vector3.up).AddComponent<ParticleSystem>() };
+        tank.SmashParticles[0].playOnAwake = false;
+        GameObject liquid = Part(root, "Liquid", Vector3.up);
+        tank.LiquidAnimator = liquid.AddComponent<Animator>();
+        tank.LiquidAnimator.controller = new AnimatorController()
+            .State("Full", 1f, true).State("Smash", 1f).State("Empty", 1f, true)
+            .Transition("Full", "Smash", "Smash").Transition("Smash", "Empty", null);
+        tank.TankCollider = root.AddComponent<CapsuleCollider>();
+        tank.TankCollider.center = new Vector3(0, 1.1f, 0);
+        tank.TankCollider.radius = 0.6f;
+        tank.TankCollider.height = 2.2f;
+        tank.SmashSound = root.AddComponent<AudioSource>();
+        tank.SmashSound.clip = new AudioClip("Smash", 1f);
+        tank.FloatingGuy = Part(root, "FloatingGuy", Vector3.up);
+        tank.SlimeGuyPrefab = SlimeGuy();
+        tank.RCP = glass.AddComponent<RandomClipPlayer>();
+        tank.RCP.clips = new[] { new AudioClip("Crack", 0.3f) };
+        glass.AddComponent<AudioSource>();
+        tank.PR = glass.AddComponent<PitchRandomizer>();
+        root.SetActive(true);
+        return tank;
+    }
+
+    // A loot crate: its lid locked by a hinge and two clips until something stays in its sensor.
+    public static LootCrateController LootCrate(GameObject parent, Vector3 position)
+    {
+        GameObject root = Part(parent, "LootCrate", Vector3.zero);
+        root.SetActive(false);
+        root.transform.position = position;
+        root.AddComponent<AudioSource>().clip = new AudioClip("CrateOpen", 1f);
+        LootCrateController crate = root.AddComponent<LootCrateController>();
+        crate.Lid = Part(root, "Lid", new Vector3(0, 0.5f, 0));
+        crate.Lid.AddComponent<Rigidbody>();
+        crate.LidHinge = crate.Lid.AddComponent<HingeJoint>();
+        crate.LidHinge.limits = new JointLimits { min = 0, max = 110 };
+        crate.ClipLeft = Part(root, "ClipLeft", new Vector3(-0.4f, 0.45f, 0));
+        crate.ClipRight = Part(root, "ClipRight", new Vector3(0.4f, 0.45f, 0));
+        crate.ClipLeftRB = crate.ClipLeft.AddComponent<Rigidbody>();
+        crate.ClipRightRB = crate.ClipRight.AddComponent<Rigidbody>();
+        crate.ClipLeftRB.isKinematic = true;
+        crate.ClipRightRB.isKinematic = true;
+        crate.ParticleEffects = new[] { Part(root, "Sparkle", Vector3.up).AddComponent<ParticleSystem>() };
+        GameObject sensor = Part(root, "CrateSensor", new Vector3(0, 0.5f, 0));
+        sensor.layer = Layer("Sensor");
+        BoxCollider box = sensor.AddComponent<BoxCollider>();
+        box.size = new Vector3(1f, 1f, 1f);
+        box.isTrigger = true;
+        sensor.AddComponent<CrateSensor>().LootCrate = crate;
+        root.SetActive(true);
+        return crate;
+    }
+
+    static BoxCollider Sensor(GameObject parent, string name, Vector3 position, Vector3 size)
+    {
+        GameObject sensor = Part(parent, name, Vector3.zero);
+        sensor.SetActive(false);
+        sensor.transform.position = position;
+        sensor.layer = Layer("Sensor");
+        BoxCollider box = sensor.AddComponent<BoxCollider>();
+        box.size = size;
+        box.isTrigger = true;
+        return box;
+    }
+
+    // A sliding door in a wall gap with its sensor in front; the sensor blocks the path until it opens.
+    public static DoorSensor SlidingDoor(GameObject parent, Vector3 position)
+    {
+        GameObject door = Part(parent, "SlidingDoor", Vector3.zero);
+        door.transform.position = position + new Vector3(0, 1, 0);
+        door.layer = Layer("MapPathSolid");
+        door.AddComponent<BoxCollider>().size = new Vector3(2f, 2f, 0.2f);
+        door.AddComponent<AudioSource>();
+        SlidingDoor sliding = door.AddComponent<SlidingDoor>();
+        sliding.SlideTarget = Part(parent, "SlideTarget", Vector3.zero).transform;
+        sliding.SlideTarget.position = door.transform.position + new Vector3(2f, 0, 0);
+        sliding.OpenSound = new AudioClip("DoorOpen", 1f);
+        sliding.CloseSound = new AudioClip("DoorStop", 0.5f);
+        BoxCollider box = Sensor(parent, "DoorSensor", position + new Vector3(0, 1, 0), new Vector3(2f, 2f, 3f));
+        DoorSensor sensor = box.gameObject.AddComponent<DoorSensor>();
+        sensor.Doors = new[] { sliding };
+        box.gameObject.SetActive(true);
+        return sensor;
+    }
+
+    // Double doors that an animator swings open ("OpenDoor") when something is in their sensor.
+    public static AnimatedDoorOpener AnimatedDoors(GameObject parent, Vector3 position)
+    {
+        BoxCollider box = Sensor(parent, "AnimatedDoorOpener", position + new Vector3(0, 1, 0), new Vector3(2f, 2f, 3f));
+        AnimatedDoorOpener opener = box.gameObject.AddComponent<AnimatedDoorOpener>();
+        opener.DoorAnimators = new Animator[2];
+        for (int i = 0; i < 2; i++)
+        {
+            GameObject door = Part(parent, "Door" + i, Vector3.zero);
+            door.transform.position = position + new Vector3(i == 0 ? -0.5f : 0.5f, 1, 0);
+            opener.DoorAnimators[i] = door.AddComponent<Animator>();
+            opener.DoorAnimators[i].controller = new AnimatorController()
+                .State("Closed", 1f, true).State("Opening", 0.5f).State("Open", 1f, true)
+                .Transition("Closed", "Opening", "OpenDoor").Transition("Opening", "Open", null);
+        }
+        box.gameObject.SetActive(true);
+        return opener;
+    }
+
+    // The headquarters door: its sensor keeps it open while anything is inside (with its sounds).
+    public static HQDoor HQDoor(GameObject parent, Vector3 position)
+    {
+        BoxCollider box = Sensor(parent, "HQDoor", position + new Vector3(0, 1, 0), new Vector3(2f, 2f, 2f));
+        GameObject door = box.gameObject;
+        door.AddComponent<Animator>().controller = new AnimatorController()
+            .State("Closed", 1f, true)
+            .State("Opening", 0.6f).Event("Opening", 0f, "PlayOpenSound").Event("Opening", 0.4f, "PlaySqueakSound")
+            .State("Open", 1f, true)
+            .State("Closing", 0.6f).Event("Closing", 0.6f, "PlayBumpSound", 0.5f)
+            .Transition("Closed", "Opening", "IsOpen", true).Transition("Opening", "Open", null)
+            .Transition("Open", "Closing", "IsOpen", false).Transition("Closing", "Closed", null);
+        HQDoor hqDoor = door.AddComponent<HQDoor>();
+        hqDoor.DoorAudioSource = door.AddComponent<AudioSource>();
+        hqDoor.DoorPitchRandomizer = door.AddComponent<PitchRandomizer>();
+        hqDoor.OpenClip = new AudioClip("HQDoorOpen", 1f);
+        hqDoor.SqueakClip = new AudioClip("HQDoorSqueak", 1f);
+        hqDoor.BumpClip = new AudioClip("HQDoorBump", 0.5f);
+        door.SetActive(true);
+        return hqDoor;
+    }
 }

@@ -200,4 +200,136 @@ public class EnemyTests
             Assert.Empty(Engine.Exceptions);
         }
     }
+
+    // The player walks there in the play space; the body follows the head.
+    static void WalkTo(GameController game, float x, float z)
+    {
+        game.MainCamera.transform.localPosition = new Vector3(x, 0, z);
+        Engine.Frames(3);
+    }
+
+    static void HurtWithin(int frames, string what)
+    {
+        PlayerHealth.Revive();
+        for (int i = 0; i < frames && PlayerHealth.IsAtMaxHealth(); i++)
+        {
+            Engine.Frame();
+        }
+        Assert.False(PlayerHealth.IsAtMaxHealth(), what + " hurt the player");
+    }
+
+    // Most maps leave a claymore out (its Start removes it seven times in ten); this places one
+    // until one stays.
+    static ClaymoreTrap Claymore(GameObject map, Vector3 position)
+    {
+        for (int i = 0; i < 100; i++)
+        {
+            ClaymoreTrap trap = Enemies.Claymore(map, position);
+            Engine.Frame();
+            if (trap != null)
+            {
+                return trap;
+            }
+        }
+        return null;
+    }
+
+    [Fact]
+    public void HazardsHurtPropsBreakAndSensorsOpenTheWay()
+    {
+        using (GameRun run = new GameRun())
+        {
+            GameController game = InArena(run);
+            GameObject map = GlobalGameInfo.Instance.Map.gameObject;
+
+            // Claymores: crossing the laser sets both halves off into the gap; a half shot to
+            // pieces sets off the other.
+            ClaymoreTrap crossed = Claymore(map, new Vector3(0, 0, -5));
+            Assert.NotNull(GameObject.Find("ClaymoreLaser(Clone)"));
+            WalkTo(game, 0, -5);
+            HurtWithin(60, "the claymore");
+            Assert.Null(GameObject.Find("ClaymoreLaser(Clone)"));
+            WalkTo(game, 0, 0);
+            ClaymoreTrap shot = Claymore(map, new Vector3(6, 0, -5));
+            shot.TrapDamageable1.TakeDamage(1);
+            Engine.Frame();
+            Assert.True(shot.BaseModelBroken1.activeSelf && !shot.BaseModelOK1.activeSelf);
+            Assert.NotNull(GameObject.Find("ClaymoreBullet(Clone)"));
+            Engine.Frames(30);
+
+            // Gas hurts who stands in it; a slime spray hurts who it reaches.
+            Enemies.PoisonArea(map, new Vector3(-6, 1, 0), new Vector3(2, 2, 2));
+            WalkTo(game, -6, 0);
+            HurtWithin(30, "the poison area");
+            WalkTo(game, 0, 0);
+            ParticleSystem slime = Enemies.Spray(map, "Slime", new Vector3(0, 1, 3), 5f);
+            slime.transform.forward = new Vector3(0, 0, -1);
+            slime.Play();
+            HurtWithin(30, "the slime");
+            slime.Stop();
+
+            // Props break when their Damageable dies or when they land hard.
+            Breakable shotProp = Enemies.Breakable(map, "Vase", new Vector3(3, 0.15f, 3), 100f);
+            Engine.Frame();
+            shotProp.GetComponent<Damageable>().TakeDamage(1);
+            Engine.Frames(2);
+            Assert.True(shotProp == null);
+            Assert.NotNull(GameObject.Find("VaseBroken(Clone)"));
+            Breakable dropped = Enemies.Breakable(map, "Monitor", new Vector3(-3, 3f, 3), 2f);
+            for (int i = 0; i < 200 && dropped != null; i++)
+            {
+                Engine.Frame();
+            }
+            Assert.True(dropped == null);
+            Assert.NotNull(GameObject.Find("MonitorBroken(Clone)"));
+
+            // The loot crate opens while the player is at it: the clips fly off, the lid is free.
+            LootCrateController crate = Enemies.LootCrate(map, new Vector3(3, 0, -2));
+            Engine.Frame();
+            WalkTo(game, 3, -2);
+            Engine.Frames(10);
+            Assert.Null(crate.ClipLeft.transform.parent);
+            Assert.False(crate.ClipRightRB.isKinematic);
+            Assert.Equal(110f, crate.LidHinge.limits.max);
+            WalkTo(game, 0, 0);
+
+            // Doors: the sensors block the path until the player comes; then they open it.
+            DoorSensor slidingSensor = Enemies.SlidingDoor(map, new Vector3(0, 0, 8));
+            SlidingDoor sliding = slidingSensor.Doors[0];
+            AnimatedDoorOpener doubleDoors = Enemies.AnimatedDoors(map, new Vector3(-6, 0, 8));
+            HQDoor hqDoor = Enemies.HQDoor(map, new Vector3(6, 0, 8));
+            Engine.Frames(60);
+            Pathfinding.GridGraph grid = (Pathfinding.GridGraph)game.PathFinder.graphs[0];
+            Bounds doorway = new Bounds(new Vector3(0, 0, 8), new Vector3(1, 400, 1));
+            Assert.All(grid.GetNodesInArea(doorway), node => Assert.False(node.Walkable));
+            Vector3 closed = sliding.transform.position;
+            WalkTo(game, 0, 8);
+            Engine.Frames(90);
+            Assert.True(sliding.transform.position.x > closed.x + 1.5f, "the sliding door slid open");
+            Assert.Contains(grid.GetNodesInArea(doorway), node => node.Walkable);
+            WalkTo(game, -6, 8);
+            Engine.Frames(60);
+            Assert.Equal(Animator.StringToHash("Open"), doubleDoors.DoorAnimators[0].GetCurrentAnimatorStateInfo(0).shortNameHash);
+            WalkTo(game, 6, 8);
+            Engine.Frames(60);
+            Assert.Equal(Animator.StringToHash("Open"), hqDoor.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).shortNameHash);
+            Assert.Contains(hqDoor.OpenClip, hqDoor.DoorAudioSource.OneShots);
+            WalkTo(game, 0, 0);
+            Engine.Frames(120);
+            Assert.Equal(Animator.StringToHash("Closed"), hqDoor.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).shortNameHash);
+
+            // The lab tank cracks with each hit and the fourth smashes it: its slime guy gets out.
+            LabTank tank = Enemies.LabTank(map, new Vector3(-4, 0, -8));
+            Engine.Frame();
+            for (int i = 0; i < 4; i++)
+            {
+                tank.GlassDamageable.TakeDamage(1);
+            }
+            Engine.Frames(120);
+            Assert.Null(tank.GetComponent<LabTank>());
+            Assert.False(tank.FloatingGuy.activeSelf);
+            Assert.NotNull(GameObject.Find("SlimeGuy(Clone)"));
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
 }
