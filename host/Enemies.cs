@@ -1086,4 +1086,35 @@ public static class Enemies
         door.SetActive(true);
         return hqDoor;
     }
+
+    // A lever on a panel: its arm turns about x toward its handle, which a hand grabs and pulls up
+    // to engage (the screen says so) and pushes back down to disengage.
+    public static Lever Lever(GameObject parent, Vector3 position, string engage, string disengage)
+    {
+        GameObject pivot = Part(parent, "Lever", Vector3.zero);
+        pivot.SetActive(false);
+        pivot.transform.position = position;
+        pivot.AddComponent<AudioSource>();
+        RotateTowards rotator = Rotator(pivot, Vector3.right);
+        rotator.RotationSpeed = 720f;
+        Lever lever = pivot.AddComponent<Lever>();
+        lever.LeverTransform = Part(pivot, "Handle", new Vector3(0, 0, 0.3f)).transform;
+        GameObject handle = Part(parent, "LeverHandle", Vector3.zero);
+        handle.transform.position = lever.LeverTransform.position;
+        handle.AddComponent<SphereCollider>().radius = 0.05f;
+        handle.AddComponent<Rigidbody>().isKinematic = true;
+        lever.TargetObject = handle.AddComponent<Grabbable>();
+        lever.OnSound = new AudioClip("LeverOn", 0.5f);
+        lever.OffSound = new AudioClip("LeverOff", 0.5f);
+        lever.ConnectEffects = new[] { Part(pivot, "Spark", Vector3.zero).AddComponent<ParticleSystem>() };
+        lever.ScreenText = BaseScene.Text(pivot, "Screen");
+        lever.EnableText = Engine.CreatePrefab("EnabledGlyphs");
+        lever.DisableText = Engine.CreatePrefab("DisabledGlyphs");
+        lever.EnableText.AddComponent<MeshRenderer>().material = new Material("EnabledGlyphs");
+        lever.DisableText.AddComponent<MeshRenderer>().material = new Material("DisabledGlyphs");
+        lever.EngageText = engage;
+        lever.DisengageText = disengage;
+        pivot.SetActive(true);
+        return lever;
+    }
 }

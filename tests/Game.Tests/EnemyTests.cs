@@ -242,6 +242,32 @@ public class EnemyTests
             GameController game = InArena(run);
             GameObject map = GlobalGameInfo.Instance.Map.gameObject;
 
+            // A lever: grabbed and pulled up it engages, pushed back down it disengages.
+            Lever lever = Enemies.Lever(map, new Vector3(2, 1, 2), "ON", "OFF");
+            Engine.Frames(2);
+            Transform hand = game.RightController.transform;
+            hand.position = lever.LeverTransform.position;
+            Engine.Frames(2);
+            Valve.VR.SteamVR_Actions.default_Grab.SetState(Valve.VR.SteamVR_Input_Sources.RightHand, true);
+            Engine.Frames(2);
+            Assert.True(lever.TargetObject.IsGrabbed);
+            for (int angle = 0; angle <= 80; angle += 5)
+            {
+                hand.position = lever.transform.position + Quaternion.Euler(-angle, 0, 0) * new Vector3(0, 0, 0.3f);
+                Engine.Frames(2);
+            }
+            Assert.Equal("ON", lever.ScreenText.DisplayText);
+            Assert.Contains(lever.OnSound, lever.GetComponent<AudioSource>().OneShots);
+            for (int angle = 80; angle >= 0; angle -= 5)
+            {
+                hand.position = lever.transform.position + Quaternion.Euler(-angle, 0, 0) * new Vector3(0, 0, 0.3f);
+                Engine.Frames(2);
+            }
+            Assert.Equal("OFF", lever.ScreenText.DisplayText);
+            Assert.Contains(lever.OffSound, lever.GetComponent<AudioSource>().OneShots);
+            Valve.VR.SteamVR_Actions.default_Grab.SetState(Valve.VR.SteamVR_Input_Sources.RightHand, false);
+            Engine.Frames(2);
+
             // Claymores: crossing the laser sets both halves off into the gap; a half shot to
             // pieces sets off the other.
             ClaymoreTrap crossed = Claymore(map, new Vector3(0, 0, -5));
