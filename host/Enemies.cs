@@ -64,8 +64,9 @@ public static class Enemies
         return map;
     }
 
-    // The map-title banner and the player's body capsule (VRPlayerCapsule, which maps reset), where
-    // the base scene has none yet.
+    // The map-title banner and, where the base scene has none yet, the player's body capsule
+    // (VRPlayerCapsule, which maps reset) with the colliders that enemies and areas look for; the
+    // body stands on the floor (its Start keeps the height above the rig).
     public static void PlayerBody()
     {
         GameController controller = BaseScene.Controller;
@@ -75,26 +76,34 @@ public static class Enemies
             BaseScene.Text(controller.NewMaptext, "Text");
         }
         GameObject body = controller.player.gameObject;
-        if (body.GetComponent<VRPlayerCapsule>() != null)
+        if (body.GetComponent<VRPlayerCapsule>() == null)
         {
-            return;
+            body.AddComponent<Rigidbody>().isKinematic = true;
+            VRPlayerCapsule capsule = body.AddComponent<VRPlayerCapsule>();
+            capsule.HeadLocation = controller.MainCamera.transform;
+            capsule.VRCameraRig = controller.MainCamera.transform.parent.gameObject;
         }
         // What enemies' melee and sight checks look for on the player's layer (a trigger, no bump).
-        GameObject hurtBox = BaseScene.Child(body, "PlayerDamageCollider");
-        hurtBox.layer = Layer("PlayerDamageCollider");
-        CapsuleCollider hurtCapsule = hurtBox.AddComponent<CapsuleCollider>();
-        hurtCapsule.radius = 0.6f;
-        hurtCapsule.isTrigger = true;
+        if (body.transform.Find("PlayerDamageCollider") == null)
+        {
+            GameObject hurtBox = BaseScene.Child(body, "PlayerDamageCollider");
+            hurtBox.layer = Layer("PlayerDamageCollider");
+            CapsuleCollider hurtCapsule = hurtBox.AddComponent<CapsuleCollider>();
+            hurtCapsule.radius = 0.6f;
+            hurtCapsule.isTrigger = true;
+        }
         // The body capsule that trigger areas (HeliStartArea, StaticMapArea) look for by name.
-        GameObject bodyCapsule = BaseScene.Child(body, "PlayerBodyCapsule");
-        bodyCapsule.layer = Layer("PlayerWorldCollider");
-        bodyCapsule.AddComponent<CapsuleCollider>().isTrigger = true;
-        // Stands on the floor: its Start keeps this height above the rig.
-        body.transform.position += Vector3.up * controller.movecap.height * 0.5f;
-        body.AddComponent<Rigidbody>().isKinematic = true;
-        VRPlayerCapsule capsule = body.AddComponent<VRPlayerCapsule>();
-        capsule.HeadLocation = controller.MainCamera.transform;
-        capsule.VRCameraRig = controller.MainCamera.transform.parent.gameObject;
+        if (body.transform.Find("PlayerBodyCapsule") == null)
+        {
+            GameObject bodyCapsule = BaseScene.Child(body, "PlayerBodyCapsule");
+            bodyCapsule.layer = Layer("PlayerWorldCollider");
+            bodyCapsule.AddComponent<CapsuleCollider>().isTrigger = true;
+        }
+        float standing = controller.movecap.height * 0.5f;
+        if (body.transform.position.y < standing)
+        {
+            body.transform.position += Vector3.up * (standing - body.transform.position.y);
+        }
     }
 
     // Places an enemy as the map generator does: a clone, listed in the map's enemies.

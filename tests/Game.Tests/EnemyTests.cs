@@ -210,7 +210,6 @@ public class EnemyTests
 
     static void HurtWithin(int frames, string what)
     {
-        PlayerHealth.Revive();
         for (int i = 0; i < frames && PlayerHealth.IsAtMaxHealth(); i++)
         {
             Engine.Frame();
@@ -272,6 +271,7 @@ public class EnemyTests
             // pieces sets off the other.
             ClaymoreTrap crossed = Claymore(map, new Vector3(0, 0, -5));
             Assert.NotNull(GameObject.Find("ClaymoreLaser(Clone)"));
+            PlayerHealth.Revive();
             WalkTo(game, 0, -5);
             HurtWithin(60, "the claymore");
             Assert.Null(GameObject.Find("ClaymoreLaser(Clone)"));
@@ -285,11 +285,13 @@ public class EnemyTests
 
             // Gas hurts who stands in it; a slime spray hurts who it reaches.
             Enemies.PoisonArea(map, new Vector3(-6, 1, 0), new Vector3(2, 2, 2));
+            PlayerHealth.Revive();
             WalkTo(game, -6, 0);
             HurtWithin(30, "the poison area");
             WalkTo(game, 0, 0);
             ParticleSystem slime = Enemies.Spray(map, "Slime", new Vector3(0, 1, 3), 5f);
             slime.transform.forward = new Vector3(0, 0, -1);
+            PlayerHealth.Revive();
             slime.Play();
             HurtWithin(30, "the slime");
             slime.Stop();
