@@ -44,15 +44,18 @@ public static class Enemies
         return pickup;
     }
 
-    // A hand-built arena (after PlayerBody has started): floor, drop container and scan origin at the centre; the map registers
-    // itself (MapStatic.OnEnable) and the game scans its grids on the next frame.
+    // A hand-built arena whose floor is at the player's feet (the body's pivot is its middle, which
+    // enemies aim at): floor, drop container and scan origin at the centre; the map registers itself
+    // (MapStatic.OnEnable) and the game scans its grids on the next frame. Positions in it are local.
     public static MapStatic Arena(string name = "EnemyArena")
     {
         PlayerBody();
         GameObject arena = new GameObject(name);
         arena.SetActive(false);
+        float feet = BaseScene.Controller.player.transform.position.y - BaseScene.Controller.movecap.height * 0.5f;
+        arena.transform.position = new Vector3(0, feet, 0);
         GameObject floor = BaseScene.Child(arena, "Floor");
-        floor.transform.position = new Vector3(0, -0.1f, 0);
+        floor.transform.localPosition = new Vector3(0, -0.1f, 0);
         floor.AddComponent<BoxCollider>().size = new Vector3(40f, 0.2f, 40f);
         MapStatic map = arena.AddComponent<MapStatic>();
         map.MapName = name;
@@ -65,8 +68,7 @@ public static class Enemies
     }
 
     // The map-title banner and, where the base scene has none yet, the player's body capsule
-    // (VRPlayerCapsule, which maps reset) with the colliders that enemies and areas look for; the
-    // body stands on the floor (its Start keeps the height above the rig).
+    // (VRPlayerCapsule, which maps reset) with the colliders that enemies and areas look for.
     public static void PlayerBody()
     {
         GameController controller = BaseScene.Controller;
@@ -99,18 +101,14 @@ public static class Enemies
             bodyCapsule.layer = Layer("PlayerWorldCollider");
             bodyCapsule.AddComponent<CapsuleCollider>().isTrigger = true;
         }
-        float standing = controller.movecap.height * 0.5f;
-        if (body.transform.position.y < standing)
-        {
-            body.transform.position += Vector3.up * (standing - body.transform.position.y);
-        }
     }
 
-    // Places an enemy as the map generator does: a clone, listed in the map's enemies.
+    // Places an enemy as the map generator does: a clone, listed in the map's enemies (positions in
+    // the map).
     public static GameObject Spawn(GameObject prefab, Vector3 position, Vector3 lookAt)
     {
         GameObject enemy = Object.Instantiate(prefab);
-        enemy.transform.position = position;
+        enemy.transform.position = GlobalGameInfo.Instance.Map.transform.position + position;
         Vector3 facing = lookAt - position;
         facing.y = 0;
         enemy.transform.forward = facing.normalized;
@@ -748,7 +746,7 @@ public static class Enemies
     static HeliWaypoint Waypoint(GameObject parent, string name, Vector3 position)
     {
         GameObject point = BaseScene.Child(parent, name);
-        point.transform.position = position;
+        point.transform.localPosition = position;
         return point.AddComponent<HeliWaypoint>();
     }
 
@@ -764,7 +762,7 @@ public static class Enemies
     {
         GameObject area = map.gameObject;
         GameObject heli = BaseScene.Child(area, "HelicopterBoss", false);
-        heli.transform.position = new Vector3(0, 6, 18);
+        heli.transform.localPosition = new Vector3(0, 6, 18);
         heli.layer = Layer("NavigationCollider");
         heli.AddComponent<SphereCollider>().radius = 1.5f;
         Damageable damageable = heli.AddComponent<Damageable>();
@@ -833,7 +831,7 @@ public static class Enemies
         controller.MapCenterWaypoint = Waypoint(area, "MapCenter", new Vector3(0, 6, 0));
         controller.MapCenterWaypoint.LeftPoint = ring[1];
         controller.MapCenterWaypoint.RightPoint = ring[3];
-        controller.HeliLandWaypoint = Waypoint(area, "HeliLand", heli.transform.position);
+        controller.HeliLandWaypoint = Waypoint(area, "HeliLand", heli.transform.localPosition);
         controller.StrafeWaypoint = Waypoint(area, "Strafe", Vector3.zero);
         heli.transform.forward = new Vector3(0, 0, -1);
         heli.SetActive(true);
@@ -845,7 +843,7 @@ public static class Enemies
         HeliStartArea trigger = start.AddComponent<HeliStartArea>();
         trigger.HeliBoss = controller;
         trigger.StartAreaContainer = start;
-        start.transform.position = new Vector3(0, 1, -6);
+        start.transform.localPosition = new Vector3(0, 1, -6);
         return controller;
     }
 
@@ -874,7 +872,7 @@ public static class Enemies
     {
         GameObject root = Part(parent, "ClaymoreTrap", Vector3.zero);
         root.SetActive(false);
-        root.transform.position = position;
+        root.transform.localPosition = position;
         ClaymoreTrap trap = root.AddComponent<ClaymoreTrap>();
         trap.BulletPrefab = Bullet("ClaymoreBullet");
         trap.MuzzleFlashPrefab = Engine.CreatePrefab("ClaymoreFlash");
@@ -932,7 +930,7 @@ public static class Enemies
     public static PoisonDamageArea PoisonArea(GameObject parent, Vector3 position, Vector3 size)
     {
         GameObject gas = Part(parent, "PoisonDamageArea", Vector3.zero);
-        gas.transform.position = position;
+        gas.transform.localPosition = position;
         BoxCollider box = gas.AddComponent<BoxCollider>();
         box.size = size;
         box.isTrigger = true;
@@ -944,7 +942,7 @@ public static class Enemies
     {
         GameObject prop = Part(parent, name, Vector3.zero);
         prop.SetActive(false);
-        prop.transform.position = position;
+        prop.transform.localPosition = position;
         prop.layer = Layer("PhysicsProp");
         prop.AddComponent<BoxCollider>().size = Vector3.one * 0.3f;
         prop.AddComponent<Rigidbody>();
@@ -961,7 +959,7 @@ public static class Enemies
     {
         GameObject root = Part(parent, "LabTank", Vector3.zero);
         root.SetActive(false);
-        root.transform.position = position;
+        root.transform.localPosition = position;
         LabTank tank = root.AddComponent<LabTank>();
         tank.Top = Part(root, "Top", new Vector3(0, 2.2f, 0));
         GameObject glass = Part(root, "Glass", new Vector3(0, 1.1f, 0));
@@ -999,7 +997,7 @@ public static class Enemies
     {
         GameObject root = Part(parent, "LootCrate", Vector3.zero);
         root.SetActive(false);
-        root.transform.position = position;
+        root.transform.localPosition = position;
         root.AddComponent<AudioSource>().clip = new AudioClip("CrateOpen", 1f);
         LootCrateController crate = root.AddComponent<LootCrateController>();
         crate.Lid = Part(root, "Lid", new Vector3(0, 0.5f, 0));
@@ -1027,7 +1025,7 @@ public static class Enemies
     {
         GameObject sensor = Part(parent, name, Vector3.zero);
         sensor.SetActive(false);
-        sensor.transform.position = position;
+        sensor.transform.localPosition = position;
         sensor.layer = Layer("Sensor");
         BoxCollider box = sensor.AddComponent<BoxCollider>();
         box.size = size;
@@ -1039,7 +1037,7 @@ public static class Enemies
     public static DoorSensor SlidingDoor(GameObject parent, Vector3 position)
     {
         GameObject door = Part(parent, "SlidingDoor", Vector3.zero);
-        door.transform.position = position + new Vector3(0, 1, 0);
+        door.transform.localPosition = position + new Vector3(0, 1, 0);
         door.layer = Layer("MapPathSolid");
         door.AddComponent<BoxCollider>().size = new Vector3(2f, 2f, 0.2f);
         door.AddComponent<AudioSource>();
@@ -1064,7 +1062,7 @@ public static class Enemies
         for (int i = 0; i < 2; i++)
         {
             GameObject door = Part(parent, "Door" + i, Vector3.zero);
-            door.transform.position = position + new Vector3(i == 0 ? -0.5f : 0.5f, 1, 0);
+            door.transform.localPosition = position + new Vector3(i == 0 ? -0.5f : 0.5f, 1, 0);
             opener.DoorAnimators[i] = door.AddComponent<Animator>();
             opener.DoorAnimators[i].controller = new AnimatorController()
                 .State("Closed", 1f, true).State("Opening", 0.5f).State("Open", 1f, true)
@@ -1102,7 +1100,7 @@ public static class Enemies
     {
         GameObject pivot = Part(parent, "Lever", Vector3.zero);
         pivot.SetActive(false);
-        pivot.transform.position = position;
+        pivot.transform.localPosition = position;
         pivot.AddComponent<AudioSource>();
         RotateTowards rotator = Rotator(pivot, Vector3.right);
         rotator.RotationSpeed = 720f;

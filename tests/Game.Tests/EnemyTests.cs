@@ -6,8 +6,6 @@ public class EnemyTests
     static GameController InArena(GameRun run)
     {
         GameController game = run.Boot();
-        Enemies.PlayerBody();
-        Engine.Frame();
         Enemies.Arena();
         Engine.Frames(2);
         return game;
@@ -97,7 +95,8 @@ public class EnemyTests
 
             GameObject wall = new GameObject("Wall");
             wall.layer = LayerMask.NameToLayer("MapPathSolid");
-            wall.transform.position = new Vector3(-5, 1, 3);
+            wall.transform.parent = GlobalGameInfo.Instance.Map.transform;
+            wall.transform.localPosition = new Vector3(-5, 1, 3);
             wall.AddComponent<BoxCollider>().size = new Vector3(0.2f, 2f, 4f);
             GameObject bot = Enemies.Spawn(Enemies.CleanerBot(), new Vector3(-3, 0.2f, 3), new Vector3(-5, 0.2f, 3));
             for (int i = 0; i < 600 && Vector3.Dot(bot.transform.forward, new Vector3(-1, 0, 0)) > 0.9f; i++)
