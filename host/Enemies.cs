@@ -5,12 +5,14 @@ using UnityEngine;
 
 public static partial class BaseScene
 {
-    // The drops and power-ups enemies spawn on death (GameController.SpawnDrops), where none are set.
+    // The food that enemies drop for a hurt player (GameController.SpawnDrops), beside the ammo drops,
+    // and the power-ups, where none are set.
     static partial void BuildEnemies(GameController controller)
     {
-        if (controller.Drops.Length == 0)
+        if (!System.Array.Exists(controller.Drops, drop => drop.DropObject.GetComponent<Food>() != null))
         {
-            controller.Drops = new[] { new GameController.Drop { DropObject = Enemies.Pickup("Burger", true), SpawnChance = 1f } };
+            GameController.Drop burger = new GameController.Drop { DropObject = Enemies.Pickup("Burger", true), SpawnChance = 1f };
+            controller.Drops = controller.Drops.Append(burger).ToArray();
         }
         if (controller.FreeReloadPowerup == null)
         {
