@@ -220,14 +220,13 @@ public static class Enemies
             .Transition("ShootReadyCrouch", "Idle", "TakingAimCrouching", false);
     }
 
-    // Ragdoll limbs: bodies under the root that the soldier switches to physics on death.
+    // Ragdoll limbs: bodies under the root that the enemy switches to physics on death (blank, with
+    // no colliders: the stand-in has no layer matrix to keep them from the body's own capsule).
     static void Limbs(GameObject enemy)
     {
         foreach (string limb in new[] { "Head", "Chest", "Legs" })
         {
-            GameObject part = Part(enemy, limb, new Vector3(0, limb == "Head" ? 1.7f : limb == "Chest" ? 1.2f : 0.5f, 0));
-            part.AddComponent<Rigidbody>();
-            part.AddComponent<SphereCollider>().radius = 0.2f;
+            Part(enemy, limb, new Vector3(0, limb == "Head" ? 1.7f : limb == "Chest" ? 1.2f : 0.5f, 0)).AddComponent<Rigidbody>();
         }
     }
 
