@@ -6,6 +6,8 @@ public class EnemyTests
     static GameController InArena(GameRun run)
     {
         GameController game = run.Boot();
+        // The arena takes the place of the setup room that a first run loads, as a level change does.
+        UnityEngine.SceneManagement.SceneManager.UnloadSceneAsync("StartArea");
         Enemies.Arena();
         Engine.Frames(2);
         return game;
