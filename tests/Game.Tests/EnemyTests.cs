@@ -16,7 +16,7 @@ public class EnemyTests
     static Damageable PlayerHealth { get { return GlobalGameInfo.Instance.PlayerControllerInstance.DamageableComponent; } }
 
     // One kind at a time in front of the player with an ally behind it that cannot see the player.
-    static void Fight(GameController game, GameObject prefab, SaveFile.EnemyIDCode id, bool alerts = true, int frames = 600)
+    static void Fight(GameController game, GameObject prefab, SaveFile.EnemyIDCode id, bool alerts = true, bool chases = true, int frames = 600)
     {
         // Low enough that a dropped burger is sure, whoever ends the enemy.
         PlayerHealth.Revive();
@@ -30,13 +30,17 @@ public class EnemyTests
         int kills = game.GameSaveFile.GetKills(id);
         int loopKills = game.LoopKills;
         float bonus = game.ScoreBonus;
+        Vector3 start = enemy.transform.position;
+        float moved = 0f;
         for (int i = 0; i < frames && PlayerHealth.GetCurrentHealth() == health; i++)
         {
             Engine.Frame();
+            moved = Mathf.Max(moved, (enemy.transform.position - start).magnitude);
         }
         string kind = prefab.name;
         Assert.True(enemy.GetComponent<EnemyController>().IsAlert || !alerts, kind + " saw the player");
         Assert.True(PlayerHealth.GetCurrentHealth() < health, kind + " hurt the player");
+        Assert.True(!chases || (enemy.GetComponent<MapNavigator>().IsPathValid && moved > 0.1f), kind + " came along its path");
 
         PlayerHealth.ChangeHealth(1 - PlayerHealth.GetCurrentHealth());
         if (!enemy.GetComponent<Damageable>().IsDead())
@@ -67,8 +71,9 @@ public class EnemyTests
         {
             GameController game = InArena(run);
             Fight(game, Enemies.SecurityRobot(), SaveFile.EnemyIDCode.BlueSecurity);
-            Fight(game, Enemies.Soldier(), SaveFile.EnemyIDCode.BlueGuard);
-            Fight(game, Enemies.PistolSoldier(), SaveFile.EnemyIDCode.PurpleGuard);
+            // The soldiers stand and shoot while they see the player.
+            Fight(game, Enemies.Soldier(), SaveFile.EnemyIDCode.BlueGuard, true, false);
+            Fight(game, Enemies.PistolSoldier(), SaveFile.EnemyIDCode.PurpleGuard, true, false);
             Fight(game, Enemies.Drone(), SaveFile.EnemyIDCode.BlueDrone);
             Fight(game, Enemies.GreenDrone(), SaveFile.EnemyIDCode.GreenDrone);
             Fight(game, Enemies.Stalker(), SaveFile.EnemyIDCode.BlueStalker);
