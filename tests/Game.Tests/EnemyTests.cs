@@ -80,7 +80,8 @@ public class EnemyTests
             Fight(game, Enemies.RailStalker(), SaveFile.EnemyIDCode.OrangeStalker);
             Fight(game, Enemies.SlimeGuy(), SaveFile.EnemyIDCode.KANi, false);
             Fight(game, Enemies.SewerRat(), SaveFile.EnemyIDCode.Rat);
-            Fight(game, Enemies.HazmatGuy(), SaveFile.EnemyIDCode.Hazmat);
+            // The hazmat guy starts at the edge of its spray's reach.
+            Fight(game, Enemies.HazmatGuy(), SaveFile.EnemyIDCode.Hazmat, true, false);
             Fight(game, Enemies.JetPacker(), SaveFile.EnemyIDCode.BoosterBruce);
             Fight(game, Enemies.SpiderTank(), SaveFile.EnemyIDCode.SpiderTank);
             Fight(game, Enemies.LobbySecurityBot(), SaveFile.EnemyIDCode.KANi);
