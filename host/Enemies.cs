@@ -5,22 +5,13 @@ using UnityEngine;
 
 public static partial class BaseScene
 {
-    // The food that enemies drop for a hurt player (GameController.SpawnDrops), beside the ammo drops,
-    // and the power-ups, where none are set.
+    // The food that enemies drop for a hurt player (GameController.SpawnDrops), beside the ammo drops.
     static partial void BuildEnemies(GameController controller)
     {
         if (!System.Array.Exists(controller.Drops, drop => drop.DropObject.GetComponent<Food>() != null))
         {
-            GameController.Drop burger = new GameController.Drop { DropObject = Enemies.Pickup("Burger", true), SpawnChance = 1f };
+            GameController.Drop burger = new GameController.Drop { DropObject = Enemies.Food("Burger"), SpawnChance = 1f };
             controller.Drops = controller.Drops.Append(burger).ToArray();
-        }
-        if (controller.FreeReloadPowerup == null)
-        {
-            controller.FreeReloadPowerup = Enemies.Pickup("FreeReloadPowerup", false);
-        }
-        if (controller.ShieldPowerup == null)
-        {
-            controller.ShieldPowerup = Enemies.Pickup("ShieldPowerup", false);
         }
     }
 }
@@ -32,29 +23,31 @@ public static class Enemies
         return LayerMask.NameToLayer(name);
     }
 
-    public static GameObject Pickup(string name, bool food)
+    public static GameObject Food(string name)
     {
         GameObject pickup = Engine.CreatePrefab(name);
         pickup.AddComponent<Rigidbody>();
         pickup.AddComponent<BoxCollider>().size = Vector3.one * 0.2f;
         pickup.AddComponent<Grabbable>();
-        if (food)
-        {
-            pickup.AddComponent<Food>();
-        }
+        pickup.AddComponent<Food>();
         BaseScene.Child(pickup, "Model");
         return pickup;
     }
 
-    // A hand-built arena whose floor is at the player's feet (the body's pivot is its middle, which
-    // enemies aim at): floor, drop container and scan origin at the centre; the map registers itself
-    // (MapStatic.OnEnable) and the game scans its grids on the next frame. Positions in it are local.
+    public const float EyeHeight = 1.6f;
+
+    // A hand-built arena whose floor is under the player's body, with the head (what enemies aim at)
+    // at eye height above it: floor, drop container and scan origin at the centre; the map registers
+    // itself (MapStatic.OnEnable) and the game scans its grids on the next frame. Positions in it are local.
     public static MapStatic Arena(string name = "EnemyArena")
     {
         PlayerBody();
+        GameController controller = BaseScene.Controller;
+        controller.MainCamera.transform.localPosition = new Vector3(0, EyeHeight, 0);
         GameObject arena = new GameObject(name);
         arena.SetActive(false);
-        float feet = BaseScene.Controller.player.transform.position.y - BaseScene.Controller.movecap.height * 0.5f;
+        CapsuleCollider body = controller.movecap;
+        float feet = body.transform.position.y + body.center.y - body.height * 0.5f;
         arena.transform.position = new Vector3(0, feet, 0);
         GameObject floor = BaseScene.Child(arena, "Floor");
         floor.transform.localPosition = new Vector3(0, -0.1f, 0);
@@ -69,39 +62,19 @@ public static class Enemies
         return map;
     }
 
-    // The map-title banner and, where the base scene has none yet, the player's body capsule
-    // (VRPlayerCapsule, which maps reset) with the colliders that enemies and areas look for.
+    // The trigger on the player's body that areas (HeliStartArea, StaticMapArea) look for by name,
+    // where the base scene has none yet.
     public static void PlayerBody()
     {
-        GameController controller = BaseScene.Controller;
-        if (controller.NewMaptext.GetComponentInChildren<ASCIIText>(true) == null)
-        {
-            controller.NewMaptext = Engine.CreatePrefab("NewMaptext");
-            BaseScene.Text(controller.NewMaptext, "Text");
-        }
-        GameObject body = controller.player.gameObject;
-        if (body.GetComponent<VRPlayerCapsule>() == null)
-        {
-            body.AddComponent<Rigidbody>().isKinematic = true;
-            VRPlayerCapsule capsule = body.AddComponent<VRPlayerCapsule>();
-            capsule.HeadLocation = controller.MainCamera.transform;
-            capsule.VRCameraRig = controller.MainCamera.transform.parent.gameObject;
-        }
-        // What enemies' melee and sight checks look for on the player's layer (a trigger, no bump).
-        if (body.transform.Find("PlayerDamageCollider") == null)
-        {
-            GameObject hurtBox = BaseScene.Child(body, "PlayerDamageCollider");
-            hurtBox.layer = Layer("PlayerDamageCollider");
-            CapsuleCollider hurtCapsule = hurtBox.AddComponent<CapsuleCollider>();
-            hurtCapsule.radius = 0.6f;
-            hurtCapsule.isTrigger = true;
-        }
-        // The body capsule that trigger areas (HeliStartArea, StaticMapArea) look for by name.
+        GameObject body = BaseScene.Controller.movecap.gameObject;
         if (body.transform.Find("PlayerBodyCapsule") == null)
         {
             GameObject bodyCapsule = BaseScene.Child(body, "PlayerBodyCapsule");
             bodyCapsule.layer = Layer("PlayerWorldCollider");
-            bodyCapsule.AddComponent<CapsuleCollider>().isTrigger = true;
+            CapsuleCollider capsule = bodyCapsule.AddComponent<CapsuleCollider>();
+            capsule.center = BaseScene.Controller.movecap.center;
+            capsule.height = BaseScene.Controller.movecap.height;
+            capsule.isTrigger = true;
         }
     }
 
@@ -529,6 +502,8 @@ public static class Enemies
             .Transition("Run", "Idle", "IsRunning", false);
         VomitController vomit = model.AddComponent<VomitController>();
         vomit.VomitEffects = new[] { Spray(model, "RatSlime", new Vector3(0, 0.4f, 0.4f), 4f) };
+        // Spat up at the head of a player standing where the rat stops (3 from its eye).
+        vomit.VomitEffects[0].transform.localRotation = Quaternion.Euler(-24f, 0, 0);
         controller.InnerMouth = Part(model, "InnerMouth", new Vector3(0, 0.4f, 0.3f));
         controller.SleepAnimation = Part(rat, "Sleep", Vector3.zero);
         controller.SleepAnimation.SetActive(false);
@@ -568,7 +543,13 @@ public static class Enemies
             .Transition("Idle", "Run", "IsRunning", true).Transition("Run", "Idle", "IsRunning", false);
         HazmatGuy controller = hazmat.GetComponent<HazmatGuy>();
         controller.RightSide = Part(hazmat, "RightSide", new Vector3(0.3f, 1.3f, 0.3f)).transform;
-        controller.Virus = new[] { Spray(controller.RightSide.gameObject, "HazmatSlime", Vector3.zero, 6f) };
+        // The spray fans out (one ray per jet), tipped up to the head of a player at its reach.
+        controller.Virus = new ParticleSystem[5];
+        for (int i = 0; i < 5; i++)
+        {
+            controller.Virus[i] = Spray(controller.RightSide.gameObject, "HazmatSlime", Vector3.zero, 6f);
+            controller.Virus[i].transform.localRotation = Quaternion.Euler(-3f, (i - 2) * 2f, 0);
+        }
         controller.SprayAudio = controller.RightSide.gameObject.AddComponent<AudioSource>();
         controller.GrenadeModel = Part(hazmat, "GrenadeModel", new Vector3(0.3f, 1.5f, 0));
         controller.GrenadePrefab = Engine.CreatePrefab("HazmatGrenade");
@@ -867,8 +848,8 @@ public static class Enemies
         return laser;
     }
 
-    // A claymore pair across a gap, 3 wide; its laser runs between the halves 0.3 above the floor,
-    // and both halves shoot into the gap.
+    // A claymore pair across a gap, 1.6 wide; its laser runs between the halves 0.3 above the floor,
+    // and both halves shoot at the head of whoever stands in the gap.
     public static ClaymoreTrap Claymore(GameObject parent, Vector3 position)
     {
         GameObject root = Part(parent, "ClaymoreTrap", Vector3.zero);
@@ -880,14 +861,14 @@ public static class Enemies
         trap.MuzzleFlashPrefabAudio = Engine.CreatePrefab("ClaymoreFlashAudio");
         trap.HumSound = root.AddComponent<AudioSource>();
         trap.LaserPrefab = Laser("ClaymoreLaser");
-        trap.LaserStart = Part(root, "LaserStart", new Vector3(-1.2f, 0.3f, 0)).transform;
-        trap.LaserEnd = Part(root, "LaserEnd", new Vector3(1.2f, 0.3f, 0)).transform;
+        trap.LaserStart = Part(root, "LaserStart", new Vector3(-0.6f, 0.3f, 0)).transform;
+        trap.LaserEnd = Part(root, "LaserEnd", new Vector3(0.6f, 0.3f, 0)).transform;
         trap.LaserExit = trap.LaserStart;
         trap.LaserExit.forward = new Vector3(1, 0, 0);
         for (int half = 1; half <= 2; half++)
         {
             float side = half == 1 ? -1f : 1f;
-            GameObject body = Part(root, "Half" + half, new Vector3(side * 1.5f, 0.3f, 0));
+            GameObject body = Part(root, "Half" + half, new Vector3(side * 0.8f, 0.3f, 0));
             body.layer = Layer("EnemyDamageCollider");
             body.AddComponent<BoxCollider>().size = new Vector3(0.2f, 0.3f, 0.2f);
             Damageable damageable = body.AddComponent<Damageable>();
@@ -896,7 +877,7 @@ public static class Enemies
             for (int i = 0; i < 3; i++)
             {
                 exits[i] = Part(body, new[] { "Left", "Middle", "Right" }[i], new Vector3(-side * 0.2f, 0.4f, (i - 1) * 0.1f)).transform;
-                exits[i].forward = new Vector3(-side, 0, 0);
+                exits[i].forward = new Vector3(0, EyeHeight, (i - 1) * 0.1f) - exits[i].position + root.transform.position;
             }
             GameObject ok = Part(body, "OK", Vector3.zero);
             GameObject broken = Part(body, "Broken", Vector3.zero);

@@ -54,7 +54,7 @@ public static partial class BaseScene
         head.AddComponent<Rigidbody>().isKinematic = true;
         // The body under the head, pushed by explosions (Explosion) and never hit by bullets.
         controller.movecap.gameObject.layer = LayerMask.NameToLayer("PlayerWorldCollider");
-        controller.movecap.radius = 0.25f;
+        controller.movecap.radius = 0.2f;
         controller.movecap.height = 1.4f;
         controller.movecap.center = new Vector3(0f, 0.7f, 0f);
         BuildLocomotion(controller);
@@ -83,14 +83,15 @@ public static partial class BaseScene
     }
 
     // The body under the head (no gravity: the placeholder scenes do not all have floors, so it keeps
-    // the height the maps give it), walking by the stick with footsteps, snap turns and the teleport
-    // arc on each hand.
+    // the height the maps give it; drag stands in for the floor's friction, so a blast's push dies
+    // out), walking by the stick with footsteps, snap turns and the teleport arc on each hand.
     static void BuildLocomotion(GameController controller)
     {
         GameObject player = controller.movecap.gameObject;
         GameObject eye = controller.MainCamera.gameObject;
         Rigidbody body = player.AddComponent<Rigidbody>();
         body.useGravity = false;
+        body.drag = 5f;
         body.constraints = RigidbodyConstraints.FreezeRotation;
         VRPlayerCapsule capsule = player.AddComponent<VRPlayerCapsule>();
         capsule.HeadLocation = eye.transform;

@@ -16,14 +16,20 @@ public class EnemyTests
     static Damageable PlayerHealth { get { return GlobalGameInfo.Instance.PlayerControllerInstance.DamageableComponent; } }
 
     // One kind at a time in front of the player with an ally behind it that cannot see the player.
-    static void Fight(GameController game, GameObject prefab, SaveFile.EnemyIDCode id, bool alerts = true, bool chases = true, int frames = 600)
+    static void Fight(GameController game, GameObject prefab, SaveFile.EnemyIDCode id, bool alerts = true, bool chases = true, int frames = 600, float distance = 6f)
     {
+        // The player is back in the middle, still (a blast may have pushed the body off).
+        game.movecap.GetComponent<Rigidbody>().velocity = Vector3.zero;
+        Transform rig = game.MainCamera.transform.parent;
+        rig.position = new Vector3(0, rig.position.y, 0);
+        game.MainCamera.transform.localPosition = new Vector3(0, Enemies.EyeHeight, 0);
+        game.movecap.GetComponent<VRPlayerCapsule>().Reset();
         // Low enough that a dropped burger is sure, whoever ends the enemy.
         PlayerHealth.Revive();
         PlayerHealth.ChangeHealth(2 - PlayerHealth.MaxHealth);
         float y = prefab.GetComponent<Rigidbody>().useGravity ? 0f : 1f;
-        GameObject enemy = Enemies.Spawn(prefab, new Vector3(0, y, 6), Vector3.zero);
-        GameObject ally = Enemies.Spawn(prefab, new Vector3(2, y, 8), new Vector3(2, 0, 20));
+        GameObject enemy = Enemies.Spawn(prefab, new Vector3(0, y, distance), Vector3.zero);
+        GameObject ally = Enemies.Spawn(prefab, new Vector3(2, y, distance + 2), new Vector3(2, 0, 20));
         int health = PlayerHealth.GetCurrentHealth();
         Transform drops = GlobalGameInfo.Instance.Map.DropContainer.transform;
         int dropCount = drops.childCount;
@@ -84,7 +90,8 @@ public class EnemyTests
             Fight(game, Enemies.HazmatGuy(), SaveFile.EnemyIDCode.Hazmat, true, false);
             Fight(game, Enemies.JetPacker(), SaveFile.EnemyIDCode.BoosterBruce);
             Fight(game, Enemies.SpiderTank(), SaveFile.EnemyIDCode.SpiderTank);
-            Fight(game, Enemies.LobbySecurityBot(), SaveFile.EnemyIDCode.KANi);
+            // The lobby bot shoots from beyond 5.5 (its leap from 4.5 flies under the head).
+            Fight(game, Enemies.LobbySecurityBot(), SaveFile.EnemyIDCode.KANi, true, true, 600, 8f);
             Fight(game, Enemies.Leader(), SaveFile.EnemyIDCode.GoldLeader);
 
             // The bonus enemies: the gun camera fires at the player and dies without a kill stat;
@@ -211,7 +218,7 @@ public class EnemyTests
     // The player walks there in the play space; the body follows the head.
     static void WalkTo(GameController game, float x, float z)
     {
-        game.MainCamera.transform.localPosition = new Vector3(x, 0, z);
+        game.MainCamera.transform.localPosition = new Vector3(x, Enemies.EyeHeight, z);
         Engine.Frames(3);
     }
 
@@ -296,7 +303,7 @@ public class EnemyTests
             WalkTo(game, -6, 0);
             HurtWithin(30, "the poison area");
             WalkTo(game, 0, 0);
-            ParticleSystem slime = Enemies.Spray(map, "Slime", new Vector3(0, 1, 3), 5f);
+            ParticleSystem slime = Enemies.Spray(map, "Slime", new Vector3(0, Enemies.EyeHeight, 3), 5f);
             slime.transform.forward = new Vector3(0, 0, -1);
             PlayerHealth.Revive();
             slime.Play();
