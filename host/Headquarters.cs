@@ -10,6 +10,7 @@ public static partial class Scenes
         GameObject root = GameObject.Find("Headquarters");
         HQ.Map(root, "Headquarters");
         HQ.Difficulty(root);
+        HQ.TrophyRoom(root);
     }
 
     static partial void PracticeArea()
@@ -90,5 +91,98 @@ public static class HQ
             food.AddComponent<DifficultyFood>().NewGameDifficulty = (GlobalGameInfo.Difficulty)i;
             setter.Food[i] = food;
         }
+    }
+
+    static GameObject Item(GameObject parent, string name, Vector3 position)
+    {
+        GameObject item = BaseScene.Child(parent, name);
+        item.transform.localPosition = position;
+        item.AddComponent<MeshRenderer>();
+        return item;
+    }
+
+    // A trophy: grabbable, with its description text shown while held.
+    static T Trophy<T>(GameObject shelf, string name, float x, GameObject missing, string text) where T : Trophy
+    {
+        GameObject item = Item(shelf, name, new Vector3(x, 0f, 0f));
+        item.AddComponent<BoxCollider>().size = new Vector3(0.2f, 0.3f, 0.2f);
+        item.AddComponent<Rigidbody>().isKinematic = true;
+        item.AddComponent<Grabbable>();
+        BaseScene.Text(item, "Description").gameObject.SetActive(false);
+        T trophy = item.AddComponent<T>();
+        trophy.DescriptionText = text;
+        trophy.HintText = "LOCKED: " + name;
+        trophy.MissingTrophyPrefab = missing;
+        if (trophy is RankedTrophy ranked)
+        {
+            ranked.GreyMaterials = new[] { new Material("Grey") };
+            ranked.BronzeMaterials = new[] { new Material("Bronze") };
+            ranked.SilverMaterials = new[] { new Material("Silver") };
+            ranked.GoldMaterials = new[] { new Material("Gold") };
+        }
+        return trophy;
+    }
+
+    // An unlock icon: a two-frame picture (locked, unlocked) with a tooltip on the Menu layer.
+    static void Icon<T>(GameObject icons, int i) where T : MonoBehaviour
+    {
+        GameObject icon = Item(icons, typeof(T).Name, new Vector3(i * 0.3f, 0f, 0f));
+        icon.GetComponent<MeshRenderer>().material = new Material("UnlockIcon");
+        icon.layer = LayerMask.NameToLayer("Menu");
+        icon.AddComponent<BoxCollider>().size = new Vector3(0.2f, 0.2f, 0.02f);
+        AnimatedTexture frames = icon.AddComponent<AnimatedTexture>();
+        frames.Columns = 2;
+        frames.PlayeOnAwake = false;
+        icon.AddComponent<ToolTipText>().Text = "LOCKED";
+        icon.AddComponent<T>();
+    }
+
+    // J10: trophies, unlock icons, the completion pie, the minigun cabinet and the challenge panel.
+    public static void TrophyRoom(GameObject root)
+    {
+        GameObject shelf = BaseScene.Child(root, "TrophyShelf");
+        shelf.transform.position = new Vector3(-3f, 1f, 2f);
+        GameObject missing = Engine.CreatePrefab("MissingTrophy");
+        missing.AddComponent<MeshRenderer>();
+        BaseScene.Text(missing, "Description").gameObject.SetActive(false);
+        missing.AddComponent<Grabbable>();
+        missing.AddComponent<StaticTrophy>();
+        WeaponTrophy revolver = Trophy<WeaponTrophy>(shelf, "RevolverTrophy", 0f, missing, "REVOLVER KILLS: !!!!");
+        revolver.WeaponID = SaveFile.WeaponUnlockFlags.Revolver;
+        DroneTrophy drone = Trophy<DroneTrophy>(shelf, "DroneTrophy", 0.5f, missing, "DRONES DOWN: !!!!");
+        SpicyTrophy spicy = Trophy<SpicyTrophy>(shelf, "SpicyTrophy", 1f, missing, "SPICY!");
+
+        GameObject icons = BaseScene.Child(root, "UnlockIcons");
+        Icon<BlastPistolUnlockIcon>(icons, 0);
+        Icon<DartGunUnlockIcon>(icons, 1);
+        Icon<LaserPistolUnlockIcon>(icons, 2);
+        Icon<RevolverUnlockIcon>(icons, 3);
+        Icon<SPGUnlockIcon>(icons, 4);
+        Icon<StickyLauncherUnlockIcon>(icons, 5);
+
+        GameObject pieObject = Item(root, "ProgressPie", new Vector3(-3f, 2f, 2f));
+        pieObject.GetComponent<MeshRenderer>().material = new Material("Pie");
+        AnimatedTexture pieFrames = pieObject.AddComponent<AnimatedTexture>();
+        pieFrames.Columns = 4;
+        pieFrames.Rows = 5;
+        pieFrames.PlayeOnAwake = false;
+        ProgressPie pie = pieObject.AddComponent<ProgressPie>();
+        pie.PieTexture = pieFrames;
+        pie.PieText = BaseScene.Text(pieObject, "PieText");
+        pie.Trophies = new StaticTrophy[] { revolver, drone, spicy };
+
+        GameObject cabinet = BaseScene.Child(root, "MinigunCabinet", false);
+        MinigunCabinet minigunCabinet = cabinet.AddComponent<MinigunCabinet>();
+        minigunCabinet.GlassCase = Item(cabinet, "GlassCase", Vector3.zero);
+        minigunCabinet.MinigunGrabbable = Item(cabinet, "Minigun", Vector3.zero).AddComponent<Grabbable>();
+        minigunCabinet.MinigunGrabbable2 = Item(cabinet, "Minigun2", Vector3.right).AddComponent<Grabbable>();
+        minigunCabinet.TrophyProgressPie = pie;
+        cabinet.SetActive(true);
+
+        GameObject panels = BaseScene.Child(root, "PanelUnlockController", false);
+        PanelUnlockController unlock = panels.AddComponent<PanelUnlockController>();
+        unlock.ChallengePanel = BaseScene.Child(root, "ChallengePanel", false);
+        unlock.BlueGunWallSegment = Item(root, "BlueGunWallSegment", new Vector3(0f, 1f, 4f));
+        panels.SetActive(true);
     }
 }

@@ -47,4 +47,49 @@ public class HeadquartersTests
             Assert.Empty(Engine.Exceptions);
         }
     }
+
+    static string Description(string trophy)
+    {
+        return GameObject.Find(trophy).GetComponentInChildren<ASCIIText>(true).DisplayText;
+    }
+
+    [Fact]
+    public void TrophyRoomShowsTheProgressFileAndOpensTheMinigunCabinetAtFullCompletion()
+    {
+        using (GameRun run = new GameRun())
+        {
+            GameController game = BootHQ(run);
+            game.GameSaveFile.SetUnlocked(SaveFile.WeaponUnlockFlags.Revolver);
+            for (int i = 0; i < 120; i++)
+            {
+                game.GameSaveFile.AddKill(SaveFile.WeaponUnlockFlags.Revolver);
+            }
+            Engine.Quit();
+            run.Boot();
+            Assert.Equal("REVOLVER KILLS: 120Ö", Description("RevolverTrophy"));
+            Assert.Equal("Silver", GameObject.Find("RevolverTrophy").GetComponent<Renderer>().sharedMaterial.name);
+            Assert.Null(GameObject.Find("DroneTrophy"));
+            Assert.Equal("LOCKED: DroneTrophy", Description("MissingTrophy(Clone)"));
+            Assert.Equal("Revolver: UNLOCKED", GameObject.Find("RevolverUnlockIcon").GetComponent<ToolTipText>().Text);
+            Assert.Equal("LOCKED", GameObject.Find("DartGunUnlockIcon").GetComponent<ToolTipText>().Text);
+            Assert.Equal("33% # COMPLETION", GameObject.Find("PieText").GetComponent<ASCIIText>().DisplayText);
+            Assert.NotNull(GameObject.Find("GlassCase"));
+            Assert.True(GameObject.Find("Minigun").GetComponent<Grabbable>().Disabled);
+
+            for (int i = 0; i < 200; i++)
+            {
+                run.Game.GameSaveFile.AddKill(SaveFile.WeaponUnlockFlags.Revolver);
+                run.Game.GameSaveFile.AddKill(SaveFile.EnemyIDCode.BlueDrone);
+            }
+            run.Game.GameSaveFile.SetSpicyUnlocked();
+            Engine.Quit();
+            run.Boot();
+            Assert.Equal("Gold", GameObject.Find("DroneTrophy").GetComponent<Renderer>().sharedMaterial.name);
+            Assert.Equal("Blast Pistol: UNLOCKED", GameObject.Find("BlastPistolUnlockIcon").GetComponent<ToolTipText>().Text);
+            Assert.Equal("100% # COMPLETION", GameObject.Find("PieText").GetComponent<ASCIIText>().DisplayText);
+            Assert.Null(GameObject.Find("GlassCase"));
+            Assert.False(GameObject.Find("Minigun").GetComponent<Grabbable>().Disabled);
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
 }
