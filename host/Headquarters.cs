@@ -11,6 +11,8 @@ public static partial class Scenes
         HQ.Map(root, "Headquarters");
         HQ.Difficulty(root);
         HQ.TrophyRoom(root);
+        GameObject disabler = HQ.Mutators(root);
+        HQ.RunOptions(root, disabler);
     }
 
     static partial void PracticeArea()
@@ -34,10 +36,20 @@ public static class HQ
         GameObject body = controller.player.gameObject;
         if (body.GetComponent<VRPlayerCapsule>() == null)
         {
+            controller.movecap.radius = 0.25f;
+            controller.movecap.height = 1.4f;
+            controller.movecap.center = new Vector3(0f, 0.705f, 0f);
             body.AddComponent<Rigidbody>().isKinematic = true;
             VRPlayerCapsule capsule = body.AddComponent<VRPlayerCapsule>();
             capsule.HeadLocation = controller.MainCamera.transform;
             capsule.VRCameraRig = controller.MainCamera.transform.parent.gameObject;
+        }
+        if (controller.MainCamera.transform.Find("MutatorEffect") == null)
+        {
+            GameObject effect = BaseScene.Child(controller.MainCamera.gameObject, "MutatorEffect", false);
+            effect.AddComponent<ParticleSystem>();
+            effect.AddComponent<ParticleSystemRenderer>();
+            BaseScene.Text(effect, "MutatorText");
         }
         GameObject mouth = controller.player.MouthTransform.gameObject;
         if (mouth.GetComponent<Mouth>() == null)
@@ -57,6 +69,9 @@ public static class HQ
         map.AddToTime = false;
         map.ManuallyCreatedDropContainer = BaseScene.Child(root, "DropContainer");
         map.MapScanOrigin = root.transform;
+        GameObject floor = BaseScene.Child(root, "Floor");
+        floor.transform.position = new Vector3(0f, -0.5f, 0f);
+        floor.AddComponent<BoxCollider>().size = new Vector3(40f, 1f, 40f);
         root.SetActive(true);
         return map;
     }
@@ -184,5 +199,196 @@ public static class HQ
         unlock.ChallengePanel = BaseScene.Child(root, "ChallengePanel", false);
         unlock.BlueGunWallSegment = Item(root, "BlueGunWallSegment", new Vector3(0f, 1f, 4f));
         panels.SetActive(true);
+    }
+
+    // A lever that turns about the x axis: pulling its handle towards -z past 60 degrees engages it.
+    public static T Lever<T>(GameObject parent, string name, Vector3 position) where T : BasicLever
+    {
+        GameObject lever = BaseScene.Child(parent, name, false);
+        lever.transform.position = position;
+        lever.AddComponent<AudioSource>();
+        RotateTowards rotator = lever.AddComponent<RotateTowards>();
+        rotator.AxisDirection = BaseScene.Child(lever, "Axis").transform;
+        rotator.AxisDirection.localPosition = Vector3.right;
+        rotator.FacingDirection = BaseScene.Child(lever, "Facing").transform;
+        rotator.FacingDirection.localPosition = Vector3.up;
+        rotator.AutoUpdate = true;
+        rotator.RotationSpeed = 2000f;
+        rotator.MaxRotation = 90f;
+        T basic = lever.AddComponent<T>();
+        basic.LeverTransform = BaseScene.Child(lever, "HandlePoint").transform;
+        basic.LeverTransform.localPosition = new Vector3(0f, 0.3f, 0f);
+        GameObject handle = BaseScene.Child(parent, name + "Handle");
+        handle.transform.position = basic.LeverTransform.position;
+        handle.AddComponent<BoxCollider>().size = new Vector3(0.05f, 0.05f, 0.05f);
+        handle.AddComponent<Rigidbody>().isKinematic = true;
+        basic.TargetObject = handle.AddComponent<Grabbable>();
+        basic.TargetObject.IsPhysicsBased = false;
+        basic.OnSound = new AudioClip("LeverOn", 0.2f);
+        basic.OffSound = new AudioClip("LeverOff", 0.2f);
+        lever.SetActive(true);
+        return basic;
+    }
+
+    // A button pressed by the pointing hand (Menu layer).
+    public static Pressable Button(GameObject parent, string name, Vector3 position, bool active = true)
+    {
+        GameObject button = Item(parent, name, position);
+        button.layer = LayerMask.NameToLayer("Menu");
+        button.AddComponent<BoxCollider>().size = new Vector3(0.04f, 0.04f, 0.02f);
+        button.SetActive(active);
+        return button.AddComponent<Pressable>();
+    }
+
+    // J11: the challenge panel (its lever turns the monthly challenge on) and the seed panel (lever, 4 tumblers).
+    public static void RunOptions(GameObject root, GameObject disabler)
+    {
+        GameObject challenge = root.transform.Find("ChallengePanel").gameObject;
+        challenge.transform.position = new Vector3(3f, 1f, 3f);
+        challenge.AddComponent<AudioSource>();
+        challenge.AddComponent<Animator>().controller = new AnimatorController()
+            .State("Still", 0f).State("Spin", 1f).State("Flipped", 0f)
+            .Event("Spin", 0.1f, "PlaySpinSound")
+            .Transition("Still", "Spin", "LeaderBoardModeOn", true)
+            .Transition("Spin", "Flipped", null)
+            .Transition("Flipped", "Spin", "LeaderBoardModeOn", false);
+        RunOptionsPanel panel = challenge.AddComponent<RunOptionsPanel>();
+        GameObject sign = Item(challenge, "ChallengeSign", Vector3.up);
+        panel.FlipSignAnimator = sign.AddComponent<Animator>();
+        panel.FlipSignAnimator.controller = new AnimatorController().State("Front", 0f).State("Back", 0f)
+            .Transition("Front", "Back", "IsFlipped", true).Transition("Back", "Front", "IsFlipped", false);
+        panel.SmokeEffects = new[] { BaseScene.Child(challenge, "Smoke").AddComponent<ParticleSystem>() };
+        panel.MutatorDisabler = disabler;
+        Lever<BasicLever>(challenge, "ChallengeLever", challenge.transform.position + new Vector3(0.5f, 0f, 0f));
+
+        GameObject seedPanel = BaseScene.Child(root, "SeedPanel", false);
+        seedPanel.transform.position = new Vector3(3f, 1f, 4f);
+        Lever<BasicLever>(seedPanel, "SeedLever", seedPanel.transform.position + new Vector3(1f, 0f, 0f));
+        SeedPanel seeds = seedPanel.AddComponent<SeedPanel>();
+        seeds.SeedDigitRows = new SeedDigitRow[4];
+        for (int i = 0; i < 4; i++)
+        {
+            GameObject rowObject = BaseScene.Child(seedPanel, "SeedDigit" + i);
+            rowObject.transform.localPosition = new Vector3(i * 0.2f, 0f, 0f);
+            SeedDigitRow row = rowObject.AddComponent<SeedDigitRow>();
+            row.ButtonUpDisabled = Item(rowObject, "UpDisabled", new Vector3(0f, 0.1f, 0f));
+            row.ButtonDownDisabled = Item(rowObject, "DownDisabled", new Vector3(0f, -0.1f, 0f));
+            row.ButtonUp = Button(rowObject, "Up" + i, new Vector3(0f, 0.1f, 0f), false);
+            row.ButtonDown = Button(rowObject, "Down" + i, new Vector3(0f, -0.1f, 0f), false);
+            GameObject drum = BaseScene.Child(rowObject, "Tumbler");
+            drum.AddComponent<Animator>().controller = new AnimatorController()
+                .State("Idle", 0f).State("RollUp", 0.2f).State("RollDown", 0.2f)
+                .Event("RollUp", 0.2f, "SwitchNumberUp").Event("RollDown", 0.2f, "SwitchNumberDown")
+                .Transition("Any", "RollUp", "RollUp").Transition("Any", "RollDown", "RollDown")
+                .Transition("RollUp", "Idle", null).Transition("RollDown", "Idle", null);
+            BaseScene.Child(drum, "Drum").AddComponent<SkinnedMeshRenderer>();
+            SeedTumbler tumbler = drum.AddComponent<SeedTumbler>();
+            tumbler.SeedIndex = i;
+            tumbler.InactiveTumberMesh = new Mesh();
+            tumbler.ActiveTumberMesh = new Mesh();
+            tumbler.UpperText = BaseScene.Text(drum, "Upper");
+            tumbler.MidText = BaseScene.Text(drum, "Digit" + i);
+            tumbler.LowerText = BaseScene.Text(drum, "Lower");
+            seeds.SeedDigitRows[i] = row;
+        }
+        seedPanel.SetActive(true);
+    }
+
+    // J12: the vending machine (a coil per mutator, syringe or popper), its tray sensor, the shower and its disabler zone.
+    public static GameObject Mutators(GameObject root)
+    {
+        GameObject zone = BaseScene.Child(root, "MutatorDisabler", false);
+        zone.transform.position = new Vector3(-4f, 1f, -3f);
+        BoxCollider area = zone.AddComponent<BoxCollider>();
+        area.size = new Vector3(1.5f, 3f, 1.5f);
+        area.isTrigger = true;
+        zone.AddComponent<MutatorDisabler>();
+
+        GameObject showerObject = BaseScene.Child(root, "Shower", false);
+        showerObject.transform.position = new Vector3(-4f, 1f, -2f);
+        Shower shower = showerObject.AddComponent<Shower>();
+        shower.ShowerParticles = new[] { BaseScene.Child(showerObject, "Water").AddComponent<ParticleSystem>() };
+        shower.MutatorDisabler = zone;
+        shower.ShowerButton = Button(showerObject, "ShowerButton", new Vector3(0.5f, 0f, 0f));
+        shower.ShowerSound = showerObject.AddComponent<AudioSource>();
+        showerObject.SetActive(true);
+
+        GameObject machine = BaseScene.Child(root, "VendingMachine", false);
+        machine.transform.position = new Vector3(-2f, 1f, -3f);
+        machine.AddComponent<Animator>().controller = new AnimatorController().State("Closed", 0f).State("Open", 0f)
+            .Transition("Closed", "Open", "HasSyringe", true).Transition("Open", "Closed", "HasSyringe", false);
+        machine.AddComponent<VendingMachine>().DisabledSign = Item(machine, "DisabledSign", Vector3.up);
+        Mutator[] mutators = { Mutator.OldSchooler, Mutator.ChaosCompound, Mutator.DamageAmplifier };
+        for (int i = 0; i < mutators.Length; i++)
+        {
+            GameObject coilObject = BaseScene.Child(machine, "Coil" + mutators[i]);
+            coilObject.transform.localPosition = new Vector3(i * 0.4f, 0.5f, 0f);
+            VendingCoil coil = coilObject.AddComponent<VendingCoil>();
+            coil.Mutator = SaveFile.MutatorFlagFromMutator(mutators[i]);
+            coil.ActivateButton = Button(machine, "Button" + mutators[i], new Vector3(i * 0.4f, 0f, -0.3f));
+            coil.ProductPrefab = Syringe(mutators[i]);
+            coil.AltPrefab = Popper(mutators[i]);
+            coil.Pos1 = BaseScene.Child(coilObject, "Pos1").transform;
+            coil.Pos2 = BaseScene.Child(coilObject, "Pos2").transform;
+            coil.Pos2.localPosition = new Vector3(0f, 0f, 0.1f);
+            coil.Pos3 = BaseScene.Child(coilObject, "Pos3").transform;
+            coil.Pos3.localPosition = new Vector3(0f, 0f, 0.2f);
+            coil.MotorAudio = coilObject.AddComponent<AudioSource>();
+            coil.StartMotor = new AudioClip("MotorStart", 0.2f);
+            coil.StopMotor = new AudioClip("MotorStop", 0.2f);
+        }
+        GameObject tray = BaseScene.Child(machine, "Tray");
+        tray.transform.localPosition = new Vector3(0.4f, 0.2f, 0f);
+        tray.AddComponent<BoxCollider>().size = new Vector3(1.4f, 0.05f, 0.4f);
+        GameObject sensorObject = BaseScene.Child(machine, "TraySensor");
+        sensorObject.transform.localPosition = new Vector3(0.4f, 0.3f, 0f);
+        BoxCollider sensorArea = sensorObject.AddComponent<BoxCollider>();
+        sensorArea.size = new Vector3(1.4f, 0.2f, 0.4f);
+        sensorArea.isTrigger = true;
+        SyringerSensor sensor = sensorObject.AddComponent<SyringerSensor>();
+        sensor.VendorAnimator = machine.GetComponent<Animator>();
+        sensor.DropSoundSource = sensorObject.AddComponent<AudioSource>();
+        machine.SetActive(true);
+        return zone;
+    }
+
+    static GameObject Product(string name)
+    {
+        GameObject product = Engine.CreatePrefab(name);
+        product.AddComponent<MeshRenderer>();
+        product.AddComponent<BoxCollider>().size = new Vector3(0.04f, 0.04f, 0.15f);
+        product.AddComponent<Rigidbody>();
+        product.AddComponent<Grabbable>().IsPhysicsBased = false;
+        product.AddComponent<AudioSource>();
+        return product;
+    }
+
+    static GameObject Syringe(Mutator mutator)
+    {
+        GameObject syringe = Product("Syringe" + mutator);
+        syringe.AddComponent<Animator>().controller = new AnimatorController().State("Full", 0f).State("Injected", 0.5f)
+            .Transition("Any", "Injected", "Inject");
+        GameObject thumb = BaseScene.Child(syringe, "Thumb");
+        BaseScene.Child(BaseScene.Child(thumb, "Thumb1"), "Thumb2");
+        thumb.AddComponent<TriggerFinger>();
+        SyringeController controller = syringe.AddComponent<SyringeController>();
+        controller.Mutation = mutator;
+        controller.SquirtAnim = BaseScene.Child(syringe, "Squirt").AddComponent<ParticleSystem>();
+        controller.SplatMaterial = new Material("Splat" + mutator);
+        controller.ActivateClip = new AudioClip("Inject", 0.5f);
+        controller.SquirtClip = new AudioClip("Squirt", 0.5f);
+        return syringe;
+    }
+
+    static GameObject Popper(Mutator mutator)
+    {
+        GameObject popper = Product("Popper" + mutator);
+        PopperController controller = popper.AddComponent<PopperController>();
+        controller.Mutation = mutator;
+        controller.PopAnim = BaseScene.Child(popper, "Pop", false);
+        controller.RemovableParts = BaseScene.Child(popper, "Cap");
+        controller.SplatMaterial = new Material("Splat" + mutator);
+        controller.ActivateClip = new AudioClip("Pop", 0.3f);
+        return popper;
     }
 }

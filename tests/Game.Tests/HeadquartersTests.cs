@@ -1,5 +1,7 @@
 using System.Linq;
+using System.IO;
 using UnityEngine;
+using Valve.VR;
 using Xunit;
 
 public class HeadquartersTests
@@ -13,6 +15,48 @@ public class HeadquartersTests
         run.Boot();
         Assert.NotNull(GameObject.Find("Headquarters"));
         return run.Game;
+    }
+
+    const SteamVR_Input_Sources Right = SteamVR_Input_Sources.RightHand;
+
+    static Transform Hand
+    {
+        get { return GlobalGameInfo.Instance.RightController.transform; }
+    }
+
+    static void Hold(SteamVR_Action_Boolean action, bool down)
+    {
+        action.SetState(Right, down);
+        Engine.Frame();
+    }
+
+    // The pointing hand touches the button and pulls the trigger.
+    static void Press(string button)
+    {
+        Hand.position = GameObject.Find(button).transform.position;
+        Engine.Frames(2);
+        Hold(SteamVR_Actions.default_Fire, true);
+        Hold(SteamVR_Actions.default_Fire, false);
+        Hand.position = new Vector3(0f, 1f, 0f);
+        Engine.Frames(30);
+    }
+
+    // Grabs the lever's handle and swings it about the lever's x axis, towards -z to engage it, back up to release it.
+    static void PullLever(string lever, bool engage)
+    {
+        Vector3 pivot = GameObject.Find(lever).transform.position;
+        Hand.position = GameObject.Find(lever + "Handle").transform.position;
+        Engine.Frame();
+        Hold(SteamVR_Actions.default_Grab, true);
+        for (int step = 0; step <= 8; step++)
+        {
+            float angle = (engage ? -step : step - 8) * 10f * Mathf.Deg2Rad;
+            Hand.position = pivot + 0.3f * new Vector3(0f, Mathf.Cos(angle), Mathf.Sin(angle));
+            Engine.Frames(2);
+        }
+        Hold(SteamVR_Actions.default_Grab, false);
+        Hand.position = new Vector3(0f, 1f, 0f);
+        Engine.Frames(2);
     }
 
     static GameObject Copy(string name)
@@ -89,6 +133,44 @@ public class HeadquartersTests
             Assert.Equal("100% # COMPLETION", GameObject.Find("PieText").GetComponent<ASCIIText>().DisplayText);
             Assert.Null(GameObject.Find("GlassCase"));
             Assert.False(GameObject.Find("Minigun").GetComponent<Grabbable>().Disabled);
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void ChallengeLeverAndSeedPanelSetTheRunOptionsAndTheSeedIsKept()
+    {
+        using (GameRun run = new GameRun())
+        {
+            BootHQ(run).GameSaveFile.ChallengeModeUnlocked = true;
+            Engine.Quit();
+            GameController game = run.Boot();
+            Assert.NotNull(GameObject.Find("ChallengePanel"));
+            Assert.Null(GameObject.Find("BlueGunWallSegment"));
+
+            PullLever("ChallengeLever", true);
+            Assert.True(game.MonthlyChallengeMode);
+            Assert.NotNull(GameObject.Find("MutatorDisabler"));
+            Assert.NotNull(GameObject.Find("DisabledSign"));
+            PullLever("ChallengeLever", false);
+            Assert.False(game.MonthlyChallengeMode);
+            Assert.Null(GameObject.Find("MutatorDisabler"));
+
+            Assert.Null(GameObject.Find("Up1"));
+            PullLever("SeedLever", true);
+            Assert.True(game.RandomSeedEnabled);
+            Press("Up1");
+            Press("Up1");
+            Press("Down3");
+            Assert.Equal("C", GameObject.Find("Digit1").GetComponent<ASCIIText>().DisplayText);
+            Assert.Equal("@", GameObject.Find("Digit3").GetComponent<ASCIIText>().DisplayText);
+            Assert.Equal(TextToNumber.ConvertToSeedNumber("ACA@"), game.GameSettings.PreferredRandomSeed);
+            Assert.Equal(game.GameSettings.PreferredRandomSeed, game.RandomSeed);
+
+            Engine.Quit();
+            Assert.Contains("random_seed ACA@", File.ReadAllText(run.GameFile("config_2.cfg")));
+            run.Boot();
+            Assert.Equal("C", GameObject.Find("Digit1").GetComponent<ASCIIText>().DisplayText);
             Assert.Empty(Engine.Exceptions);
         }
     }
