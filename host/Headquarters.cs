@@ -46,7 +46,7 @@ public static class HQ
         }
         if (controller.MainCamera.transform.Find("MutatorEffect") == null)
         {
-            GameObject effect = BaseScene.Child(controller.MainCamera.gameObject, "MutatorEffect", false);
+            GameObject effect = Child(controller.MainCamera.gameObject, "MutatorEffect", false);
             effect.AddComponent<ParticleSystem>();
             effect.AddComponent<ParticleSystemRenderer>();
             BaseScene.Text(effect, "MutatorText");
@@ -67,9 +67,9 @@ public static class HQ
         MapStatic map = root.AddComponent<MapStatic>();
         map.MapName = title;
         map.AddToTime = false;
-        map.ManuallyCreatedDropContainer = BaseScene.Child(root, "DropContainer");
+        map.ManuallyCreatedDropContainer = Child(root, "DropContainer");
         map.MapScanOrigin = root.transform;
-        GameObject floor = BaseScene.Child(root, "Floor");
+        GameObject floor = Child(root, "Floor");
         floor.transform.position = new Vector3(0f, -0.5f, 0f);
         floor.AddComponent<BoxCollider>().size = new Vector3(40f, 1f, 40f);
         root.SetActive(true);
@@ -79,10 +79,10 @@ public static class HQ
     // J9: the difficulty table: a sign and a food per difficulty (the spicy ones hidden until unlocked).
     public static void Difficulty(GameObject root)
     {
-        GameObject table = BaseScene.Child(root, "DifficultySetter");
+        GameObject table = Child(root, "DifficultySetter");
         table.transform.position = new Vector3(1f, 1f, 1f);
         DifficultySetter setter = table.AddComponent<DifficultySetter>();
-        setter.Pivot = BaseScene.Child(table, "Pivot").transform;
+        setter.Pivot = Child(table, "Pivot").transform;
         setter.TeleportEffectPrefab = Engine.CreatePrefab("FoodTeleportEffect");
         string[] signs = { "EasySign", "MediumSign", "HardSign", "SpicySign" };
         string[] foods = { "Cheese", "Steak", "Chili", "HotSauce" };
@@ -90,7 +90,7 @@ public static class HQ
         setter.Food = new GameObject[4];
         for (int i = 0; i < 4; i++)
         {
-            GameObject sign = BaseScene.Child(setter.Pivot.gameObject, signs[i]);
+            GameObject sign = Child(setter.Pivot.gameObject, signs[i]);
             sign.transform.localPosition = new Vector3(i * 0.3f, 0.3f, 0f);
             sign.AddComponent<MeshRenderer>();
             sign.AddComponent<DifficultySignController>().SignDifficulty = (GlobalGameInfo.Difficulty)i;
@@ -98,7 +98,7 @@ public static class HQ
             sign.AddComponent<Rigidbody>().isKinematic = true;
             setter.Signs[i] = sign;
 
-            GameObject food = BaseScene.Child(table, foods[i], false);
+            GameObject food = Child(table, foods[i], false);
             food.transform.localPosition = new Vector3(i * 0.3f, 0f, 0f);
             food.AddComponent<BoxCollider>().size = new Vector3(0.1f, 0.1f, 0.1f);
             food.AddComponent<Rigidbody>().isKinematic = true;
@@ -108,9 +108,17 @@ public static class HQ
         }
     }
 
+    // A part placed at its parent's origin (BaseScene.Child keeps the new object's world pose).
+    static GameObject Child(GameObject parent, string name, bool active = true)
+    {
+        GameObject child = BaseScene.Child(parent, name, active);
+        child.transform.localPosition = Vector3.zero;
+        return child;
+    }
+
     static GameObject Item(GameObject parent, string name, Vector3 position)
     {
-        GameObject item = BaseScene.Child(parent, name);
+        GameObject item = Child(parent, name);
         item.transform.localPosition = position;
         item.AddComponent<MeshRenderer>();
         return item;
@@ -155,7 +163,7 @@ public static class HQ
     // J10: trophies, unlock icons, the completion pie, the minigun cabinet and the challenge panel.
     public static void TrophyRoom(GameObject root)
     {
-        GameObject shelf = BaseScene.Child(root, "TrophyShelf");
+        GameObject shelf = Child(root, "TrophyShelf");
         shelf.transform.position = new Vector3(-3f, 1f, 2f);
         GameObject missing = Engine.CreatePrefab("MissingTrophy");
         missing.AddComponent<MeshRenderer>();
@@ -167,7 +175,7 @@ public static class HQ
         DroneTrophy drone = Trophy<DroneTrophy>(shelf, "DroneTrophy", 0.5f, missing, "DRONES DOWN: !!!!");
         SpicyTrophy spicy = Trophy<SpicyTrophy>(shelf, "SpicyTrophy", 1f, missing, "SPICY!");
 
-        GameObject icons = BaseScene.Child(root, "UnlockIcons");
+        GameObject icons = Child(root, "UnlockIcons");
         Icon<BlastPistolUnlockIcon>(icons, 0);
         Icon<DartGunUnlockIcon>(icons, 1);
         Icon<LaserPistolUnlockIcon>(icons, 2);
@@ -186,7 +194,7 @@ public static class HQ
         pie.PieText = BaseScene.Text(pieObject, "PieText");
         pie.Trophies = new StaticTrophy[] { revolver, drone, spicy };
 
-        GameObject cabinet = BaseScene.Child(root, "MinigunCabinet", false);
+        GameObject cabinet = Child(root, "MinigunCabinet", false);
         MinigunCabinet minigunCabinet = cabinet.AddComponent<MinigunCabinet>();
         minigunCabinet.GlassCase = Item(cabinet, "GlassCase", Vector3.zero);
         minigunCabinet.MinigunGrabbable = Item(cabinet, "Minigun", Vector3.zero).AddComponent<Grabbable>();
@@ -194,9 +202,9 @@ public static class HQ
         minigunCabinet.TrophyProgressPie = pie;
         cabinet.SetActive(true);
 
-        GameObject panels = BaseScene.Child(root, "PanelUnlockController", false);
+        GameObject panels = Child(root, "PanelUnlockController", false);
         PanelUnlockController unlock = panels.AddComponent<PanelUnlockController>();
-        unlock.ChallengePanel = BaseScene.Child(root, "ChallengePanel", false);
+        unlock.ChallengePanel = Child(root, "ChallengePanel", false);
         unlock.BlueGunWallSegment = Item(root, "BlueGunWallSegment", new Vector3(0f, 1f, 4f));
         panels.SetActive(true);
     }
@@ -204,21 +212,21 @@ public static class HQ
     // A lever that turns about the x axis: pulling its handle towards -z past 60 degrees engages it.
     public static T Lever<T>(GameObject parent, string name, Vector3 position) where T : BasicLever
     {
-        GameObject lever = BaseScene.Child(parent, name, false);
+        GameObject lever = Child(parent, name, false);
         lever.transform.position = position;
         lever.AddComponent<AudioSource>();
         RotateTowards rotator = lever.AddComponent<RotateTowards>();
-        rotator.AxisDirection = BaseScene.Child(lever, "Axis").transform;
+        rotator.AxisDirection = Child(lever, "Axis").transform;
         rotator.AxisDirection.localPosition = Vector3.right;
-        rotator.FacingDirection = BaseScene.Child(lever, "Facing").transform;
+        rotator.FacingDirection = Child(lever, "Facing").transform;
         rotator.FacingDirection.localPosition = Vector3.up;
         rotator.AutoUpdate = true;
         rotator.RotationSpeed = 2000f;
         rotator.MaxRotation = 90f;
         T basic = lever.AddComponent<T>();
-        basic.LeverTransform = BaseScene.Child(lever, "HandlePoint").transform;
+        basic.LeverTransform = Child(lever, "HandlePoint").transform;
         basic.LeverTransform.localPosition = new Vector3(0f, 0.3f, 0f);
-        GameObject handle = BaseScene.Child(parent, name + "Handle");
+        GameObject handle = Child(parent, name + "Handle");
         handle.transform.position = basic.LeverTransform.position;
         handle.AddComponent<BoxCollider>().size = new Vector3(0.05f, 0.05f, 0.05f);
         handle.AddComponent<Rigidbody>().isKinematic = true;
@@ -257,31 +265,31 @@ public static class HQ
         panel.FlipSignAnimator = sign.AddComponent<Animator>();
         panel.FlipSignAnimator.controller = new AnimatorController().State("Front", 0f).State("Back", 0f)
             .Transition("Front", "Back", "IsFlipped", true).Transition("Back", "Front", "IsFlipped", false);
-        panel.SmokeEffects = new[] { BaseScene.Child(challenge, "Smoke").AddComponent<ParticleSystem>() };
+        panel.SmokeEffects = new[] { Child(challenge, "Smoke").AddComponent<ParticleSystem>() };
         panel.MutatorDisabler = disabler;
         Lever<BasicLever>(challenge, "ChallengeLever", challenge.transform.position + new Vector3(0.5f, 0f, 0f));
 
-        GameObject seedPanel = BaseScene.Child(root, "SeedPanel", false);
+        GameObject seedPanel = Child(root, "SeedPanel", false);
         seedPanel.transform.position = new Vector3(3f, 1f, 4f);
         Lever<BasicLever>(seedPanel, "SeedLever", seedPanel.transform.position + new Vector3(1f, 0f, 0f));
         SeedPanel seeds = seedPanel.AddComponent<SeedPanel>();
         seeds.SeedDigitRows = new SeedDigitRow[4];
         for (int i = 0; i < 4; i++)
         {
-            GameObject rowObject = BaseScene.Child(seedPanel, "SeedDigit" + i);
+            GameObject rowObject = Child(seedPanel, "SeedDigit" + i);
             rowObject.transform.localPosition = new Vector3(i * 0.2f, 0f, 0f);
             SeedDigitRow row = rowObject.AddComponent<SeedDigitRow>();
             row.ButtonUpDisabled = Item(rowObject, "UpDisabled", new Vector3(0f, 0.1f, 0f));
             row.ButtonDownDisabled = Item(rowObject, "DownDisabled", new Vector3(0f, -0.1f, 0f));
             row.ButtonUp = Button(rowObject, "Up" + i, new Vector3(0f, 0.1f, 0f), false);
             row.ButtonDown = Button(rowObject, "Down" + i, new Vector3(0f, -0.1f, 0f), false);
-            GameObject drum = BaseScene.Child(rowObject, "Tumbler");
+            GameObject drum = Child(rowObject, "Tumbler");
             drum.AddComponent<Animator>().controller = new AnimatorController()
                 .State("Idle", 0f).State("RollUp", 0.2f).State("RollDown", 0.2f)
                 .Event("RollUp", 0.2f, "SwitchNumberUp").Event("RollDown", 0.2f, "SwitchNumberDown")
                 .Transition("Any", "RollUp", "RollUp").Transition("Any", "RollDown", "RollDown")
                 .Transition("RollUp", "Idle", null).Transition("RollDown", "Idle", null);
-            BaseScene.Child(drum, "Drum").AddComponent<SkinnedMeshRenderer>();
+            Child(drum, "Drum").AddComponent<SkinnedMeshRenderer>();
             SeedTumbler tumbler = drum.AddComponent<SeedTumbler>();
             tumbler.SeedIndex = i;
             tumbler.InactiveTumberMesh = new Mesh();
@@ -297,23 +305,23 @@ public static class HQ
     // J12: the vending machine (a coil per mutator, syringe or popper), its tray sensor, the shower and its disabler zone.
     public static GameObject Mutators(GameObject root)
     {
-        GameObject zone = BaseScene.Child(root, "MutatorDisabler", false);
+        GameObject zone = Child(root, "MutatorDisabler", false);
         zone.transform.position = new Vector3(-4f, 1f, -3f);
         BoxCollider area = zone.AddComponent<BoxCollider>();
         area.size = new Vector3(1.5f, 3f, 1.5f);
         area.isTrigger = true;
         zone.AddComponent<MutatorDisabler>();
 
-        GameObject showerObject = BaseScene.Child(root, "Shower", false);
+        GameObject showerObject = Child(root, "Shower", false);
         showerObject.transform.position = new Vector3(-4f, 1f, -2f);
         Shower shower = showerObject.AddComponent<Shower>();
-        shower.ShowerParticles = new[] { BaseScene.Child(showerObject, "Water").AddComponent<ParticleSystem>() };
+        shower.ShowerParticles = new[] { Child(showerObject, "Water").AddComponent<ParticleSystem>() };
         shower.MutatorDisabler = zone;
         shower.ShowerButton = Button(showerObject, "ShowerButton", new Vector3(0.5f, 0f, 0f));
         shower.ShowerSound = showerObject.AddComponent<AudioSource>();
         showerObject.SetActive(true);
 
-        GameObject machine = BaseScene.Child(root, "VendingMachine", false);
+        GameObject machine = Child(root, "VendingMachine", false);
         machine.transform.position = new Vector3(-2f, 1f, -3f);
         machine.AddComponent<Animator>().controller = new AnimatorController().State("Closed", 0f).State("Open", 0f)
             .Transition("Closed", "Open", "HasSyringe", true).Transition("Open", "Closed", "HasSyringe", false);
@@ -321,26 +329,26 @@ public static class HQ
         Mutator[] mutators = { Mutator.OldSchooler, Mutator.ChaosCompound, Mutator.DamageAmplifier };
         for (int i = 0; i < mutators.Length; i++)
         {
-            GameObject coilObject = BaseScene.Child(machine, "Coil" + mutators[i]);
+            GameObject coilObject = Child(machine, "Coil" + mutators[i]);
             coilObject.transform.localPosition = new Vector3(i * 0.4f, 0.5f, 0f);
             VendingCoil coil = coilObject.AddComponent<VendingCoil>();
             coil.Mutator = SaveFile.MutatorFlagFromMutator(mutators[i]);
             coil.ActivateButton = Button(machine, "Button" + mutators[i], new Vector3(i * 0.4f, 0f, -0.3f));
             coil.ProductPrefab = Syringe(mutators[i]);
             coil.AltPrefab = Popper(mutators[i]);
-            coil.Pos1 = BaseScene.Child(coilObject, "Pos1").transform;
-            coil.Pos2 = BaseScene.Child(coilObject, "Pos2").transform;
+            coil.Pos1 = Child(coilObject, "Pos1").transform;
+            coil.Pos2 = Child(coilObject, "Pos2").transform;
             coil.Pos2.localPosition = new Vector3(0f, 0f, 0.1f);
-            coil.Pos3 = BaseScene.Child(coilObject, "Pos3").transform;
+            coil.Pos3 = Child(coilObject, "Pos3").transform;
             coil.Pos3.localPosition = new Vector3(0f, 0f, 0.2f);
             coil.MotorAudio = coilObject.AddComponent<AudioSource>();
             coil.StartMotor = new AudioClip("MotorStart", 0.2f);
             coil.StopMotor = new AudioClip("MotorStop", 0.2f);
         }
-        GameObject tray = BaseScene.Child(machine, "Tray");
+        GameObject tray = Child(machine, "Tray");
         tray.transform.localPosition = new Vector3(0.4f, 0.2f, 0f);
         tray.AddComponent<BoxCollider>().size = new Vector3(1.4f, 0.05f, 0.4f);
-        GameObject sensorObject = BaseScene.Child(machine, "TraySensor");
+        GameObject sensorObject = Child(machine, "TraySensor");
         sensorObject.transform.localPosition = new Vector3(0.4f, 0.3f, 0f);
         BoxCollider sensorArea = sensorObject.AddComponent<BoxCollider>();
         sensorArea.size = new Vector3(1.4f, 0.2f, 0.4f);
@@ -368,12 +376,12 @@ public static class HQ
         GameObject syringe = Product("Syringe" + mutator);
         syringe.AddComponent<Animator>().controller = new AnimatorController().State("Full", 0f).State("Injected", 0.5f)
             .Transition("Any", "Injected", "Inject");
-        GameObject thumb = BaseScene.Child(syringe, "Thumb");
-        BaseScene.Child(BaseScene.Child(thumb, "Thumb1"), "Thumb2");
+        GameObject thumb = Child(syringe, "Thumb");
+        Child(Child(thumb, "Thumb1"), "Thumb2");
         thumb.AddComponent<TriggerFinger>();
         SyringeController controller = syringe.AddComponent<SyringeController>();
         controller.Mutation = mutator;
-        controller.SquirtAnim = BaseScene.Child(syringe, "Squirt").AddComponent<ParticleSystem>();
+        controller.SquirtAnim = Child(syringe, "Squirt").AddComponent<ParticleSystem>();
         controller.SplatMaterial = new Material("Splat" + mutator);
         controller.ActivateClip = new AudioClip("Inject", 0.5f);
         controller.SquirtClip = new AudioClip("Squirt", 0.5f);
@@ -385,8 +393,8 @@ public static class HQ
         GameObject popper = Product("Popper" + mutator);
         PopperController controller = popper.AddComponent<PopperController>();
         controller.Mutation = mutator;
-        controller.PopAnim = BaseScene.Child(popper, "Pop", false);
-        controller.RemovableParts = BaseScene.Child(popper, "Cap");
+        controller.PopAnim = Child(popper, "Pop", false);
+        controller.RemovableParts = Child(popper, "Cap");
         controller.SplatMaterial = new Material("Splat" + mutator);
         controller.ActivateClip = new AudioClip("Pop", 0.3f);
         return popper;

@@ -174,4 +174,70 @@ public class HeadquartersTests
             Assert.Empty(Engine.Exceptions);
         }
     }
+
+    // The product the coil dropped: the display copies beside it have no Grabbable.
+    static GameObject Vended(string name)
+    {
+        foreach (Transform item in GameObject.Find("VendingMachine").transform)
+        {
+            if (item.name == name + "(Clone)" && item.GetComponent<Grabbable>() != null)
+            {
+                return item.gameObject;
+            }
+        }
+        return null;
+    }
+
+    // Takes the product from the tray and pulls the trigger: injects the syringe, or pops the popper.
+    static void Use(GameObject product)
+    {
+        Hand.position = product.transform.position;
+        Engine.Frame();
+        Hold(SteamVR_Actions.default_Grab, true);
+        Hold(SteamVR_Actions.default_Fire, true);
+        Hold(SteamVR_Actions.default_Fire, false);
+        Hold(SteamVR_Actions.default_Grab, false);
+    }
+
+    [Fact]
+    public void VendedMutatorSetsTheMutatorAndTheShowerRemovesIt()
+    {
+        using (GameRun run = new GameRun())
+        {
+            BootHQ(run).GameSaveFile.SetUnlocked(SaveFile.MutatorUnlockFlags.OldSchooler);
+            Engine.Quit();
+            GameController game = run.Boot();
+            Damageable player = game.player.GetComponent<Damageable>();
+            int health = player.MaxHealth;
+            Assert.Null(GameObject.Find("ButtonChaosCompound"));
+
+            Press("ButtonOldSchooler");
+            Engine.Frames(60);
+            GameObject syringe = Vended("SyringeOldSchooler");
+            Assert.NotNull(syringe);
+            Assert.True(GameObject.Find("VendingMachine").GetComponent<Animator>().GetBool("HasSyringe"));
+            Use(syringe);
+            Assert.Equal(Mutator.OldSchooler, game.GameSettings.ActiveMutator);
+            Assert.Equal("Mutation: # Old Schooler", GameObject.Find("MutatorText").GetComponent<ASCIIText>().DisplayText);
+            Assert.Equal(health + 1, player.MaxHealth);
+
+            Press("ShowerButton");
+            game.player.transform.position = GameObject.Find("MutatorDisabler").transform.position - Vector3.up;
+            Engine.Frames(5);
+            Assert.Equal(Mutator.None, game.GameSettings.ActiveMutator);
+            Assert.Equal("Mutations Removed", GameObject.Find("MutatorText").GetComponent<ASCIIText>().DisplayText);
+            Assert.Equal(health, player.MaxHealth);
+
+            game.GameSettings.NoNeedles = true;
+            Engine.Quit();
+            game = run.Boot();
+            Press("ButtonOldSchooler");
+            Engine.Frames(60);
+            Assert.Null(Vended("SyringeOldSchooler"));
+            Use(Vended("PopperOldSchooler"));
+            Assert.Equal(Mutator.OldSchooler, game.GameSettings.ActiveMutator);
+            Assert.Equal(health + 1, game.player.GetComponent<Damageable>().MaxHealth);
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
 }
