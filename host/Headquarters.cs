@@ -13,6 +13,7 @@ public static partial class Scenes
         HQ.TrophyRoom(root);
         GameObject disabler = HQ.Mutators(root);
         HQ.RunOptions(root, disabler);
+        HQ.SavedRun(root);
     }
 
     static partial void PracticeArea()
@@ -398,5 +399,78 @@ public static class HQ
         controller.SplatMaterial = new Material("Splat" + mutator);
         controller.ActivateClip = new AudioClip("Pop", 0.3f);
         return popper;
+    }
+
+    static T TextLever<T>(GameObject parent, string name, Vector3 position, string engaged, string disengaged) where T : Lever
+    {
+        GameObject screen = Item(parent, name + "Screen", position + Vector3.up);
+        T lever = Lever<T>(parent, name, position);
+        lever.ScreenText = BaseScene.Text(screen, name + "Text");
+        lever.EnableText = lever.ScreenText.ASCIITextObject;
+        lever.DisableText = lever.ScreenText.ASCIITextObject;
+        lever.EngageText = engaged;
+        lever.DisengageText = disengaged;
+        return lever;
+    }
+
+    // A trigger volume the player walks into.
+    static GameObject Volume(GameObject parent, string name, Vector3 position, Vector3 size)
+    {
+        GameObject volume = Child(parent, name, false);
+        volume.transform.position = position;
+        BoxCollider box = volume.AddComponent<BoxCollider>();
+        box.size = size;
+        box.isTrigger = true;
+        return volume;
+    }
+
+    // J13 in HQ: the elevator that starts (or continues) a run, the saved-run sign and the lever that deletes the run.
+    public static void SavedRun(GameObject root)
+    {
+        GameObject elevator = Volume(root, "HQElevator", new Vector3(0f, 1f, 8f), new Vector3(2f, 2f, 2f));
+        NextLevelTrigger start = elevator.AddComponent<NextLevelTrigger>();
+        start.NextMapName = "map01_sewers";
+        start.IncreaseCompletedMapCount = false;
+        start.ClearPlayerState = true;
+        start.ResetPlayerAmmo = true;
+        start.ResetPlayerWeapons = true;
+        start.ReplenishPlayerHealth = true;
+        elevator.SetActive(true);
+
+        GameObject sensor = Volume(root, "SavedRunSensor", new Vector3(0f, 1f, 6f), new Vector3(2f, 2f, 2f));
+        SaveGameContinueSensor continueSensor = sensor.AddComponent<SaveGameContinueSensor>();
+        continueSensor.IsHQSign = true;
+        continueSensor.SaveSign = Item(root, "SavedRunSign", new Vector3(0f, 1.2f, 7f));
+        sensor.SetActive(true);
+
+        GameObject group = Child(root, "DeleteSaveGroup");
+        SaveDataDeleteLever delete = TextLever<SaveDataDeleteLever>(group, "DeleteSaveLever", new Vector3(1.5f, 1f, 6f), "DELETED", "DELETE RUN");
+        delete.TopLevelObject = group;
+    }
+
+    // J13 in a level: once its enemies are dead, the save lever (a pending save for the exit) and its sign,
+    // beside the level's exit.
+    public static void SaveCorner(GameObject map, Vector3 position, string nextMap)
+    {
+        GameObject corner = Child(map, "SaveCorner", false);
+        corner.AddComponent<SaveLeverHider>();
+        TextLever<SaveLever>(corner, "SaveLever", position, "SAVE ON EXIT", "NO SAVE");
+        GameObject sensor = Volume(corner, "SaveSensor", position + new Vector3(0f, 0f, 2f), new Vector3(2f, 2f, 2f));
+        SaveGameContinueSensor sign = sensor.AddComponent<SaveGameContinueSensor>();
+        sign.SaveSign = Item(corner, "SaveSign", position + new Vector3(0f, 1.2f, 2f));
+        sensor.SetActive(true);
+        GameObject exit = Volume(map, "Exit", position + new Vector3(0f, 0f, 4f), new Vector3(2f, 2f, 2f));
+        exit.AddComponent<NextLevelTrigger>().NextMapName = nextMap;
+        exit.SetActive(true);
+        corner.SetActive(true);
+    }
+
+    // A hand-built level (MapStatic) with no enemies, holding the save corner by its exit.
+    public static void SaveLevel(string name, string nextMap)
+    {
+        PlayerParts();
+        GameObject root = new GameObject(name);
+        Map(root, name);
+        SaveCorner(root, new Vector3(3f, 0f, 3f), nextMap);
     }
 }

@@ -240,4 +240,64 @@ public class HeadquartersTests
             Assert.Empty(Engine.Exceptions);
         }
     }
+
+    // The player walks into the volume and waits there until the next map is in.
+    static void Walk(string volume, string map)
+    {
+        Vector3 at = GameObject.Find(volume).transform.position;
+        GlobalGameInfo.Instance.PlayerControllerInstance.transform.position = new Vector3(at.x, 0f, at.z);
+        for (int i = 0; i < 600 && (GlobalGameInfo.Instance.Map == null || GlobalGameInfo.Instance.Map.name != map); i++)
+        {
+            Engine.Frame();
+        }
+        Assert.Equal(map, GlobalGameInfo.Instance.Map.name);
+        Engine.Frames(3);
+    }
+
+    [Fact]
+    public void SaveLeverStoresTheRunTheNextRunContinuesItAndTheDeleteLeverClearsIt()
+    {
+        using (GameRun run = new GameRun())
+        {
+            GameController game = BootHQ(run);
+            Engine.RegisterScene("map01_sewers", () => HQ.SaveLevel("map01_sewers", "map01_sewers_b"));
+            Engine.RegisterScene("map01_sewers_b", () => HQ.SaveLevel("map01_sewers_b", "map02_lobby"));
+            Assert.Null(GameObject.Find("SavedRunSign"));
+            Assert.Null(GameObject.Find("DeleteSaveLever"));
+            Walk("HQElevator", "map01_sewers");
+
+            Damageable player = game.player.GetComponent<Damageable>();
+            player.ChangeHealth(-1);
+            int health = player.GetCurrentHealth();
+            game.player.Inventory.SetAmmo(AmmoType.Red, 7);
+            game.Loop = 1;
+            PullLever("SaveLever", true);
+            Assert.True(game.TriggerSaveOnNextMapChange);
+            Assert.NotNull(GameObject.Find("SaveSign"));
+            Walk("Exit", "Headquarters");
+            Assert.True(game.GameSaveFile.IsSaveDataAvailable);
+            Assert.Equal(Mutator.None, game.GameSettings.ActiveMutator);
+
+            Engine.Quit();
+            game = run.Boot();
+            Engine.RegisterScene("map01_sewers_b", () => HQ.SaveLevel("map01_sewers_b", "map02_lobby"));
+            Assert.NotNull(GameObject.Find("SavedRunSign"));
+            Assert.NotNull(GameObject.Find("DeleteSaveLever"));
+            Walk("HQElevator", "map01_sewers_b");
+            Assert.Equal(health, game.player.GetComponent<Damageable>().GetCurrentHealth());
+            Assert.Equal(7, game.player.Inventory.NumRedAmmo);
+            Assert.Equal(1, game.Loop);
+            Assert.False(game.GameSaveFile.IsSaveDataAvailable);
+
+            PullLever("SaveLever", true);
+            Walk("Exit", "Headquarters");
+            Assert.NotNull(GameObject.Find("SavedRunSign"));
+            PullLever("DeleteSaveLever", true);
+            Assert.True(game.GameSaveFile.IsSaveDataAvailable);
+            PullLever("DeleteSaveLever", false);
+            Assert.False(game.GameSaveFile.IsSaveDataAvailable);
+            Assert.Null(GameObject.Find("SavedRunSign"));
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
 }
