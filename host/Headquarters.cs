@@ -14,10 +14,13 @@ public static partial class Scenes
         GameObject disabler = HQ.Mutators(root);
         HQ.RunOptions(root, disabler);
         HQ.SavedRun(root);
+        HQ.PracticeDoor(root);
     }
 
     static partial void PracticeArea()
     {
+        HQ.PlayerParts();
+        HQ.Practice(GameObject.Find("PracticeArea"));
     }
 }
 
@@ -472,5 +475,121 @@ public static class HQ
         GameObject root = new GameObject(name);
         Map(root, name);
         SaveCorner(root, new Vector3(3f, 0f, 3f), nextMap);
+    }
+
+    // J14 in HQ: the door to the practice area, and its entrance (stairs for players who died more than once).
+    public static void PracticeDoor(GameObject root)
+    {
+        GameObject door = Volume(root, "PracticeDoor", new Vector3(-6f, 1f, 6f), new Vector3(2f, 2f, 2f));
+        NextLevelTrigger trigger = door.AddComponent<NextLevelTrigger>();
+        trigger.NextMapName = "practice_area";
+        trigger.IncreaseCompletedMapCount = false;
+        door.SetActive(true);
+        GameObject entrance = Item(root, "PracticeEntrance", new Vector3(-6f, 0f, 4f));
+        entrance.AddComponent<PracticeAreaEntrance>().StairsFloor = Item(root, "StairsFloor", new Vector3(-6f, 0f, 5f));
+    }
+
+    static PracticeArea.EnemyData Enemy(string name, SaveFile.EnemyIDCode id, int count)
+    {
+        GameObject prefab = Engine.CreatePrefab(name);
+        prefab.AddComponent<MeshRenderer>();
+        prefab.AddComponent<CapsuleCollider>().center = Vector3.up;
+        prefab.AddComponent<Damageable>();
+        prefab.AddComponent<DummyEnemy>().IDCode = id;
+        return new PracticeArea.EnemyData { EnemyPrefab = prefab, SpawnCount = count, EnemyPhoto = new Material(name + "Photo"),
+            EnemyInfo = name.ToUpper() + " # Practice target" };
+    }
+
+    // A plasma pistol on the gun range's rack.
+    static void RackGun(GameObject range, Vector3 position)
+    {
+        GameObject go = Child(range, "PlasmaPistol", false);
+        go.transform.position = position;
+        go.AddComponent<BoxCollider>().size = Vector3.one * 0.04f;
+        go.AddComponent<Rigidbody>();
+        go.AddComponent<Grabbable>().IsPhysicsBased = false;
+        PistolController gun = go.AddComponent<PistolController>();
+        gun.SwitchSound = new AudioClip("Switch", 0.2f);
+        gun.Barrel = Child(go, "Barrel");
+        gun.Slide = Child(go, "Slide");
+        gun.HeatIndicatorObjects = new[] { Child(go, "HeatIndicator") };
+        gun.EnergyParticles = Child(go, "Energy").AddComponent<ParticleSystem>();
+        gun.SmokeParticles = Child(go, "Smoke").AddComponent<ParticleSystem>();
+        gun.enabled = false;
+        go.SetActive(true);
+    }
+
+    // J14: the practice arena (screen, buttons, spawn points, lights, music, props) and the gun range.
+    public static void Practice(GameObject root)
+    {
+        MapStatic map = Map(root, "Practice Area");
+        map.NextMapName = "map00_headquaters";
+        GameObject exit = Volume(root, "PracticeExit", new Vector3(0f, 1f, -6f), new Vector3(2f, 2f, 2f));
+        exit.AddComponent<NextLevelTrigger>().NextMapName = "map00_headquaters";
+        exit.GetComponent<NextLevelTrigger>().IncreaseCompletedMapCount = false;
+        exit.SetActive(true);
+
+        GameObject control = Child(root, "PracticeControl", false);
+        control.transform.position = new Vector3(2f, 1f, 1f);
+        PracticeArea practice = control.AddComponent<PracticeArea>();
+        practice.EnemyContainer = Child(root, "EnemyContainer").transform;
+        GameObject music = Child(control, "Music");
+        practice.MusicController = music.AddComponent<PracticeAreaMusicController>();
+        practice.MusicController.BaseMusic = music.AddComponent<AudioSource>();
+        practice.MusicController.HighIntensityOverlay = music.AddComponent<AudioSource>();
+        practice.Alarms = new[] { control.AddComponent<AudioSource>() };
+        practice.BeepSource = control.AddComponent<AudioSource>();
+        practice.ReadyBeep = new AudioClip("ReadyBeep", 0.3f);
+        practice.CancelBeep = new AudioClip("CancelBeep", 0.3f);
+        practice.EnemySpawnLocations = new Transform[4];
+        for (int i = 0; i < 4; i++)
+        {
+            practice.EnemySpawnLocations[i] = Child(root, "EnemySpawn" + i).transform;
+            practice.EnemySpawnLocations[i].position = new Vector3(i * 3f - 4.5f, 0f, 12f);
+        }
+        GameObject screen = Item(control, "PracticeScreen", Vector3.up);
+        screen.GetComponent<MeshRenderer>().material = new Material("Screen");
+        practice.ScreenRenderer = screen.GetComponent<MeshRenderer>();
+        practice.Screen = screen.AddComponent<GlitchScreen>();
+        practice.InfoText = BaseScene.Text(screen, "PracticeInfo");
+        practice.CountText = BaseScene.Text(screen, "PracticeCount");
+        practice.KillText = BaseScene.Text(screen, "PracticeKills");
+        practice.CountDownText = BaseScene.Text(screen, "PracticeCountDown");
+        practice.EnemyDatabase = new[] { Enemy("PracticeGuard", SaveFile.EnemyIDCode.BlueGuard, 2),
+            Enemy("PracticeDrone", SaveFile.EnemyIDCode.BlueDrone, 3) };
+        practice.LockImage = new Material("Locked");
+        practice.ButtonGreen = new Material("ButtonGreen");
+        practice.ButtonYellow = new Material("ButtonYellow");
+        practice.ButtonGrey = new Material("ButtonGrey");
+        practice.ButtonRed = new Material("ButtonRed");
+        practice.PrevButton = Button(control, "PracticePrev", new Vector3(-0.2f, 0f, 0f));
+        practice.NextButton = Button(control, "PracticeNext", new Vector3(0.2f, 0f, 0f));
+        practice.StartButton = Button(control, "PracticeStart", new Vector3(0f, -0.2f, 0f));
+        practice.MoreButton = Button(control, "PracticeMore", new Vector3(0.4f, 0f, 0f));
+        practice.LessButton = Button(control, "PracticeLess", new Vector3(-0.4f, 0f, 0f));
+        practice.LongButtonRenderer = practice.StartButton.GetComponent<MeshRenderer>();
+        practice.NextButtonRenderers = new Renderer[] { practice.PrevButton.GetComponent<MeshRenderer>(), practice.NextButton.GetComponent<MeshRenderer>() };
+        practice.OnLights = new[] { Child(root, "FightLights") };
+        practice.OffLights = new[] { Child(root, "CalmLights") };
+        control.SetActive(true);
+
+        GameObject props = Child(root, "Props", false);
+        PracticePropsGenerator generator = props.AddComponent<PracticePropsGenerator>();
+        generator.PillarTransforms = new[] { Child(props, "Pillar").transform };
+        generator.PillarPropPrefabs = new[] { Engine.CreatePrefab("PillarCrate") };
+        GameObject crate = Engine.CreatePrefab("Crate");
+        crate.AddComponent<BoxCollider>().size = new Vector3(1f, 1f, 1f);
+        generator.PropPrefabs = new[] { crate };
+        generator.PlacementAttemps = 20;
+        generator.PropLimit = 5;
+        props.SetActive(true);
+
+        GameObject range = Child(root, "GunRange", false);
+        range.AddComponent<PracticeGunArea>().AmmoContainer = Child(range, "AmmoContainer").transform;
+        GameObject rack = Child(range, "GunRack");
+        rack.transform.position = new Vector3(-3f, 0.49f, 1f);
+        rack.AddComponent<BoxCollider>().size = new Vector3(1f, 0.98f, 0.5f);
+        RackGun(range, new Vector3(-3f, 1f, 1f));
+        range.SetActive(true);
     }
 }

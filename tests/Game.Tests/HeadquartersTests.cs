@@ -300,4 +300,57 @@ public class HeadquartersTests
             Assert.Empty(Engine.Exceptions);
         }
     }
+
+    static string Shown(string text)
+    {
+        return GameObject.Find(text).GetComponent<ASCIIText>().DisplayText;
+    }
+
+    [Fact]
+    public void PracticeScreenSpawnsKnownEnemiesAndTheGunRangeReturnsReleasedGuns()
+    {
+        using (GameRun run = new GameRun())
+        {
+            BootHQ(run).GameSaveFile.AddKill(SaveFile.EnemyIDCode.BlueGuard);
+            Engine.Quit();
+            GameController game = run.Boot();
+            Walk("PracticeDoor", "PracticeArea");
+            Assert.Equal("PRACTICEGUARD # Practice target", Shown("PracticeInfo"));
+            Assert.Equal("1 Kill / 0 Deaths", Shown("PracticeKills"));
+            Assert.Equal("2x", Shown("PracticeCount"));
+
+            Press("PracticeNext");
+            Assert.StartsWith("PRACTICEDRONE  # # Defeat", Shown("PracticeInfo"));
+            Assert.StartsWith("Locked", GameObject.Find("PracticeScreen").GetComponent<Renderer>().sharedMaterial.name);
+            Press("PracticeStart");
+            Engine.Frames(400);
+            Assert.Equal(0, GameObject.Find("EnemyContainer").transform.childCount);
+
+            Press("PracticePrev");
+            Press("PracticeMore");
+            Assert.Equal("3x", Shown("PracticeCount"));
+            Press("PracticeStart");
+            Engine.Frames(400);
+            Assert.Equal(3, GameObject.Find("EnemyContainer").transform.childCount);
+            Assert.Equal(3, GlobalGameInfo.Instance.Map.Enemies.Count);
+            Assert.NotNull(GameObject.Find("FightLights"));
+            Assert.Null(GameObject.Find("CalmLights"));
+
+            GameObject gun = GameObject.Find("PlasmaPistol");
+            Vector3 rack = gun.transform.position;
+            Hand.position = rack;
+            Engine.Frame();
+            Hold(SteamVR_Actions.default_Grab, true);
+            Assert.Same(gun, game.player.Inventory.EquippedWeaponRight);
+            Hand.position = rack + new Vector3(1f, 0f, 1f);
+            Hold(SteamVR_Actions.default_Grab, false);
+            Hold(SteamVR_Actions.default_ReleaseWeapon, true);
+            Hold(SteamVR_Actions.default_ReleaseWeapon, false);
+            Assert.Null(game.player.Inventory.EquippedWeaponRight);
+            Assert.True(Vector3.Distance(rack, gun.transform.position) > 1f);
+            Engine.Frames(600);
+            Assert.True(Vector3.Distance(rack, gun.transform.position) < 0.01f);
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
 }
