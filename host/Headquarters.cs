@@ -15,6 +15,7 @@ public static partial class Scenes
         HQ.RunOptions(root, disabler);
         HQ.SavedRun(root);
         HQ.PracticeDoor(root);
+        HQ.TutorialRoom(root);
     }
 
     static partial void PracticeArea()
@@ -500,7 +501,7 @@ public static class HQ
             EnemyInfo = name.ToUpper() + " # Practice target" };
     }
 
-    // A plasma pistol on the gun range's rack.
+    // A plasma pistol on a rack.
     static void RackGun(GameObject range, Vector3 position)
     {
         GameObject go = Child(range, "PlasmaPistol", false);
@@ -591,5 +592,28 @@ public static class HQ
         rack.AddComponent<BoxCollider>().size = new Vector3(1f, 0.98f, 0.5f);
         RackGun(range, new Vector3(-3f, 1f, 1f));
         range.SetActive(true);
+    }
+
+    // J15: the weapon tutorial room: a trigger volume with the page screen, its arrows and a gun on a rack. The
+    // pages are read from ./Tutorial beside the program, as the engine runs the game from its folder.
+    public static void TutorialRoom(GameObject root)
+    {
+        System.IO.Directory.SetCurrentDirectory(System.AppContext.BaseDirectory);
+        GameObject room = Child(root, "TutorialRoom");
+        room.transform.position = new Vector3(6f, 0f, -6f);
+        GameObject area = Volume(room, "TutorialArea", new Vector3(6f, 1f, -6f), new Vector3(4f, 2f, 4f));
+        TutorialArea tutorial = area.AddComponent<TutorialArea>();
+        GameObject screen = Item(room, "TutorialScreen", new Vector3(0f, 1.5f, 1.5f));
+        screen.GetComponent<MeshRenderer>().material = new Material("BlankScreen");
+        tutorial.ImageScreen = screen.GetComponent<MeshRenderer>();
+        tutorial.TutorialText = BaseScene.Text(screen, "TutorialText");
+        tutorial.TutorialImages = new[] { new Material("GettingStarted"), new Material("PlasmaPistolFire"), new Material("PlasmaPistolReload") };
+        tutorial.PrevButton = Button(room, "TutorialPrev", new Vector3(-0.5f, 1f, 1.5f));
+        tutorial.NextButton = Button(room, "TutorialNext", new Vector3(0.5f, 1f, 1.5f));
+        GameObject rack = Child(room, "TutorialRack");
+        rack.transform.position = new Vector3(7f, 0.49f, -7f);
+        rack.AddComponent<BoxCollider>().size = new Vector3(1f, 0.98f, 0.5f);
+        RackGun(room, new Vector3(7f, 1f, -7f));
+        area.SetActive(true);
     }
 }

@@ -353,4 +353,46 @@ public class HeadquartersTests
             Assert.Empty(Engine.Exceptions);
         }
     }
+
+    [Fact]
+    public void TutorialRoomPagesThroughTheHeldGunsTextAndTopsUpAmmoInside()
+    {
+        using (GameRun run = new GameRun())
+        {
+            GameController game = BootHQ(run);
+            InventoryManager inventory = game.player.Inventory;
+            int red = inventory.NumRedAmmo;
+            Assert.StartsWith("WEAPON TUTORIAL # Pick up a gun", Shown("TutorialText"));
+            Assert.Equal("GettingStarted", GameObject.Find("TutorialScreen").GetComponent<Renderer>().sharedMaterial.name);
+
+            game.player.transform.position = new Vector3(6f, 0f, -6f);
+            Engine.Frames(3);
+            Assert.Equal(inventory.MaxRedAmmo - 1, inventory.NumRedAmmo);
+            GameObject gun = GameObject.Find("PlasmaPistol");
+            Transform left = game.LeftController.transform;
+            left.position = gun.transform.position;
+            Engine.Frame();
+            SteamVR_Actions.default_Grab.SetState(SteamVR_Input_Sources.LeftHand, true);
+            Engine.Frames(2);
+            Assert.Same(gun, inventory.EquippedWeaponLeft);
+            Assert.Equal("PLASMA PISTOL # Pull the trigger to fire.", Shown("TutorialText"));
+            Assert.Equal("PlasmaPistolFire", GameObject.Find("TutorialScreen").GetComponent<Renderer>().sharedMaterial.name);
+
+            Press("TutorialNext");
+            Assert.StartsWith("RELOAD # Take ammo with ", Shown("TutorialText"));
+            Assert.Equal("PlasmaPistolReload", GameObject.Find("TutorialScreen").GetComponent<Renderer>().sharedMaterial.name);
+            Press("TutorialNext");
+            Press("TutorialNext");
+            Assert.StartsWith("STORE # Press ", Shown("TutorialText"));
+            Press("TutorialPrev");
+            Assert.StartsWith("RELOAD # ", Shown("TutorialText"));
+
+            game.player.transform.position = Vector3.zero;
+            Engine.Frames(3);
+            Assert.Null(inventory.EquippedWeaponLeft);
+            Assert.True(Vector3.Distance(new Vector3(7f, 1f, -7f), gun.transform.position) < 0.01f);
+            Assert.Equal(red, inventory.NumRedAmmo);
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
 }
