@@ -435,7 +435,6 @@ public static class HQ
         NextLevelTrigger start = elevator.AddComponent<NextLevelTrigger>();
         start.NextMapName = "map01_sewers";
         start.IncreaseCompletedMapCount = false;
-        start.ClearPlayerState = true;
         start.ResetPlayerAmmo = true;
         start.ResetPlayerWeapons = true;
         start.ReplenishPlayerHealth = true;

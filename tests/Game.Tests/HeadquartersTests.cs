@@ -167,9 +167,21 @@ public class HeadquartersTests
             Assert.Equal(TextToNumber.ConvertToSeedNumber("ACA@"), game.GameSettings.PreferredRandomSeed);
             Assert.Equal(game.GameSettings.PreferredRandomSeed, game.RandomSeed);
 
+            // The elevator takes the run, with the seed, to the first generated level.
+            game.player.transform.position = new Vector3(0f, 0f, 8f);
+            for (int i = 0; i < 300 && GlobalGameInfo.Instance.CurrentMapName != "map01_sewers"; i++)
+            {
+                Engine.Frame();
+            }
+            Engine.Frames(3);
+            Assert.Equal("map01_sewers", GlobalGameInfo.Instance.CurrentMapName);
+            Assert.True(game.RandomSeedEnabled);
+            Assert.Equal(TextToNumber.ConvertToSeedNumber("ACA@"), game.RandomSeed);
+
             Engine.Quit();
             Assert.Contains("random_seed ACA@", File.ReadAllText(run.GameFile("config_2.cfg")));
-            run.Boot();
+            game = run.Boot();
+            Assert.False(game.RandomSeedEnabled);
             Assert.Equal("C", GameObject.Find("Digit1").GetComponent<ASCIIText>().DisplayText);
             Assert.Empty(Engine.Exceptions);
         }
