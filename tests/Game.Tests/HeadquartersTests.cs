@@ -88,6 +88,19 @@ public class HeadquartersTests
             Engine.Frames(3);
             Assert.Equal(GlobalGameInfo.Difficulty.Hard, game.GameSettings.PreferredDifficulty);
             Assert.Equal(4, player.MaxHealth);
+
+            // Once unlocked, the spicy sign and food are out; the preferred difficulty comes back on the next start.
+            game.GameSaveFile.SetSpicyUnlocked();
+            game.GameSettings.ActiveMutator = Mutator.None;
+            Engine.Quit();
+            game = run.Boot();
+            Assert.Equal(GlobalGameInfo.Difficulty.Hard, GlobalGameInfo.Instance.GetDifficulty());
+            Assert.True(GameObject.Find("HardSign").GetComponent<Renderer>().enabled);
+            Assert.NotNull(GameObject.Find("SpicySign"));
+            Copy("HotSauce").transform.position = game.player.MouthTransform.position;
+            Engine.Frames(3);
+            Assert.Equal(GlobalGameInfo.Difficulty.Spicy, GlobalGameInfo.Instance.GetDifficulty());
+            Assert.Equal(3, game.player.GetComponent<Damageable>().MaxHealth);
             Assert.Empty(Engine.Exceptions);
         }
     }
