@@ -489,15 +489,44 @@ public static class HQ
         entrance.AddComponent<PracticeAreaEntrance>().StairsFloor = Item(root, "StairsFloor", new Vector3(-6f, 0f, 5f));
     }
 
-    static PracticeArea.EnemyData Enemy(string name, SaveFile.EnemyIDCode id, int count)
+    static PracticeArea.EnemyData Entry(GameObject prefab, int count)
     {
-        GameObject prefab = Engine.CreatePrefab(name);
-        prefab.AddComponent<MeshRenderer>();
+        return new PracticeArea.EnemyData { EnemyPrefab = prefab, SpawnCount = count, EnemyPhoto = new Material(prefab.name + "Photo"),
+            EnemyInfo = prefab.name.ToUpper() + " # Practice target" };
+    }
+
+    // A drone that hovers and navigates but is slow to react (the practice targets need no shots here).
+    static GameObject PracticeDrone()
+    {
+        GameObject prefab = Engine.CreatePrefab("PracticeDrone");
+        prefab.AddComponent<SphereCollider>().radius = 0.4f;
+        prefab.AddComponent<Rigidbody>().useGravity = false;
+        prefab.AddComponent<Damageable>().MaxHealth = 2;
+        prefab.AddComponent<Seeker>();
+        MapNavigator navigator = prefab.AddComponent<MapNavigator>();
+        navigator.NoGravity = true;
+        Drone drone = prefab.AddComponent<Drone>();
+        drone.IDCode = SaveFile.EnemyIDCode.BlueDrone;
+        drone.HoverSection = Child(prefab, "HoverSection");
+        drone.DeadDrone = Engine.CreatePrefab("DeadDrone");
+        drone.EyePosition = Child(prefab, "Eye").transform;
+        drone.BulletExitPoint = Child(prefab, "Muzzle").transform;
+        drone.VoiceAudio = prefab.AddComponent<AudioSource>();
+        drone.AgroSounds = new[] { new AudioClip("DroneAgro", 1f) };
+        drone.IdleSounds = new[] { new AudioClip("DroneIdle", 1f) };
+        drone.AngryIdleSounds = drone.IdleSounds;
+        drone.InitialReactionTime = 1000f;
+        drone.ReactionTime = 1000f;
+        return prefab;
+    }
+
+    static GameObject PracticeGuard()
+    {
+        GameObject prefab = Engine.CreatePrefab("PracticeGuard");
         prefab.AddComponent<CapsuleCollider>().center = Vector3.up;
         prefab.AddComponent<Damageable>();
-        prefab.AddComponent<DummyEnemy>().IDCode = id;
-        return new PracticeArea.EnemyData { EnemyPrefab = prefab, SpawnCount = count, EnemyPhoto = new Material(name + "Photo"),
-            EnemyInfo = name.ToUpper() + " # Practice target" };
+        prefab.AddComponent<DummyEnemy>().IDCode = SaveFile.EnemyIDCode.BlueGuard;
+        return prefab;
     }
 
     // A plasma pistol on a rack.
@@ -555,8 +584,7 @@ public static class HQ
         practice.CountText = BaseScene.Text(screen, "PracticeCount");
         practice.KillText = BaseScene.Text(screen, "PracticeKills");
         practice.CountDownText = BaseScene.Text(screen, "PracticeCountDown");
-        practice.EnemyDatabase = new[] { Enemy("PracticeGuard", SaveFile.EnemyIDCode.BlueGuard, 2),
-            Enemy("PracticeDrone", SaveFile.EnemyIDCode.BlueDrone, 3) };
+        practice.EnemyDatabase = new[] { Entry(PracticeDrone(), 2), Entry(PracticeGuard(), 3) };
         practice.LockImage = new Material("Locked");
         practice.ButtonGreen = new Material("ButtonGreen");
         practice.ButtonYellow = new Material("ButtonYellow");

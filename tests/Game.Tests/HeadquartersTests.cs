@@ -13,6 +13,13 @@ public class HeadquartersTests
         run.Game.GameSettings.SetupComplete = true;
         Engine.Quit();
         run.Boot();
+        // The device's buttons start released (the actions keep their state from earlier runs).
+        foreach (SteamVR_Action_Boolean action in new[] { SteamVR_Actions.default_Grab, SteamVR_Actions.default_Fire, SteamVR_Actions.default_ReleaseWeapon })
+        {
+            action.SetState(SteamVR_Input_Sources.LeftHand, false);
+            action.SetState(Right, false);
+        }
+        Engine.Frame();
         Assert.NotNull(GameObject.Find("Headquarters"));
         return run.Game;
     }
@@ -200,6 +207,11 @@ public class HeadquartersTests
         }
     }
 
+    static string Effect()
+    {
+        return GlobalGameInfo.Instance.VRCameraEye.transform.Find("MutatorEffect").GetComponentInChildren<ASCIIText>().DisplayText;
+    }
+
     // The product the coil dropped: the display copies beside it have no Grabbable.
     static GameObject Vended(string name)
     {
@@ -243,14 +255,14 @@ public class HeadquartersTests
             Assert.True(GameObject.Find("VendingMachine").GetComponent<Animator>().GetBool("HasSyringe"));
             Use(syringe);
             Assert.Equal(Mutator.OldSchooler, game.GameSettings.ActiveMutator);
-            Assert.Equal("Mutation: # Old Schooler", GameObject.Find("MutatorText").GetComponent<ASCIIText>().DisplayText);
+            Assert.Equal("Mutation: # Old Schooler", Effect());
             Assert.Equal(health + 1, player.MaxHealth);
 
             Press("ShowerButton");
             game.player.transform.position = GameObject.Find("MutatorDisabler").transform.position - Vector3.up;
             Engine.Frames(5);
             Assert.Equal(Mutator.None, game.GameSettings.ActiveMutator);
-            Assert.Equal("Mutations Removed", GameObject.Find("MutatorText").GetComponent<ASCIIText>().DisplayText);
+            Assert.Equal("Mutations Removed", Effect());
             Assert.Equal(health, player.MaxHealth);
 
             game.GameSettings.NoNeedles = true;
@@ -336,16 +348,16 @@ public class HeadquartersTests
     {
         using (GameRun run = new GameRun())
         {
-            BootHQ(run).GameSaveFile.AddKill(SaveFile.EnemyIDCode.BlueGuard);
+            BootHQ(run).GameSaveFile.AddKill(SaveFile.EnemyIDCode.BlueDrone);
             Engine.Quit();
             GameController game = run.Boot();
             Walk("PracticeDoor", "PracticeArea");
-            Assert.Equal("PRACTICEGUARD # Practice target", Shown("PracticeInfo"));
+            Assert.Equal("PRACTICEDRONE # Practice target", Shown("PracticeInfo"));
             Assert.Equal("1 Kill / 0 Deaths", Shown("PracticeKills"));
             Assert.Equal("2x", Shown("PracticeCount"));
 
             Press("PracticeNext");
-            Assert.StartsWith("PRACTICEDRONE  # # Defeat", Shown("PracticeInfo"));
+            Assert.StartsWith("PRACTICEGUARD  # # Defeat", Shown("PracticeInfo"));
             Assert.StartsWith("Locked", GameObject.Find("PracticeScreen").GetComponent<Renderer>().sharedMaterial.name);
             Press("PracticeStart");
             Engine.Frames(400);
@@ -391,7 +403,7 @@ public class HeadquartersTests
             Assert.Equal("GettingStarted", GameObject.Find("TutorialScreen").GetComponent<Renderer>().sharedMaterial.name);
 
             game.player.transform.position = new Vector3(6f, 0f, -6f);
-            Engine.Frames(3);
+            Engine.Frames(5);
             Assert.Equal(inventory.MaxRedAmmo - 1, inventory.NumRedAmmo);
             GameObject gun = GameObject.Find("PlasmaPistol");
             Transform left = game.LeftController.transform;
@@ -413,7 +425,7 @@ public class HeadquartersTests
             Assert.StartsWith("RELOAD # ", Shown("TutorialText"));
 
             game.player.transform.position = Vector3.zero;
-            Engine.Frames(3);
+            Engine.Frames(5);
             Assert.Null(inventory.EquippedWeaponLeft);
             Assert.True(Vector3.Distance(new Vector3(7f, 1f, -7f), gun.transform.position) < 0.01f);
             Assert.Equal(red, inventory.NumRedAmmo);
