@@ -615,8 +615,8 @@ public static class HQ
         GameObject range = Child(root, "GunRange", false);
         range.AddComponent<PracticeGunArea>().AmmoContainer = Child(range, "AmmoContainer").transform;
         GameObject rack = Child(range, "GunRack");
-        rack.transform.position = new Vector3(-3f, 0.49f, 1f);
-        rack.AddComponent<BoxCollider>().size = new Vector3(1f, 0.98f, 0.5f);
+        rack.transform.position = new Vector3(-3f, 0.48f, 1f);
+        rack.AddComponent<BoxCollider>().size = new Vector3(1f, 0.96f, 0.5f);
         RackGun(range, new Vector3(-3f, 1f, 1f));
         range.SetActive(true);
     }
@@ -638,8 +638,8 @@ public static class HQ
         tutorial.PrevButton = Button(room, "TutorialPrev", new Vector3(-0.5f, 1f, 1.5f));
         tutorial.NextButton = Button(room, "TutorialNext", new Vector3(0.5f, 1f, 1.5f));
         GameObject rack = Child(room, "TutorialRack");
-        rack.transform.position = new Vector3(7f, 0.49f, -7f);
-        rack.AddComponent<BoxCollider>().size = new Vector3(1f, 0.98f, 0.5f);
+        rack.transform.position = new Vector3(7f, 0.48f, -7f);
+        rack.AddComponent<BoxCollider>().size = new Vector3(1f, 0.96f, 0.5f);
         RackGun(room, new Vector3(7f, 1f, -7f));
         area.SetActive(true);
     }

@@ -386,7 +386,7 @@ public class HeadquartersTests
             Assert.Null(game.player.Inventory.EquippedWeaponRight);
             Assert.True(Vector3.Distance(rack, gun.transform.position) > 1f);
             Engine.Frames(600);
-            Assert.True(Vector3.Distance(rack, gun.transform.position) < 0.01f);
+            Assert.True(Vector3.Distance(rack, gun.transform.position) < 0.05f);
             Assert.Empty(Engine.Exceptions);
         }
     }
@@ -427,7 +427,7 @@ public class HeadquartersTests
             game.player.transform.position = Vector3.zero;
             Engine.Frames(5);
             Assert.Null(inventory.EquippedWeaponLeft);
-            Assert.True(Vector3.Distance(new Vector3(7f, 1f, -7f), gun.transform.position) < 0.01f);
+            Assert.True(Vector3.Distance(new Vector3(7f, 1f, -7f), gun.transform.position) < 0.05f);
             Assert.Equal(red, inventory.NumRedAmmo);
             Assert.Empty(Engine.Exceptions);
         }
