@@ -181,6 +181,7 @@ public static class HQ
         SpicyTrophy spicy = Trophy<SpicyTrophy>(shelf, "SpicyTrophy", 1f, missing, "SPICY!");
 
         GameObject icons = Child(root, "UnlockIcons");
+        icons.transform.position = new Vector3(-3f, 1.6f, 2.5f);
         Icon<BlastPistolUnlockIcon>(icons, 0);
         Icon<DartGunUnlockIcon>(icons, 1);
         Icon<LaserPistolUnlockIcon>(icons, 2);

@@ -53,7 +53,7 @@ public class HeadquartersTests
     {
         Vector3 pivot = GameObject.Find(lever).transform.position;
         Hand.position = GameObject.Find(lever + "Handle").transform.position;
-        Engine.Frame();
+        Engine.Frames(2);
         Hold(SteamVR_Actions.default_Grab, true);
         for (int step = 0; step <= 8; step++)
         {
@@ -229,7 +229,7 @@ public class HeadquartersTests
     static void Use(GameObject product)
     {
         Hand.position = product.transform.position;
-        Engine.Frame();
+        Engine.Frames(2);
         Hold(SteamVR_Actions.default_Grab, true);
         Hold(SteamVR_Actions.default_Fire, true);
         Hold(SteamVR_Actions.default_Fire, false);
@@ -259,8 +259,7 @@ public class HeadquartersTests
             Assert.Equal(health + 1, player.MaxHealth);
 
             Press("ShowerButton");
-            game.player.transform.position = GameObject.Find("MutatorDisabler").transform.position - Vector3.up;
-            Engine.Frames(5);
+            Stand(GameObject.Find("MutatorDisabler").transform.position - Vector3.up);
             Assert.Equal(Mutator.None, game.GameSettings.ActiveMutator);
             Assert.Equal("Mutations Removed", Effect());
             Assert.Equal(health, player.MaxHealth);
@@ -276,6 +275,13 @@ public class HeadquartersTests
             Assert.Equal(health + 1, game.player.GetComponent<Damageable>().MaxHealth);
             Assert.Empty(Engine.Exceptions);
         }
+    }
+
+    // The player steps to the spot and stays for a few physics steps.
+    static void Stand(Vector3 at)
+    {
+        GlobalGameInfo.Instance.PlayerControllerInstance.transform.position = at;
+        Engine.Frames(15);
     }
 
     // The player walks into the volume and waits there until the next map is in.
@@ -402,13 +408,12 @@ public class HeadquartersTests
             Assert.StartsWith("WEAPON TUTORIAL # Pick up a gun", Shown("TutorialText"));
             Assert.Equal("GettingStarted", GameObject.Find("TutorialScreen").GetComponent<Renderer>().sharedMaterial.name);
 
-            game.player.transform.position = new Vector3(6f, 0f, -6f);
-            Engine.Frames(5);
+            Stand(new Vector3(6f, 0f, -6f));
             Assert.Equal(inventory.MaxRedAmmo - 1, inventory.NumRedAmmo);
             GameObject gun = GameObject.Find("PlasmaPistol");
             Transform left = game.LeftController.transform;
             left.position = gun.transform.position;
-            Engine.Frame();
+            Engine.Frames(2);
             SteamVR_Actions.default_Grab.SetState(SteamVR_Input_Sources.LeftHand, true);
             Engine.Frames(2);
             Assert.Same(gun, inventory.EquippedWeaponLeft);
@@ -424,8 +429,7 @@ public class HeadquartersTests
             Press("TutorialPrev");
             Assert.StartsWith("RELOAD # ", Shown("TutorialText"));
 
-            game.player.transform.position = Vector3.zero;
-            Engine.Frames(5);
+            Stand(Vector3.zero);
             Assert.Null(inventory.EquippedWeaponLeft);
             Assert.True(Vector3.Distance(new Vector3(7f, 1f, -7f), gun.transform.position) < 0.05f);
             Assert.Equal(red, inventory.NumRedAmmo);
