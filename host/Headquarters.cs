@@ -27,7 +27,8 @@ public static partial class Scenes
 
 public static class HQ
 {
-    // The player's body capsule and mouth, and the map-title banners' text, where the base scene has none yet.
+    // The player's body capsule and mouth, the mutator effect before the eye and the map-title banners' text,
+    // where the base scene has none yet.
     public static void PlayerParts()
     {
         GameController controller = BaseScene.Controller;
