@@ -50,6 +50,10 @@ public static class HQ
             capsule.HeadLocation = controller.MainCamera.transform;
             capsule.VRCameraRig = controller.MainCamera.transform.parent.gameObject;
         }
+        if (controller.BaseWeapons.Length == 0)
+        {
+            controller.BaseWeapons = new[] { SMG() };
+        }
         if (controller.MainCamera.transform.Find("MutatorEffect") == null)
         {
             GameObject effect = Child(controller.MainCamera.gameObject, "MutatorEffect", false);
@@ -65,6 +69,44 @@ public static class HQ
             mouth.AddComponent<Rigidbody>().isKinematic = true;
             mouth.AddComponent<Mouth>().MouthOwner = body.GetComponent<Damageable>();
         }
+    }
+
+    // An SMG drop, the weapon that a saved run hands back (GetWeaponObject).
+    static GameObject SMG()
+    {
+        GameObject go = Engine.CreatePrefab("SMGWeaponDrop");
+        go.SetActive(false);
+        go.AddComponent<BoxCollider>().size = Vector3.one * 0.04f;
+        go.AddComponent<Rigidbody>();
+        Grabbable grip = go.AddComponent<Grabbable>();
+        grip.IsPhysicsBased = false;
+        Grabbable second = Child(go, "SecondaryGrip").AddComponent<Grabbable>();
+        second.transform.localPosition = new Vector3(0f, 0f, 0.2f);
+        second.IsPhysicsBased = false;
+        second.ParentGripLocation = grip;
+        grip.SecondaryGripLocation = second;
+        MachinePistol gun = go.AddComponent<MachinePistol>();
+        gun.SecondaryGrip = second;
+        gun.SwitchSound = new AudioClip("Switch", 0.2f);
+        gun.GunAudioSource = go.AddComponent<AudioSource>();
+        gun.BulletSpawnPoint = Child(go, "Muzzle").transform;
+        gun.MagazineSnapLocation = Child(go, "MagazineSnap").transform;
+        gun.Batteries = new GameObject[14];
+        for (int i = 0; i < 14; i++)
+        {
+            gun.Batteries[i] = Child(go, "Cell" + i);
+        }
+        GameObject clip = Engine.CreatePrefab("SMGClip");
+        clip.AddComponent<BoxCollider>().size = Vector3.one * 0.04f;
+        clip.AddComponent<Rigidbody>();
+        clip.AddComponent<Grabbable>().IsPhysicsBased = false;
+        Loadable ammo = clip.AddComponent<Loadable>();
+        ammo.UsedAmmoType = AmmoType.Red;
+        ammo.enabled = false;
+        gun.MagazinePrefab = clip;
+        gun.enabled = false;
+        go.SetActive(true);
+        return go;
     }
 
     public static MapStatic Map(GameObject root, string title)

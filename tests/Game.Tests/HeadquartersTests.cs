@@ -314,6 +314,15 @@ public class HeadquartersTests
             int health = player.GetCurrentHealth();
             game.player.Inventory.SetAmmo(AmmoType.Red, 7);
             game.Loop = 1;
+            GameObject smg = Object.Instantiate(game.GetWeaponObject(SaveFile.WeaponUnlockFlags.SMG));
+            smg.transform.position = new Vector3(1f, 1f, 1f);
+            Engine.Frame();
+            game.LeftController.transform.position = smg.transform.position;
+            Engine.Frames(2);
+            SteamVR_Actions.default_Grab.SetState(SteamVR_Input_Sources.LeftHand, true);
+            Engine.Frames(2);
+            SteamVR_Actions.default_Grab.SetState(SteamVR_Input_Sources.LeftHand, false);
+            Assert.Same(smg, game.player.Inventory.EquippedWeaponLeft);
             PullLever("SaveLever", true);
             Assert.True(game.TriggerSaveOnNextMapChange);
             Assert.NotNull(GameObject.Find("SaveSign"));
@@ -330,6 +339,7 @@ public class HeadquartersTests
             Assert.Equal(health, game.player.GetComponent<Damageable>().GetCurrentHealth());
             Assert.Equal(7, game.player.Inventory.NumRedAmmo);
             Assert.Equal(1, game.Loop);
+            Assert.NotNull(GlobalGameInfo.Instance.Map.DropContainer.transform.Find("SMGWeaponDrop(Clone)"));
             Assert.False(game.GameSaveFile.IsSaveDataAvailable);
 
             PullLever("SaveLever", true);
