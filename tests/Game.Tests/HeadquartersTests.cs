@@ -1,0 +1,449 @@
+using System.Linq;
+using System.IO;
+using UnityEngine;
+using Valve.VR;
+using Xunit;
+
+public class HeadquartersTests
+{
+    // Boots once to write the settings with the setup done, then boots into the headquarters.
+    static GameController BootHQ(GameRun run)
+    {
+        run.Boot();
+        run.Game.GameSettings.SetupComplete = true;
+        Engine.Quit();
+        run.Boot();
+        // The device's buttons start released (the actions keep their state from earlier runs).
+        foreach (SteamVR_Action_Boolean action in new[] { SteamVR_Actions.default_Grab, SteamVR_Actions.default_Fire, SteamVR_Actions.default_ReleaseWeapon })
+        {
+            action.SetState(SteamVR_Input_Sources.LeftHand, false);
+            action.SetState(Right, false);
+        }
+        Engine.Frame();
+        Assert.NotNull(GameObject.Find("Headquarters"));
+        return run.Game;
+    }
+
+    const SteamVR_Input_Sources Right = SteamVR_Input_Sources.RightHand;
+
+    static Transform Hand
+    {
+        get { return GlobalGameInfo.Instance.RightController.transform; }
+    }
+
+    static void Hold(SteamVR_Action_Boolean action, bool down)
+    {
+        action.SetState(Right, down);
+        Engine.Frame();
+    }
+
+    // The pointing hand touches the button and pulls the trigger.
+    static void Press(string button)
+    {
+        Hand.position = GameObject.Find(button).transform.position;
+        Engine.Frames(2);
+        Hold(SteamVR_Actions.default_Fire, true);
+        Hold(SteamVR_Actions.default_Fire, false);
+        Hand.position = new Vector3(0f, 1f, 0f);
+        Engine.Frames(30);
+    }
+
+    // Grabs the lever's handle and swings it about the lever's x axis, towards -z to engage it, back up to release it.
+    static void PullLever(string lever, bool engage)
+    {
+        Vector3 pivot = GameObject.Find(lever).transform.position;
+        Hand.position = GameObject.Find(lever + "Handle").transform.position;
+        Engine.Frames(2);
+        Hold(SteamVR_Actions.default_Grab, true);
+        for (int step = 0; step <= 8; step++)
+        {
+            float angle = (engage ? -step : step - 8) * 10f * Mathf.Deg2Rad;
+            Hand.position = pivot + 0.3f * new Vector3(0f, Mathf.Cos(angle), Mathf.Sin(angle));
+            Engine.Frames(2);
+        }
+        Hold(SteamVR_Actions.default_Grab, false);
+        Hand.position = new Vector3(0f, 1f, 0f);
+        Engine.Frames(2);
+    }
+
+    static GameObject Copy(string name)
+    {
+        return GameObject.Find(name + "(Clone)");
+    }
+
+    [Fact]
+    public void EatingADifficultyFoodSetsDifficultyAndMaxHealth()
+    {
+        using (GameRun run = new GameRun())
+        {
+            GameController game = BootHQ(run);
+            Damageable player = game.player.GetComponent<Damageable>();
+            Assert.Null(GameObject.Find("SpicySign"));
+            Assert.Null(Copy("HotSauce"));
+
+            Copy("Cheese").transform.position = game.player.MouthTransform.position;
+            Engine.Frames(3);
+            Assert.Equal(GlobalGameInfo.Difficulty.Easy, GlobalGameInfo.Instance.GetDifficulty());
+            Assert.Equal(GlobalGameInfo.Difficulty.Easy, game.GameSettings.PreferredDifficulty);
+            Assert.Equal(5, player.MaxHealth);
+            Assert.Equal(5, player.GetCurrentHealth());
+            Assert.True(GameObject.Find("EasySign").GetComponent<Renderer>().enabled);
+            Assert.False(GameObject.Find("HardSign").GetComponent<Renderer>().enabled);
+
+            game.GameSettings.ActiveMutator = Mutator.OldSchooler;
+            Copy("Chili").transform.position = game.player.MouthTransform.position;
+            Engine.Frames(3);
+            Assert.Equal(GlobalGameInfo.Difficulty.Hard, game.GameSettings.PreferredDifficulty);
+            Assert.Equal(4, player.MaxHealth);
+
+            // Once unlocked, the spicy sign and food are out; the preferred difficulty comes back on the next start.
+            game.GameSaveFile.SetSpicyUnlocked();
+            game.GameSettings.ActiveMutator = Mutator.None;
+            Engine.Quit();
+            game = run.Boot();
+            Assert.Equal(GlobalGameInfo.Difficulty.Hard, GlobalGameInfo.Instance.GetDifficulty());
+            Assert.True(GameObject.Find("HardSign").GetComponent<Renderer>().enabled);
+            Assert.NotNull(GameObject.Find("SpicySign"));
+            Copy("HotSauce").transform.position = game.player.MouthTransform.position;
+            Engine.Frames(3);
+            Assert.Equal(GlobalGameInfo.Difficulty.Spicy, GlobalGameInfo.Instance.GetDifficulty());
+            Assert.Equal(3, game.player.GetComponent<Damageable>().MaxHealth);
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+
+    static string Description(string trophy)
+    {
+        return GameObject.Find(trophy).GetComponentInChildren<ASCIIText>(true).DisplayText;
+    }
+
+    [Fact]
+    public void TrophyRoomShowsTheProgressFileAndOpensTheMinigunCabinetAtFullCompletion()
+    {
+        using (GameRun run = new GameRun())
+        {
+            GameController game = BootHQ(run);
+            game.GameSaveFile.SetUnlocked(SaveFile.WeaponUnlockFlags.Revolver);
+            for (int i = 0; i < 120; i++)
+            {
+                game.GameSaveFile.AddKill(SaveFile.WeaponUnlockFlags.Revolver);
+            }
+            Engine.Quit();
+            run.Boot();
+            Assert.Equal("REVOLVER KILLS: 120Ö", Description("RevolverTrophy"));
+            Assert.Equal("Silver", GameObject.Find("RevolverTrophy").GetComponent<Renderer>().sharedMaterial.name);
+            Assert.Null(GameObject.Find("DroneTrophy"));
+            Assert.Equal("LOCKED: DroneTrophy", Description("MissingTrophy(Clone)"));
+            Assert.Equal("Revolver: UNLOCKED", GameObject.Find("RevolverUnlockIcon").GetComponent<ToolTipText>().Text);
+            Assert.Equal("LOCKED", GameObject.Find("DartGunUnlockIcon").GetComponent<ToolTipText>().Text);
+            Assert.Equal("33% # COMPLETION", GameObject.Find("PieText").GetComponent<ASCIIText>().DisplayText);
+            Assert.NotNull(GameObject.Find("GlassCase"));
+            Assert.True(GameObject.Find("Minigun").GetComponent<Grabbable>().Disabled);
+
+            for (int i = 0; i < 200; i++)
+            {
+                run.Game.GameSaveFile.AddKill(SaveFile.WeaponUnlockFlags.Revolver);
+                run.Game.GameSaveFile.AddKill(SaveFile.EnemyIDCode.BlueDrone);
+            }
+            run.Game.GameSaveFile.SetSpicyUnlocked();
+            Engine.Quit();
+            run.Boot();
+            Assert.Equal("Gold", GameObject.Find("DroneTrophy").GetComponent<Renderer>().sharedMaterial.name);
+            Assert.Equal("Blast Pistol: UNLOCKED", GameObject.Find("BlastPistolUnlockIcon").GetComponent<ToolTipText>().Text);
+            Assert.Equal("100% # COMPLETION", GameObject.Find("PieText").GetComponent<ASCIIText>().DisplayText);
+            Assert.Null(GameObject.Find("GlassCase"));
+            Assert.False(GameObject.Find("Minigun").GetComponent<Grabbable>().Disabled);
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void ChallengeLeverAndSeedPanelSetTheRunOptionsAndTheSeedIsKept()
+    {
+        using (GameRun run = new GameRun())
+        {
+            BootHQ(run).GameSaveFile.ChallengeModeUnlocked = true;
+            Engine.Quit();
+            GameController game = run.Boot();
+            Assert.NotNull(GameObject.Find("ChallengePanel"));
+            Assert.Null(GameObject.Find("BlueGunWallSegment"));
+
+            PullLever("ChallengeLever", true);
+            Assert.True(game.MonthlyChallengeMode);
+            Assert.NotNull(GameObject.Find("MutatorDisabler"));
+            Assert.NotNull(GameObject.Find("DisabledSign"));
+            PullLever("ChallengeLever", false);
+            Assert.False(game.MonthlyChallengeMode);
+            Assert.Null(GameObject.Find("MutatorDisabler"));
+
+            Assert.Null(GameObject.Find("Up1"));
+            PullLever("SeedLever", true);
+            Assert.True(game.RandomSeedEnabled);
+            Press("Up1");
+            Press("Up1");
+            Press("Down3");
+            Assert.Equal("C", GameObject.Find("Digit1").GetComponent<ASCIIText>().DisplayText);
+            Assert.Equal("@", GameObject.Find("Digit3").GetComponent<ASCIIText>().DisplayText);
+            Assert.Equal(TextToNumber.ConvertToSeedNumber("ACA@"), game.GameSettings.PreferredRandomSeed);
+            Assert.Equal(game.GameSettings.PreferredRandomSeed, game.RandomSeed);
+
+            // The elevator takes the run, with the seed, to the first generated level.
+            game.player.transform.position = new Vector3(0f, 0f, 8f);
+            for (int i = 0; i < 300 && GlobalGameInfo.Instance.CurrentMapName != "map01_sewers"; i++)
+            {
+                Engine.Frame();
+            }
+            Engine.Frames(3);
+            Assert.Equal("map01_sewers", GlobalGameInfo.Instance.CurrentMapName);
+            Assert.True(game.RandomSeedEnabled);
+            Assert.Equal(TextToNumber.ConvertToSeedNumber("ACA@"), game.RandomSeed);
+
+            Engine.Quit();
+            Assert.Contains("random_seed ACA@", File.ReadAllText(run.GameFile("config_2.cfg")));
+            game = run.Boot();
+            Assert.False(game.RandomSeedEnabled);
+            Assert.Equal("C", GameObject.Find("Digit1").GetComponent<ASCIIText>().DisplayText);
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+
+    static string Effect()
+    {
+        return GlobalGameInfo.Instance.VRCameraEye.transform.Find("MutatorEffect").GetComponentInChildren<ASCIIText>().DisplayText;
+    }
+
+    // The product the coil dropped: the display copies beside it have no Grabbable.
+    static GameObject Vended(string name)
+    {
+        foreach (Transform item in GameObject.Find("VendingMachine").transform)
+        {
+            if (item.name == name + "(Clone)" && item.GetComponent<Grabbable>() != null)
+            {
+                return item.gameObject;
+            }
+        }
+        return null;
+    }
+
+    // Takes the product from the tray and pulls the trigger: injects the syringe, or pops the popper.
+    static void Use(GameObject product)
+    {
+        Hand.position = product.transform.position;
+        Engine.Frames(2);
+        Hold(SteamVR_Actions.default_Grab, true);
+        Hold(SteamVR_Actions.default_Fire, true);
+        Hold(SteamVR_Actions.default_Fire, false);
+        Hold(SteamVR_Actions.default_Grab, false);
+    }
+
+    [Fact]
+    public void VendedMutatorSetsTheMutatorAndTheShowerRemovesIt()
+    {
+        using (GameRun run = new GameRun())
+        {
+            BootHQ(run).GameSaveFile.SetUnlocked(SaveFile.MutatorUnlockFlags.OldSchooler);
+            Engine.Quit();
+            GameController game = run.Boot();
+            Damageable player = game.player.GetComponent<Damageable>();
+            int health = player.MaxHealth;
+            Assert.Null(GameObject.Find("ButtonChaosCompound"));
+
+            Press("ButtonOldSchooler");
+            Engine.Frames(60);
+            GameObject syringe = Vended("SyringeOldSchooler");
+            Assert.NotNull(syringe);
+            Assert.True(GameObject.Find("VendingMachine").GetComponent<Animator>().GetBool("HasSyringe"));
+            Use(syringe);
+            Assert.Equal(Mutator.OldSchooler, game.GameSettings.ActiveMutator);
+            Assert.Equal("Mutation: # Old Schooler", Effect());
+            Assert.Equal(health + 1, player.MaxHealth);
+
+            Press("ShowerButton");
+            Stand(GameObject.Find("MutatorDisabler").transform.position - Vector3.up);
+            Assert.Equal(Mutator.None, game.GameSettings.ActiveMutator);
+            Assert.Equal("Mutations Removed", Effect());
+            Assert.Equal(health, player.MaxHealth);
+
+            game.GameSettings.NoNeedles = true;
+            Engine.Quit();
+            game = run.Boot();
+            Press("ButtonOldSchooler");
+            Engine.Frames(60);
+            Assert.Null(Vended("SyringeOldSchooler"));
+            Use(Vended("PopperOldSchooler"));
+            Assert.Equal(Mutator.OldSchooler, game.GameSettings.ActiveMutator);
+            Assert.Equal(health + 1, game.player.GetComponent<Damageable>().MaxHealth);
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+
+    // The player steps to the spot and stays for a few physics steps.
+    static void Stand(Vector3 at)
+    {
+        GlobalGameInfo.Instance.PlayerControllerInstance.transform.position = at;
+        Engine.Frames(15);
+    }
+
+    // The player walks into the volume and waits there until the next map is in.
+    static void Walk(string volume, string map)
+    {
+        Vector3 at = GameObject.Find(volume).transform.position;
+        GlobalGameInfo.Instance.PlayerControllerInstance.transform.position = new Vector3(at.x, 0f, at.z);
+        for (int i = 0; i < 600 && (GlobalGameInfo.Instance.Map == null || GlobalGameInfo.Instance.Map.name != map); i++)
+        {
+            Engine.Frame();
+        }
+        Assert.Equal(map, GlobalGameInfo.Instance.Map.name);
+        Engine.Frames(3);
+    }
+
+    [Fact]
+    public void SaveLeverStoresTheRunTheNextRunContinuesItAndTheDeleteLeverClearsIt()
+    {
+        using (GameRun run = new GameRun())
+        {
+            GameController game = BootHQ(run);
+            Engine.RegisterScene("map01_sewers", () => HQ.SaveLevel("map01_sewers", "map01_sewers_b"));
+            Engine.RegisterScene("map01_sewers_b", () => HQ.SaveLevel("map01_sewers_b", "map02_lobby"));
+            Assert.Null(GameObject.Find("SavedRunSign"));
+            Assert.Null(GameObject.Find("DeleteSaveLever"));
+            Walk("HQElevator", "map01_sewers");
+
+            Damageable player = game.player.GetComponent<Damageable>();
+            player.ChangeHealth(-1);
+            int health = player.GetCurrentHealth();
+            game.player.Inventory.SetAmmo(AmmoType.Red, 7);
+            game.Loop = 1;
+            GameObject smg = Object.Instantiate(game.GetWeaponObject(SaveFile.WeaponUnlockFlags.SMG));
+            smg.transform.position = new Vector3(1f, 1f, 1f);
+            Engine.Frame();
+            game.LeftController.transform.position = smg.transform.position;
+            Engine.Frames(2);
+            SteamVR_Actions.default_Grab.SetState(SteamVR_Input_Sources.LeftHand, true);
+            Engine.Frames(2);
+            SteamVR_Actions.default_Grab.SetState(SteamVR_Input_Sources.LeftHand, false);
+            Assert.Same(smg, game.player.Inventory.EquippedWeaponLeft);
+            PullLever("SaveLever", true);
+            Assert.True(game.TriggerSaveOnNextMapChange);
+            Assert.NotNull(GameObject.Find("SaveSign"));
+            Walk("Exit", "Headquarters");
+            Assert.True(game.GameSaveFile.IsSaveDataAvailable);
+            Assert.Equal(Mutator.None, game.GameSettings.ActiveMutator);
+
+            Engine.Quit();
+            game = run.Boot();
+            Engine.RegisterScene("map01_sewers_b", () => HQ.SaveLevel("map01_sewers_b", "map02_lobby"));
+            Assert.NotNull(GameObject.Find("SavedRunSign"));
+            Assert.NotNull(GameObject.Find("DeleteSaveLever"));
+            Walk("HQElevator", "map01_sewers_b");
+            Assert.Equal(health, game.player.GetComponent<Damageable>().GetCurrentHealth());
+            Assert.Equal(7, game.player.Inventory.NumRedAmmo);
+            Assert.Equal(1, game.Loop);
+            Assert.NotNull(GlobalGameInfo.Instance.Map.DropContainer.transform.Find("SMGWeaponDrop(Clone)"));
+            Assert.False(game.GameSaveFile.IsSaveDataAvailable);
+
+            PullLever("SaveLever", true);
+            Walk("Exit", "Headquarters");
+            Assert.NotNull(GameObject.Find("SavedRunSign"));
+            PullLever("DeleteSaveLever", true);
+            Assert.True(game.GameSaveFile.IsSaveDataAvailable);
+            PullLever("DeleteSaveLever", false);
+            Assert.False(game.GameSaveFile.IsSaveDataAvailable);
+            Assert.Null(GameObject.Find("SavedRunSign"));
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+
+    static string Shown(string text)
+    {
+        return GameObject.Find(text).GetComponent<ASCIIText>().DisplayText;
+    }
+
+    [Fact]
+    public void PracticeScreenSpawnsKnownEnemiesAndTheGunRangeReturnsReleasedGuns()
+    {
+        using (GameRun run = new GameRun())
+        {
+            BootHQ(run).GameSaveFile.AddKill(SaveFile.EnemyIDCode.BlueDrone);
+            Engine.Quit();
+            GameController game = run.Boot();
+            Walk("PracticeDoor", "PracticeArea");
+            Assert.Equal("PRACTICEDRONE # Practice target", Shown("PracticeInfo"));
+            Assert.Equal("1 Kill / 0 Deaths", Shown("PracticeKills"));
+            Assert.Equal("2x", Shown("PracticeCount"));
+
+            Press("PracticeNext");
+            Assert.StartsWith("PRACTICEGUARD  # # Defeat", Shown("PracticeInfo"));
+            Assert.StartsWith("Locked", GameObject.Find("PracticeScreen").GetComponent<Renderer>().sharedMaterial.name);
+            Press("PracticeStart");
+            Engine.Frames(400);
+            Assert.Equal(0, GameObject.Find("EnemyContainer").transform.childCount);
+
+            Press("PracticePrev");
+            Press("PracticeMore");
+            Assert.Equal("3x", Shown("PracticeCount"));
+            Press("PracticeStart");
+            Engine.Frames(400);
+            Assert.Equal(3, GameObject.Find("EnemyContainer").transform.childCount);
+            Assert.Equal(3, GlobalGameInfo.Instance.Map.Enemies.Count);
+            Assert.NotNull(GameObject.Find("FightLights"));
+            Assert.Null(GameObject.Find("CalmLights"));
+
+            GameObject gun = GameObject.Find("PlasmaPistol");
+            Vector3 rack = gun.transform.position;
+            Hand.position = rack;
+            Engine.Frame();
+            Hold(SteamVR_Actions.default_Grab, true);
+            Assert.Same(gun, game.player.Inventory.EquippedWeaponRight);
+            Hand.position = rack + new Vector3(1f, 0f, 1f);
+            Hold(SteamVR_Actions.default_Grab, false);
+            Hold(SteamVR_Actions.default_ReleaseWeapon, true);
+            Hold(SteamVR_Actions.default_ReleaseWeapon, false);
+            Assert.Null(game.player.Inventory.EquippedWeaponRight);
+            Assert.True(Vector3.Distance(rack, gun.transform.position) > 1f);
+            Engine.Frames(600);
+            Assert.True(Vector3.Distance(rack, gun.transform.position) < 0.05f);
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void TutorialRoomPagesThroughTheHeldGunsTextAndTopsUpAmmoInside()
+    {
+        using (GameRun run = new GameRun())
+        {
+            GameController game = BootHQ(run);
+            InventoryManager inventory = game.player.Inventory;
+            int red = inventory.NumRedAmmo;
+            Assert.StartsWith("WEAPON TUTORIAL # Pick up a gun", Shown("TutorialText"));
+            Assert.Equal("GettingStarted", GameObject.Find("TutorialScreen").GetComponent<Renderer>().sharedMaterial.name);
+
+            Stand(new Vector3(6f, 0f, -6f));
+            Assert.Equal(inventory.MaxRedAmmo - 1, inventory.NumRedAmmo);
+            GameObject gun = GameObject.Find("PlasmaPistol");
+            Transform left = game.LeftController.transform;
+            left.position = gun.transform.position;
+            Engine.Frames(2);
+            SteamVR_Actions.default_Grab.SetState(SteamVR_Input_Sources.LeftHand, true);
+            Engine.Frames(2);
+            Assert.Same(gun, inventory.EquippedWeaponLeft);
+            Assert.Equal("PLASMA PISTOL # Pull the trigger to fire.", Shown("TutorialText"));
+            Assert.Equal("PlasmaPistolFire", GameObject.Find("TutorialScreen").GetComponent<Renderer>().sharedMaterial.name);
+
+            Press("TutorialNext");
+            Assert.StartsWith("RELOAD # Take ammo with ", Shown("TutorialText"));
+            Assert.Equal("PlasmaPistolReload", GameObject.Find("TutorialScreen").GetComponent<Renderer>().sharedMaterial.name);
+            Press("TutorialNext");
+            Press("TutorialNext");
+            Assert.StartsWith("STORE # Press ", Shown("TutorialText"));
+            Press("TutorialPrev");
+            Assert.StartsWith("RELOAD # ", Shown("TutorialText"));
+
+            Stand(Vector3.zero);
+            Assert.Null(inventory.EquippedWeaponLeft);
+            Assert.True(Vector3.Distance(new Vector3(7f, 1f, -7f), gun.transform.position) < 0.05f);
+            Assert.Equal(red, inventory.NumRedAmmo);
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+}
