@@ -27,33 +27,10 @@ public static partial class Scenes
 
 public static class HQ
 {
-    // The player's body capsule and mouth, the mutator effect before the eye and the map-title banners' text,
-    // where the base scene has none yet.
+    // The mutator effect before the eye, where the base scene has none yet.
     public static void PlayerParts()
     {
         GameController controller = BaseScene.Controller;
-        if (controller.NewMaptext.GetComponentInChildren<ASCIIText>(true) == null)
-        {
-            controller.NewMaptext = Engine.CreatePrefab("NewMaptext");
-            BaseScene.Text(controller.NewMaptext, "Text");
-            controller.Looptext = Engine.CreatePrefab("Looptext");
-            BaseScene.Text(controller.Looptext, "Text");
-        }
-        GameObject body = controller.player.gameObject;
-        if (body.GetComponent<VRPlayerCapsule>() == null)
-        {
-            controller.movecap.radius = 0.25f;
-            controller.movecap.height = 1.4f;
-            controller.movecap.center = new Vector3(0f, 0.705f, 0f);
-            body.AddComponent<Rigidbody>().isKinematic = true;
-            VRPlayerCapsule capsule = body.AddComponent<VRPlayerCapsule>();
-            capsule.HeadLocation = controller.MainCamera.transform;
-            capsule.VRCameraRig = controller.MainCamera.transform.parent.gameObject;
-        }
-        if (controller.BaseWeapons.Length == 0)
-        {
-            controller.BaseWeapons = new[] { SMG() };
-        }
         if (controller.MainCamera.transform.Find("MutatorEffect") == null)
         {
             GameObject effect = Child(controller.MainCamera.gameObject, "MutatorEffect", false);
@@ -61,52 +38,6 @@ public static class HQ
             effect.AddComponent<ParticleSystemRenderer>();
             BaseScene.Text(effect, "MutatorText");
         }
-        GameObject mouth = controller.player.MouthTransform.gameObject;
-        if (mouth.GetComponent<Mouth>() == null)
-        {
-            mouth.AddComponent<SphereCollider>().isTrigger = true;
-            mouth.GetComponent<SphereCollider>().radius = 0.1f;
-            mouth.AddComponent<Rigidbody>().isKinematic = true;
-            mouth.AddComponent<Mouth>().MouthOwner = body.GetComponent<Damageable>();
-        }
-    }
-
-    // An SMG drop, the weapon that a saved run hands back (GetWeaponObject).
-    static GameObject SMG()
-    {
-        GameObject go = Engine.CreatePrefab("SMGWeaponDrop");
-        go.SetActive(false);
-        go.AddComponent<BoxCollider>().size = Vector3.one * 0.04f;
-        go.AddComponent<Rigidbody>();
-        Grabbable grip = go.AddComponent<Grabbable>();
-        grip.IsPhysicsBased = false;
-        Grabbable second = Child(go, "SecondaryGrip").AddComponent<Grabbable>();
-        second.transform.localPosition = new Vector3(0f, 0f, 0.2f);
-        second.IsPhysicsBased = false;
-        second.ParentGripLocation = grip;
-        grip.SecondaryGripLocation = second;
-        MachinePistol gun = go.AddComponent<MachinePistol>();
-        gun.SecondaryGrip = second;
-        gun.SwitchSound = new AudioClip("Switch", 0.2f);
-        gun.GunAudioSource = go.AddComponent<AudioSource>();
-        gun.BulletSpawnPoint = Child(go, "Muzzle").transform;
-        gun.MagazineSnapLocation = Child(go, "MagazineSnap").transform;
-        gun.Batteries = new GameObject[14];
-        for (int i = 0; i < 14; i++)
-        {
-            gun.Batteries[i] = Child(go, "Cell" + i);
-        }
-        GameObject clip = Engine.CreatePrefab("SMGClip");
-        clip.AddComponent<BoxCollider>().size = Vector3.one * 0.04f;
-        clip.AddComponent<Rigidbody>();
-        clip.AddComponent<Grabbable>().IsPhysicsBased = false;
-        Loadable ammo = clip.AddComponent<Loadable>();
-        ammo.UsedAmmoType = AmmoType.Red;
-        ammo.enabled = false;
-        gun.MagazinePrefab = clip;
-        gun.enabled = false;
-        go.SetActive(true);
-        return go;
     }
 
     public static MapStatic Map(GameObject root, string title)
@@ -502,11 +433,11 @@ public static class HQ
         GameObject corner = Child(map, "SaveCorner", false);
         corner.AddComponent<SaveLeverHider>();
         TextLever<SaveLever>(corner, "SaveLever", position, "SAVE ON EXIT", "NO SAVE");
-        GameObject sensor = Volume(corner, "SaveSensor", position + new Vector3(0f, 0f, 2f), new Vector3(2f, 2f, 2f));
+        GameObject sensor = Volume(corner, "SaveSensor", position + new Vector3(0f, 1f, 2f), new Vector3(2f, 2f, 2f));
         SaveGameContinueSensor sign = sensor.AddComponent<SaveGameContinueSensor>();
         sign.SaveSign = Item(corner, "SaveSign", position + new Vector3(0f, 1.2f, 2f));
         sensor.SetActive(true);
-        GameObject exit = Volume(map, "Exit", position + new Vector3(0f, 0f, 4f), new Vector3(2f, 2f, 2f));
+        GameObject exit = Volume(map, "Exit", position + new Vector3(0f, 1f, 4f), new Vector3(2f, 2f, 2f));
         exit.AddComponent<NextLevelTrigger>().NextMapName = nextMap;
         exit.SetActive(true);
         corner.SetActive(true);

@@ -188,7 +188,7 @@ public class HeadquartersTests
             Assert.Equal(game.GameSettings.PreferredRandomSeed, game.RandomSeed);
 
             // The elevator takes the run, with the seed, to the first generated level.
-            game.player.transform.position = new Vector3(0f, 0f, 8f);
+            Step(new Vector3(0f, 0f, 8f));
             for (int i = 0; i < 300 && GlobalGameInfo.Instance.CurrentMapName != "map01_sewers"; i++)
             {
                 Engine.Frame();
@@ -277,10 +277,16 @@ public class HeadquartersTests
         }
     }
 
+    // The player steps onto the floor spot: the head (the eye) goes above it and the body follows under the head.
+    static void Step(Vector3 at)
+    {
+        GlobalGameInfo.Instance.VRCameraEye.transform.position = at + new Vector3(0f, 1.6f, 0f);
+    }
+
     // The player steps to the spot and stays for a few physics steps.
     static void Stand(Vector3 at)
     {
-        GlobalGameInfo.Instance.PlayerControllerInstance.transform.position = at;
+        Step(at);
         Engine.Frames(15);
     }
 
@@ -288,7 +294,7 @@ public class HeadquartersTests
     static void Walk(string volume, string map)
     {
         Vector3 at = GameObject.Find(volume).transform.position;
-        GlobalGameInfo.Instance.PlayerControllerInstance.transform.position = new Vector3(at.x, 0f, at.z);
+        Step(new Vector3(at.x, 0f, at.z));
         for (int i = 0; i < 600 && (GlobalGameInfo.Instance.Map == null || GlobalGameInfo.Instance.Map.name != map); i++)
         {
             Engine.Frame();
