@@ -22,13 +22,17 @@ class Hands
         Block("RangeRearWall", "MapPathSolid", new Vector3(0f, 5f, -25f), new Vector3(60f, 10f, 0.2f));
     }
 
-    // Boots past the first-run setup room (its shootable icons stand in the line of fire) into headquarters.
+    // Boots past the first-run setup room into headquarters left bare: the room's shootable icons and headquarters'
+    // contents (trigger volumes in the line of fire, a map that readies the wrist's elevator button, a Menu-layer
+    // object the resting hands point at) are not the range's.
     public static Hands InRange(GameRun run)
     {
         run.Boot();
         run.Game.GameSettings.SetupComplete = true;
         Engine.Quit();
-        run.Boot();
+        BaseScene.Build();
+        Engine.RegisterScene("map00_headquaters", () => new GameObject("Headquarters"));
+        Engine.Frames(3);
         Assert.NotNull(GameObject.Find("Headquarters"));
         return new Hands();
     }
