@@ -21,7 +21,8 @@ public class MenuTests
             Engine.Frames(6);
         }
 
-        // Boots into headquarters (setup done) and raises the left wrist in front of the eyes.
+        // Boots into headquarters (setup done), raises the left wrist in front of the eyes and lets the map
+        // fade in (a restart pressed while a fade runs is ignored).
         public static void BootInHeadquarters(GameRun run)
         {
             run.Boot();
@@ -30,6 +31,10 @@ public class MenuTests
             run.Boot();
             run.Game.LeftController.transform.position = new Vector3(0f, -0.4f, 0.3f);
             Engine.Frames(10);
+            for (int i = 0; i < 300 && run.Game.MapFaderController.IsFading; i++)
+            {
+                Engine.Frame();
+            }
         }
 
         public static GameObject Menu
@@ -243,7 +248,8 @@ public class MenuTests
             Player.PressOn(Player.Entry("Restart"));
             Player.PressOn(Player.Entry("ConfirmRestart"));
             Assert.True(game.MapFaderController.IsFading);
-            Engine.Frames(60);
+            // The fade out, then headquarters load again and fade in.
+            Engine.Frames(150);
             Assert.False(game.MapFaderController.IsFading);
             Assert.True(headquarters == null);
             Assert.NotNull(GameObject.Find("Headquarters"));
