@@ -52,7 +52,8 @@ public static partial class BaseScene
         skull.radius = 0.15f;
         skull.isTrigger = true;
         head.AddComponent<Rigidbody>().isKinematic = true;
-        // The body under the head, pushed by explosions (Explosion) and never hit by bullets.
+        // The body under the head, pushed by explosions (Explosion) and never hit by bullets; no wider
+        // than the head plus the 0.1 that a slime guy's slide reaches past its own front (SlimeGuy).
         controller.movecap.gameObject.layer = LayerMask.NameToLayer("PlayerWorldCollider");
         controller.movecap.radius = 0.2f;
         controller.movecap.height = 1.4f;
