@@ -136,6 +136,7 @@ public static partial class BaseScene
         Loadable loadable = ammo.AddComponent<T>();
         loadable.UsedAmmoType = type;
         loadable.NewPickup = false;
+        loadable.enabled = false;
         return ammo;
     }
 
@@ -247,14 +248,18 @@ public static partial class BaseScene
         return pistol.gameObject;
     }
 
+    // A second grip 0.15 ahead, with a collider the other hand finds; held with both hands, the gun aims from the
+    // grip hand to it (the Grabber aims the other way unless reversed).
     static Grabbable SecondaryGrip(GameObject gun)
     {
         GameObject grip = Child(gun, "SecondaryGrip");
         grip.transform.localPosition = new Vector3(0f, 0f, 0.15f);
+        grip.AddComponent<BoxCollider>().size = Vector3.one * 0.04f;
         Grabbable grabbable = grip.AddComponent<Grabbable>();
         grabbable.ParentGripLocation = gun.GetComponent<Grabbable>();
         grabbable.Disabled = true;
         gun.GetComponent<Grabbable>().SecondaryGripLocation = grabbable;
+        gun.GetComponent<Grabbable>().ReverseSecondaryGripDirection = true;
         return grabbable;
     }
 

@@ -34,64 +34,12 @@ static class Kit
         return go.AddComponent<Grabbable>();
     }
 
-    // A machine pistol: a snapped grip, a second grip 0.2 m ahead, and its clip.
-    public static MachinePistol Gun(Vector3 at)
+    // A copy of one of the base scene's gun prefabs (by drop name), lying at a point.
+    public static T Weapon<T>(string name, Vector3 at) where T : GunController
     {
-        GameObject go = Body("MachinePistol", at);
-        go.SetActive(false);
-        go.AddComponent<Rigidbody>();
-        Grabbable grip = go.AddComponent<Grabbable>();
-        grip.IsPhysicsBased = false;
-        grip.ReverseSecondaryGripDirection = true;
-        Grabbable second = Body("SecondaryGrip", at + new Vector3(0f, 0f, 0.2f), go).AddComponent<Grabbable>();
-        second.IsPhysicsBased = false;
-        second.ParentGripLocation = grip;
-        grip.SecondaryGripLocation = second;
-        MachinePistol gun = go.AddComponent<MachinePistol>();
-        gun.SecondaryGrip = second;
-        gun.SwitchSound = new AudioClip("Switch", 0.2f);
-        gun.GunAudioSource = go.AddComponent<AudioSource>();
-        GameObject clip = Engine.CreatePrefab("MachinePistolClip");
-        clip.AddComponent<BoxCollider>().size = Vector3.one * 0.04f;
-        clip.AddComponent<Rigidbody>();
-        clip.AddComponent<Grabbable>().IsPhysicsBased = false;
-        Loadable ammo = clip.AddComponent<Loadable>();
-        ammo.UsedAmmoType = AmmoType.Red;
-        ammo.NewPickup = false;
-        ammo.enabled = false;
-        gun.MagazinePrefab = clip;
-        gun.enabled = false;
-        go.SetActive(true);
-        return gun;
-    }
-
-    // An assault rifle that takes a red magazine at its snap point.
-    public static AssaultRifleController Rifle(Vector3 at)
-    {
-        GameObject go = Body("AssaultRifle", at);
-        go.SetActive(false);
-        go.AddComponent<Rigidbody>();
-        go.AddComponent<Grabbable>().IsPhysicsBased = false;
-        go.AddComponent<Animator>().controller = new AnimatorController().State("Idle", 0f, true);
-        AssaultRifleController gun = go.AddComponent<AssaultRifleController>();
-        gun.SwitchSound = new AudioClip("Switch", 0.2f);
-        gun.GunAudioSource = go.AddComponent<AudioSource>();
-        gun.BulletSpawnPoint = go.transform;
-        gun.MagazineSnapLocation = new GameObject("MagazineSnap").transform;
-        gun.MagazineSnapLocation.parent = go.transform;
-        gun.MagazineSnapLocation.localPosition = new Vector3(0f, -0.1f, 0.05f);
-        GameObject magazine = Engine.CreatePrefab("RifleMagazine");
-        magazine.AddComponent<BoxCollider>().size = Vector3.one * 0.04f;
-        magazine.AddComponent<Rigidbody>();
-        magazine.AddComponent<Grabbable>().IsPhysicsBased = false;
-        Loadable ammo = magazine.AddComponent<Loadable>();
-        ammo.UsedAmmoType = AmmoType.Red;
-        ammo.NewPickup = false;
-        ammo.enabled = false;
-        gun.MagazinePrefab = magazine;
-        gun.enabled = false;
-        go.SetActive(true);
-        return gun;
+        GameObject gun = Object.Instantiate(BaseScene.Weapons[name]);
+        gun.transform.position = at;
+        return gun.GetComponent<T>();
     }
 
     // A units digit on the HUD that follows the ammo of a type.
@@ -108,28 +56,6 @@ static class Kit
     public static float Shown(Component digit)
     {
         return digit.GetComponent<Renderer>().material.mainTextureOffset.x * 16f;
-    }
-
-    public static PistolController Pistol(Vector3 at, bool prefab = false)
-    {
-        GameObject go = prefab ? Engine.CreatePrefab("PlasmaPistol") : Body("PlasmaPistol", at);
-        if (prefab)
-        {
-            go.AddComponent<BoxCollider>().size = Vector3.one * 0.04f;
-        }
-        go.SetActive(false);
-        go.AddComponent<Rigidbody>();
-        go.AddComponent<Grabbable>().IsPhysicsBased = false;
-        PistolController gun = go.AddComponent<PistolController>();
-        gun.SwitchSound = new AudioClip("Switch", 0.2f);
-        gun.Barrel = BaseScene.Child(go, "Barrel");
-        gun.Slide = BaseScene.Child(go, "Slide");
-        gun.HeatIndicatorObjects = new[] { BaseScene.Child(go, "HeatIndicator") };
-        gun.EnergyParticles = BaseScene.Child(go, "Energy").AddComponent<ParticleSystem>();
-        gun.SmokeParticles = BaseScene.Child(go, "Smoke").AddComponent<ParticleSystem>();
-        gun.enabled = false;
-        go.SetActive(true);
-        return gun;
     }
 
     // A hand-built map (MapStatic) with a floor and its drop container; the map registers itself.
@@ -240,7 +166,7 @@ public class PlayerTests
             Kit.Table(table);
             left.position = table;
             right.position = table + new Vector3(1f, 0f, 0f);
-            MachinePistol gun = Kit.Gun(table + new Vector3(0.06f, 0f, 0f));
+            MachinePistol gun = Kit.Weapon<MachinePistol>("SMGWeaponDrop", table + new Vector3(0.06f, 0f, 0f));
             GameObject clip = Object.Instantiate(gun.MagazinePrefab);
             clip.transform.position = table + new Vector3(0.03f, 0f, 0f);
             clip.GetComponent<Loadable>().NewPickup = true;
@@ -317,14 +243,14 @@ public class PlayerTests
             Vector3 table = new Vector3(5f, 1f, 5f);
             Kit.Table(table);
             left.position = table;
-            MachinePistol smg = Kit.Gun(table);
+            MachinePistol smg = Kit.Weapon<MachinePistol>("SMGWeaponDrop", table);
             Engine.Frame();
             Kit.Hold(SteamVR_Actions.default_Grab, Left, true);
             Kit.Press(SteamVR_Actions.default_StoreWeapon, Left);
             Assert.Null(inventory.EquippedWeaponLeft);
             Assert.Same(smg.gameObject, inventory.StoredWeapon);
 
-            PistolController pistol = Kit.Pistol(table);
+            PistolController pistol = Kit.Weapon<PistolController>("PlasmaPistolWeaponDrop", table);
             Kit.Hold(SteamVR_Actions.default_Grab, Left, false);
             Kit.Hold(SteamVR_Actions.default_Grab, Left, true);
             Assert.Same(pistol, inventory.EquippedWeaponControllerLeft);
@@ -375,11 +301,17 @@ public class PlayerTests
             Kit.Table(table);
             left.position = table;
             right.position = table + new Vector3(0.5f, 0f, 0f);
-            AssaultRifleController rifle = Kit.Rifle(table);
+            AssaultRifleController rifle = Kit.Weapon<AssaultRifleController>("AssaultRifleWeaponDrop", table);
             HUDAmmoNumber digit = Kit.AmmoDigit(AmmoType.Red);
             Engine.Frame();
             Kit.Hold(SteamVR_Actions.default_Grab, Left, true);
             Assert.Equal(5f, Kit.Shown(digit));
+
+            // The rifle comes loaded: after a shot, the action button drops its magazine.
+            Engine.Frames(10);
+            Kit.Press(SteamVR_Actions.default_Fire, Left);
+            Kit.Press(SteamVR_Actions.default_WeaponAction, Left);
+            Assert.Null(rifle.CurrentMagazine);
 
             // The off hand makes the held gun's magazine and pays for it.
             Kit.Hold(SteamVR_Actions.default_SpawnAmmo, Right, true);
@@ -613,7 +545,7 @@ public class PlayerTests
             MapStatic map = Kit.Arena();
             Engine.Frame();
             left.position = new Vector3(-1f, 1f, 0f);
-            AssaultRifleController rifle = Kit.Rifle(left.position);
+            AssaultRifleController rifle = Kit.Weapon<AssaultRifleController>("AssaultRifleWeaponDrop", left.position);
             Engine.Frame();
             Kit.Hold(SteamVR_Actions.default_Grab, Left, true);
             game.Drops = new[] { new GameController.Drop { DropObject = rifle.MagazinePrefab, SpawnChance = 1f } };
@@ -649,7 +581,7 @@ public class PlayerTests
             glassCase.SetActive(false);
             glassCase.transform.position = new Vector3(-3f, 0.05f, 0f);
             EmergencyFirearm emergency = glassCase.AddComponent<EmergencyFirearm>();
-            emergency.FirearmPrefab = Kit.Pistol(Vector3.zero, true).gameObject;
+            emergency.FirearmPrefab = BaseScene.Weapons["PlasmaPistolWeaponDrop"];
             emergency.CaseTransform = BaseScene.Child(glassCase, "Case").transform;
             emergency.CaseInsides1 = Engine.CreatePrefab("CaseInsides");
             glassCase.SetActive(true);
