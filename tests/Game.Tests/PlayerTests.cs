@@ -3,21 +3,10 @@ using UnityEngine;
 using Valve.VR;
 using Xunit;
 
-// Blank grabbable things the player jobs need (a gun with its magazine, a plain object), and the device.
+// The things the player jobs need (a plain grabbable object, a copy of a base-scene gun, a table, a drone,
+// shots), and the device.
 static class Kit
 {
-    public static GameObject Body(string name, Vector3 at, GameObject parent = null)
-    {
-        GameObject go = new GameObject(name);
-        if (parent != null)
-        {
-            go.transform.parent = parent.transform;
-        }
-        go.transform.position = at;
-        go.AddComponent<BoxCollider>().size = Vector3.one * 0.04f;
-        return go;
-    }
-
     // A table whose top is 3 cm under the point.
     public static GameObject Table(Vector3 at)
     {
@@ -29,7 +18,9 @@ static class Kit
 
     public static Grabbable Thing(string name, Vector3 at)
     {
-        GameObject go = Body(name, at);
+        GameObject go = new GameObject(name);
+        go.transform.position = at;
+        go.AddComponent<BoxCollider>().size = Vector3.one * 0.04f;
         go.AddComponent<Rigidbody>();
         return go.AddComponent<Grabbable>();
     }
@@ -39,7 +30,7 @@ static class Kit
     {
         GameObject gun = Object.Instantiate(BaseScene.Weapons[name]);
         gun.transform.position = at;
-        return gun.GetComponent<T>();
+        return gun.GetComponentInChildren<T>();
     }
 
     // A units digit on the HUD that follows the ammo of a type.
@@ -131,15 +122,6 @@ static class Kit
         Engine.Frames(15);
     }
 
-    // One press of a button: down for a frame, then up for a frame.
-    public static void Press(SteamVR_Action_Boolean action, SteamVR_Input_Sources hand)
-    {
-        action.SetState(hand, true);
-        Engine.Frame();
-        action.SetState(hand, false);
-        Engine.Frame();
-    }
-
     public static void Hold(SteamVR_Action_Boolean action, SteamVR_Input_Sources hand, bool down)
     {
         action.SetState(hand, down);
@@ -194,12 +176,12 @@ public class PlayerTests
             game.GameSettings.DoubleTapDrop = true;
             left.position = table + new Vector3(0f, 0.3f, 0f);
             Kit.Hold(SteamVR_Actions.default_Grab, Left, false);
-            Kit.Press(SteamVR_Actions.default_ReleaseWeapon, Left);
+            Hands.Press(SteamVR_Actions.default_ReleaseWeapon, Left);
             Thread.Sleep(300); // real time, whether the clock runs by the machine or by the frames
             Engine.Frames(30);
-            Kit.Press(SteamVR_Actions.default_ReleaseWeapon, Left);
+            Hands.Press(SteamVR_Actions.default_ReleaseWeapon, Left);
             Assert.Same(gun, inventory.EquippedWeaponControllerLeft);
-            Kit.Press(SteamVR_Actions.default_ReleaseWeapon, Left);
+            Hands.Press(SteamVR_Actions.default_ReleaseWeapon, Left);
             Assert.Null(inventory.EquippedWeaponControllerLeft);
             Assert.Equal("Weapon Pickup", gun.transform.parent.name);
             Assert.Same(drops, gun.transform.parent.parent);
@@ -246,7 +228,7 @@ public class PlayerTests
             MachinePistol smg = Kit.Weapon<MachinePistol>("SMGWeaponDrop", table);
             Engine.Frame();
             Kit.Hold(SteamVR_Actions.default_Grab, Left, true);
-            Kit.Press(SteamVR_Actions.default_StoreWeapon, Left);
+            Hands.Press(SteamVR_Actions.default_StoreWeapon, Left);
             Assert.Null(inventory.EquippedWeaponLeft);
             Assert.Same(smg.gameObject, inventory.StoredWeapon);
 
@@ -254,7 +236,7 @@ public class PlayerTests
             Kit.Hold(SteamVR_Actions.default_Grab, Left, false);
             Kit.Hold(SteamVR_Actions.default_Grab, Left, true);
             Assert.Same(pistol, inventory.EquippedWeaponControllerLeft);
-            Kit.Press(SteamVR_Actions.default_StoreWeapon, Left);
+            Hands.Press(SteamVR_Actions.default_StoreWeapon, Left);
             Assert.Same(smg, inventory.EquippedWeaponControllerLeft);
             Assert.Same(left, smg.transform.parent);
             Assert.Equal(new[] { pistol.gameObject }, inventory.StoredWeapons);
@@ -262,26 +244,26 @@ public class PlayerTests
             // OldSchooler: the store button stores the held gun and opens the menu of stored guns, by
             // rank, with loaded/reserve; the action button hands the gun used before the held one.
             game.GameSettings.ActiveMutator = Mutator.OldSchooler;
-            Kit.Press(SteamVR_Actions.default_StoreWeapon, Left);
+            Hands.Press(SteamVR_Actions.default_StoreWeapon, Left);
             GameObject menu = WeaponMenu.LeftHandMenu;
             Assert.NotNull(menu);
             Assert.Null(inventory.EquippedWeaponLeft);
             MenuOptionWeapon[] icons = menu.GetComponentsInChildren<MenuOptionWeapon>();
             Assert.Equal(new[] { "MachinePistol", "PistolController" }, System.Array.ConvertAll(icons, i => i.WeaponType));
             Assert.Equal("28/" + 28 * inventory.NumRedAmmo, icons[0].GetComponentInChildren<ASCIIText>().DisplayText);
-            Kit.Press(SteamVR_Actions.default_WeaponAction, Left);
+            Hands.Press(SteamVR_Actions.default_WeaponAction, Left);
             Assert.Same(pistol, inventory.EquippedWeaponControllerLeft);
             Assert.Same(left, pistol.transform.parent);
             Assert.True(menu == null);
             Assert.Equal(new[] { smg.gameObject }, inventory.StoredWeapons);
 
             // Pointing at an icon shows its tooltip, and the trigger hands that gun.
-            Kit.Press(SteamVR_Actions.default_StoreWeapon, Left);
+            Hands.Press(SteamVR_Actions.default_StoreWeapon, Left);
             MenuOptionWeapon smgIcon = WeaponMenu.LeftHandMenu.GetComponentsInChildren<MenuOptionWeapon>()[0];
             left.position = smgIcon.transform.position;
             Engine.Frame();
             Assert.Equal("MachinePistol", left.GetComponentInChildren<ASCIIText>().DisplayText);
-            Kit.Press(SteamVR_Actions.default_Fire, Left);
+            Hands.Press(SteamVR_Actions.default_Fire, Left);
             Assert.Same(smg, inventory.EquippedWeaponControllerLeft);
             Assert.True(WeaponMenu.LeftHandMenu == null);
             Assert.Empty(Engine.Exceptions);
@@ -309,8 +291,8 @@ public class PlayerTests
 
             // The rifle comes loaded: after a shot, the action button drops its magazine.
             Engine.Frames(10);
-            Kit.Press(SteamVR_Actions.default_Fire, Left);
-            Kit.Press(SteamVR_Actions.default_WeaponAction, Left);
+            Hands.Press(SteamVR_Actions.default_Fire, Left);
+            Hands.Press(SteamVR_Actions.default_WeaponAction, Left);
             Assert.Null(rifle.CurrentMagazine);
 
             // The off hand makes the held gun's magazine and pays for it.
@@ -468,7 +450,7 @@ public class PlayerTests
 
             // The right hand's turn button turns the rig by SnapTurnAmount around the body.
             Vector3 around = body.position;
-            Kit.Press(SteamVR_Actions.default_TurnRight, Right);
+            Hands.Press(SteamVR_Actions.default_TurnRight, Right);
             Assert.Equal(45f, rig.eulerAngles.y, 1);
             Assert.Equal(around.x, body.position.x, 2);
             Assert.Equal(around.z, body.position.z, 2);
@@ -525,7 +507,7 @@ public class PlayerTests
             Assert.False(InRoom(room, eye.position));
             int teleports = game.GameSaveFile.TimesTeleported();
             right.position = roomMarker.transform.position;
-            Kit.Press(SteamVR_Actions.default_Fire, Right);
+            Hands.Press(SteamVR_Actions.default_Fire, Right);
             Assert.True(InRoom(room, eye.position));
             Assert.Equal(teleports + 1, game.GameSaveFile.TimesTeleported());
             Assert.Empty(Engine.Exceptions);

@@ -48,6 +48,7 @@ class Hands
     public GameObject RightHand { get { return BaseScene.Controller.RightController; } }
     public GameObject LeftHand { get { return BaseScene.Controller.LeftController; } }
 
+    // One press of a button: down for a frame, then up for a frame.
     public static void Press(SteamVR_Action_Boolean action, SteamVR_Input_Sources hand)
     {
         action.SetState(hand, true);
@@ -59,9 +60,7 @@ class Hands
     // Puts a copy of the gun's prefab in the right hand and grabs it.
     public GunController Hold(string name)
     {
-        GameObject gun = Object.Instantiate(BaseScene.Weapons[name]);
-        gun.transform.position = RightHand.transform.position;
-        GunController controller = gun.GetComponentInChildren<GunController>();
+        GunController controller = Kit.Weapon<GunController>(name, RightHand.transform.position);
         Press(SteamVR_Actions.default_Grab, Right);
         Engine.Frames(30);
         return controller;
