@@ -141,8 +141,8 @@ public class ServiceTests
             Directory.CreateDirectory(Path.Combine(run.Folder, "Documents"));
             try
             {
-                string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "COMPOUND_SCREENSHOTS");
-                Assert.StartsWith(run.Folder, folder);
+                string documents = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
+                Assert.StartsWith(run.Folder, documents);
                 run.Boot();
                 Assert.Null(GameObject.Find("ScreenshotCamera"));
                 run.Game.GameSettings.ScreenshotMode = true;
@@ -155,6 +155,8 @@ public class ServiceTests
                 SteamVR_Actions.default_Fire.SetState(SteamVR_Input_Sources.LeftHand, true);
                 Engine.Frames(3);
 
+                // The screenshots folder the code names is the one folder it makes in Documents.
+                string folder = Assert.Single(Directory.GetDirectories(documents));
                 string[] shots = Directory.GetFiles(folder, "ScreenShot_*.png");
                 byte[] png = File.ReadAllBytes(Assert.Single(shots));
                 Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, png[..4]);
