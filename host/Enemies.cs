@@ -882,6 +882,12 @@ public static class Enemies
             GameObject ok = Part(body, "OK", Vector3.zero);
             GameObject broken = Part(body, "Broken", Vector3.zero);
             GameObject effect = Part(body, "BrokenEffect", Vector3.zero);
+            GameObject shrapnel = Part(effect, "Shrapnel", Vector3.zero);
+            shrapnel.AddComponent<Rigidbody>();
+            FlyingChunk chunk = shrapnel.AddComponent<FlyingChunk>();
+            chunk.MinVelocity = new Vector3(-2, 2, -2);
+            chunk.MaxVelocity = new Vector3(2, 4, 2);
+            shrapnel.AddComponent<ShrinkOverTime>();
             broken.SetActive(false);
             effect.SetActive(false);
             AnimatedTexture light = Light(body, "LaserLight");
@@ -919,20 +925,34 @@ public static class Enemies
         return gas.AddComponent<PoisonDamageArea>();
     }
 
-    // A prop that breaks into its broken version when its Damageable dies or when it lands hard.
-    public static Breakable Breakable(GameObject parent, string name, Vector3 position, float breakForce)
+    // A physics prop that breaks into its debris when its Damageable dies or when it lands hard, and is
+    // gone if it falls out of the level.
+    public static GameObject Breakable(string name, float breakForce)
     {
-        GameObject prop = Part(parent, name, Vector3.zero);
-        prop.SetActive(false);
-        prop.transform.localPosition = position;
+        GameObject prop = Engine.CreatePrefab(name);
         prop.layer = Layer("PhysicsProp");
         prop.AddComponent<BoxCollider>().size = Vector3.one * 0.3f;
         prop.AddComponent<Rigidbody>();
         Breakable breakable = prop.AddComponent<Breakable>();
         breakable.BreakForce = breakForce;
-        breakable.BrokenVersion = Engine.CreatePrefab(name + "Broken");
-        prop.SetActive(true);
-        return breakable;
+        breakable.BrokenVersion = Debris(name);
+        prop.AddComponent<DestroyIfOutOfLevel>();
+        return prop;
+    }
+
+    // Broken pieces that fly apart and shrink away.
+    public static GameObject Debris(string name)
+    {
+        GameObject debris = Engine.CreatePrefab(name + "Broken");
+        debris.AddComponent<ExplodeChildren>();
+        for (int i = 0; i < 3; i++)
+        {
+            GameObject piece = Part(debris, "Piece" + i, new Vector3(i - 1, 1, 0) * 0.1f);
+            piece.AddComponent<BoxCollider>().size = Vector3.one * 0.1f;
+            piece.AddComponent<Rigidbody>();
+            piece.AddComponent<ShrinkOverTime>();
+        }
+        return debris;
     }
 
     // A lab tank with a slime guy floating in it: its glass cracks with each hit and the fourth
@@ -970,6 +990,9 @@ public static class Enemies
         tank.RCP.clips = new[] { new AudioClip("Crack", 0.3f) };
         glass.AddComponent<AudioSource>();
         tank.PR = glass.AddComponent<PitchRandomizer>();
+        GameObject bubbles = Part(root, "Bubbles", Vector3.up);
+        bubbles.AddComponent<AudioSource>().clip = new AudioClip("Bubbles", 1f);
+        bubbles.AddComponent<RandomlyPlaySound>();
         root.SetActive(true);
         return tank;
     }
@@ -1074,36 +1097,5 @@ public static class Enemies
         hqDoor.BumpClip = new AudioClip("HQDoorBump", 0.5f);
         door.SetActive(true);
         return hqDoor;
-    }
-
-    // A lever on a panel: its arm turns about x toward its handle, which a hand grabs and pulls up
-    // to engage (the screen says so) and pushes back down to disengage.
-    public static Lever Lever(GameObject parent, Vector3 position, string engage, string disengage)
-    {
-        GameObject pivot = Part(parent, "Lever", Vector3.zero);
-        pivot.SetActive(false);
-        pivot.transform.localPosition = position;
-        pivot.AddComponent<AudioSource>();
-        RotateTowards rotator = Rotator(pivot, Vector3.right);
-        rotator.RotationSpeed = 720f;
-        Lever lever = pivot.AddComponent<Lever>();
-        lever.LeverTransform = Part(pivot, "Handle", new Vector3(0, 0, 0.3f)).transform;
-        GameObject handle = Part(parent, "LeverHandle", Vector3.zero);
-        handle.transform.position = lever.LeverTransform.position;
-        handle.AddComponent<SphereCollider>().radius = 0.05f;
-        handle.AddComponent<Rigidbody>().isKinematic = true;
-        lever.TargetObject = handle.AddComponent<Grabbable>();
-        lever.OnSound = new AudioClip("LeverOn", 0.5f);
-        lever.OffSound = new AudioClip("LeverOff", 0.5f);
-        lever.ConnectEffects = new[] { Part(pivot, "Spark", Vector3.zero).AddComponent<ParticleSystem>() };
-        lever.ScreenText = BaseScene.Text(pivot, "Screen");
-        lever.EnableText = Engine.CreatePrefab("EnabledGlyphs");
-        lever.DisableText = Engine.CreatePrefab("DisabledGlyphs");
-        lever.EnableText.AddComponent<MeshRenderer>().material = new Material("EnabledGlyphs");
-        lever.DisableText.AddComponent<MeshRenderer>().material = new Material("DisabledGlyphs");
-        lever.EngageText = engage;
-        lever.DisengageText = disengage;
-        pivot.SetActive(true);
-        return lever;
     }
 }

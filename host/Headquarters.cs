@@ -51,6 +51,9 @@ public static class HQ
         GameObject floor = Child(root, "Floor");
         floor.transform.position = new Vector3(0f, -0.5f, 0f);
         floor.AddComponent<BoxCollider>().size = new Vector3(40f, 1f, 40f);
+        floor.layer = LayerMask.NameToLayer("TeleportSurface");
+        floor.tag = "TeleportPlane";
+        root.AddComponent<ResetPlayerLocation>();
         root.SetActive(true);
         return map;
     }
@@ -426,30 +429,18 @@ public static class HQ
         delete.TopLevelObject = group;
     }
 
-    // J13 in a level: once its enemies are dead, the save lever (a pending save for the exit) and its sign,
-    // beside the level's exit.
-    public static void SaveCorner(GameObject map, Vector3 position, string nextMap)
+    // J13 in a generated level, beside the lift (whose exit then saves the run), shown once the map is clear:
+    // the save lever and its sign, which rises while the player stands by it.
+    public static void SaveCorner(GameObject parent, Vector3 position)
     {
-        GameObject corner = Child(map, "SaveCorner", false);
+        GameObject corner = Child(parent, "SaveCorner", false);
         corner.AddComponent<SaveLeverHider>();
         TextLever<SaveLever>(corner, "SaveLever", position, "SAVE ON EXIT", "NO SAVE");
-        GameObject sensor = Volume(corner, "SaveSensor", position + new Vector3(0f, 1f, 2f), new Vector3(2f, 2f, 2f));
+        GameObject sensor = Volume(corner, "SaveSensor", new Vector3(0f, 1f, 0f), new Vector3(2f, 2f, 2f));
         SaveGameContinueSensor sign = sensor.AddComponent<SaveGameContinueSensor>();
-        sign.SaveSign = Item(corner, "SaveSign", position + new Vector3(0f, 1.2f, 2f));
+        sign.SaveSign = Item(corner, "SaveSign", new Vector3(-position.x, 1.2f, position.z));
         sensor.SetActive(true);
-        GameObject exit = Volume(map, "Exit", position + new Vector3(0f, 1f, 4f), new Vector3(2f, 2f, 2f));
-        exit.AddComponent<NextLevelTrigger>().NextMapName = nextMap;
-        exit.SetActive(true);
         corner.SetActive(true);
-    }
-
-    // A hand-built level (MapStatic) with no enemies, holding the save corner by its exit.
-    public static void SaveLevel(string name, string nextMap)
-    {
-        PlayerParts();
-        GameObject root = new GameObject(name);
-        Map(root, name);
-        SaveCorner(root, new Vector3(3f, 0f, 3f), nextMap);
     }
 
     // J14 in HQ: the door to the practice area, and its entrance (stairs for players who died more than once).

@@ -62,7 +62,14 @@ public static class Levels
         MapAssetManager assets = map.AddComponent<MapAssetManager>();
         assets.TileSize = TileSize;
         assets.TileSetPrefabs = new[] { TileSet("Office"), TileSet("Lab") };
-        assets.TileSetConnectorDoors = new[] { Door() };
+        assets.TileSetConnectorDoors = Doors();
+        // Drips heard around the player (a StreamingAssets file may replace them).
+        GameObject drips = BaseScene.Child(map, "AmbientDrips");
+        drips.transform.localPosition = new Vector3(3, 2, 0);
+        drips.AddComponent<AudioSource>().clip = new AudioClip("Drip", 1f);
+        drips.AddComponent<PitchRandomizer>();
+        drips.AddComponent<AmbientSound>().AmbientSoundSpace = SoundSpace.PlayerSoundSpace;
+        drips.AddComponent<AudioReplacer>().ReplacementFile = "drip.wav";
 
         MapGenerator generator = map.AddComponent<MapGenerator>();
         generator.MapName = Titles[index];
@@ -109,41 +116,112 @@ public static class Levels
         return piece;
     }
 
-    // The groups MapAssetManager reads from a tile-set prefab, one blank piece each; walls face +z.
+    // The groups MapAssetManager reads from a tile-set prefab, one blank piece each (walls face +z): the
+    // floor the teleport arc lands on, claymores across open doorways (most remove themselves), desks with
+    // a monitor that breaks, loot crates and lab tanks as open cover, the level's stations (ammo vender,
+    // emergency pistol case) as wall cover, and gas leaks among the wall cosmetics.
     static GameObject TileSet(string style)
     {
         GameObject set = Engine.CreatePrefab(style + "TileSet");
         float half = TileSize * 0.5f;
-        Piece(BaseScene.Child(set, "FloorTiles"), "Floor", new Vector3(0, -0.1f, 0), new Vector3(TileSize, 0.2f, TileSize));
+        Piece(BaseScene.Child(set, "FloorTiles"), "Floor", new Vector3(0, -0.1f, 0), new Vector3(TileSize, 0.2f, TileSize), "TeleportSurface").tag = "TeleportPlane";
         Piece(BaseScene.Child(set, "RoofTiles"), "Roof", Vector3.zero, Vector3.zero);
         Piece(BaseScene.Child(set, "WallTiles"), "Wall", new Vector3(0, 1.25f, half), new Vector3(TileSize, 2.5f, 0.2f), "MapPathSolid");
         Piece(BaseScene.Child(set, "ConvexCornerTiles"), "ConvexCorner", Vector3.zero, Vector3.zero);
         Piece(BaseScene.Child(set, "ConcaveCornerTiles"), "ConcaveCorner", Vector3.zero, Vector3.zero);
-        Piece(BaseScene.Child(set, "ConnectorTiles"), "DoorFrame", Vector3.zero, Vector3.zero);
+        GameObject frame = Piece(BaseScene.Child(set, "ConnectorTiles"), "DoorFrame", Vector3.zero, Vector3.zero);
+        Enemies.Claymore(frame, new Vector3(0, 0, half)).HumSound.gameObject.AddComponent<RandomSoundOffset>();
         Piece(BaseScene.Child(set, "SetConnectorTiles"), "SetDoorFrame", Vector3.zero, Vector3.zero);
-        Piece(BaseScene.Child(set, "WallCoverProps"), "Crate", new Vector3(0, 0.5f, half - 0.5f), new Vector3(1, 1, 1), "MapPathSolid");
-        GameObject cover = Piece(BaseScene.Child(set, "OpenCoverProps"), "Desk", new Vector3(0, 0.5f, 0), new Vector3(1.2f, 1, 0.6f), "MapPathSolid");
+        GameObject wallCover = BaseScene.Child(set, "WallCoverProps");
+        Piece(wallCover, "Crate", new Vector3(0, 0.5f, half - 0.5f), new Vector3(1, 1, 1), "MapPathSolid");
+        AmmoVender(wallCover, half);
+        EmergencyCase(wallCover, half);
+        GameObject openCover = BaseScene.Child(set, "OpenCoverProps");
+        GameObject cover = Piece(openCover, "Desk", new Vector3(0, 0.5f, 0), new Vector3(1.2f, 1, 0.6f), "MapPathSolid");
         RandomProp prop = cover.AddComponent<RandomProp>();
         prop.AllowInFrontOfElevator = false;
-        prop.Props = new[] { new RandomProp.Prop { PropToSpawn = Engine.CreatePrefab("Monitor") }, new RandomProp.Prop { PropToSpawn = Engine.CreatePrefab("Plant") } };
-        Piece(BaseScene.Child(set, "WallCosmetics"), "Poster", Vector3.zero, Vector3.zero);
-        Piece(BaseScene.Child(set, "OpenCosmetics"), "Puddle", Vector3.zero, Vector3.zero);
+        prop.LocalPosMin = prop.LocalPosMax = new Vector3(0, 1.15f, 0);
+        prop.Props = new[] { new RandomProp.Prop { PropToSpawn = Enemies.Breakable("Monitor", 2f) }, new RandomProp.Prop { PropToSpawn = Engine.CreatePrefab("Plant") } };
+        GameObject crate = Piece(openCover, "LootCrateCover", Vector3.zero, Vector3.zero);
+        crate.GetComponent<Commonness>().CommonnessFactor = 0.3f;
+        Enemies.LootCrate(crate, Vector3.zero);
+        GameObject tank = Piece(openCover, "LabTankCover", Vector3.zero, Vector3.zero);
+        tank.GetComponent<Commonness>().CommonnessFactor = 0.3f;
+        Enemies.LabTank(tank, Vector3.zero);
+        GameObject cosmetics = BaseScene.Child(set, "WallCosmetics");
+        Piece(cosmetics, "Poster", Vector3.zero, Vector3.zero);
+        GameObject leak = Piece(cosmetics, "GasLeak", Vector3.zero, Vector3.zero);
+        leak.GetComponent<Commonness>().CommonnessFactor = 0.15f;
+        Enemies.PoisonArea(leak, new Vector3(0, 1, 0), new Vector3(TileSize, 2, TileSize));
+        AudioSource hiss = leak.AddComponent<AudioSource>();
+        hiss.clip = new AudioClip("GasHiss", 3f);
+        hiss.loop = true;
+        leak.AddComponent<RepeatAudioFromRandomStart>();
         Elevator(BaseScene.Child(set, "Elevators"));
         return set;
     }
 
-    static GameObject Door()
+    // A level station against the wall, rarer than cover: a cabinet with what it offers on top.
+    static GameObject Station(GameObject group, string name, float half)
     {
-        GameObject door = Engine.CreatePrefab("ConnectorDoor");
-        door.AddComponent<Commonness>();
-        GameObject leaf = BaseScene.Child(door, "DoorLeaf");
-        leaf.AddComponent<BoxCollider>().size = new Vector3(TileSize, 2.5f, 0.1f);
-        leaf.layer = LayerMask.NameToLayer("MapPathInvisible");
-        return door;
+        GameObject station = Piece(group, name, new Vector3(0, 0.5f, half - 0.25f), new Vector3(1, 1, 0.5f), "MapPathSolid");
+        station.GetComponent<Commonness>().CommonnessFactor = 0.15f;
+        return station;
+    }
+
+    static Transform Top(GameObject station, string name, float x, float half)
+    {
+        Transform top = BaseScene.Child(station, name).transform;
+        top.localPosition = new Vector3(x, 1.05f, half - 0.25f);
+        return top;
+    }
+
+    // Three spots that the machine stocks with magazines for the player's guns.
+    static GameObject AmmoVender(GameObject group, float half)
+    {
+        GameObject station = Station(group, "AmmoVenderStation", half);
+        AmmoVender vender = station.AddComponent<AmmoVender>();
+        vender.AmmoSpawnLocation1 = Top(station, "AmmoSlot1", -0.3f, half);
+        vender.AmmoSpawnLocation2 = Top(station, "AmmoSlot2", 0, half);
+        vender.AmmoSpawnLocation3 = Top(station, "AmmoSlot3", 0.3f, half);
+        return station;
+    }
+
+    // A glass case with a pistol (or an unlocked blast or laser pistol); its glass breaks into shards when
+    // the gun is taken or the glass is hit.
+    static GameObject EmergencyCase(GameObject group, float half)
+    {
+        GameObject station = Station(group, "EmergencyStation", half);
+        GameObject glassCase = Top(station, "EmergencyFirearm", 0, half).gameObject;
+        EmergencyFirearm emergency = glassCase.AddComponent<EmergencyFirearm>();
+        emergency.FirearmPrefab = BaseScene.Weapons["PlasmaPistolWeaponDrop"];
+        emergency.BlastPistolPrefab = BaseScene.Weapons["BlastPistolWeaponDrop"];
+        emergency.LaserPistolPrefab = BaseScene.Weapons["LaserPistolWeaponDrop"];
+        emergency.CaseTransform = BaseScene.Child(glassCase, "Case").transform;
+        emergency.CaseInsides1 = Engine.CreatePrefab("CaseInsides");
+        emergency.CaseInsides2 = Engine.CreatePrefab("CaseInsidesLaser");
+        GameObject glass = BaseScene.Child(glassCase, "CaseGlass");
+        glass.transform.localPosition = new Vector3(0, 0.1f, -0.2f);
+        glass.AddComponent<Damageable>().MaxHealth = 1;
+        glass.AddComponent<Breakable>().BrokenVersion = Enemies.Debris("CaseGlass");
+        return station;
+    }
+
+    // The door between rooms of different sets: it slides aside when something comes to its sensor;
+    // some are double doors that swing open.
+    static GameObject[] Doors()
+    {
+        GameObject sliding = Engine.CreatePrefab("ConnectorDoor");
+        sliding.AddComponent<Commonness>();
+        Enemies.SlidingDoor(sliding, Vector3.zero);
+        GameObject swinging = Engine.CreatePrefab("DoubleDoor");
+        swinging.AddComponent<Commonness>().CommonnessFactor = 0.5f;
+        Enemies.AnimatedDoors(swinging, Vector3.zero);
+        return new[] { sliding, swinging };
     }
 
     // Placed at the spawn-room tile in front of the lift, facing it: sliding doors that open once the map is
-    // cleared (ElevatorDoorOpener), and the exit trigger one tile further in.
+    // cleared (ElevatorDoorOpener), the exit trigger one tile further in, and the save corner beside the doors.
     static void Elevator(GameObject group)
     {
         GameObject elevator = BaseScene.Child(group, "Elevator");
@@ -163,6 +241,7 @@ public static class Levels
         exit.AddComponent<Rigidbody>().isKinematic = true;
         NextLevelTrigger trigger = exit.AddComponent<NextLevelTrigger>();
         trigger.RequireAllEnemiesDead = true;
+        HQ.SaveCorner(elevator, new Vector3(0.7f, 1f, 0.6f));
     }
 
     static SlidingDoor SlidingDoor(GameObject doors, string name, float side)
@@ -191,6 +270,9 @@ public static class Levels
         GameObject floor = BaseScene.Child(root, "Floor");
         floor.transform.localPosition = new Vector3(0, -0.1f, 0);
         floor.AddComponent<BoxCollider>().size = new Vector3(scale, 0.2f, scale);
+        floor.layer = LayerMask.NameToLayer("TeleportSurface");
+        floor.tag = "TeleportPlane";
+        root.AddComponent<ResetPlayerLocation>();
         return map;
     }
 
@@ -213,6 +295,7 @@ public static class Levels
         MapStatic map = Static(name, 20);
         map.NextMapName = "map01_sewers";
         map.IncreaseDifficultyOnExit = true;
+        BossStations(map.gameObject);
         Exit(map.gameObject, "LoopExit", new Vector3(0, 1, 8), "map01_sewers").RequireAllEnemiesDead = true;
         Exit(map.gameObject, "EndExit", new Vector3(0, 1, -8), "the_end").RequireAllEnemiesDead = true;
         GameObject boss = Object.Instantiate(Enemy("SoldierBossDummy", 6, true));
@@ -220,6 +303,17 @@ public static class Levels
         boss.transform.localPosition = new Vector3(0, 0, 5);
         map.Enemies.Add(boss.GetComponent<Damageable>());
         map.gameObject.SetActive(true);
+    }
+
+    // The boss map's stations behind the player's start (the case offers no blast pistol here), and a
+    // gas leak only on the hard difficulties.
+    static void BossStations(GameObject root)
+    {
+        AmmoVender(root, TileSize * 0.5f).transform.localPosition = new Vector3(-4, 0, -4);
+        EmergencyCase(root, TileSize * 0.5f).transform.localPosition = new Vector3(4, 0, -4);
+        GameObject hard = BaseScene.Child(root, "HardOnly");
+        hard.AddComponent<DifficultyModifier>().modifiers = new[] { GlobalGameInfo.Difficulty.Hard, GlobalGameInfo.Difficulty.Spicy };
+        Enemies.PoisonArea(hard, new Vector3(6, 1, 0), new Vector3(2, 2, 2));
     }
 
     static AudioClip[] Clips(string name, int count)

@@ -48,17 +48,17 @@ public class HeadquartersTests
         Engine.Frames(30);
     }
 
-    // Grabs the lever's handle and swings it about the lever's x axis, towards -z to engage it, back up to release it.
+    // Grabs the lever's handle and swings it about the lever's x axis, towards its panel's back to engage it, back up to release it.
     static void PullLever(string lever, bool engage)
     {
-        Vector3 pivot = GameObject.Find(lever).transform.position;
+        Transform pivot = GameObject.Find(lever).transform;
         Hand.position = GameObject.Find(lever + "Handle").transform.position;
         Engine.Frames(2);
         Hold(SteamVR_Actions.default_Grab, true);
         for (int step = 0; step <= 8; step++)
         {
             float angle = (engage ? -step : step - 8) * 10f * Mathf.Deg2Rad;
-            Hand.position = pivot + 0.3f * new Vector3(0f, Mathf.Cos(angle), Mathf.Sin(angle));
+            Hand.position = pivot.position + 0.3f * (pivot.parent.up * Mathf.Cos(angle) + pivot.parent.forward * Mathf.Sin(angle));
             Engine.Frames(2);
         }
         Hold(SteamVR_Actions.default_Grab, false);
@@ -303,17 +303,26 @@ public class HeadquartersTests
         Engine.Frames(3);
     }
 
+    // Clears the generated level the way the player does (its enemies die), so its save corner shows.
+    static void ClearLevel()
+    {
+        foreach (Damageable enemy in GlobalGameInfo.Instance.Map.Enemies)
+        {
+            enemy.TakeDamage(1000);
+        }
+        Engine.Frames(3);
+    }
+
     [Fact]
     public void SaveLeverStoresTheRunTheNextRunContinuesItAndTheDeleteLeverClearsIt()
     {
         using (GameRun run = new GameRun())
         {
             GameController game = BootHQ(run);
-            Engine.RegisterScene("map01_sewers", () => HQ.SaveLevel("map01_sewers", "map01_sewers_b"));
-            Engine.RegisterScene("map01_sewers_b", () => HQ.SaveLevel("map01_sewers_b", "map02_lobby"));
             Assert.Null(GameObject.Find("SavedRunSign"));
             Assert.Null(GameObject.Find("DeleteSaveLever"));
             Walk("HQElevator", "map01_sewers");
+            Assert.Null(GameObject.Find("SaveLever"));
 
             Damageable player = game.player.GetComponent<Damageable>();
             player.ChangeHealth(-1);
@@ -321,7 +330,7 @@ public class HeadquartersTests
             game.player.Inventory.SetAmmo(AmmoType.Red, 7);
             game.Loop = 1;
             GameObject smg = Object.Instantiate(game.GetWeaponObject(SaveFile.WeaponUnlockFlags.SMG));
-            smg.transform.position = new Vector3(1f, 1f, 1f);
+            smg.transform.position = game.LeftController.transform.position;
             Engine.Frame();
             game.LeftController.transform.position = smg.transform.position;
             Engine.Frames(2);
@@ -329,16 +338,17 @@ public class HeadquartersTests
             Engine.Frames(2);
             SteamVR_Actions.default_Grab.SetState(SteamVR_Input_Sources.LeftHand, false);
             Assert.Same(smg, game.player.Inventory.EquippedWeaponLeft);
+            ClearLevel();
             PullLever("SaveLever", true);
             Assert.True(game.TriggerSaveOnNextMapChange);
-            Assert.NotNull(GameObject.Find("SaveSign"));
-            Walk("Exit", "Headquarters");
+            Stand(GameObject.Find("SaveSensor").transform.position - Vector3.up);
+            Assert.True(GameObject.Find("SaveSign").transform.position.y > 1.3f);
+            Walk("ExitTrigger", "Headquarters");
             Assert.True(game.GameSaveFile.IsSaveDataAvailable);
             Assert.Equal(Mutator.None, game.GameSettings.ActiveMutator);
 
             Engine.Quit();
             game = run.Boot();
-            Engine.RegisterScene("map01_sewers_b", () => HQ.SaveLevel("map01_sewers_b", "map02_lobby"));
             Assert.NotNull(GameObject.Find("SavedRunSign"));
             Assert.NotNull(GameObject.Find("DeleteSaveLever"));
             Walk("HQElevator", "map01_sewers_b");
@@ -348,8 +358,9 @@ public class HeadquartersTests
             Assert.NotNull(GlobalGameInfo.Instance.Map.DropContainer.transform.Find("SMGWeaponDrop(Clone)"));
             Assert.False(game.GameSaveFile.IsSaveDataAvailable);
 
+            ClearLevel();
             PullLever("SaveLever", true);
-            Walk("Exit", "Headquarters");
+            Walk("ExitTrigger", "Headquarters");
             Assert.NotNull(GameObject.Find("SavedRunSign"));
             PullLever("DeleteSaveLever", true);
             Assert.True(game.GameSaveFile.IsSaveDataAvailable);
