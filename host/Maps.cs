@@ -140,7 +140,7 @@ public static class Levels
         GameObject cover = Piece(openCover, "Desk", new Vector3(0, 0.5f, 0), new Vector3(1.2f, 1, 0.6f), "MapPathSolid");
         RandomProp prop = cover.AddComponent<RandomProp>();
         prop.AllowInFrontOfElevator = false;
-        prop.LocalPosMin = prop.LocalPosMax = new Vector3(0, 1.15f, 0);
+        prop.LocalPosMin = prop.LocalPosMax = new Vector3(0, 1.2f, 0);
         prop.Props = new[] { new RandomProp.Prop { PropToSpawn = Enemies.Breakable("Monitor", 2f) }, new RandomProp.Prop { PropToSpawn = Engine.CreatePrefab("Plant") } };
         GameObject crate = Piece(openCover, "LootCrateCover", Vector3.zero, Vector3.zero);
         crate.GetComponent<Commonness>().CommonnessFactor = 0.3f;

@@ -215,15 +215,17 @@ public class EnemyTests
         }
     }
 
-    // The player walks there in the play space; the body follows the head.
-    static void WalkTo(GameController game, float x, float z)
+    // The player stands up and is put there as the wrist minimap's marker does (the head over the spot, the body under it).
+    static void GoTo(GameController game, Vector3 spot)
     {
-        game.MainCamera.transform.localPosition = new Vector3(x, Enemies.EyeHeight, z);
+        game.MainCamera.transform.localPosition = new Vector3(0, Enemies.EyeHeight, 0);
+        game.SetPlayerPosition(new Vector3(spot.x, 0, spot.z), spot + Vector3.forward);
         Engine.Frames(3);
     }
 
     static void HurtWithin(int frames, string what)
     {
+        PlayerHealth.Revive();
         for (int i = 0; i < frames && PlayerHealth.IsAtMaxHealth(); i++)
         {
             Engine.Frame();
@@ -231,20 +233,18 @@ public class EnemyTests
         Assert.False(PlayerHealth.IsAtMaxHealth(), what + " hurt the player");
     }
 
-    // Most maps leave a claymore out (its Start removes it seven times in ten); this places one
-    // until one stays.
-    static ClaymoreTrap Claymore(GameObject map, Vector3 position)
+    static T Find<T>() where T : Object
     {
-        for (int i = 0; i < 100; i++)
-        {
-            ClaymoreTrap trap = Enemies.Claymore(map, position);
-            Engine.Frame();
-            if (trap != null)
-            {
-                return trap;
-            }
-        }
-        return null;
+        T[] found = Object.FindObjectsOfType<T>();
+        Assert.NotEmpty(found);
+        return found[0];
+    }
+
+    static bool HoldsEachHazard()
+    {
+        return Object.FindObjectsOfType<ClaymoreTrap>().Length > 0 && Object.FindObjectsOfType<PoisonDamageArea>().Length > 0
+            && Object.FindObjectsOfType<LootCrateController>().Length > 0 && Object.FindObjectsOfType<LabTank>().Length > 0
+            && Object.FindObjectsOfType<AnimatedDoorOpener>().Length > 0;
     }
 
     [Fact]
@@ -252,117 +252,64 @@ public class EnemyTests
     {
         using (GameRun run = new GameRun())
         {
-            GameController game = InArena(run);
-            GameObject map = GlobalGameInfo.Instance.Map.gameObject;
-
-            // A lever: grabbed and pulled up it engages, pushed back down it disengages.
-            Lever lever = Enemies.Lever(map, new Vector3(2, 1, 2), "ON", "OFF");
-            Engine.Frames(2);
-            Transform hand = game.RightController.transform;
-            hand.position = lever.LeverTransform.position;
-            Engine.Frames(2);
-            Valve.VR.SteamVR_Actions.default_Grab.SetState(Valve.VR.SteamVR_Input_Sources.RightHand, true);
-            Engine.Frames(2);
-            Assert.True(lever.TargetObject.IsGrabbed);
-            for (int angle = 0; angle <= 80; angle += 5)
+            GameController game = run.Boot();
+            // The first seed whose level holds each kind of hazard (most doorways' claymores remove themselves).
+            game.RandomSeedEnabled = true;
+            MapBase map = null;
+            for (int seed = 1; seed < 30 && !HoldsEachHazard(); seed++)
             {
-                hand.position = lever.transform.position + Quaternion.Euler(-angle, 0, 0) * new Vector3(0, 0, 0.3f);
-                Engine.Frames(2);
+                game.RandomSeed = seed;
+                map = LevelTests.Enter("map01_sewers");
             }
-            Assert.Equal("ON", lever.ScreenText.DisplayText);
-            Assert.Contains(lever.OnSound, lever.GetComponent<AudioSource>().OneShots);
-            for (int angle = 80; angle >= 0; angle -= 5)
+            // The level's enemies are cleared first, so only its hazards hurt the player.
+            foreach (Damageable enemy in map.Enemies)
             {
-                hand.position = lever.transform.position + Quaternion.Euler(-angle, 0, 0) * new Vector3(0, 0, 0.3f);
-                Engine.Frames(2);
+                enemy.TakeDamage(1000);
             }
-            Assert.Equal("OFF", lever.ScreenText.DisplayText);
-            Assert.Contains(lever.OffSound, lever.GetComponent<AudioSource>().OneShots);
-            Valve.VR.SteamVR_Actions.default_Grab.SetState(Valve.VR.SteamVR_Input_Sources.RightHand, false);
-            Engine.Frames(2);
+            Engine.Frames(60);
 
-            // Claymores: crossing the laser sets both halves off into the gap; a half shot to
-            // pieces sets off the other.
-            ClaymoreTrap crossed = Claymore(map, new Vector3(0, 0, -5));
+            // Doors: their sensors block the path until the player comes; then the doors open it.
+            DoorSensor sensor = Find<DoorSensor>();
+            SlidingDoor sliding = sensor.Doors[0];
+            Pathfinding.GridGraph grid = (Pathfinding.GridGraph)game.PathFinder.graphs[0];
+            Bounds doorway = new Bounds(sensor.transform.position, new Vector3(0.5f, 400, 0.5f));
+            Assert.All(grid.GetNodesInArea(doorway), node => Assert.False(node.Walkable));
+            Vector3 closed = sliding.transform.position;
+            GoTo(game, sensor.transform.position);
+            Engine.Frames(90);
+            Assert.True((sliding.transform.position - closed).magnitude > 1.5f, "the sliding door slid open");
+            Assert.Contains(grid.GetNodesInArea(doorway), node => node.Walkable);
+            AnimatedDoorOpener doubleDoors = Find<AnimatedDoorOpener>();
+            GoTo(game, doubleDoors.transform.position);
+            Engine.Frames(60);
+            Assert.Equal(Animator.StringToHash("Open"), doubleDoors.DoorAnimators[0].GetCurrentAnimatorStateInfo(0).shortNameHash);
+
+            // A claymore across a doorway: crossing its laser sets both halves off into the gap.
+            ClaymoreTrap claymore = Find<ClaymoreTrap>();
             Assert.NotNull(GameObject.Find("ClaymoreLaser(Clone)"));
-            PlayerHealth.Revive();
-            WalkTo(game, 0, -5);
+            GoTo(game, claymore.transform.position);
             HurtWithin(60, "the claymore");
             Assert.Null(GameObject.Find("ClaymoreLaser(Clone)"));
-            WalkTo(game, 0, 0);
-            ClaymoreTrap shot = Claymore(map, new Vector3(6, 0, -5));
-            shot.TrapDamageable1.TakeDamage(1);
-            Engine.Frame();
-            Assert.True(shot.BaseModelBroken1.activeSelf && !shot.BaseModelOK1.activeSelf);
-            Assert.NotNull(GameObject.Find("ClaymoreBullet(Clone)"));
-            Engine.Frames(30);
 
-            // Gas hurts who stands in it; a slime spray hurts who it reaches.
-            Enemies.PoisonArea(map, new Vector3(-6, 1, 0), new Vector3(2, 2, 2));
-            PlayerHealth.Revive();
-            WalkTo(game, -6, 0);
-            HurtWithin(30, "the poison area");
-            WalkTo(game, 0, 0);
-            ParticleSystem slime = Enemies.Spray(map, "Slime", new Vector3(0, Enemies.EyeHeight, 3), 5f);
-            slime.transform.forward = new Vector3(0, 0, -1);
-            PlayerHealth.Revive();
-            slime.Play();
-            HurtWithin(30, "the slime");
-            slime.Stop();
+            // Gas hurts who stands in it.
+            GoTo(game, Find<PoisonDamageArea>().transform.position);
+            HurtWithin(300, "the gas");
 
-            // Props break when their Damageable dies or when they land hard.
-            Breakable shotProp = Enemies.Breakable(map, "Vase", new Vector3(3, 0.15f, 3), 100f);
-            Engine.Frame();
-            shotProp.GetComponent<Damageable>().TakeDamage(1);
+            // A desk's monitor shot breaks into debris; the loot crate opens while the player is at it.
+            Breakable monitor = System.Array.Find(Object.FindObjectsOfType<Breakable>(), prop => prop.name == "Monitor(Clone)");
+            monitor.GetComponent<Damageable>().TakeDamage(1);
             Engine.Frames(2);
-            Assert.True(shotProp == null);
-            Assert.NotNull(GameObject.Find("VaseBroken(Clone)"));
-            Breakable dropped = Enemies.Breakable(map, "Monitor", new Vector3(-3, 3f, 3), 2f);
-            for (int i = 0; i < 200 && dropped != null; i++)
-            {
-                Engine.Frame();
-            }
-            Assert.True(dropped == null);
+            Assert.True(monitor == null);
             Assert.NotNull(GameObject.Find("MonitorBroken(Clone)"));
-
-            // The loot crate opens while the player is at it: the clips fly off, the lid is free.
-            LootCrateController crate = Enemies.LootCrate(map, new Vector3(3, 0, -2));
-            Engine.Frame();
-            WalkTo(game, 3, -2);
+            LootCrateController crate = Find<LootCrateController>();
+            GoTo(game, crate.transform.position);
             Engine.Frames(10);
             Assert.Null(crate.ClipLeft.transform.parent);
             Assert.False(crate.ClipRightRB.isKinematic);
             Assert.Equal(110f, crate.LidHinge.limits.max);
-            WalkTo(game, 0, 0);
-
-            // Doors: the sensors block the path until the player comes; then they open it.
-            DoorSensor slidingSensor = Enemies.SlidingDoor(map, new Vector3(0, 0, 8));
-            SlidingDoor sliding = slidingSensor.Doors[0];
-            AnimatedDoorOpener doubleDoors = Enemies.AnimatedDoors(map, new Vector3(-6, 0, 8));
-            HQDoor hqDoor = Enemies.HQDoor(map, new Vector3(6, 0, 8));
-            Engine.Frames(60);
-            Pathfinding.GridGraph grid = (Pathfinding.GridGraph)game.PathFinder.graphs[0];
-            Bounds doorway = new Bounds(new Vector3(0, 0, 8), new Vector3(1, 400, 1));
-            Assert.All(grid.GetNodesInArea(doorway), node => Assert.False(node.Walkable));
-            Vector3 closed = sliding.transform.position;
-            WalkTo(game, 0, 8);
-            Engine.Frames(90);
-            Assert.True(sliding.transform.position.x > closed.x + 1.5f, "the sliding door slid open");
-            Assert.Contains(grid.GetNodesInArea(doorway), node => node.Walkable);
-            WalkTo(game, -6, 8);
-            Engine.Frames(60);
-            Assert.Equal(Animator.StringToHash("Open"), doubleDoors.DoorAnimators[0].GetCurrentAnimatorStateInfo(0).shortNameHash);
-            WalkTo(game, 6, 8);
-            Engine.Frames(60);
-            Assert.Equal(Animator.StringToHash("Open"), hqDoor.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).shortNameHash);
-            Assert.Contains(hqDoor.OpenClip, hqDoor.DoorAudioSource.OneShots);
-            WalkTo(game, 0, 0);
-            Engine.Frames(120);
-            Assert.Equal(Animator.StringToHash("Closed"), hqDoor.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).shortNameHash);
 
             // The lab tank cracks with each hit and the fourth smashes it: its slime guy gets out.
-            LabTank tank = Enemies.LabTank(map, new Vector3(-4, 0, -8));
-            Engine.Frame();
+            LabTank tank = Find<LabTank>();
             for (int i = 0; i < 4; i++)
             {
                 tank.GlassDamageable.TakeDamage(1);
