@@ -455,43 +455,35 @@ public class PlayerTests
             Assert.Equal(around.x, body.position.x, 2);
             Assert.Equal(around.z, body.position.z, 2);
 
-            // Teleport: the arc from the left hand onto a TeleportPlane floor shows a marker, and
-            // letting go puts the head over it.
+            // On a generated map, the minimap's marker of a visited room, pressed with the other hand's
+            // trigger while the wrist faces the eye, takes the player to that room.
+            game.RandomSeedEnabled = true;
+            game.RandomSeed = TextToNumber.ConvertToSeedNumber("ABCD");
+            MapGenerator map = (MapGenerator)LevelTests.Enter("map01_sewers");
+            MapInfo info = game.CurrentMapInfo;
+
+            // Teleport: the arc from the left hand onto the level's floor shows a marker, and letting go
+            // puts the head over it.
             game.GameSettings.PreferredMovementStyle = Settings.MovementStyle.Teleport;
-            left.position = body.position + new Vector3(0f, 1f, 0f);
-            GameObject plane = new GameObject("Floor");
-            plane.tag = "TeleportPlane";
-            plane.layer = LayerMask.NameToLayer("TeleportSurface");
-            plane.transform.position = left.position + new Vector3(0f, -left.position.y - 0.04f, 0f);
-            plane.AddComponent<BoxCollider>().size = new Vector3(20f, 0.1f, 20f);
-            left.rotation = Quaternion.Euler(0f, 0f, 0f);
+            left.position = eye.position - new Vector3(0f, 0.6f, 0f);
+            left.rotation = Quaternion.Euler(30f, info.SpawnRoom.zDimention >= info.SpawnRoom.xDimention ? 0f : 90f, 0f);
             Kit.Hold(SteamVR_Actions.default_Teleport, Left, true);
             GameObject marker = GameObject.Find("DestinationMarker(Clone)");
             Assert.NotNull(marker);
             Vector3 target = marker.transform.position;
-            Assert.True(target.z - left.position.z > 2f);
+            Assert.True((target - left.position).magnitude > 1f);
             Kit.Hold(SteamVR_Actions.default_Teleport, Left, false);
             Engine.Frames(2);
             Assert.Equal(target.x, eye.position.x, 2);
             Assert.Equal(target.z, eye.position.z, 2);
             Assert.Null(GameObject.Find("DestinationMarker(Clone)"));
 
-            // A scene's ResetPlayerLocation puts the head over the origin, and again after a fall.
-            new GameObject("ResetPlayerLocation").AddComponent<ResetPlayerLocation>();
-            Engine.Frame();
-            Assert.Equal(0f, eye.position.x, 2);
-            Assert.Equal(0f, eye.position.z, 2);
-            game.VRSpace.transform.position = new Vector3(3f, -20f, 3f);
+            // A fall off the level puts the player back in its spawn room.
+            game.VRSpace.transform.position = new Vector3(0f, -20f, 0f);
             Engine.Frames(2);
-            Assert.Equal(0f, eye.position.x, 2);
+            Assert.True(map.IsInsideSpawnRoom(eye.position));
             Assert.True(body.position.y > -1f);
 
-            // On a generated map, the minimap's marker of a visited room, pressed with the other hand's
-            // trigger while the wrist faces the eye, takes the player to that room.
-            game.RandomSeedEnabled = true;
-            game.RandomSeed = TextToNumber.ConvertToSeedNumber("ABCD");
-            LevelTests.Enter("map01_sewers");
-            MapInfo info = game.CurrentMapInfo;
             Room room = System.Linq.Enumerable.First(info.Rooms, r => r != info.SpawnRoom && r.IsConnected);
             Vector3 spawn = eye.position;
             eye.position = new Vector3(room.xPosition * Levels.TileSize, spawn.y, room.zPosition * Levels.TileSize);
@@ -510,12 +502,19 @@ public class PlayerTests
             Hands.Press(SteamVR_Actions.default_Fire, Right);
             Assert.True(InRoom(room, eye.position));
             Assert.Equal(teleports + 1, game.GameSaveFile.TimesTeleported());
+
+            // On a hand-built map its ResetPlayerLocation puts the head back over the origin after a fall.
+            LevelTests.Enter("map08_bossbattle");
+            game.VRSpace.transform.position = new Vector3(3f, -20f, 3f);
+            Engine.Frames(2);
+            Assert.Equal(0f, eye.position.x, 2);
+            Assert.Equal(0f, eye.position.z, 2);
             Assert.Empty(Engine.Exceptions);
         }
     }
 
     [Fact]
-    public void DeathsDropAmmoThatHomesInOrVanishesTheVenderOffersMagazinesAndTheCaseRefills()
+    public void DeathsDropAmmoThatHomesInOrVanishes()
     {
         using (GameRun run = new GameRun())
         {
@@ -523,7 +522,6 @@ public class PlayerTests
             GlobalGameInfo.Instance.ChangeDifficulty(GlobalGameInfo.Difficulty.Hard);
             InventoryManager inventory = game.player.Inventory;
             Transform left = game.LeftController.transform;
-            Transform right = game.RightController.transform;
             MapStatic map = Kit.Arena();
             Engine.Frame();
             left.position = new Vector3(-1f, 1f, 0f);
@@ -548,36 +546,6 @@ public class PlayerTests
             Assert.NotNull(near.GetComponent<VisiblePickup>());
             Assert.Equal(20f, far.GetComponent<DisappearWithTime>().TimeUntilDisappear);
 
-            // The ammo vender offers a magazine for each gun the player has (one here).
-            GameObject vender = new GameObject("AmmoVender");
-            vender.SetActive(false);
-            vender.transform.position = new Vector3(2f, 1f, 0f);
-            AmmoVender slots = vender.AddComponent<AmmoVender>();
-            slots.AmmoSpawnLocation1 = BaseScene.Child(vender, "Slot1").transform;
-            slots.AmmoSpawnLocation2 = BaseScene.Child(vender, "Slot2").transform;
-            slots.AmmoSpawnLocation3 = BaseScene.Child(vender, "Slot3").transform;
-            vender.SetActive(true);
-
-            // The emergency case holds a pistol; taken away, a new one appears after 15 s.
-            GameObject glassCase = new GameObject("EmergencyFirearm");
-            glassCase.SetActive(false);
-            glassCase.transform.position = new Vector3(-3f, 0.05f, 0f);
-            EmergencyFirearm emergency = glassCase.AddComponent<EmergencyFirearm>();
-            emergency.FirearmPrefab = BaseScene.Weapons["PlasmaPistolWeaponDrop"];
-            emergency.CaseTransform = BaseScene.Child(glassCase, "Case").transform;
-            emergency.CaseInsides1 = Engine.CreatePrefab("CaseInsides");
-            glassCase.SetActive(true);
-            Engine.Frame();
-            Assert.Equal("RifleMagazine(Clone)", slots.AmmoSpawnLocation1.GetChild(0).name);
-            Assert.True(slots.AmmoSpawnLocation1.GetComponentInChildren<Loadable>().NewPickup);
-            Assert.Equal(0, slots.AmmoSpawnLocation2.childCount + slots.AmmoSpawnLocation3.childCount);
-            PistolController pistol = glassCase.GetComponentInChildren<PistolController>();
-            Vector3 spawn = pistol.transform.position;
-            right.position = spawn;
-            Kit.Hold(SteamVR_Actions.default_Grab, Right, true);
-            Assert.Same(pistol, inventory.EquippedWeaponControllerRight);
-            right.position = new Vector3(-3f, 1f, -3f);
-
             // Under OldSchooler a drop near the player flies to it and goes to the inventory.
             int red = inventory.NumRedAmmo;
             game.GameSettings.ActiveMutator = Mutator.OldSchooler;
@@ -589,9 +557,60 @@ public class PlayerTests
             Assert.True(far != null);
             Engine.Frames(90 * 2);
             Assert.True(far == null);
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void ALevelsVenderStocksMagazinesForTheHeldGunAndItsCaseHandsAPistolThatComesBack()
+    {
+        using (GameRun run = new GameRun())
+        {
+            GameController game = run.Boot();
+            InventoryManager inventory = game.player.Inventory;
+            Transform left = game.LeftController.transform;
+            Transform right = game.RightController.transform;
+            // The first seed whose level holds both stations; its enemies are cleared.
+            game.RandomSeedEnabled = true;
+            MapBase map = null;
+            for (int seed = 1; seed < 30 && (Object.FindObjectsOfType<AmmoVender>().Length == 0 || Object.FindObjectsOfType<EmergencyFirearm>().Length == 0); seed++)
+            {
+                game.RandomSeed = seed;
+                map = LevelTests.Enter("map01_sewers");
+            }
+            foreach (Damageable enemy in map.Enemies)
+            {
+                enemy.TakeDamage(1000);
+            }
+            AmmoVender vender = Object.FindObjectsOfType<AmmoVender>()[0];
+            EmergencyFirearm glassCase = Object.FindObjectsOfType<EmergencyFirearm>()[0];
+
+            // The vender stocks nothing while the player has no gun with magazines; the player takes a rifle.
+            Engine.Frames(2);
+            Assert.Equal(0, vender.AmmoSpawnLocation1.childCount);
+            left.position = vender.transform.position + Vector3.up * 1.5f;
+            AssaultRifleController rifle = Kit.Weapon<AssaultRifleController>("AssaultRifleWeaponDrop", left.position);
+            Engine.Frame();
+            Kit.Hold(SteamVR_Actions.default_Grab, Left, true);
+            Assert.Same(rifle, inventory.EquippedWeaponControllerLeft);
+
+            // The case's pistol, taken away, breaks its glass into shards; a new one appears after 15 s.
+            PistolController pistol = glassCase.GetComponentInChildren<PistolController>();
+            Vector3 spawn = pistol.transform.position;
+            right.position = spawn;
+            Kit.Hold(SteamVR_Actions.default_Grab, Right, true);
+            Assert.Same(pistol, inventory.EquippedWeaponControllerRight);
+            right.position = spawn + new Vector3(0f, 1f, 0f);
+            Engine.Frames(3);
+            Assert.NotNull(GameObject.Find("CaseGlassBroken(Clone)"));
+
+            // Once 30 s pass with its spots empty, the vender offers the held rifle's magazine.
+            Engine.Frames(90 * 31);
             Collider refill = System.Array.Find(Physics.OverlapSphere(spawn, 0.01f), c => c.GetComponent<PistolController>() != null);
             Assert.NotNull(refill);
             Assert.NotSame(pistol, refill.GetComponent<PistolController>());
+            Assert.Equal("RifleMagazine(Clone)", vender.AmmoSpawnLocation1.GetChild(0).name);
+            Assert.True(vender.AmmoSpawnLocation1.GetComponentInChildren<Loadable>().NewPickup);
             Assert.Empty(Engine.Exceptions);
         }
     }
