@@ -406,9 +406,11 @@ public static class HQ
         return volume;
     }
 
-    // J13 in HQ: the elevator that starts (or continues) a run, the saved-run sign and the lever that deletes the run.
+    // J13 in HQ: the elevator that starts (or continues) a run, with the door before it that stays open while
+    // someone is at it, the saved-run sign and the lever that deletes the run.
     public static void SavedRun(GameObject root)
     {
+        Enemies.HQDoor(root, new Vector3(0f, 0f, 6f));
         GameObject elevator = Volume(root, "HQElevator", new Vector3(0f, 1f, 8f), new Vector3(2f, 2f, 2f));
         NextLevelTrigger start = elevator.AddComponent<NextLevelTrigger>();
         start.NextMapName = "map01_sewers";

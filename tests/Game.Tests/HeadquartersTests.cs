@@ -321,6 +321,16 @@ public class HeadquartersTests
             GameController game = BootHQ(run);
             Assert.Null(GameObject.Find("SavedRunSign"));
             Assert.Null(GameObject.Find("DeleteSaveLever"));
+
+            // The door before the lift stays open while the player is at it (J33).
+            HQDoor door = Object.FindObjectsOfType<HQDoor>()[0];
+            Stand(new Vector3(0f, 0f, 6f));
+            Engine.Frames(60);
+            Assert.Equal(Animator.StringToHash("Open"), door.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).shortNameHash);
+            Assert.Contains(door.OpenClip, door.DoorAudioSource.OneShots);
+            Stand(Vector3.zero);
+            Engine.Frames(120);
+            Assert.Equal(Animator.StringToHash("Closed"), door.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).shortNameHash);
             Walk("HQElevator", "map01_sewers");
             Assert.Null(GameObject.Find("SaveLever"));
 
