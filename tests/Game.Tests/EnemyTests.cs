@@ -240,6 +240,11 @@ public class EnemyTests
         return found[0];
     }
 
+    static int ClaymoreLasers()
+    {
+        return System.Array.FindAll(Object.FindObjectsOfType<LaserBeam>(), laser => laser.name == "ClaymoreLaser(Clone)").Length;
+    }
+
     static bool HoldsEachHazard()
     {
         return Object.FindObjectsOfType<ClaymoreTrap>().Length > 0 && Object.FindObjectsOfType<PoisonDamageArea>().Length > 0
@@ -269,7 +274,8 @@ public class EnemyTests
             Engine.Frames(60);
 
             // Doors: their sensors block the path until the player comes; then the doors open it.
-            DoorSensor sensor = Find<DoorSensor>();
+            System.Reflection.FieldInfo triggered = typeof(DoorSensor).GetField("Triggered", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            DoorSensor sensor = System.Array.Find(Object.FindObjectsOfType<DoorSensor>(), door => !(bool)triggered.GetValue(door));
             SlidingDoor sliding = sensor.Doors[0];
             Pathfinding.GridGraph grid = (Pathfinding.GridGraph)game.PathFinder.graphs[0];
             Bounds doorway = new Bounds(sensor.transform.position, new Vector3(0.5f, 400, 0.5f));
@@ -286,10 +292,11 @@ public class EnemyTests
 
             // A claymore across a doorway: crossing its laser sets both halves off into the gap.
             ClaymoreTrap claymore = Find<ClaymoreTrap>();
-            Assert.NotNull(GameObject.Find("ClaymoreLaser(Clone)"));
+            int lasers = ClaymoreLasers();
+            Assert.True(lasers > 0);
             GoTo(game, claymore.transform.position);
             HurtWithin(60, "the claymore");
-            Assert.Null(GameObject.Find("ClaymoreLaser(Clone)"));
+            Assert.Equal(lasers - 1, ClaymoreLasers());
 
             // Gas hurts who stands in it.
             GoTo(game, Find<PoisonDamageArea>().transform.position);
