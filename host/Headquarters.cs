@@ -16,6 +16,7 @@ public static partial class Scenes
         HQ.SavedRun(root);
         HQ.PracticeDoor(root);
         HQ.TutorialRoom(root);
+        HQ.Props(root);
     }
 
     static partial void PracticeArea()
@@ -36,7 +37,10 @@ public static class HQ
             GameObject effect = Child(controller.MainCamera.gameObject, "MutatorEffect", false);
             effect.AddComponent<ParticleSystem>();
             effect.AddComponent<ParticleSystemRenderer>();
-            BaseScene.Text(effect, "MutatorText");
+            Mutatortext grow = BaseScene.Text(effect, "MutatorText").gameObject.AddComponent<Mutatortext>();
+            grow.GrowTime = 0.3f;
+            grow.StayTime = 3f;
+            grow.ShrinkTime = 0.5f;
         }
     }
 
@@ -48,6 +52,7 @@ public static class HQ
         map.AddToTime = false;
         map.ManuallyCreatedDropContainer = Child(root, "DropContainer");
         map.MapScanOrigin = root.transform;
+        root.AddComponent<AudioSource>().clip = new AudioClip(title + "Music", 120f);
         GameObject floor = Child(root, "Floor");
         floor.transform.position = new Vector3(0f, -0.5f, 0f);
         floor.AddComponent<BoxCollider>().size = new Vector3(40f, 1f, 40f);
@@ -103,10 +108,11 @@ public static class HQ
         return item;
     }
 
-    // A trophy: grabbable, with its description text shown while held.
-    static T Trophy<T>(GameObject shelf, string name, float x, GameObject missing, string text) where T : Trophy
+    // A trophy: grabbable, with its description text shown while held, in the shelf's next place (rows of 8).
+    static T Trophy<T>(GameObject shelf, string name, GameObject missing, string text) where T : Trophy
     {
-        GameObject item = Item(shelf, name, new Vector3(x, 0f, 0f));
+        int place = shelf.transform.childCount;
+        GameObject item = Item(shelf, name, new Vector3(place % 8 * 0.5f, place / 8 * 0.4f, 0f));
         item.AddComponent<BoxCollider>().size = new Vector3(0.2f, 0.3f, 0.2f);
         item.AddComponent<Rigidbody>().isKinematic = true;
         item.AddComponent<Grabbable>();
@@ -139,7 +145,8 @@ public static class HQ
         icon.AddComponent<T>();
     }
 
-    // J10: trophies, unlock icons, the completion pie, the minigun cabinet and the challenge panel.
+    // J10: trophies (one per trophy class, one per mutator), unlock icons, the completion pie, the minigun
+    // cabinet and the challenge panel.
     public static void TrophyRoom(GameObject root)
     {
         GameObject shelf = Child(root, "TrophyShelf");
@@ -149,10 +156,31 @@ public static class HQ
         BaseScene.Text(missing, "Description").gameObject.SetActive(false);
         missing.AddComponent<Grabbable>();
         missing.AddComponent<StaticTrophy>();
-        WeaponTrophy revolver = Trophy<WeaponTrophy>(shelf, "RevolverTrophy", 0f, missing, "REVOLVER KILLS: !!!!");
-        revolver.WeaponID = SaveFile.WeaponUnlockFlags.Revolver;
-        DroneTrophy drone = Trophy<DroneTrophy>(shelf, "DroneTrophy", 0.5f, missing, "DRONES DOWN: !!!!");
-        SpicyTrophy spicy = Trophy<SpicyTrophy>(shelf, "SpicyTrophy", 1f, missing, "SPICY!");
+        Trophy<WeaponTrophy>(shelf, "RevolverTrophy", missing, "REVOLVER KILLS: !!!!").WeaponID = SaveFile.WeaponUnlockFlags.Revolver;
+        Trophy<DroneTrophy>(shelf, "DroneTrophy", missing, "DRONES DOWN: !!!!");
+        Trophy<GuardTrophy>(shelf, "GuardTrophy", missing, "GUARDS DOWN: !!!!");
+        Trophy<EliteTrophy>(shelf, "EliteTrophy", missing, "ELITES DOWN: !!!!");
+        Trophy<StalkerTrophy>(shelf, "StalkerTrophy", missing, "STALKERS DOWN: !!!!");
+        Trophy<SecurityBotTrophy>(shelf, "SecurityBotTrophy", missing, "SECURITY BOTS DOWN: !!!!");
+        Trophy<RatTrophy>(shelf, "RatTrophy", missing, "RATS DOWN: !!!!");
+        Trophy<KANiTrophy>(shelf, "KANiTrophy", missing, "KANI DOWN: !!!!");
+        Trophy<BoosterBruceTrophy>(shelf, "BoosterBruceTrophy", missing, "BOOSTER BRUCE DOWN: !!!!");
+        Trophy<AccountantTrophy>(shelf, "AccountantTrophy", missing, "ACCOUNTANT DOWN: !!!!");
+        Trophy<SpiderTankTrophy>(shelf, "SpiderTankTrophy", missing, "SPIDER TANKS DOWN: !!!!");
+        Trophy<HazmatTrophy>(shelf, "HazmatTrophy", missing, "HAZMAT DOWN: !!!!");
+        Trophy<GoldLeaderTrophy>(shelf, "GoldLeaderTrophy", missing, "GOLD LEADER DOWN: !!!!");
+        Trophy<HelicopterTrophy>(shelf, "HelicopterTrophy", missing, "HELICOPTERS DOWN: !!!!");
+        Trophy<HamburgerTrophy>(shelf, "HamburgerTrophy", missing, "BURGERS EATEN: !!!!");
+        Trophy<AchievementTrophy>(shelf, "AchievementTrophy", missing, "ACHIEVEMENTS: !!");
+        Trophy<TheEndTrophy>(shelf, "TheEndTrophy", missing, "THE END");
+        Trophy<SpicyTrophy>(shelf, "SpicyTrophy", missing, "SPICY!");
+        Trophy<RunPanelTrophy>(shelf, "RunPanelTrophy", missing, "RUN OPTIONS UNLOCKED");
+        Mutator[] mutators = { Mutator.GunMagnet, Mutator.DamageAmplifier, Mutator.PeoplePopulator, Mutator.OldSchooler,
+            Mutator.ChaosCompound, Mutator.CompoundBow, Mutator.ExtraArms };
+        foreach (Mutator mutator in mutators)
+        {
+            Trophy<MutatorTrophy>(shelf, mutator + "Trophy", missing, "MUTATOR: " + mutator).MutatorType = SaveFile.MutatorFlagFromMutator(mutator);
+        }
 
         GameObject icons = Child(root, "UnlockIcons");
         icons.transform.position = new Vector3(-3f, 1.6f, 2.5f);
@@ -163,7 +191,7 @@ public static class HQ
         Icon<SPGUnlockIcon>(icons, 4);
         Icon<StickyLauncherUnlockIcon>(icons, 5);
 
-        GameObject pieObject = Item(root, "ProgressPie", new Vector3(-3f, 2f, 2f));
+        GameObject pieObject = Item(root, "ProgressPie", new Vector3(-3f, 2.8f, 2f));
         pieObject.GetComponent<MeshRenderer>().material = new Material("Pie");
         AnimatedTexture pieFrames = pieObject.AddComponent<AnimatedTexture>();
         pieFrames.Columns = 4;
@@ -172,7 +200,7 @@ public static class HQ
         ProgressPie pie = pieObject.AddComponent<ProgressPie>();
         pie.PieTexture = pieFrames;
         pie.PieText = BaseScene.Text(pieObject, "PieText");
-        pie.Trophies = new StaticTrophy[] { revolver, drone, spicy };
+        pie.Trophies = shelf.GetComponentsInChildren<StaticTrophy>();
 
         GameObject cabinet = Child(root, "MinigunCabinet", false);
         MinigunCabinet minigunCabinet = cabinet.AddComponent<MinigunCabinet>();
@@ -248,6 +276,8 @@ public static class HQ
         panel.SmokeEffects = new[] { Child(challenge, "Smoke").AddComponent<ParticleSystem>() };
         panel.MutatorDisabler = disabler;
         Lever<BasicLever>(challenge, "ChallengeLever", challenge.transform.position + new Vector3(0.5f, 0f, 0f));
+        Board(challenge, "PersonalBest", "PERSONAL BEST", false, new Vector3(-0.5f, 0.5f, 0.05f));
+        Board(challenge, "Monthly", "MONTHLY CHALLENGE", true, new Vector3(0f, 0.5f, 0.05f));
 
         GameObject seedPanel = Child(root, "SeedPanel", false);
         seedPanel.transform.position = new Vector3(3f, 1f, 4f);
@@ -280,6 +310,19 @@ public static class HQ
             seeds.SeedDigitRows[i] = row;
         }
         seedPanel.SetActive(true);
+    }
+
+    // A score board on the run options panel's back (shown as it spins round): its title with the difficulty and
+    // the difficulty's scores (personal best, or the month's).
+    static void Board(GameObject panel, string name, string title, bool monthly, Vector3 position)
+    {
+        GameObject board = Item(panel, name + "Board", position);
+        ASCIIText heading = BaseScene.Text(board, name + "Title");
+        heading.DisplayText = title;
+        heading.gameObject.AddComponent<LeaderboardTitle>();
+        ASCIIText scores = BaseScene.Text(board, name + "Scores");
+        scores.transform.localPosition = new Vector3(0f, -0.1f, 0f);
+        scores.gameObject.AddComponent<LeaderboardScoresText>().Monthly = monthly;
     }
 
     // J12: the vending machine (a coil per mutator, syringe or popper), its tray sensor, the shower and its disabler zone.
@@ -504,23 +547,13 @@ public static class HQ
         return prefab;
     }
 
-    // A plasma pistol on a rack.
-    static void RackGun(GameObject range, Vector3 position)
+    // A copy of a base-scene gun (by drop name) on a rack, named as the range's and tutorial's unlock checks read it.
+    static void RackGun(GameObject range, string drop, Vector3 position)
     {
-        GameObject go = Child(range, "PlasmaPistol", false);
-        go.transform.position = position;
-        go.AddComponent<BoxCollider>().size = Vector3.one * 0.04f;
-        go.AddComponent<Rigidbody>();
-        go.AddComponent<Grabbable>().IsPhysicsBased = false;
-        PistolController gun = go.AddComponent<PistolController>();
-        gun.SwitchSound = new AudioClip("Switch", 0.2f);
-        gun.Barrel = Child(go, "Barrel");
-        gun.Slide = Child(go, "Slide");
-        gun.HeatIndicatorObjects = new[] { Child(go, "HeatIndicator") };
-        gun.EnergyParticles = Child(go, "Energy").AddComponent<ParticleSystem>();
-        gun.SmokeParticles = Child(go, "Smoke").AddComponent<ParticleSystem>();
-        gun.enabled = false;
-        go.SetActive(true);
+        GameObject gun = Object.Instantiate(BaseScene.Weapons[drop]);
+        gun.name = drop.Replace("WeaponDrop", "").Replace("Bouncer", "BouncerShotgun").Replace("Dart", "DartGun").Replace("SPG", "SonicPulseGenerator");
+        gun.transform.parent = range.transform;
+        gun.transform.position = position;
     }
 
     // J14: the practice arena (screen, buttons, spawn points, lights, music, props) and the gun range.
@@ -590,9 +623,13 @@ public static class HQ
         GameObject range = Child(root, "GunRange", false);
         range.AddComponent<PracticeGunArea>().AmmoContainer = Child(range, "AmmoContainer").transform;
         GameObject rack = Child(range, "GunRack");
-        rack.transform.position = new Vector3(-3f, 0.48f, 1f);
-        rack.AddComponent<BoxCollider>().size = new Vector3(1f, 0.96f, 0.5f);
-        RackGun(range, new Vector3(-3f, 1f, 1f));
+        rack.transform.position = new Vector3(-3f, 0.48f, 0f);
+        rack.AddComponent<BoxCollider>().size = new Vector3(0.5f, 0.96f, 8.5f);
+        int place = 0;
+        foreach (string drop in BaseScene.Weapons.Keys)
+        {
+            RackGun(range, drop, new Vector3(-3f, 1.01f, place++ * 0.45f - 4f));
+        }
         range.SetActive(true);
     }
 
@@ -615,7 +652,47 @@ public static class HQ
         GameObject rack = Child(room, "TutorialRack");
         rack.transform.position = new Vector3(7f, 0.48f, -7f);
         rack.AddComponent<BoxCollider>().size = new Vector3(1f, 0.96f, 0.5f);
-        RackGun(room, new Vector3(7f, 1f, -7f));
+        RackGun(room, "PlasmaPistolWeaponDrop", new Vector3(7f, 1.01f, -7f));
         area.SetActive(true);
+    }
+
+    // HQ's props and run state: the stats reset for the next run, the radio, a cupboard, a bottle, and the marker on
+    // the difficulty food nearest the free hand.
+    public static void Props(GameObject root)
+    {
+        root.AddComponent<StatsResetter>();
+        GameObject radio = Item(root, "GhettoBlaster", new Vector3(5f, 1f, 3f));
+        AudioSource music = radio.AddComponent<AudioSource>();
+        music.clip = new AudioClip("RadioMusic", 120f);
+        music.loop = true;
+        radio.AddComponent<GhettoBlaster>();
+        Item(radio, "Speaker", new Vector3(0.2f, 0f, 0f)).AddComponent<Vibrator>().VibrationAmountLocal = 0.002f;
+
+        BasicLever door = Lever<BasicLever>(root, "CupboardDoor", new Vector3(5f, 1f, 1f));
+        KitchenOpenable cupboard = door.gameObject.AddComponent<KitchenOpenable>();
+        door.gameObject.AddComponent<MeshRenderer>().material = new Material("CupboardDoor");
+        cupboard.DoorTexture = door.gameObject.AddComponent<AnimatedTexture>();
+        cupboard.DoorTexture.Columns = 2;
+        cupboard.DoorTexture.PlayeOnAwake = false;
+        cupboard.TextureChangeCondition = KitchenOpenable.ConditionType.LessThan;
+        cupboard.TextureChangeAngle = -30f;
+        cupboard.OpenAudio = Child(door.gameObject, "Inside").AddComponent<AudioSource>();
+        cupboard.QuietValue = 0f;
+        cupboard.LoudValue = -60f;
+        cupboard.TriggerAudio = door.GetComponent<AudioSource>();
+        cupboard.Triggers = new[] { new KitchenOpenable.AudioTrigger { RangeMin = -90f, RangeMax = -60f, bufferSize = 5f, TriggerClip = new AudioClip("CupboardBang", 0.3f) } };
+
+        GameObject bottle = Item(root, "LiquidBottle", new Vector3(5f, 1.1f, 2f));
+        bottle.AddComponent<BoxCollider>().size = new Vector3(0.08f, 0.08f, 0.25f);
+        bottle.AddComponent<Rigidbody>().isKinematic = true;
+        bottle.AddComponent<Grabbable>();
+        bottle.GetComponent<MeshRenderer>().material = new Material("Liquid");
+        bottle.AddComponent<LiquidBottle>();
+
+        GameObject table = root.transform.Find("DifficultySetter").gameObject;
+        FoodEatIndicator indicator = Child(table, "FoodEatIndicator").AddComponent<FoodEatIndicator>();
+        indicator.Foods = table.GetComponentsInChildren<Food>(true);
+        indicator.EatThisObjectPrefab = Engine.CreatePrefab("EatThis");
+        indicator.EatThisObjectPrefab.AddComponent<MeshRenderer>();
     }
 }

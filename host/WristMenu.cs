@@ -14,6 +14,31 @@ public static partial class BaseScene
         GameObject rig = leftHand.transform.parent.gameObject;
         BuildSetupFollowers(rig, leftHand, rightHand);
         BuildWristMenuParts(rig, leftHand);
+        BuildHints(rig, leftHand, rightHand);
+    }
+
+    // The hands' hints: the wrist menu hint while the watch hand is empty, until the menu is first opened
+    // (MainMenuTutorial); on the watch hand, holding something, the teleport hint (the map clear) or else the menu
+    // hint, growing the watch for the teleport hint (UITutorialController); on the other hand, holding something, the
+    // teleport hint once the map is clear (TeleportTutorial). "Reset tutorials" brings them back.
+    static void BuildHints(GameObject rig, GameObject leftHand, GameObject rightHand)
+    {
+        Grabber left = leftHand.GetComponent<Grabber>();
+        Grabber right = rightHand.GetComponent<Grabber>();
+        Child(leftHand, "WristMenuHint").AddComponent<MeshRenderer>().gameObject.AddComponent<MainMenuTutorial>().HandGrabber = left;
+        UITutorialController hints = Child(leftHand, "Hints").AddComponent<UITutorialController>();
+        hints.ThisGrabber = left;
+        hints.OtherGrabber = right;
+        hints.MapMan2000 = leftHand.GetComponentInChildren<GrowWhenFacing>();
+        hints.TeleportRenderer = Child(hints.gameObject, "TeleportHint").AddComponent<MeshRenderer>();
+        hints.MenuRenderer = Child(hints.gameObject, "MenuHint").AddComponent<MeshRenderer>();
+        GameObject teleport = Child(rightHand, "TeleportHint");
+        teleport.AddComponent<MeshRenderer>();
+        TeleportTutorial tutorial = teleport.AddComponent<TeleportTutorial>();
+        tutorial.ThisGrabber = right;
+        tutorial.OtherGrabber = left;
+        tutorial.MapMan2000 = teleport.AddComponent<GrowWhenFacing>();
+        tutorial.MapMan2000.WhatToLookAt = rig.transform.Find("Camera (eye)");
     }
 
     // What follows the setup choices: locomoter and rotator per hand switched by the

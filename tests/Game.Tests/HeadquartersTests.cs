@@ -117,39 +117,73 @@ public class HeadquartersTests
         return GameObject.Find(trophy).GetComponentInChildren<ASCIIText>(true).DisplayText;
     }
 
+    static string Material(string name)
+    {
+        return GameObject.Find(name).GetComponent<Renderer>().sharedMaterial.name;
+    }
+
+    // Every trophy class stands on the shelf (a trophy per mutator), shows its rank from the progress file and
+    // counts in the pie: 24 ranked trophies weigh 4 each, the 2 plain ones 1.
     [Fact]
     public void TrophyRoomShowsTheProgressFileAndOpensTheMinigunCabinetAtFullCompletion()
     {
         using (GameRun run = new GameRun())
         {
-            GameController game = BootHQ(run);
-            game.GameSaveFile.SetUnlocked(SaveFile.WeaponUnlockFlags.Revolver);
-            for (int i = 0; i < 120; i++)
+            SaveFile save = BootHQ(run).GameSaveFile;
+            save.SetUnlocked(SaveFile.WeaponUnlockFlags.Revolver);
+            for (int i = 0; i < 150; i++)
             {
-                game.GameSaveFile.AddKill(SaveFile.WeaponUnlockFlags.Revolver);
+                save.AddKill(SaveFile.WeaponUnlockFlags.Revolver);
+                save.AddKill(SaveFile.EnemyIDCode.BlueGuard);
             }
             Engine.Quit();
-            run.Boot();
-            Assert.Equal("REVOLVER KILLS: 120Ö", Description("RevolverTrophy"));
-            Assert.Equal("Silver", GameObject.Find("RevolverTrophy").GetComponent<Renderer>().sharedMaterial.name);
+            save = run.Boot().GameSaveFile;
+            Assert.Equal("REVOLVER KILLS: 150Ö", Description("RevolverTrophy"));
+            Assert.Equal("GUARDS DOWN: 150Ö", Description("GuardTrophy"));
+            Assert.Equal("Silver", Material("RevolverTrophy"));
+            Assert.Equal("Silver", Material("GuardTrophy"));
             Assert.Null(GameObject.Find("DroneTrophy"));
-            Assert.Equal("LOCKED: DroneTrophy", Description("MissingTrophy(Clone)"));
+            Assert.Equal("Grey", Material("OldSchoolerTrophy"));
+            Assert.Contains("LOCKED: DroneTrophy", Object.FindObjectsOfType<StaticTrophy>().Select(t => t.DescriptionText));
             Assert.Equal("Revolver: UNLOCKED", GameObject.Find("RevolverUnlockIcon").GetComponent<ToolTipText>().Text);
             Assert.Equal("LOCKED", GameObject.Find("DartGunUnlockIcon").GetComponent<ToolTipText>().Text);
-            Assert.Equal("33% # COMPLETION", GameObject.Find("PieText").GetComponent<ASCIIText>().DisplayText);
+            // Revolver and guards 3 each, the three mutators open from the start 1 each: 9 of 98.
+            Assert.Equal("9% # COMPLETION", GameObject.Find("PieText").GetComponent<ASCIIText>().DisplayText);
             Assert.NotNull(GameObject.Find("GlassCase"));
             Assert.True(GameObject.Find("Minigun").GetComponent<Grabbable>().Disabled);
 
-            for (int i = 0; i < 200; i++)
+            for (int i = 0; i < 300; i++)
             {
-                run.Game.GameSaveFile.AddKill(SaveFile.WeaponUnlockFlags.Revolver);
-                run.Game.GameSaveFile.AddKill(SaveFile.EnemyIDCode.BlueDrone);
+                save.AddKill(SaveFile.WeaponUnlockFlags.Revolver);
+                foreach (SaveFile.EnemyIDCode enemy in System.Enum.GetValues(typeof(SaveFile.EnemyIDCode)))
+                {
+                    save.AddKill(enemy);
+                }
             }
-            run.Game.GameSaveFile.SetSpicyUnlocked();
+            save.SetBurgersEaten(100);
+            foreach (SaveFile.EndingFlags ending in System.Enum.GetValues(typeof(SaveFile.EndingFlags)))
+            {
+                save.SetEndingSeen(ending);
+            }
+            for (Mutator mutator = Mutator.GunMagnet; mutator <= Mutator.ExtraArms; mutator++)
+            {
+                save.SetUnlocked(SaveFile.MutatorFlagFromMutator(mutator));
+                save.SetMutatorProgress(SaveFile.MutatorFlagFromMutator(mutator), 3);
+            }
+            save.SetSpicyUnlocked();
+            save.ChallengeModeUnlocked = true;
             Engine.Quit();
             run.Boot();
-            Assert.Equal("Gold", GameObject.Find("DroneTrophy").GetComponent<Renderer>().sharedMaterial.name);
-            Assert.Equal("Blast Pistol: UNLOCKED", GameObject.Find("BlastPistolUnlockIcon").GetComponent<ToolTipText>().Text);
+            foreach (AchievementWrapper.AchievementName achievement in System.Enum.GetValues(typeof(AchievementWrapper.AchievementName)))
+            {
+                AchievementWrapper.SubmitAchievementAsComplete(achievement);
+            }
+            Walk("PracticeDoor", "PracticeArea");
+            Walk("PracticeExit", "Headquarters");
+            StaticTrophy[] trophies = GameObject.Find("TrophyShelf").GetComponentsInChildren<StaticTrophy>();
+            Assert.Equal(26, trophies.Length);
+            Assert.All(trophies.OfType<RankedTrophy>(), t => Assert.Equal("Gold", t.GetComponent<Renderer>().sharedMaterial.name));
+            Assert.Equal("ACHIEVEMENTS: 21", Description("AchievementTrophy"));
             Assert.Equal("100% # COMPLETION", GameObject.Find("PieText").GetComponent<ASCIIText>().DisplayText);
             Assert.Null(GameObject.Find("GlassCase"));
             Assert.False(GameObject.Find("Minigun").GetComponent<Grabbable>().Disabled);
@@ -427,6 +461,7 @@ public class HeadquartersTests
             Stand(new Vector3(6f, 0f, -6f));
             Assert.Equal(inventory.MaxRedAmmo - 1, inventory.NumRedAmmo);
             GameObject gun = GameObject.Find("PlasmaPistol");
+            Vector3 rack = gun.transform.position;
             Transform left = game.LeftController.transform;
             left.position = gun.transform.position;
             Engine.Frames(2);
@@ -447,7 +482,7 @@ public class HeadquartersTests
 
             Stand(Vector3.zero);
             Assert.Null(inventory.EquippedWeaponLeft);
-            Assert.True(Vector3.Distance(new Vector3(7f, 1f, -7f), gun.transform.position) < 0.05f);
+            Assert.True(Vector3.Distance(rack, gun.transform.position) < 0.05f);
             Assert.Equal(red, inventory.NumRedAmmo);
             Assert.Empty(Engine.Exceptions);
         }
