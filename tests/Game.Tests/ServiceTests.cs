@@ -84,23 +84,24 @@ public class ServiceTests
         }
     }
 
-    static ASCIIText Scores(bool monthly)
+    static string Shown(string text)
     {
-        ASCIIText text = BaseScene.Text(new GameObject("Leaderboard"), "Scores");
-        text.gameObject.AddComponent<LeaderboardScoresText>().Monthly = monthly;
-        return text;
+        return GameObject.Find(text).GetComponent<ASCIIText>().DisplayText;
     }
 
-    // J36
+    // J36: the boards on headquarters' run options panel (out once it is unlocked) show the difficulty's scores,
+    // fetched again when the difficulty changes.
     [Fact]
     public void RunScoresReachTheDifficultysBoardsKeepingTheBestAndShowRanked()
     {
         using (GameRun run = new GameRun())
         {
-            run.Boot();
-            GameController game = run.Game;
+            run.Boot().GameSettings.SetupComplete = true;
+            run.Game.GameSaveFile.ChallengeModeUnlocked = true;
+            Engine.Quit();
+            GameController game = run.Boot();
+            Assert.Equal("PERSONAL BEST # ( Easy )", Shown("PersonalBestTitle"));
             game.GameSettings.PreferredDifficulty = GlobalGameInfo.Difficulty.Medium;
-            GlobalGameInfo.Instance.ChangeDifficulty(GlobalGameInfo.Difficulty.Medium);
             SteamUserStats.AddEntry("personal_best_medium", "Alice", 5000);
             SteamUserStats.AddEntry("personal_best_medium", "Bob", 1000);
             game.MonthlyChallengeMode = true;
@@ -114,18 +115,18 @@ public class ServiceTests
             game.player.UpdateLeaderboardsWithScore();
             Engine.Frames(5);
 
-            ASCIIText best = Scores(false);
-            ASCIIText month = Scores(true);
+            GlobalGameInfo.Instance.ChangeDifficulty(GlobalGameInfo.Difficulty.Medium);
             Engine.Frames(8);
-            Assert.Equal("1.Alice - 5000 pts # # 2.Player - 3000 pts # # 3.Bob - 1000 pts # #", best.DisplayText);
-            Assert.Equal("1.Player - 3000 pts # #", month.DisplayText);
+            Assert.Equal("MONTHLY CHALLENGE # ( Medium )", Shown("MonthlyTitle"));
+            Assert.Equal("1.Alice - 5000 pts # # 2.Player - 3000 pts # # 3.Bob - 1000 pts # #", Shown("PersonalBestScores"));
+            Assert.Equal("1.Player - 3000 pts # #", Shown("MonthlyScores"));
 
             game.GameSettings.PreferredDifficulty = GlobalGameInfo.Difficulty.Hard;
             GlobalGameInfo.Instance.ChangeDifficulty(GlobalGameInfo.Difficulty.Hard);
             game.RunTime = 600f;
             game.player.UpdateLeaderboardsWithScore();
             Engine.Frames(8);
-            Assert.Equal("", best.DisplayText);
+            Assert.Equal("", Shown("PersonalBestScores"));
             Assert.Empty(Engine.Exceptions);
         }
     }
@@ -210,13 +211,18 @@ public class ServiceTests
         using (GameRun run = new GameRun())
         {
             run.Boot();
+            run.Game.GameSettings.SetupComplete = true;
             run.Game.GameSettings.MasterVolume = 40;
             run.Game.GameSettings.MusicVolume = 50;
             Engine.Quit();
             run.Boot();
+            // Headquarters fades in with the sound.
+            for (int i = 0; i < 300 && run.Game.MapFaderController.IsFading; i++)
+            {
+                Engine.Frame();
+            }
             Assert.Equal(0.4f, AudioListener.volume, 3);
-            MapStatic map = PathfindingTests.Map();
-            Assert.Equal(50 * 0.003f * 1.5f, map.GetComponent<AudioSource>().volume, 4);
+            Assert.Equal(50 * 0.003f * 1.5f, GameObject.Find("Headquarters").GetComponent<AudioSource>().volume, 4);
 
             AmbientSound world = Sound<AmbientSound>(new Vector3(10, 0, 0), new Vector3(13, 2, 0), "Drip");
             AmbientSound near = Sound<AmbientSound>(new Vector3(0, 0, 0), new Vector3(0, 1, 2), "Hum");
