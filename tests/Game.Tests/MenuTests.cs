@@ -224,6 +224,27 @@ public class MenuTests
         }
     }
 
+    static bool Hint(string name)
+    {
+        return GameObject.Find(name).GetComponent<Renderer>().enabled;
+    }
+
+    // The watch hand takes the cheese from the difficulty table (and puts it back), then returns before the eyes.
+    static void HoldInLeftHand(bool hold)
+    {
+        Transform left = GlobalGameInfo.Instance.GameControllerInstance.LeftController.transform;
+        // Away from the eyes the watch's button goes, so the hand no longer points at it.
+        left.position = GameObject.Find("Cheese(Clone)").transform.position;
+        Engine.Frames(10);
+        SteamVR_Actions.default_Grab.SetState(SteamVR_Input_Sources.LeftHand, hold);
+        Engine.Frames(2);
+        if (!hold)
+        {
+            left.position = new Vector3(0f, -0.4f, 0.3f);
+            Engine.Frames(150);
+        }
+    }
+
     [Fact]
     public void MenuActionsResetTutorialsRestartToHeadquartersAndResetEverything()
     {
@@ -232,15 +253,30 @@ public class MenuTests
             Player.BootInHeadquarters(run);
             GameController game = run.Game;
             InventoryManager inventory = game.player.Inventory;
-            game.GameSaveFile.AddToTeleportCount();
+            // The hints: the wrist menu hint on the empty watch hand; holding something, the menu hint after ten
+            // teleports; once the menu was opened, none; after the reset, the teleport hint again.
+            Assert.True(Hint("WristMenuHint"));
+            for (int i = 0; i < 10; i++)
+            {
+                game.GameSaveFile.AddToTeleportCount();
+            }
+            HoldInLeftHand(true);
+            Assert.True(Hint("MenuHint") && !Hint("TeleportHint"));
+            HoldInLeftHand(false);
             Player.PressOn(GameObject.Find("ButtonReady"));
             Player.PressOn(Player.Entry("Game"));
             Assert.True(game.GameSaveFile.HasOpenedMenu());
+            Assert.Null(GameObject.Find("WristMenuHint"));
 
             Player.PressOn(Player.Entry("Reset tutorials"));
             Assert.False(game.GameSaveFile.HasOpenedMenu());
             Assert.Equal(0, game.GameSaveFile.TimesTeleported());
             Assert.Equal("Tutorials Reset!", Player.Entry("Reset tutorials").GetComponent<MenuOption>().DisplayText);
+            HoldInLeftHand(true);
+            Assert.True(Hint("TeleportHint") && !Hint("MenuHint"));
+            HoldInLeftHand(false);
+            Player.PressOn(GameObject.Find("ButtonReady"));
+            Player.PressOn(Player.Entry("Game"));
 
             game.Loop = 3;
             inventory.SetAmmo(AmmoType.Red, 25);
