@@ -547,13 +547,23 @@ public static class HQ
         return prefab;
     }
 
-    // A copy of a base-scene gun (by drop name) on a rack, named as the range's and tutorial's unlock checks read it.
-    static void RackGun(GameObject range, string drop, Vector3 position)
+    // A copy of a base-scene gun (by drop name) lying on a rack's top (its lowest solid collider 5 mm above the
+    // point), named as the range's and tutorial's unlock checks read it.
+    static void RackGun(GameObject range, string drop, Vector3 top)
     {
         GameObject gun = Object.Instantiate(BaseScene.Weapons[drop]);
         gun.name = drop.Replace("WeaponDrop", "").Replace("Bouncer", "BouncerShotgun").Replace("Dart", "DartGun").Replace("SPG", "SonicPulseGenerator");
         gun.transform.parent = range.transform;
-        gun.transform.position = position;
+        gun.transform.position = top;
+        float bottom = float.PositiveInfinity;
+        foreach (Collider collider in gun.GetComponentsInChildren<Collider>(true))
+        {
+            if (collider.enabled && !collider.isTrigger && collider.gameObject.activeSelf)
+            {
+                bottom = Mathf.Min(bottom, collider.bounds.center.y - collider.bounds.extents.y);
+            }
+        }
+        gun.transform.position += Vector3.up * (top.y + 0.005f - bottom);
     }
 
     // J14: the practice arena (screen, buttons, spawn points, lights, music, props) and the gun range.
@@ -628,7 +638,7 @@ public static class HQ
         int place = 0;
         foreach (string drop in BaseScene.Weapons.Keys)
         {
-            RackGun(range, drop, new Vector3(-3f, 1.01f, place++ * 0.45f - 4f));
+            RackGun(range, drop, new Vector3(-3f, 0.96f, place++ * 0.45f - 4f));
         }
         range.SetActive(true);
     }
@@ -652,7 +662,7 @@ public static class HQ
         GameObject rack = Child(room, "TutorialRack");
         rack.transform.position = new Vector3(7f, 0.48f, -7f);
         rack.AddComponent<BoxCollider>().size = new Vector3(1f, 0.96f, 0.5f);
-        RackGun(room, "PlasmaPistolWeaponDrop", new Vector3(7f, 1.01f, -7f));
+        RackGun(room, "PlasmaPistolWeaponDrop", new Vector3(7f, 0.96f, -7f));
         area.SetActive(true);
     }
 

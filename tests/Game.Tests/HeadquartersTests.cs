@@ -400,7 +400,7 @@ public class HeadquartersTests
     }
 
     [Fact]
-    public void PracticeScreenSpawnsKnownEnemiesAndTheGunRangeReturnsReleasedGuns()
+    public void PracticeScreenSpawnsKnownEnemies()
     {
         using (GameRun run = new GameRun())
         {
@@ -428,21 +428,68 @@ public class HeadquartersTests
             Assert.Equal(3, GlobalGameInfo.Instance.Map.Enemies.Count);
             Assert.NotNull(GameObject.Find("FightLights"));
             Assert.Null(GameObject.Find("CalmLights"));
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
 
-            GameObject gun = GameObject.Find("PlasmaPistol");
-            Vector3 rack = gun.transform.position;
-            Hand.position = rack;
-            Engine.Frame();
-            Hold(SteamVR_Actions.default_Grab, true);
-            Assert.Same(gun, game.player.Inventory.EquippedWeaponRight);
-            Hand.position = rack + new Vector3(1f, 0f, 1f);
-            Hold(SteamVR_Actions.default_Grab, false);
-            Hold(SteamVR_Actions.default_ReleaseWeapon, true);
-            Hold(SteamVR_Actions.default_ReleaseWeapon, false);
-            Assert.Null(game.player.Inventory.EquippedWeaponRight);
-            Assert.True(Vector3.Distance(rack, gun.transform.position) > 1f);
+    // J14: the gun range racks every base-scene gun but the locked ones; each fires and, let go, comes back to its
+    // place. Touching the minigun keeps the run off the boards until headquarters resets the run's stats.
+    [Fact]
+    public void GunRangeRacksTheUnlockedGunsWhichFireAndReturnAndHeadquartersClearsTheMinigunTouch()
+    {
+        using (GameRun run = new GameRun())
+        {
+            SaveFile save = BootHQ(run).GameSaveFile;
+            foreach (SaveFile.WeaponUnlockFlags weapon in System.Enum.GetValues(typeof(SaveFile.WeaponUnlockFlags)))
+            {
+                if (weapon != SaveFile.WeaponUnlockFlags.DartGun)
+                {
+                    save.SetUnlocked(weapon);
+                }
+            }
+            Engine.Quit();
+            GameController game = run.Boot();
+            Walk("PracticeDoor", "PracticeArea");
+            GunController[] guns = GlobalGameInfo.Instance.Map.DropContainer.GetComponentsInChildren<GunController>();
+            Assert.Equal(BaseScene.Weapons.Count - 2, guns.Length);
+            Assert.DoesNotContain(guns, g => g.name == "DartGun" || g.name == "CompoundBow");
+            Vector3[] racks = guns.Select(g => g.transform.position).ToArray();
+            foreach (GunController gun in guns)
+            {
+                Hand.position = gun.transform.position;
+                Engine.Frame();
+                Hold(SteamVR_Actions.default_Grab, true);
+                Assert.Same(gun.gameObject, game.player.Inventory.EquippedWeaponRight);
+                Hand.position = new Vector3(-1f, 1.2f, 0f);
+                int pulses = SteamVR_Actions.default_Haptic.Pulses(Right).Count;
+                // Held until it fires (the laser rifle charges first).
+                SteamVR_Actions.default_Fire.SetState(Right, true);
+                for (int i = 0; i < 150 && SteamVR_Actions.default_Haptic.Pulses(Right).Count == pulses; i++)
+                {
+                    Engine.Frame();
+                }
+                Hold(SteamVR_Actions.default_Fire, false);
+                Assert.True(SteamVR_Actions.default_Haptic.Pulses(Right).Count > pulses, gun.name + " did not fire");
+                Hold(SteamVR_Actions.default_Grab, false);
+                Hold(SteamVR_Actions.default_ReleaseWeapon, true);
+                Hold(SteamVR_Actions.default_ReleaseWeapon, false);
+                Assert.Null(game.player.Inventory.EquippedWeaponRight);
+            }
             Engine.Frames(600);
-            Assert.True(Vector3.Distance(rack, gun.transform.position) < 0.05f);
+            for (int i = 0; i < guns.Length; i++)
+            {
+                Assert.True(Vector3.Distance(racks[i], guns[i].transform.position) < 0.05f, guns[i].name + " is not back");
+            }
+
+            game.MapsCleared = 2;
+            game.RunTime = 100f;
+            Assert.True(game.MinigunTouched);
+            game.player.UpdateLeaderboardsWithScore();
+            Assert.Empty(LevelTests.Board());
+            Walk("PracticeExit", "Headquarters");
+            Assert.False(game.MinigunTouched);
+            game.player.UpdateLeaderboardsWithScore();
+            Assert.NotEmpty(LevelTests.Board());
             Assert.Empty(Engine.Exceptions);
         }
     }
