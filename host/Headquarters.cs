@@ -52,7 +52,9 @@ public static class HQ
         map.AddToTime = false;
         map.ManuallyCreatedDropContainer = Child(root, "DropContainer");
         map.MapScanOrigin = root.transform;
-        root.AddComponent<AudioSource>().clip = new AudioClip(title + "Music", 120f);
+        AudioSource music = root.AddComponent<AudioSource>();
+        music.clip = new AudioClip(title + "Music", 120f);
+        music.loop = true;
         GameObject floor = Child(root, "Floor");
         floor.transform.position = new Vector3(0f, -0.5f, 0f);
         floor.AddComponent<BoxCollider>().size = new Vector3(40f, 1f, 40f);
