@@ -25,14 +25,16 @@ public static partial class BaseScene
     {
         Grabber left = leftHand.GetComponent<Grabber>();
         Grabber right = rightHand.GetComponent<Grabber>();
-        Child(leftHand, "WristMenuHint").AddComponent<MeshRenderer>().gameObject.AddComponent<MainMenuTutorial>().HandGrabber = left;
+        GameObject menuHint = Child(leftHand, "WristMenuHint");
+        menuHint.AddComponent<MeshRenderer>();
+        menuHint.AddComponent<MainMenuTutorial>().HandGrabber = left;
         UITutorialController hints = Child(leftHand, "Hints").AddComponent<UITutorialController>();
         hints.ThisGrabber = left;
         hints.OtherGrabber = right;
         hints.MapMan2000 = leftHand.GetComponentInChildren<GrowWhenFacing>();
         hints.TeleportRenderer = Child(hints.gameObject, "TeleportHint").AddComponent<MeshRenderer>();
         hints.MenuRenderer = Child(hints.gameObject, "MenuHint").AddComponent<MeshRenderer>();
-        GameObject teleport = Child(rightHand, "TeleportHint");
+        GameObject teleport = Child(rightHand, "HandTeleportHint");
         teleport.AddComponent<MeshRenderer>();
         TeleportTutorial tutorial = teleport.AddComponent<TeleportTutorial>();
         tutorial.ThisGrabber = right;
