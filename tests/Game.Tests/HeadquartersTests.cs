@@ -117,7 +117,7 @@ public class HeadquartersTests
         return GameObject.Find(trophy).GetComponentInChildren<ASCIIText>(true).DisplayText;
     }
 
-    static string Material(string name)
+    static string MaterialOf(string name)
     {
         return GameObject.Find(name).GetComponent<Renderer>().sharedMaterial.name;
     }
@@ -140,10 +140,10 @@ public class HeadquartersTests
             save = run.Boot().GameSaveFile;
             Assert.Equal("REVOLVER KILLS: 150Ö", Description("RevolverTrophy"));
             Assert.Equal("GUARDS DOWN: 150Ö", Description("GuardTrophy"));
-            Assert.Equal("Silver", Material("RevolverTrophy"));
-            Assert.Equal("Silver", Material("GuardTrophy"));
+            Assert.Equal("Silver", MaterialOf("RevolverTrophy"));
+            Assert.Equal("Silver", MaterialOf("GuardTrophy"));
             Assert.Null(GameObject.Find("DroneTrophy"));
-            Assert.Equal("Grey", Material("OldSchoolerTrophy"));
+            Assert.Equal("Grey", MaterialOf("OldSchoolerTrophy"));
             Assert.Contains("LOCKED: DroneTrophy", Object.FindObjectsOfType<StaticTrophy>().Select(t => t.DescriptionText));
             Assert.Equal("Revolver: UNLOCKED", GameObject.Find("RevolverUnlockIcon").GetComponent<ToolTipText>().Text);
             Assert.Equal("LOCKED", GameObject.Find("DartGunUnlockIcon").GetComponent<ToolTipText>().Text);
