@@ -338,16 +338,24 @@ public static partial class BaseScene
         return dartGun.gameObject;
     }
 
-    // The barrel spins while the trigger is held (IsFiring) and stops on Stop.
+    // The barrel spins while the trigger is held (IsFiring) and stops on Stop. Heavy: held by its grip (the origin),
+    // the Grabber eases it to a fixed tilt that turns its z axis up and back from a level hand, so the barrel runs
+    // along (0, 2, -1) of the gun and the muzzle sits 0.3 out on it, its up along the world's up in that pose; each of
+    // its thirty shots a second barely kicks.
     static GameObject Minigun()
     {
         Minigun minigun = Gun<Minigun>("Minigun", SaveFile.WeaponUnlockFlags.Minigun, 70f, new AnimatorController()
             .State("Stopped", 0f, true).State("Spinning", 0.1f, true)
             .Transition("Any", "Spinning", "IsFiring", true).Transition("Any", "Stopped", "Stop"));
+        Vector3 aim = new Vector3(0f, 2f, -1f).normalized;
+        minigun.BulletSpawnPoint.localPosition = aim * 0.3f;
+        minigun.BulletSpawnPoint.localRotation = Quaternion.LookRotation(aim, new Vector3(0f, 1f, 2f));
         minigun.BulletPrefab = Bullet("MinigunBullet", SaveFile.WeaponUnlockFlags.Minigun, 1);
         minigun.IsRepeating = true;
         minigun.MinRepeatFireTime = 0.03f;
         minigun.Randomness = 0.03f;
+        minigun.KnockBack = 0.01f;
+        minigun.RockBack = 0.5f;
         minigun.MuzzleFlashPoolID = ObjectPooler.PooledObjectID.MinigunMuzzleFlash;
         minigun.CenterOfGravity = Point(minigun.gameObject, "CenterOfGravity", Vector3.zero);
         minigun.gameObject.AddComponent<TrackedObjectPhysicsCalculator>();
@@ -656,7 +664,7 @@ public static partial class BaseScene
         controller.FromWeapon = SaveFile.WeaponUnlockFlags.NoWeapon;
         controller.BaseDamage = damage;
         controller.NeverHitPlayer = true;
-        controller.IsSticky = true;
+        controller.Penetrates = true;
         Child(arrow, "Shaft");
         controller.Wobbler = arrow.AddComponent<ArrowWobbler>();
         controller.Wobbler.enabled = false;
@@ -664,7 +672,8 @@ public static partial class BaseScene
     }
 
     // The bow (model units are centimetres, its z axis points back at the archer): the other hand takes the
-    // string (BowSecondaryGripLocation) and draws it back; Draw is scrubbed by the draw, Fire plays on release.
+    // string (BowSecondaryGripLocation, its second grip, resting 18 behind the grip) and draws it back, the bow
+    // aiming from the string hand through the grip hand; Draw is scrubbed by the draw, Fire plays on release.
     static GameObject CompoundBow()
     {
         GameObject holder = Engine.CreatePrefab("CompoundBowWeaponDrop");
@@ -679,21 +688,24 @@ public static partial class BaseScene
         CompoundBow bow = gameObject.AddComponent<CompoundBow>();
         bow.enabled = false;
         bow.GrabComponent = grabbable;
-        bow.ArrowSpawnLocation = Point(gameObject, "ArrowSpawn", Vector3.zero);
+        bow.ArrowSpawnLocation = Point(gameObject, "ArrowSpawn", new Vector3(0f, 0f, 18f));
         bow.BulletSpawnPoint = Point(bow.ArrowSpawnLocation.gameObject, "Nock", Vector3.zero);
         bow.BulletSpawnPoint.localRotation = Quaternion.Euler(0f, 180f, 0f);
         bow.MagazineSnapLocation = bow.ArrowSpawnLocation;
-        bow.GrabMimicTransform = Point(gameObject, "StringMimic", Vector3.zero);
+        bow.GrabMimicTransform = Point(gameObject, "StringMimic", bow.ArrowSpawnLocation.localPosition);
         GameObject stringGrip = Child(gameObject, "BowSecondaryGripLocation");
         bow.ArrowGrabLocation = stringGrip.AddComponent<Grabbable>();
         bow.ArrowGrabLocation.ParentGripLocation = grabbable;
+        bow.ArrowGrabLocation.SecondaryGripOffset = 0f;
+        grabbable.SecondaryGripLocation = bow.ArrowGrabLocation;
+        grabbable.ReverseSecondaryGripDirection = true;
         bow.GrabHelperCollider = stringGrip.AddComponent<SphereCollider>();
         bow.GrabHelperCollider.radius = 5f;
         bow.GrabHelperCollider.enabled = false;
         stringGrip.layer = gameObject.layer;
         bow.StandardArrowPrefab = Arrow("Arrow", 4);
         GameObject explosive = Arrow("ExplosiveArrow", 1);
-        explosive.GetComponent<BulletController>().IsSticky = false;
+        explosive.GetComponent<BulletController>().Penetrates = false;
         explosive.GetComponent<BulletController>().HitObject = Blast("ArrowExploded", SaveFile.WeaponUnlockFlags.NoWeapon, 3f, 8f);
         explosive.GetComponent<BulletController>().OverrideTargetHitObject = true;
         bow.ExplosiveStandardArrowPrefab = explosive;

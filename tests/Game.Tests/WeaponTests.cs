@@ -216,11 +216,17 @@ public class WeaponTests
             AssertFired(laser, hands.Pull(), 1);
             hands.Drop();
 
-            // Minigun: fires while the trigger is held, spitting pooled cases.
+            // Minigun: held as the heavy gun it is (eased to the Grabber's fixed tilt), it fires ahead while the trigger
+            // is held, spitting pooled cases, and hits what is in front of the hand.
             GunController minigun = hands.Hold("Minigun");
+            Engine.Frames(90);
+            Damageable target = Target(new Vector3(0.2f, 1.2f, 6f), 100);
             List<BulletController> burst = hands.Pull(90);
             Assert.InRange(burst.Count, 25, 40);
             AssertFired(minigun, burst, burst.Count, false);
+            Engine.Frames(30);
+            Assert.True(100 - target.GetCurrentHealth() >= burst.Count, target.GetCurrentHealth() + " " + V(minigun.BulletSpawnPoint.forward));
+            Object.Destroy(target.gameObject);
             Assert.Contains(Object.FindObjectsOfType<Transform>(), t => t.name == "MinigunEmptyCase(Clone)");
             Assert.Contains(Object.FindObjectsOfType<Transform>(), t => t.name == "MinigunMuzzleFlash(Clone)");
             hands.Drop();
