@@ -479,11 +479,12 @@ public class WeaponTests
     }
 
     [Fact]
-    public void BowDrawnPastHalfLaunchesArrowsByTheDraw()
+    public void BowDrawnPastHalfLaunchesArrowsThatHurtByTheDrawAndIsLetGoAndTakenAgain()
     {
         using (GameRun run = new GameRun())
         {
             Hands hands = Hands.InRange(run);
+            GlobalGameInfo.Instance.ChangeDifficulty(GlobalGameInfo.Difficulty.Hard);
             run.Game.GameSettings.ArrowGuideSettings = Settings.ArrowGuideMode.AlwaysOn;
             CompoundBow bow = (CompoundBow)hands.Hold("CompoundBowWeaponDrop");
             int guides;
@@ -492,42 +493,62 @@ public class WeaponTests
             Assert.Empty(Draw(hands, bow, 0.2f, out guides));
             Assert.Equal(0, guides);
 
-            // Full draw: the fastest arrow with full damage, the aim guide shown; the arrow sticks where it hits.
-            int pulses = SteamVR_Actions.default_Haptic.Pulses(Hands.Left).Count;
-            List<BulletController> arrows = Draw(hands, bow, 0.7f, out guides);
-            Assert.Equal(49, guides);
-            Assert.True(SteamVR_Actions.default_Haptic.Pulses(Hands.Left).Count > pulses);
-            BulletController arrow = Assert.Single(arrows);
-            Assert.IsType<CompoundBowArrow>(arrow);
-            Assert.Equal(65f, arrow.GetComponent<Rigidbody>().velocity.magnitude, 0);
-            Assert.Equal(4, arrow.BaseDamage);
-            Engine.Frames(45);
-            Assert.Equal("RangeBackstop", arrow.transform.parent.name);
-            Assert.True(arrow.GetComponent<ArrowWobbler>().enabled);
-
-            // Three quarters of the draw: 0.75 of the speed, 0.5625 of the damage (rounded up).
-            arrow = Assert.Single(Draw(hands, bow, 0.45f, out guides));
-            Assert.Equal(65f * 0.75f, arrow.GetComponent<Rigidbody>().velocity.magnitude, 0);
-            Assert.Equal(3, arrow.BaseDamage);
-
-            // The action button of the hand on the string nocks an explosive arrow, which takes green ammo.
+            // The action button of the hand on the string switches to the explosive arrow (and back), which takes
+            // green ammo; full draw shows the aim guide and the hand on the string feels the draw.
+            System.Action switchArrows = () =>
+            {
+                hands.LeftHand.transform.position = bow.ArrowGrabLocation.transform.position;
+                SteamVR_Actions.default_Grab.SetState(Hands.Left, true);
+                Engine.Frames(2);
+                Hands.Press(SteamVR_Actions.default_WeaponAction, Hands.Left);
+                SteamVR_Actions.default_Grab.SetState(Hands.Left, false);
+                Engine.Frames(40);
+            };
             InventoryManager inventory = run.Game.player.Inventory;
             int green = inventory.GetNumAmmo(AmmoType.Green);
-            hands.LeftHand.transform.position = bow.ArrowGrabLocation.transform.position;
-            SteamVR_Actions.default_Grab.SetState(Hands.Left, true);
-            Engine.Frames(2);
-            Hands.Press(SteamVR_Actions.default_WeaponAction, Hands.Left);
-            SteamVR_Actions.default_Grab.SetState(Hands.Left, false);
-            Engine.Frames(40);
-            arrow = Assert.Single(Draw(hands, bow, 0.7f, out guides));
+            switchArrows();
+            int pulses = SteamVR_Actions.default_Haptic.Pulses(Hands.Left).Count;
+            BulletController arrow = Assert.Single(Draw(hands, bow, 0.7f, out guides));
             Assert.StartsWith("ExplosiveArrow", arrow.name);
             Assert.Equal(green - 1, inventory.GetNumAmmo(AmmoType.Green));
+            Assert.Equal(49, guides);
+            Assert.True(SteamVR_Actions.default_Haptic.Pulses(Hands.Left).Count > pulses);
+            switchArrows();
 
-            // With the guide set off, none is drawn.
+            // A security robot (4 health) ahead, its back turned; with the guide set off, none is drawn. Three
+            // quarters of the draw gives 0.75 of the speed and 0.5625 of the damage (rounded up: 3): the arrow
+            // sticks in it, wobbling, and it lives.
             run.Game.GameSettings.ArrowGuideSettings = Settings.ArrowGuideMode.AlwaysOff;
-            Assert.Single(Draw(hands, bow, 0.7f, out guides));
+            Enemies.Arena();
+            Engine.Frames(2);
+            EnemyController robot = Enemies.Spawn(Enemies.SecurityRobot(), new Vector3(0.2f, 0f, 6f), new Vector3(0.2f, 0f, 20f)).GetComponent<EnemyController>();
+            int kills = run.Game.GameSaveFile.GetKills(SaveFile.EnemyIDCode.BlueSecurity);
+            int loopKills = run.Game.LoopKills;
+            arrow = Assert.Single(Draw(hands, bow, 0.45f, out guides));
             Assert.Equal(0, guides);
+            Assert.IsType<CompoundBowArrow>(arrow);
+            Assert.Equal(65f * 0.75f, arrow.GetComponent<Rigidbody>().velocity.magnitude, 0);
+            Engine.Frames(10);
+            Assert.Equal("HitBox", arrow.transform.parent.name);
+            Assert.True(arrow.GetComponent<ArrowWobbler>().enabled);
+            Assert.Equal(1, robot.GetComponent<Damageable>().GetCurrentHealth());
 
+            // Let go of, the bow lies in the map's drops; the hand takes it again. Full draw: the fastest arrow with
+            // full damage (4) kills the robot, and the kill counts.
+            Hands.Press(SteamVR_Actions.default_ReleaseWeapon, Hands.Right);
+            Hands.Press(SteamVR_Actions.default_ReleaseWeapon, Hands.Right);
+            Assert.Null(hands.RightHand.GetComponent<Grabber>().GrabbedObject);
+            Assert.Same(GlobalGameInfo.Instance.Map.DropContainer.transform, bow.transform.parent.parent);
+            hands.RightHand.transform.position = bow.transform.position;
+            Hands.Press(SteamVR_Actions.default_Grab, Hands.Right);
+            Assert.Same(bow.gameObject, hands.RightHand.GetComponent<Grabber>().GrabbedObject);
+            arrow = Assert.Single(Draw(hands, bow, 0.7f, out guides));
+            Assert.Equal(65f, arrow.GetComponent<Rigidbody>().velocity.magnitude, 0);
+            Assert.Equal(4, arrow.BaseDamage);
+            Engine.Frames(10);
+            Assert.True(robot == null || robot.GetComponent<Damageable>().IsDead());
+            Assert.Equal(kills + 1, run.Game.GameSaveFile.GetKills(SaveFile.EnemyIDCode.BlueSecurity));
+            Assert.Equal(loopKills + 1, run.Game.LoopKills);
             Assert.Empty(Engine.Exceptions);
         }
     }
