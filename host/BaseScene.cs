@@ -70,10 +70,10 @@ public static partial class BaseScene
         controller.ChallengeBanner = Child(eye, "ChallengeBanner", false);
         controller.Looptext = Child(eye, "Looptext", false);
         controller.HuntedIcon = Child(eye, "HuntedIcon", false);
-        controller.RedDropBack = Engine.CreatePrefab("RedDropBack");
-        controller.GreenDropBack = Engine.CreatePrefab("GreenDropBack");
-        controller.OrangeDropBack = Engine.CreatePrefab("OrangeDropBack");
-        controller.PurpleDropBack = Engine.CreatePrefab("PurpleDropBack");
+        controller.RedDropBack = DropBack("RedDropBack");
+        controller.GreenDropBack = DropBack("GreenDropBack");
+        controller.OrangeDropBack = DropBack("OrangeDropBack");
+        controller.PurpleDropBack = DropBack("PurpleDropBack");
         controller.FreeReloadPowerupEffect = Child(eye, "FreeReloadPowerupEffect", false);
         controller.ShieldPowerupEffect = Child(eye, "ShieldPowerupEffect", false);
         controller.BrokenHelmetEffect = Child(eye, "BrokenHelmetEffect", false);
@@ -136,10 +136,23 @@ public static partial class BaseScene
         hand.AddComponent<SteamVRWrapper>();
         Grabber grabber = hand.AddComponent<Grabber>();
         grabber.TriggerTutorial = Child(hand, "TriggerTutorial", false);
-        grabber.HandModel = Child(hand, "HandModel");
+        // The hand model sits at the controller offset of the settings (moved again on each level change).
+        GameObject offset = Child(hand, "ControllerOffset");
+        offset.AddComponent<ViveChildOffsetter>();
+        grabber.HandModel = Child(offset, "HandModel");
         Text(hand, "ToolTip");
         hand.AddComponent<MenuSelector>().ThisHandGrabber = grabber;
         return hand;
+    }
+
+    // The coloured back a drop shows (GameController.MakeIntoDrop): a card that throbs and turns to the player.
+    static GameObject DropBack(string name)
+    {
+        GameObject back = Engine.CreatePrefab(name);
+        back.AddComponent<MeshRenderer>().material = new Material(name);
+        back.AddComponent<Throbbing>();
+        back.AddComponent<AlwaysFacePlayer>();
+        return back;
     }
 
     static MessageDisplay MessageDisplay(GameObject eye)

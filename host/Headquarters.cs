@@ -16,6 +16,7 @@ public static partial class Scenes
         HQ.SavedRun(root);
         HQ.PracticeDoor(root);
         HQ.TutorialRoom(root);
+        BaseScene.Props(root);
     }
 
     static partial void PracticeArea()

@@ -19,7 +19,8 @@ public static partial class BaseScene
         grower.GrowRate = 4f;
         MiniMap(wrist, grower);
         ElevatorButton(wrist, grower);
-        Hud(controller.MainCamera.transform.Find("HUD").gameObject);
+        Hud(controller.MainCamera.transform.Find("HUD").gameObject, controller);
+        Body(controller);
         GameObject points = Child(controller.player.DeathScreen, "Points", false);
         PointsText score = points.AddComponent<PointsText>();
         score.ASCIITextObject = Glyphs;
@@ -43,8 +44,13 @@ public static partial class BaseScene
         return number;
     }
 
-    static void Hud(GameObject hud)
+    // The HUD turns half way between the head and the body; its timer shows the run's time when the settings ask.
+    static void Hud(GameObject hud, GameController controller)
     {
+        HalfCopyRotation turn = hud.AddComponent<HalfCopyRotation>();
+        turn.TransformOne = controller.MainCamera.transform;
+        turn.TransformTwo = controller.movecap.transform;
+        Text(hud, "Timer").gameObject.AddComponent<TimeDisplay>();
         Digit<HUDCurrentHP>(hud, "Health");
         Digit<HUDHeathBar>(hud, "HealthBar");
         Digit<HUDCurrentLoopNumber>(hud, "Loop");
@@ -55,6 +61,64 @@ public static partial class BaseScene
             Digit<HUDAmmoNumber>(hud, ammo + "AmmoUnits").AmmunitionType = ammo;
             Digit<HUDAmmoBar>(hud, ammo + "AmmoBar").AmmunitionType = ammo;
         }
+    }
+
+    // The rig's parts that follow the head: the low-health warning grows before the eye and shrinks down after
+    // three seconds; a belt at the body's waist, turning with the head; a shadow on the floor under the head.
+    static void Body(GameController controller)
+    {
+        controller.LowHpIndicator.AddComponent<MeshRenderer>().material = new Material("LowHp");
+        controller.LowHpIndicator.AddComponent<LowHealthAnimator>();
+        GameObject belt = Child(controller.movecap.gameObject, "Belt");
+        belt.AddComponent<MatchYToPlayerHead>().MatchFactor = 0.6f;
+        CopyRotation turn = belt.AddComponent<CopyRotation>();
+        turn.Origin = controller.MainCamera.transform;
+        turn.CopyY = true;
+        GameObject shadow = Child(controller.VRSpace, "Shadow");
+        shadow.transform.localPosition = new Vector3(0f, -1.6f, 0f);
+        shadow.AddComponent<MeshRenderer>().material = new Material("Shadow");
+        shadow.AddComponent<FollowPlayer>();
+    }
+
+    // J40: what a map holds for show, blank art: a cable slung between two posts, a screen whose texture scrolls
+    // beside a tile showing one character, a sign that turns to the player, the backdrop that moves half the
+    // player's walk and the sky's colour, a fan turning through its meshes, a crate at a random quarter turn, a
+    // poster of a random picture, clutter that may not be there, a hanging lamp kept upright.
+    public static void Props(GameObject root)
+    {
+        GameObject props = Child(root, "Props");
+        props.AddComponent<SetCameraBackgroundColour>().BackgroundColour = new Color(0.1f, 0.1f, 0.2f, 1f);
+        GameObject cable = Child(props, "Cable");
+        cable.AddComponent<MeshRenderer>().material = new Material("Cable");
+        Cable wire = cable.AddComponent<Cable>();
+        wire.StartPosition = Child(props, "CablePostA").transform;
+        wire.EndPosition = Child(props, "CablePostB").transform;
+        wire.StartPosition.localPosition = new Vector3(-4f, 3f, 6f);
+        wire.EndPosition.localPosition = new Vector3(4f, 3f, 6f);
+        GameObject screen = Child(props, "Screen");
+        screen.AddComponent<MeshRenderer>().material = new Material("Scanlines");
+        screen.AddComponent<SlidingTexture>().SlideOffset = new Vector2(0f, 0.5f);
+        GameObject tile = Child(screen, "Character");
+        tile.AddComponent<MeshRenderer>().material = new Material("Glyphs");
+        tile.AddComponent<ASCIIQuad>().StartChar = 'A';
+        GameObject sign = Child(props, "Sign");
+        sign.transform.localPosition = new Vector3(3f, 1.5f, 3f);
+        sign.AddComponent<AlwaysFacePlayer>().VerticalBillboard = true;
+        GameObject backdrop = Child(props, "Backdrop");
+        backdrop.transform.localPosition = new Vector3(0f, 5f, 30f);
+        backdrop.AddComponent<HalfFollowPlayer>();
+        MeshAnimator fan = Child(props, "Fan").AddComponent<MeshAnimator>();
+        fan.Meshes = new[] { new Mesh(), new Mesh(), new Mesh() };
+        RandomStartRotation crate = Child(props, "Crate").AddComponent<RandomStartRotation>();
+        crate.YAxisRotationStepAmount = 90f;
+        crate.YAxisRotationStepRange = 4;
+        GameObject poster = Child(props, "Poster");
+        poster.AddComponent<MeshRenderer>().material = new Material("Poster");
+        poster.AddComponent<RandomMaterial>().materials = new[] { new Material("PosterA"), new Material("PosterB") };
+        Child(props, "Clutter").AddComponent<RandomlyRemove>();
+        GameObject lamp = Child(props, "Lamp");
+        lamp.transform.localRotation = Quaternion.Euler(10f, 30f, 5f);
+        lamp.AddComponent<RotationFreeze>();
     }
 
     static GameObject Banner(string name)
@@ -98,8 +162,16 @@ public static partial class BaseScene
         }
         set.TeleportMarker.AddComponent<Pressable>();
         set.TeleportMarker.AddComponent<BoxCollider>().size = new Vector3(0.1f, 0.01f, 0.1f);
-        set.TeleportMarker.AddComponent<TeleportMarker>().TeleportEffect = Engine.CreatePrefab("TeleportEffect");
+        set.TeleportMarker.AddComponent<TeleportMarker>().TeleportEffect = TeleportFlash();
         tiles.SetActive(true);
+    }
+
+    // The flash where the player teleports from, gone after two frames.
+    static GameObject TeleportFlash()
+    {
+        GameObject flash = Engine.CreatePrefab("TeleportEffect");
+        flash.AddComponent<RemoveAfterFrames>();
+        return flash;
     }
 
     static void ElevatorButton(GameObject wrist, GrowWhenFacing grower)
@@ -112,7 +184,7 @@ public static partial class BaseScene
         button.ButtonReady.layer = LayerMask.NameToLayer("Menu");
         button.ButtonReady.AddComponent<BoxCollider>().size = new Vector3(0.05f, 0.02f, 0.05f);
         button.ButtonReady.AddComponent<Pressable>();
-        button.TeleportEffect = Engine.CreatePrefab("TeleportEffect");
+        button.TeleportEffect = TeleportFlash();
         holder.SetActive(true);
     }
 }

@@ -233,11 +233,14 @@ public static class Levels
     }
 
     // The end comic: six pages turned with the trigger; the placeholder animator opens the cover, turns
-    // pages and closes it, raising the comic's events (audio, text, ready to turn, finished).
+    // pages and closes it, raising the comic's events (audio, text, ready to turn, finished). Its holder on the
+    // floor stays under the player and turns the comic after the view.
     public static void TheEnd(string name)
     {
         MapStatic map = Static(name, 8);
-        GameObject book = BaseScene.Child(map.gameObject, "Comic");
+        GameObject holder = BaseScene.Child(map.gameObject, "ComicRotator");
+        holder.AddComponent<ComicRotator>();
+        GameObject book = BaseScene.Child(holder, "Comic");
         book.transform.localPosition = new Vector3(0, 1.2f, 0.6f);
         book.AddComponent<AudioSource>();
         book.AddComponent<Animator>().controller = new AnimatorController()

@@ -66,6 +66,8 @@ public static partial class BaseScene
         mouth.AddComponent<Mouth>().MouthOwner = controller.player.GetComponent<Damageable>();
         foreach (GameObject hand in new[] { controller.LeftController, controller.RightController })
         {
+            // The hands' magazine spawners that teleporting, restarting and the hands' burn look for.
+            hand.AddComponent<MagazineSpawner>();
             // The smoothed hand point that two-handed aiming reads (Grabber.TwoHandGrabModeUpdate).
             Child(hand, "SmoothLocation").AddComponent<SmoothLocationTracker>();
             Grabber grabber = hand.GetComponent<Grabber>();
@@ -78,7 +80,9 @@ public static partial class BaseScene
     static GameObject PowerUp(string name)
     {
         GameObject prefab = Engine.CreatePrefab(name);
-        Child(prefab, "Model");
+        GameObject model = Child(prefab, "Model");
+        model.AddComponent<Spinner>().spinSpeed = new Vector3(0f, 90f, 0f);
+        model.AddComponent<Bobbing>();
         prefab.AddComponent<VisiblePickup>().GrabbalePickup = false;
         return prefab;
     }

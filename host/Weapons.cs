@@ -18,11 +18,26 @@ public static partial class BaseScene
         Projectiles.Clear();
         EnemyProjectiles();
         controller.player.Battery = controller.player.gameObject.AddComponent<WeaponBattery>();
+        // The pooled effects: a case that clatters where it lands, the crit marker rising, a hit's sparks and sound
+        // (put away once both end), the muzzle flash put away after a moment.
+        GameObject minigunCase = Body(Engine.CreatePrefab("MinigunEmptyCase"), 0.02f);
+        minigunCase.AddComponent<AudioSource>().clip = Clip("CaseClatter");
+        minigunCase.AddComponent<PlaySoundOnImpact>();
+        GameObject crit = Engine.CreatePrefab("Crit");
+        crit.AddComponent<CritController>();
+        GameObject hit = Engine.CreatePrefab("SMGBulletHit");
+        ParticleSystem sparks = hit.AddComponent<ParticleSystem>();
+        sparks.duration = 0.1f;
+        sparks.startLifetime = 0.2f;
+        hit.AddComponent<AudioSource>().clip = Clip("BulletHit");
+        hit.AddComponent<BulletHitController>().DestroySelfOnEnd = false;
+        GameObject flash = Engine.CreatePrefab("MinigunMuzzleFlash");
+        flash.AddComponent<DeactivateSelf>().DeactivationTimerLength = 0.05f;
         controller.GameObjectPooler.PooledObjects = new[] {
-            Pool(ObjectPooler.PooledObjectID.MinigunEmptyCase, Body(Engine.CreatePrefab("MinigunEmptyCase"), 0.02f)),
-            Pool(ObjectPooler.PooledObjectID.Crit, Engine.CreatePrefab("Crit")),
-            Pool(ObjectPooler.PooledObjectID.SMGBulletHit, Engine.CreatePrefab("SMGBulletHit")),
-            Pool(ObjectPooler.PooledObjectID.MinigunMuzzleFlash, Engine.CreatePrefab("MinigunMuzzleFlash")) };
+            Pool(ObjectPooler.PooledObjectID.MinigunEmptyCase, minigunCase),
+            Pool(ObjectPooler.PooledObjectID.Crit, crit),
+            Pool(ObjectPooler.PooledObjectID.SMGBulletHit, hit),
+            Pool(ObjectPooler.PooledObjectID.MinigunMuzzleFlash, flash) };
 
         PlasmaPistol();
         BlastPistol();
@@ -215,6 +230,7 @@ public static partial class BaseScene
         pistol.TwoShotLED = leds[2];
         pistol.ThreeShotLED = leds[3];
         pistol.Smoke = Child(pistol.gameObject, "Smoke").AddComponent<ParticleSystem>();
+        pistol.Smoke.gameObject.AddComponent<SmokeController>().VerticalOffset = 0.05f;
         return pistol.gameObject;
     }
 
@@ -668,6 +684,7 @@ public static partial class BaseScene
         Child(arrow, "Shaft");
         controller.Wobbler = arrow.AddComponent<ArrowWobbler>();
         controller.Wobbler.enabled = false;
+        arrow.AddComponent<ArrowController>();
         return arrow;
     }
 

@@ -228,7 +228,11 @@ public class WeaponTests
             Assert.True(100 - target.GetCurrentHealth() >= burst.Count, target.GetCurrentHealth() + " " + V(minigun.BulletSpawnPoint.forward));
             Object.Destroy(target.gameObject);
             Assert.Contains(Object.FindObjectsOfType<Transform>(), t => t.name == "MinigunEmptyCase(Clone)");
-            Assert.Contains(Object.FindObjectsOfType<Transform>(), t => t.name == "MinigunMuzzleFlash(Clone)");
+            // Each shot's pooled muzzle flash is put away after a moment.
+            hands.Pull();
+            Assert.Contains(Object.FindObjectsOfType<DeactivateSelf>(), f => f.name == "MinigunMuzzleFlash(Clone)");
+            Engine.Frames(10);
+            Assert.DoesNotContain(Object.FindObjectsOfType<DeactivateSelf>(), f => f.name == "MinigunMuzzleFlash(Clone)");
             hands.Drop();
 
             // SMG: 28 shots from 14 cells; a clip from the red ammo goes in, the action button breaks its frame off.
