@@ -145,13 +145,15 @@ public static partial class BaseScene
         return hand;
     }
 
-    // The coloured back a drop shows (GameController.MakeIntoDrop): a card that throbs and turns to the player.
+    // The coloured back a drop shows (GameController.MakeIntoDrop; VisiblePickup grows it as the drop's last child):
+    // a card turned to the player with a glow that throbs.
     static GameObject DropBack(string name)
     {
         GameObject back = Engine.CreatePrefab(name);
-        back.AddComponent<MeshRenderer>().material = new Material(name);
-        back.AddComponent<Throbbing>();
         back.AddComponent<AlwaysFacePlayer>();
+        GameObject glow = Child(back, "Glow");
+        glow.AddComponent<MeshRenderer>().material = new Material(name);
+        glow.AddComponent<Throbbing>();
         return back;
     }
 

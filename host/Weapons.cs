@@ -21,7 +21,9 @@ public static partial class BaseScene
         // The pooled effects: a case that clatters where it lands, the crit marker rising, a hit's sparks and sound
         // (put away once both end), the muzzle flash put away after a moment.
         GameObject minigunCase = Body(Engine.CreatePrefab("MinigunEmptyCase"), 0.02f);
-        minigunCase.AddComponent<AudioSource>().clip = Clip("CaseClatter");
+        AudioSource clatter = minigunCase.AddComponent<AudioSource>();
+        clatter.clip = Clip("CaseClatter");
+        clatter.playOnAwake = false;
         minigunCase.AddComponent<PlaySoundOnImpact>();
         GameObject crit = Engine.CreatePrefab("Crit");
         crit.AddComponent<CritController>();

@@ -1,83 +1,146 @@
-using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// J40: the cosmetic helpers on blank objects built as their scenes hold them.
+// J40: the effect helpers and the rig's parts on the objects of the scenes the game loads (the base scene, the
+// headquarters and the_end), each changing what it sets out to.
 public class CosmeticTests
 {
-    static GameObject root;
-
-    static T Add<T>(string name, Vector3 position, System.Action<T> setup = null) where T : Component
+    static Transform Find(string name)
     {
-        GameObject go = BaseScene.Child(root, name);
-        go.transform.position = position;
-        go.AddComponent<MeshRenderer>().material = new Material(name);
-        T component = go.AddComponent<T>();
-        setup?.Invoke(component);
-        return component;
+        return Object.FindObjectsOfType<Transform>().First(t => t.name == name);
     }
 
     [Fact]
-    public void CosmeticHelpersRunAndChangeWhatTheySetOutTo()
+    public void EffectHelpersAndRigPartsRunOnTheLoadedScenesObjects()
     {
         using (GameRun run = new GameRun())
         {
+            // Past the setup room into the headquarters, as a second start does.
             run.Boot();
-            root = new GameObject("Props");
-            root.SetActive(false);
-            Transform player = run.Game.MainCamera.transform;
-            Bobbing bob = Add<Bobbing>("Bobbing", new Vector3(0, 1, 0));
-            Throbbing throb = Add<Throbbing>("Throbbing", Vector3.zero);
-            Spinner spin = Add<Spinner>("Spinner", Vector3.zero, s => s.spinSpeed = new Vector3(0, 90, 0));
-            HelicopterBlades blades = Add<HelicopterBlades>("Blades", Vector3.zero, b => { b.SpinAxis = Vector3.up; b.BladesSpeedModulator.Speed = 360f; b.BladesSpeedModulator.Variation = 60f; });
-            AnimatedTexture sheet = Add<AnimatedTexture>("AnimatedTexture", Vector3.zero, a => { a.Columns = 4; a.Rows = 2; a.DontRandomize = true; });
-            SlidingTexture slide = Add<SlidingTexture>("SlidingTexture", Vector3.zero, s => s.SlideOffset = new Vector2(0.5f, 0));
-            ShrinkOverTime shrink = Add<ShrinkOverTime>("Shrink", Vector3.zero, s => s.ShinkageFactorPerSecond = 0.5f);
-            AlwaysFacePlayer face = Add<AlwaysFacePlayer>("Sign", new Vector3(4, 1, 4), f => f.VerticalBillboard = true);
-            HalfFollowPlayer follow = Add<HalfFollowPlayer>("Skybox", new Vector3(-6, 3, -6));
-            Cable cable = Add<Cable>("Cable", Vector3.zero, c =>
-            {
-                c.gameObject.AddComponent<MeshFilter>();
-                c.StartPosition = BaseScene.Child(root, "CableStart").transform;
-                c.EndPosition = BaseScene.Child(root, "CableEnd").transform;
-                c.EndPosition.position = new Vector3(4, 2, 0);
-            });
-            ASCIIText text = BaseScene.Text(root, "Sign");
-            text.DisplayText = "HELLO # WORLD";
-            root.SetActive(true);
-            player.position = new Vector3(2, 0, -2);
+            run.Game.GameSettings.SetupComplete = true;
+            Engine.Quit();
+            GameController game = run.Boot();
+            Assert.NotNull(GameObject.Find("Headquarters"));
+            Transform eye = game.MainCamera.transform;
+            Transform head = game.player.transform;
+            Transform body = game.movecap.transform;
 
-            List<float> heights = new List<float>();
-            List<float> scales = new List<float>();
-            HashSet<Vector2> frames = new HashSet<Vector2>();
-            int frameChanges = 0;
-            Material sheetMaterial = sheet.GetComponent<Renderer>().material;
-            Vector2 last = Vector2.zero;
+            // The hands: their magazine spawners, and the hand models at the settings' controller offset.
+            Assert.Equal(2, game.VRSpace.GetComponentsInChildren<MagazineSpawner>().Length);
+            Transform handModel = game.RightController.GetComponent<Grabber>().HandModel.transform;
+            Assert.Equal(game.GameSettings.ControllerOffset, handModel.localPosition);
+
+            // The player looks 90 degrees right from a step aside: the belt sits at 0.6 of the way from the body's
+            // feet to the head and turns with it, the shadow stays 1.6 under the head, the HUD turns half way.
+            eye.localPosition = new Vector3(0.5f, 1.6f, 0.3f);
+            eye.rotation = Quaternion.Euler(0f, 90f, 0f);
+            Engine.Frames(5);
+            Transform belt = body.Find("Belt");
+            Assert.Equal(Mathf.Lerp(body.position.y, head.position.y, 0.6f), belt.position.y, 3);
+            Assert.Equal(90f, belt.eulerAngles.y, 1);
+            Assert.True((Find("Shadow").position - (head.position + new Vector3(0f, -1.6f, 0f))).magnitude < 0.001f);
+            Assert.Equal((eye.eulerAngles.y + body.eulerAngles.y) / 2f, eye.Find("HUD").eulerAngles.y, 1);
+
+            // The HUD timer shows the run's time when the settings ask for it.
+            ASCIIText timer = eye.Find("HUD/Timer").GetComponent<ASCIIText>();
+            Assert.False(timer.GetComponent<Renderer>().enabled);
+            game.GameSettings.ShowSpeedrunTimer = true;
+            game.RunTime = 61.5f;
+            Engine.Frame();
+            Assert.True(timer.GetComponent<Renderer>().enabled);
+            Assert.Equal("Time: 00:01:01:50", timer.DisplayText);
+
+            // At one health the warning shows large before the eye, then shrinks down and fades after three seconds.
+            Damageable health = game.player.DamageableComponent;
+            health.ChangeHealth(1 - health.GetCurrentHealth());
+            Engine.Frames(2);
+            Transform warning = game.LowHpIndicator.transform;
+            Assert.True(warning.gameObject.activeSelf);
+            Assert.Equal(-0.228f, warning.localPosition.y, 3);
+            Engine.Frames(400);
+            Assert.Equal(-0.475f, warning.localPosition.y, 3);
+            Assert.Equal(0.1123802f, warning.localScale.x, 4);
+            Assert.Equal(0.5f, warning.GetComponent<Renderer>().material.GetFloat("_Transparency"), 3);
+
+            // A power-up's model spins and bobs; a drop's back turns to the player and its glow throbs.
+            GameObject powerUp = Object.Instantiate(game.FreeReloadPowerup);
+            powerUp.transform.position = new Vector3(5f, 1f, 5f);
+            GameObject drop = Object.Instantiate(game.Drops[0].DropObject);
+            drop.transform.position = new Vector3(-5f, 1f, 5f);
+            drop.transform.parent = GlobalGameInfo.Instance.Map.DropContainer.transform;
+            game.MakeIntoDrop(drop);
+            Transform back = drop.GetComponentInChildren<AlwaysFacePlayer>().transform;
+            Transform glow = back.Find("Glow");
+            Transform model = powerUp.transform.Find("Model");
+            float low = 1f, high = 0f, small = 2f, large = 0f;
             for (int i = 0; i < 100; i++)
             {
                 Engine.Frame();
-                heights.Add(bob.transform.localPosition.y);
-                scales.Add(throb.transform.localScale.x);
-                frameChanges += sheetMaterial.mainTextureOffset.Equals(last) ? 0 : 1;
-                last = sheetMaterial.mainTextureOffset;
-                frames.Add(last);
+                low = Mathf.Min(low, model.localPosition.y);
+                high = Mathf.Max(high, model.localPosition.y);
+                small = Mathf.Min(small, glow.localScale.x);
+                large = Mathf.Max(large, glow.localScale.x);
             }
+            Assert.True(high - low > 0.02f && low >= 0f && high <= 0.101f);
+            Assert.NotEqual(0f, model.localEulerAngles.y);
+            Assert.True(large - small > 0.05f);
+            Assert.True(Vector3.Angle(back.forward, head.position - back.position) < 3f); // the drop spins on after it
 
-            Assert.True(heights.Max() - heights.Min() > 0.02f && heights.Min() >= 0.999f && heights.Max() <= 1.101f);
-            Assert.True(scales.Max() - scales.Min() > 0.05f);
-            Assert.NotEqual(Quaternion.identity, spin.transform.rotation);
-            Assert.Equal(0f, spin.transform.eulerAngles.x, 2);
-            Assert.NotEqual(Quaternion.identity, blades.transform.rotation);
-            Assert.Equal(8, frames.Count);
-            Assert.InRange(frameChanges, 10, 12);
-            Assert.True(slide.GetComponent<Renderer>().materials[0].mainTextureOffset.x > 0.3f);
-            Assert.True(shrink.transform.localScale.x < 0.6f);
-            Vector3 toPlayer = new Vector3(player.position.x, 1, player.position.z) - face.transform.position;
-            Assert.True(Vector3.Angle(face.transform.forward, toPlayer) < 1f);
-            Assert.Equal(new Vector3(-2, 3, -4), follow.transform.position);
-            Assert.True(cable.GetComponent<MeshFilter>().mesh.vertices.Length > 0);
-            Assert.Equal(10 * 4, text.GetComponent<MeshFilter>().mesh.vertices.Length);
+            // The pooled effects: the crit marker rises and goes, a hit goes once its sparks and sound end, a
+            // spent case clatters on the floor.
+            ObjectPooler pool = game.GameObjectPooler;
+            GameObject crit = pool.GetPooledObject(ObjectPooler.PooledObjectID.Crit);
+            GameObject hit = pool.GetPooledObject(ObjectPooler.PooledObjectID.SMGBulletHit);
+            GameObject spent = pool.GetPooledObject(ObjectPooler.PooledObjectID.MinigunEmptyCase);
+            crit.transform.position = Vector3.one;
+            spent.transform.position = new Vector3(1f, 0.5f, 1f);
+            Engine.Frame();
+            Assert.True(hit.activeSelf);
+            Assert.False(spent.GetComponent<AudioSource>().isPlaying);
+            Engine.Frames(30);
+            Assert.True(crit.activeSelf && crit.transform.position.y > 1.1f);
+            Assert.True(spent.GetComponent<AudioSource>().isPlaying);
+            Engine.Frames(60);
+            Assert.False(crit.activeSelf);
+            Assert.False(hit.activeSelf);
+
+            // A teleport's flash is gone after two frames.
+            GameObject flash = Object.Instantiate(Object.FindObjectsOfType<ElevatorButton>()[0].TeleportEffect);
+            Engine.Frames(3);
+            Assert.True(flash == null);
+
+            // The headquarters' props: the cable's mesh, the scrolling screen and its character tile, the sign
+            // turned to the player, the backdrop half way to the player, the sky's colour, the fan's frames, the
+            // crate at a quarter turn, a poster of the pictures, the lamp upright.
+            Assert.Equal(5 * 4, Find("Cable").GetComponent<MeshFilter>().mesh.vertices.Length);
+            Assert.True(Find("Screen").GetComponent<Renderer>().materials[0].mainTextureOffset.y > 0.5f);
+            Assert.Equal(new Vector2(1f / 16f, -0.25f), Find("Character").GetComponent<Renderer>().material.mainTextureOffset);
+            Transform sign = Find("Sign");
+            Assert.True(Vector3.Angle(sign.forward, new Vector3(head.position.x, sign.position.y, head.position.z) - sign.position) < 1f);
+            Transform backdrop = Find("Backdrop");
+            Assert.Equal((head.position.x + 0f) / 2f, backdrop.position.x, 3);
+            Assert.Equal((head.position.z + 30f) / 2f, backdrop.position.z, 3);
+            Assert.Equal(new Color(0.1f, 0.1f, 0.2f, 1f), game.MainCamera.backgroundColor);
+            MeshAnimator fan = Find("Fan").GetComponent<MeshAnimator>();
+            Mesh frame = fan.GetComponent<MeshFilter>().mesh;
+            Engine.Frames(10);
+            Assert.Contains(fan.GetComponent<MeshFilter>().mesh, fan.Meshes);
+            Assert.NotSame(frame, fan.GetComponent<MeshFilter>().mesh);
+            Assert.Equal(0f, Find("Crate").eulerAngles.y % 90f, 2);
+            Assert.Matches("^Poster[AB]", Find("Poster").GetComponent<Renderer>().material.name);
+            Assert.Equal(Quaternion.identity, Find("Lamp").rotation);
+
+            // In the_end the comic's holder stays under the player and turns the comic towards the view; the level
+            // change moves the hand models to a new controller offset.
+            game.GameSettings.ControllerOffset = new Vector3(0f, -0.02f, 0.05f);
+            LevelTests.Enter("the_end");
+            Assert.Equal(game.GameSettings.ControllerOffset, handModel.localPosition);
+            Transform comic = Object.FindObjectsOfType<ComicRotator>().Single().transform;
+            eye.rotation = Quaternion.Euler(0f, 90f, 0f);
+            Engine.Frames(200);
+            Assert.Equal(new Vector3(eye.position.x, 0f, eye.position.z), comic.position);
+            Assert.InRange(Vector3.Angle(comic.forward, Vector3.right), 20f, 25f); // from 90, easing towards 20 off the view
             Assert.Empty(Engine.Exceptions);
         }
     }

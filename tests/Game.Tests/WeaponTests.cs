@@ -189,6 +189,9 @@ public class WeaponTests
             // Blast pistol: three spreads of pellets, then it vents open and closes full again; the action button
             // vents it early.
             GunController blast = hands.Hold("BlastPistolWeaponDrop");
+            Transform smoke = ((BlastPistol)blast).Smoke.transform;
+            Assert.InRange(smoke.GetComponent<ParticleSystem>().startLifetime, 0.8f, 1.1f);
+            Assert.True((smoke.position - blast.transform.position - new Vector3(0f, 0.05f, 0f)).magnitude < 0.001f); // lifted straight up
             for (int i = 0; i < 3; i++)
             {
                 AssertFired(blast, hands.Pull(), 6);
@@ -532,9 +535,11 @@ public class WeaponTests
             Assert.Equal(0, guides);
             Assert.IsType<CompoundBowArrow>(arrow);
             Assert.Equal(65f * 0.75f, arrow.GetComponent<Rigidbody>().velocity.magnitude, 0);
-            Engine.Frames(10);
+            Engine.Frames(15);
             Assert.Equal("HitBox", arrow.transform.parent.name);
             Assert.True(arrow.GetComponent<ArrowWobbler>().enabled);
+            Vector3 toPlayer = GlobalGameInfo.Instance.PlayerControllerInstance.transform.position - arrow.transform.position;
+            Assert.True(Vector3.Angle(arrow.transform.up, Vector3.ProjectOnPlane(toPlayer, arrow.transform.forward)) < 1f); // its flat side rolled to the player
             Assert.Equal(1, robot.GetComponent<Damageable>().GetCurrentHealth());
 
             // Let go of, the bow lies in the map's drops; the hand takes it again. Full draw: the fastest arrow with
