@@ -146,14 +146,14 @@ public static partial class BaseScene
     }
 
     // The coloured back a drop shows (GameController.MakeIntoDrop; VisiblePickup grows it as the drop's last child):
-    // a card turned to the player with a glow that throbs.
+    // a card turned to the player with a glow that throbs, every drop's in step.
     static GameObject DropBack(string name)
     {
         GameObject back = Engine.CreatePrefab(name);
         back.AddComponent<AlwaysFacePlayer>();
         GameObject glow = Child(back, "Glow");
         glow.AddComponent<MeshRenderer>().material = new Material(name);
-        glow.AddComponent<Throbbing>();
+        glow.AddComponent<Throbbing>().RandomizeStart = false;
         return back;
     }
 
