@@ -83,7 +83,7 @@ public static partial class BaseScene
     // J40: what a map holds for show, blank art: a cable slung between two posts, a screen whose texture scrolls
     // beside a tile showing one character, a sign that turns to the player, the backdrop that moves half the
     // player's walk and the sky's colour, a fan turning through its meshes, a crate at a random quarter turn, a
-    // poster of a random picture, clutter that may not be there, a hanging lamp kept upright.
+    // poster of a random picture, clutter that may not be there, a hanging lamp kept upright, a supply capsule.
     public static void Props(GameObject root)
     {
         GameObject props = Child(root, "Props");
@@ -119,6 +119,16 @@ public static partial class BaseScene
         GameObject lamp = Child(props, "Lamp");
         lamp.transform.localRotation = Quaternion.Euler(10f, 30f, 5f);
         lamp.AddComponent<RotationFreeze>();
+        // A supply capsule: its shell and a clip to take (bullets do not push it out); gone once the clip is taken.
+        GameObject capsule = Child(props, "DropCapsule");
+        capsule.transform.localPosition = new Vector3(-8f, 1f, -8f);
+        capsule.AddComponent<DropCapsule>();
+        Child(capsule, "Shell").AddComponent<MeshRenderer>().material = new Material("Capsule");
+        GameObject clip = Object.Instantiate(Weapons["SMGWeaponDrop"].GetComponent<GunController>().MagazinePrefab);
+        clip.transform.parent = capsule.transform;
+        clip.transform.localPosition = Vector3.zero;
+        clip.GetComponent<Rigidbody>().isKinematic = true;
+        clip.GetComponent<Loadable>().NewPickup = true;
     }
 
     static GameObject Banner(string name)

@@ -1,5 +1,6 @@
 using System.Linq;
 using UnityEngine;
+using Valve.VR;
 using Xunit;
 
 // J40: the effect helpers and the rig's parts on the objects of the scenes the game loads (the base scene, the
@@ -130,6 +131,17 @@ public class CosmeticTests
             Assert.Equal(0f, Find("Crate").eulerAngles.y % 90f, 2);
             Assert.Matches("^Poster[AB]", Find("Poster").GetComponent<Renderer>().material.name);
             Assert.Equal(Quaternion.identity, Find("Lamp").rotation);
+
+            // The supply capsule goes once the hand (come to it a frame before) takes its clip out.
+            Transform capsule = Find("DropCapsule");
+            Transform hand = game.RightController.transform;
+            hand.position = capsule.position;
+            Engine.Frame();
+            Kit.Hold(SteamVR_Actions.default_Grab, SteamVR_Input_Sources.RightHand, true);
+            Assert.Same(hand, hand.GetComponent<Grabber>().GrabbedObject.transform.parent);
+            Engine.Frames(2);
+            Assert.True(capsule == null);
+            Kit.Hold(SteamVR_Actions.default_Grab, SteamVR_Input_Sources.RightHand, false);
 
             // In the_end the comic's holder stays under the player and turns the comic towards the view; the level
             // change moves the hand models to a new controller offset.
