@@ -1,6 +1,7 @@
 // The start: what the base scene holds for the levels (J17-J20), blank art: the map-title and loop banners'
 // text, the left wrist's minimap and elevator button (both grow while the wrist faces the eye), the HUD's
-// health and ammo digits and bars, the death screen's points and the shield power-up's countdown.
+// health and ammo digits and bars, the death screen's points and the shield power-up's countdown; the rig's parts
+// that follow the head (HUD turn and timer, low-health warning, belt, shadow); the props a map holds for show (J40).
 using UnityEngine;
 
 public static partial class BaseScene
