@@ -17,6 +17,7 @@ public static partial class Scenes
         HQ.PracticeDoor(root);
         HQ.TutorialRoom(root);
         HQ.Props(root);
+        BaseScene.Props(root);
     }
 
     static partial void PracticeArea()

@@ -189,6 +189,9 @@ public class WeaponTests
             // Blast pistol: three spreads of pellets, then it vents open and closes full again; the action button
             // vents it early.
             GunController blast = hands.Hold("BlastPistolWeaponDrop");
+            Transform smoke = ((BlastPistol)blast).Smoke.transform;
+            Assert.InRange(smoke.GetComponent<ParticleSystem>().startLifetime, 0.8f, 1.1f);
+            Assert.True((smoke.position - blast.transform.position - new Vector3(0f, 0.05f, 0f)).magnitude < 0.001f); // lifted straight up
             for (int i = 0; i < 3; i++)
             {
                 AssertFired(blast, hands.Pull(), 6);
@@ -216,13 +219,23 @@ public class WeaponTests
             AssertFired(laser, hands.Pull(), 1);
             hands.Drop();
 
-            // Minigun: fires while the trigger is held, spitting pooled cases.
+            // Minigun: held as the heavy gun it is (eased to the Grabber's fixed tilt), it fires ahead while the trigger
+            // is held, spitting pooled cases, and hits what is in front of the hand.
             GunController minigun = hands.Hold("Minigun");
+            Engine.Frames(90);
+            Damageable target = Target(new Vector3(0.2f, 1.2f, 6f), 100);
             List<BulletController> burst = hands.Pull(90);
             Assert.InRange(burst.Count, 25, 40);
             AssertFired(minigun, burst, burst.Count, false);
+            Engine.Frames(30);
+            Assert.True(100 - target.GetCurrentHealth() >= burst.Count, target.GetCurrentHealth() + " " + V(minigun.BulletSpawnPoint.forward));
+            Object.Destroy(target.gameObject);
             Assert.Contains(Object.FindObjectsOfType<Transform>(), t => t.name == "MinigunEmptyCase(Clone)");
-            Assert.Contains(Object.FindObjectsOfType<Transform>(), t => t.name == "MinigunMuzzleFlash(Clone)");
+            // Each shot's pooled muzzle flash is put away after a moment.
+            hands.Pull();
+            Assert.Contains(Object.FindObjectsOfType<DeactivateSelf>(), f => f.name == "MinigunMuzzleFlash(Clone)");
+            Engine.Frames(10);
+            Assert.DoesNotContain(Object.FindObjectsOfType<DeactivateSelf>(), f => f.name == "MinigunMuzzleFlash(Clone)");
             hands.Drop();
 
             // SMG: 28 shots from 14 cells; a clip from the red ammo goes in, the action button breaks its frame off.
@@ -473,11 +486,12 @@ public class WeaponTests
     }
 
     [Fact]
-    public void BowDrawnPastHalfLaunchesArrowsByTheDraw()
+    public void BowDrawnPastHalfLaunchesArrowsThatHurtByTheDrawAndIsLetGoAndTakenAgain()
     {
         using (GameRun run = new GameRun())
         {
             Hands hands = Hands.InRange(run);
+            GlobalGameInfo.Instance.ChangeDifficulty(GlobalGameInfo.Difficulty.Hard);
             run.Game.GameSettings.ArrowGuideSettings = Settings.ArrowGuideMode.AlwaysOn;
             CompoundBow bow = (CompoundBow)hands.Hold("CompoundBowWeaponDrop");
             int guides;
@@ -486,42 +500,64 @@ public class WeaponTests
             Assert.Empty(Draw(hands, bow, 0.2f, out guides));
             Assert.Equal(0, guides);
 
-            // Full draw: the fastest arrow with full damage, the aim guide shown; the arrow sticks where it hits.
-            int pulses = SteamVR_Actions.default_Haptic.Pulses(Hands.Left).Count;
-            List<BulletController> arrows = Draw(hands, bow, 0.7f, out guides);
-            Assert.Equal(49, guides);
-            Assert.True(SteamVR_Actions.default_Haptic.Pulses(Hands.Left).Count > pulses);
-            BulletController arrow = Assert.Single(arrows);
-            Assert.IsType<CompoundBowArrow>(arrow);
-            Assert.Equal(65f, arrow.GetComponent<Rigidbody>().velocity.magnitude, 0);
-            Assert.Equal(4, arrow.BaseDamage);
-            Engine.Frames(45);
-            Assert.Equal("RangeBackstop", arrow.transform.parent.name);
-            Assert.True(arrow.GetComponent<ArrowWobbler>().enabled);
-
-            // Three quarters of the draw: 0.75 of the speed, 0.5625 of the damage (rounded up).
-            arrow = Assert.Single(Draw(hands, bow, 0.45f, out guides));
-            Assert.Equal(65f * 0.75f, arrow.GetComponent<Rigidbody>().velocity.magnitude, 0);
-            Assert.Equal(3, arrow.BaseDamage);
-
-            // The action button of the hand on the string nocks an explosive arrow, which takes green ammo.
+            // The action button of the hand on the string switches to the explosive arrow (and back), which takes
+            // green ammo; full draw shows the aim guide and the hand on the string feels the draw.
+            System.Action switchArrows = () =>
+            {
+                hands.LeftHand.transform.position = bow.ArrowGrabLocation.transform.position;
+                SteamVR_Actions.default_Grab.SetState(Hands.Left, true);
+                Engine.Frames(2);
+                Hands.Press(SteamVR_Actions.default_WeaponAction, Hands.Left);
+                SteamVR_Actions.default_Grab.SetState(Hands.Left, false);
+                Engine.Frames(40);
+            };
             InventoryManager inventory = run.Game.player.Inventory;
             int green = inventory.GetNumAmmo(AmmoType.Green);
-            hands.LeftHand.transform.position = bow.ArrowGrabLocation.transform.position;
-            SteamVR_Actions.default_Grab.SetState(Hands.Left, true);
-            Engine.Frames(2);
-            Hands.Press(SteamVR_Actions.default_WeaponAction, Hands.Left);
-            SteamVR_Actions.default_Grab.SetState(Hands.Left, false);
-            Engine.Frames(40);
-            arrow = Assert.Single(Draw(hands, bow, 0.7f, out guides));
+            switchArrows();
+            int pulses = SteamVR_Actions.default_Haptic.Pulses(Hands.Left).Count;
+            BulletController arrow = Assert.Single(Draw(hands, bow, 0.7f, out guides));
             Assert.StartsWith("ExplosiveArrow", arrow.name);
             Assert.Equal(green - 1, inventory.GetNumAmmo(AmmoType.Green));
+            Assert.Equal(49, guides);
+            Assert.True(SteamVR_Actions.default_Haptic.Pulses(Hands.Left).Count > pulses);
+            switchArrows();
 
-            // With the guide set off, none is drawn.
+            // A security robot (4 health) ahead, its back turned; with the guide set off, none is drawn. Three
+            // quarters of the draw gives 0.75 of the speed and 0.5625 of the damage (rounded up: 3): the arrow
+            // sticks in it, wobbling, and it lives.
             run.Game.GameSettings.ArrowGuideSettings = Settings.ArrowGuideMode.AlwaysOff;
-            Assert.Single(Draw(hands, bow, 0.7f, out guides));
+            Enemies.Arena();
+            Engine.Frames(2);
+            EnemyController robot = Enemies.Spawn(Enemies.SecurityRobot(), new Vector3(0.2f, 0f, 6f), new Vector3(0.2f, 0f, 20f)).GetComponent<EnemyController>();
+            int kills = run.Game.GameSaveFile.GetKills(SaveFile.EnemyIDCode.BlueSecurity);
+            int loopKills = run.Game.LoopKills;
+            arrow = Assert.Single(Draw(hands, bow, 0.45f, out guides));
             Assert.Equal(0, guides);
+            Assert.IsType<CompoundBowArrow>(arrow);
+            Assert.Equal(65f * 0.75f, arrow.GetComponent<Rigidbody>().velocity.magnitude, 0);
+            Engine.Frames(15);
+            Assert.Equal("HitBox", arrow.transform.parent.name);
+            Assert.True(arrow.GetComponent<ArrowWobbler>().enabled);
+            Vector3 toPlayer = GlobalGameInfo.Instance.PlayerControllerInstance.transform.position - arrow.transform.position;
+            Assert.True(Vector3.Angle(arrow.transform.up, Vector3.ProjectOnPlane(toPlayer, arrow.transform.forward)) < 1f); // its flat side rolled to the player
+            Assert.Equal(1, robot.GetComponent<Damageable>().GetCurrentHealth());
 
+            // Let go of, the bow lies in the map's drops; the hand takes it again. Full draw: the fastest arrow with
+            // full damage (4) kills the robot, and the kill counts.
+            Hands.Press(SteamVR_Actions.default_ReleaseWeapon, Hands.Right);
+            Hands.Press(SteamVR_Actions.default_ReleaseWeapon, Hands.Right);
+            Assert.Null(hands.RightHand.GetComponent<Grabber>().GrabbedObject);
+            Assert.Same(GlobalGameInfo.Instance.Map.DropContainer.transform, bow.transform.parent.parent);
+            hands.RightHand.transform.position = bow.transform.position;
+            Hands.Press(SteamVR_Actions.default_Grab, Hands.Right);
+            Assert.Same(bow.gameObject, hands.RightHand.GetComponent<Grabber>().GrabbedObject);
+            arrow = Assert.Single(Draw(hands, bow, 0.7f, out guides));
+            Assert.Equal(65f, arrow.GetComponent<Rigidbody>().velocity.magnitude, 0);
+            Assert.Equal(4, arrow.BaseDamage);
+            Engine.Frames(10);
+            Assert.True(robot == null || robot.GetComponent<Damageable>().IsDead());
+            Assert.Equal(kills + 1, run.Game.GameSaveFile.GetKills(SaveFile.EnemyIDCode.BlueSecurity));
+            Assert.Equal(loopKills + 1, run.Game.LoopKills);
             Assert.Empty(Engine.Exceptions);
         }
     }
