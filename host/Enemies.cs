@@ -183,6 +183,8 @@ public static class Enemies
             .State("ShootReadyCrouch", 0.5f, true)
             .State("TakeDamage1", 0.5f)
             .State("Walk", 1f, true)
+            .Event("Walk", 0f, "PlaySound")
+            .Event("Walk", 0.5f, "PlaySound")
             .Transition("Any", "TakeDamage1", "TakeDamage1")
             .Transition("TakeDamage1", "Idle", null)
             .Transition("Idle", "ShootReady", "TakingAim", true)
@@ -194,13 +196,28 @@ public static class Enemies
     }
 
     // Ragdoll limbs: bodies under the root that the enemy switches to physics on death (blank, with
-    // no colliders: the stand-in has no layer matrix to keep them from the body's own capsule).
-    static void Limbs(GameObject enemy)
+    // no colliders: the stand-in has no layer matrix to keep them from the body's own capsule), the
+    // root's RagdollAdjuster, and the limbs' TransformResetters for the kinds whose death resets them.
+    static void Limbs(GameObject enemy, bool resetters = true)
     {
+        enemy.AddComponent<RagdollAdjuster>();
         foreach (string limb in new[] { "Head", "Chest", "Legs" })
         {
-            Part(enemy, limb, new Vector3(0, limb == "Head" ? 1.7f : limb == "Chest" ? 1.2f : 0.5f, 0)).AddComponent<Rigidbody>();
+            GameObject part = Part(enemy, limb, new Vector3(0, limb == "Head" ? 1.7f : limb == "Chest" ? 1.2f : 0.5f, 0));
+            part.AddComponent<Rigidbody>();
+            if (resetters)
+            {
+                part.AddComponent<TransformResetter>();
+            }
         }
+    }
+
+    // The steps that a soldier's walk raises (PlaySound events).
+    static void Footsteps(GameObject soldier)
+    {
+        SoldierFootstepEmitter steps = soldier.AddComponent<SoldierFootstepEmitter>();
+        steps.FootstepSounds = new[] { new AudioClip("SoldierStep", 0.2f) };
+        steps.FootstepSoundSource = soldier.GetComponent<AudioSource>();
     }
 
     public static GameObject Soldier()
@@ -209,7 +226,8 @@ public static class Enemies
         soldier.AddComponent<Animator>().controller = SoldierAnimator();
         SoldierController controller = soldier.GetComponent<SoldierController>();
         controller.Weapon = Part(soldier, "Weapon", new Vector3(0.3f, 1.2f, 0.3f));
-        Limbs(soldier);
+        Footsteps(soldier);
+        Limbs(soldier, false);
         return soldier;
     }
 
@@ -256,7 +274,9 @@ public static class Enemies
             .State("Reload", 1f)
             .Event("Reload", 0.2f, "PlayReloadSound")
             .Event("Reload", 0.9f, "FinishReloading")
-            .State("WalkPistol", 1f, true);
+            .State("WalkPistol", 1f, true)
+            .Event("WalkPistol", 0f, "PlaySound")
+            .Event("WalkPistol", 0.5f, "PlaySound");
         foreach (string pain in new[] { "TakeDamage1", "TakeDamage2" })
         {
             animator.State(pain, 0.5f).Event(pain, 0f, "SetInPain", 1).Event(pain, 0.45f, "SetInPain", 0)
@@ -304,6 +324,7 @@ public static class Enemies
         controller.Weapon = Part(soldier, "Weapon", new Vector3(0.3f, 1.2f, 0.3f));
         controller.ReloadAfterShots = 2;
         controller.ReloadSound = new AudioClip("Reload", 0.5f);
+        Footsteps(soldier);
         Limbs(soldier);
         return soldier;
     }
@@ -319,13 +340,24 @@ public static class Enemies
         return rotator;
     }
 
-    // A walker with a turning upper body and two guns that pitch, firing from each in turn.
+    // A walker with a turning upper body and two guns that pitch, firing from each in turn; its walk
+    // raises its steps and the sway's turn sounds.
     public static GameObject Stalker<T>(string name, SaveFile.EnemyIDCode id) where T : Stalker
     {
         GameObject stalker = Body<T>(name, id, 5);
         stalker.AddComponent<Animator>().controller = new AnimatorController()
             .State("Idle", 1f, true).State("Walk", 1f, true)
+            .Event("Walk", 0f, "TurnLeft").Event("Walk", 0.25f, "FootStep")
+            .Event("Walk", 0.5f, "TurnRight").Event("Walk", 0.75f, "FootStep")
             .Transition("Idle", "Walk", "IsWalking", true).Transition("Walk", "Idle", "IsWalking", false);
+        StalkerFootStepController steps = stalker.AddComponent<StalkerFootStepController>();
+        steps.FootstepSounds = new[] { new AudioClip("StalkerStep", 0.3f) };
+        steps.FootstepSoundSource = stalker.GetComponent<AudioSource>();
+        steps.FootStepPitchRandomizer = stalker.AddComponent<PitchRandomizer>();
+        StalkerLeftRightRotateController turns = stalker.AddComponent<StalkerLeftRightRotateController>();
+        turns.TurnSource = steps.FootstepSoundSource;
+        turns.LeftTurnSound = new AudioClip("StalkerTurnLeft", 0.3f);
+        turns.RightTurnSound = new AudioClip("StalkerTurnRight", 0.3f);
         T controller = stalker.GetComponent<T>();
         GameObject upper = Part(stalker, "Upper", new Vector3(0, 1.3f, 0));
         controller.MainBodyRotator = Rotator(upper, Vector3.up);
@@ -345,7 +377,7 @@ public static class Enemies
         upper.AddComponent<MeshRenderer>();
         controller.BustedMaterialChanger = upper.AddComponent<MaterialChanger>();
         controller.BustedMaterialChanger.NewMaterial = new Material("Busted");
-        Limbs(stalker);
+        Limbs(stalker, false);
         return stalker;
     }
 
@@ -552,8 +584,7 @@ public static class Enemies
         }
         controller.SprayAudio = controller.RightSide.gameObject.AddComponent<AudioSource>();
         controller.GrenadeModel = Part(hazmat, "GrenadeModel", new Vector3(0.3f, 1.5f, 0));
-        controller.GrenadePrefab = Engine.CreatePrefab("HazmatGrenade");
-        controller.GrenadePrefab.AddComponent<Rigidbody>();
+        controller.GrenadePrefab = Grenade();
         controller.PainOverrideSounds = new[] { new AudioClip("HazmatPain", 1f) };
         controller.DeathMaterial = new Material("HazmatDead");
         Part(hazmat, "Suit", Vector3.zero).AddComponent<SkinnedMeshRenderer>();
@@ -562,6 +593,29 @@ public static class Enemies
         tank.AddComponent<FixedJoint>();
         Limbs(hazmat);
         return hazmat;
+    }
+
+    // The hazmat guy's grenade: it sticks where it lands and its fuse leaves a cloud of gas that hurts
+    // who stands in it, its hiss swelling and fading with the cloud's time.
+    static GameObject Grenade()
+    {
+        GameObject grenade = Engine.CreatePrefab("HazmatGrenade");
+        grenade.AddComponent<Rigidbody>();
+        grenade.AddComponent<SphereCollider>().radius = 0.05f;
+        grenade.AddComponent<AudioSource>();
+        grenade.AddComponent<HazmatGrenade>();
+        DisappearWithTime fuse = grenade.AddComponent<DisappearWithTime>();
+        fuse.IsCountingDown = false;
+        fuse.TimeUntilDisappear = 1f;
+        fuse.ReplaceWith = Engine.CreatePrefab("PoisonGas");
+        SphereCollider cloud = fuse.ReplaceWith.AddComponent<SphereCollider>();
+        cloud.radius = 2f;
+        cloud.isTrigger = true;
+        fuse.ReplaceWith.AddComponent<PoisonDamageArea>();
+        fuse.ReplaceWith.AddComponent<AudioSource>().volume = 0f;
+        fuse.ReplaceWith.AddComponent<DisappearWithTime>().TimeUntilDisappear = 8f;
+        fuse.ReplaceWith.AddComponent<PoisonGasAudio>();
+        return grenade;
     }
 
     // Walks on its legs, swivels and tilts its turret; charges and fires its cannon (on Easy), or
@@ -594,7 +648,7 @@ public static class Enemies
         controller.ElectricityEffect = Part(tank, "Electricity", Vector3.up);
         controller.SmokeEffect.SetActive(false);
         controller.ElectricityEffect.SetActive(false);
-        Limbs(tank);
+        Limbs(tank, false);
         return tank;
     }
 
@@ -689,6 +743,8 @@ public static class Enemies
         GameObject bubble = Part(leader, "Bubble", Vector3.up);
         controller.ShieldBubbleAnimator = bubble.AddComponent<BubbleAnimation>();
         controller.ShieldBubbleAnimator.AnimationObject = Part(bubble, "BubbleModel", Vector3.zero);
+        controller.ShieldBubbleAnimator.AnimationObject.AddComponent<MeshRenderer>().materials = new[] { new Material("Bubble"), new Material("BubbleRipple") };
+        controller.ShieldBubbleAnimator.AnimationObject.AddComponent<LeaderShield>().ShieldAnimMaterials = new[] { new Material("Ripple1"), new Material("Ripple2") };
         controller.LeaderBodyRenderer = Part(leader, "Model", Vector3.zero).AddComponent<SkinnedMeshRenderer>();
         controller.LeaderPainMaterial = new Material("LeaderPain");
         controller.PainSounds = new[] { new AudioClip("LeaderPain", 0.5f) };
@@ -720,7 +776,13 @@ public static class Enemies
         plate.layer = Layer("EnemyShield");
         plate.AddComponent<BoxCollider>().size = new Vector3(0.6f, 1.2f, 0.1f);
         plate.AddComponent<Damageable>().MaxHealth = 5;
+        OfficeShield grid = plate.AddComponent<OfficeShield>();
+        grid.ShieldRenderer = plate.AddComponent<MeshRenderer>();
+        grid.ShieldGridMaterials = new[] { new Material("ShieldGrid1"), new Material("ShieldGrid2"), new Material("ShieldGrid3") };
+        grid.ShieldRenderer.material = grid.ShieldGridMaterials[0];
+        grid.DamageFlashMaterial = new Material("ShieldFlash");
         controller.Shield.AddComponent<AccountantShiled>().Boss = controller;
+        Footsteps(boss);
         Limbs(boss);
         return boss;
     }
@@ -737,7 +799,7 @@ public static class Enemies
         return new[] { new AudioClip(name + "1", 1f), new AudioClip(name + "2", 1f) };
     }
 
-    // The rooftop helicopter in the arena: it waits at its landing spot until the player walks into
+    // The rooftop helicopter of the boss map: it waits at its landing spot until the player walks into
     // its start area, then circles a ring of waypoints about the player, strafes with bombs and
     // shoots; each defeat sends it off to hide while guards come, and the third brings it down.
     public static Helicopter Helicopter(MapStatic map)
@@ -762,6 +824,10 @@ public static class Enemies
             typeof(Helicopter).GetField(set).SetValue(controller, Clips(set));
         }
         controller.HoverSection = Part(heli, "HoverSection", Vector3.zero).transform;
+        HelicopterBlades blades = Part(controller.HoverSection.gameObject, "Rotor", new Vector3(0, 1.2f, 0)).AddComponent<HelicopterBlades>();
+        blades.SpinAxis = Vector3.up;
+        blades.BladesSpeedModulator.Speed = 900f;
+        blades.BladesSpeedModulator.Variation = 100f;
         controller.EyePosition = Part(heli, "Eye", new Vector3(0, -0.5f, 1f)).transform;
         controller.BulletExitPoint = Part(heli, "Gun", new Vector3(0, -1f, 1.7f)).transform;
         controller.BulletObject = Bullet("HeliBullet");

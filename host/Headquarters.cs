@@ -470,40 +470,6 @@ public static class HQ
             EnemyInfo = prefab.name.ToUpper() + " # Practice target" };
     }
 
-    // A drone that hovers and navigates but is slow to react (the practice targets need no shots here).
-    static GameObject PracticeDrone()
-    {
-        GameObject prefab = Engine.CreatePrefab("PracticeDrone");
-        prefab.AddComponent<SphereCollider>().radius = 0.4f;
-        prefab.AddComponent<Rigidbody>().useGravity = false;
-        prefab.AddComponent<Damageable>().MaxHealth = 2;
-        prefab.AddComponent<Seeker>();
-        MapNavigator navigator = prefab.AddComponent<MapNavigator>();
-        navigator.NoGravity = true;
-        Drone drone = prefab.AddComponent<Drone>();
-        drone.IDCode = SaveFile.EnemyIDCode.BlueDrone;
-        drone.HoverSection = Child(prefab, "HoverSection");
-        drone.DeadDrone = Engine.CreatePrefab("DeadDrone");
-        drone.EyePosition = Child(prefab, "Eye").transform;
-        drone.BulletExitPoint = Child(prefab, "Muzzle").transform;
-        drone.VoiceAudio = prefab.AddComponent<AudioSource>();
-        drone.AgroSounds = new[] { new AudioClip("DroneAgro", 1f) };
-        drone.IdleSounds = new[] { new AudioClip("DroneIdle", 1f) };
-        drone.AngryIdleSounds = drone.IdleSounds;
-        drone.InitialReactionTime = 1000f;
-        drone.ReactionTime = 1000f;
-        return prefab;
-    }
-
-    static GameObject PracticeGuard()
-    {
-        GameObject prefab = Engine.CreatePrefab("PracticeGuard");
-        prefab.AddComponent<CapsuleCollider>().center = Vector3.up;
-        prefab.AddComponent<Damageable>();
-        prefab.AddComponent<DummyEnemy>().IDCode = SaveFile.EnemyIDCode.BlueGuard;
-        return prefab;
-    }
-
     // A plasma pistol on a rack.
     static void RackGun(GameObject range, Vector3 position)
     {
@@ -559,7 +525,12 @@ public static class HQ
         practice.CountText = BaseScene.Text(screen, "PracticeCount");
         practice.KillText = BaseScene.Text(screen, "PracticeKills");
         practice.CountDownText = BaseScene.Text(screen, "PracticeCountDown");
-        practice.EnemyDatabase = new[] { Entry(PracticeDrone(), 2), Entry(PracticeGuard(), 3) };
+        // Every kind the levels hold (one screen each), built once for this visit: the regular kinds come
+        // three at a time, the named ones alone.
+        practice.EnemyDatabase = new[] { Entry(Enemies.Drone(), 3), Entry(Enemies.Soldier(), 3), Entry(Enemies.SecurityRobot(), 3),
+            Entry(Enemies.Stalker(), 3), Entry(Enemies.PistolSoldier(), 3), Entry(Enemies.GreenDrone(), 3), Entry(Enemies.RailStalker(), 3),
+            Entry(Enemies.SewerRat(), 1), Entry(Enemies.LobbySecurityBot(), 1), Entry(Enemies.SpiderTank(), 1), Entry(Enemies.Accountant(), 1),
+            Entry(Enemies.HazmatGuy(), 1), Entry(Enemies.JetPacker(), 1), Entry(Enemies.Leader(), 1) };
         practice.LockImage = new Material("Locked");
         practice.ButtonGreen = new Material("ButtonGreen");
         practice.ButtonYellow = new Material("ButtonYellow");

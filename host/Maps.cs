@@ -71,27 +71,35 @@ public static class Levels
         generator.MaxRoomSize = 6;
         generator.EnemySpawnRate = 0.25f;
         generator.SpawnWeapons = true;
-        generator.CommonEnemies = new[] { Enemy("SoldierDummy", 2, false) };
-        generator.UncommonEnemies = new[] { Enemy("SoldierHeavyDummy", 4, false) };
-        generator.RandomCompatibleEnemies = new[] { generator.CommonEnemies[0], generator.UncommonEnemies[0],
-            Enemy("DroneDummy", 1, false), Enemy("SoldierRunnerDummy", 1, false) };
-        generator.EasyBosses = new[] { Enemy("SoldierBossDummy", 6, true) };
-        generator.MediumBosses = generator.EasyBosses;
-        generator.HardBosses = generator.EasyBosses;
+        Enemies(generator, index / 2);
     }
 
-    // A blank enemy of the game's DummyEnemy, with the Damageable the map counts.
-    public static GameObject Enemy(string name, int health, bool boss)
+    // The regular kinds each area mixes: blue guards and drones first, purple guards, green drones and
+    // orange stalkers further on (SaveFile.EnemyIDCode's colours).
+    static readonly int[][] CommonKinds = { new[] { 0, 1 }, new[] { 0, 2 }, new[] { 0, 1 }, new[] { 4, 2 }, new[] { 4, 1 }, new[] { 4, 2 }, new[] { 4, 1 } };
+    static readonly int[][] UncommonKinds = { new[] { 2 }, new[] { 1, 3 }, new[] { 5, 3 }, new[] { 3 }, new[] { 5, 6 }, new[] { 6, 5 }, new[] { 6, 3 } };
+
+    // Each area's named enemy (kill ids 101-107, one trophy each) is its boss: the rat in the sewers
+    // ("Stinky"), the lobby bot at reception ("Difficult customer", KANi), the spider tank in the warehouse,
+    // the accountant in the offices ("Manage this"), the hazmat guy in the chemical plant, the jet packer
+    // in the labs and the gold leader in the executive floor ("Corporate restructuring").
+    static readonly System.Func<GameObject>[] Bosses = { global::Enemies.SewerRat, global::Enemies.LobbySecurityBot,
+        global::Enemies.SpiderTank, global::Enemies.Accountant, global::Enemies.HazmatGuy, global::Enemies.JetPacker, global::Enemies.Leader };
+
+    // The map's enemy lists from the real prefabs, built once for this map: every regular kind may
+    // come under ChaosCompound.
+    static void Enemies(MapGenerator generator, int area)
     {
-        GameObject enemy = Engine.CreatePrefab(name);
-        enemy.layer = LayerMask.NameToLayer("EnemyCollider");
-        CapsuleCollider body = enemy.AddComponent<CapsuleCollider>();
-        body.center = new Vector3(0, 1, 0);
-        Damageable damageable = enemy.AddComponent<Damageable>();
-        damageable.MaxHealth = health;
-        damageable.IsBoss = boss;
-        enemy.AddComponent<DummyEnemy>();
-        return enemy;
+        GameObject[] regular = { global::Enemies.Soldier(), global::Enemies.Drone(), global::Enemies.SecurityRobot(), global::Enemies.Stalker(),
+            global::Enemies.PistolSoldier(), global::Enemies.GreenDrone(), global::Enemies.RailStalker() };
+        generator.CommonEnemies = System.Array.ConvertAll(CommonKinds[area], kind => regular[kind]);
+        generator.UncommonEnemies = System.Array.ConvertAll(UncommonKinds[area], kind => regular[kind]);
+        generator.RandomCompatibleEnemies = regular;
+        GameObject boss = Bosses[area]();
+        boss.GetComponent<Damageable>().IsBoss = true;
+        generator.EasyBosses = new[] { boss };
+        generator.MediumBosses = generator.EasyBosses;
+        generator.HardBosses = generator.EasyBosses;
     }
 
     static GameObject Piece(GameObject group, string name, Vector3 colliderCenter, Vector3 colliderSize, string layer = "Default")
@@ -206,8 +214,9 @@ public static class Levels
         return trigger;
     }
 
-    // The boss arena: the boss in the middle; once it is dead the lift ahead starts the next loop (harder),
-    // the one behind ends the run with the comic.
+    // The boss arena: the helicopter waits at its landing spot until the player walks into its start area;
+    // once it is down for good the lift ahead starts the next loop (harder), the one behind ends the run with
+    // the comic. The music fades out after it.
     public static void BossBattle(string name)
     {
         MapStatic map = Static(name, 20);
@@ -215,10 +224,8 @@ public static class Levels
         map.IncreaseDifficultyOnExit = true;
         Exit(map.gameObject, "LoopExit", new Vector3(0, 1, 8), "map01_sewers").RequireAllEnemiesDead = true;
         Exit(map.gameObject, "EndExit", new Vector3(0, 1, -8), "the_end").RequireAllEnemiesDead = true;
-        GameObject boss = Object.Instantiate(Enemy("SoldierBossDummy", 6, true));
-        boss.transform.parent = map.transform;
-        boss.transform.localPosition = new Vector3(0, 0, 5);
-        map.Enemies.Add(boss.GetComponent<Damageable>());
+        Helicopter heli = global::Enemies.Helicopter(map);
+        map.gameObject.AddComponent<BossMapMusicController>().Boss = heli.gameObject;
         map.gameObject.SetActive(true);
     }
 
