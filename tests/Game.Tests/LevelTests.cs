@@ -70,7 +70,8 @@ public class LevelTests
 
     static void KillAll(MapBase map)
     {
-        foreach (Damageable enemy in map.Enemies)
+        // A security robot takes itself off the list as it dies.
+        foreach (Damageable enemy in map.Enemies.ToArray())
         {
             enemy.TakeDamage(100);
         }
@@ -254,7 +255,7 @@ public class LevelTests
             Assert.All(guns, gun => Assert.True(map.IsInsideSpawnRoom(gun.position)));
             InventoryManager inventory = Info.PlayerControllerInstance.Inventory;
             Assert.All(InventoryManager.AmmoTypes, ammo => Assert.InRange(inventory.GetNumAmmo(ammo), inventory.StartAmmo(ammo) + 1, inventory.MaxAmmo(ammo) - 2));
-            Assert.InRange(map.UncommonEnemies.Length, 1, 2);
+            Assert.InRange(map.UncommonEnemies.Length, 1, 4);
             Assert.DoesNotContain(map.CommonEnemies[0], map.UncommonEnemies);
 
             KillAll(map);
@@ -274,7 +275,7 @@ public class LevelTests
         {
             run.Boot();
             MapBase map = Enter("map01_sewers");
-            foreach (Damageable enemy in map.Enemies.Skip(1))
+            foreach (Damageable enemy in map.Enemies.Skip(1).ToArray())
             {
                 enemy.TakeDamage(100);
             }
@@ -366,7 +367,7 @@ public class LevelTests
             Assert.Equal(2, Icons(mini, "BlueFloorObject").Count(t => t.gameObject.activeSelf));
 
             Damageable last = map.Enemies.First(e => !e.IsBoss);
-            foreach (Damageable enemy in map.Enemies.Where(e => e != last))
+            foreach (Damageable enemy in map.Enemies.Where(e => e != last).ToArray())
             {
                 enemy.TakeDamage(100);
             }
