@@ -374,26 +374,43 @@ public class HeadquartersTests
             Engine.Quit();
             GameController game = run.Boot();
             Walk("PracticeDoor", "PracticeArea");
-            Assert.Equal("PRACTICEDRONE # Practice target", Shown("PracticeInfo"));
+            Assert.Equal("DRONE # Practice target", Shown("PracticeInfo"));
             Assert.Equal("1 Kill / 0 Deaths", Shown("PracticeKills"));
-            Assert.Equal("2x", Shown("PracticeCount"));
+            Assert.Equal("3x", Shown("PracticeCount"));
 
             Press("PracticeNext");
-            Assert.StartsWith("PRACTICEGUARD  # # Defeat", Shown("PracticeInfo"));
+            Assert.StartsWith("SOLDIER  # # Defeat", Shown("PracticeInfo"));
             Assert.StartsWith("Locked", GameObject.Find("PracticeScreen").GetComponent<Renderer>().sharedMaterial.name);
             Press("PracticeStart");
             Engine.Frames(400);
             Assert.Equal(0, GameObject.Find("EnemyContainer").transform.childCount);
 
+            // The known drones come (four spawn points at most), see the player and shoot it; their
+            // deaths here count toward no statistics.
             Press("PracticePrev");
             Press("PracticeMore");
-            Assert.Equal("3x", Shown("PracticeCount"));
+            Press("PracticeMore");
+            Assert.Equal("5x", Shown("PracticeCount"));
+            Damageable player = game.player.DamageableComponent;
             Press("PracticeStart");
-            Engine.Frames(400);
-            Assert.Equal(3, GameObject.Find("EnemyContainer").transform.childCount);
-            Assert.Equal(3, GlobalGameInfo.Instance.Map.Enemies.Count);
+            for (int i = 0; i < 900 && player.IsAtMaxHealth(); i++)
+            {
+                Engine.Frame();
+            }
+            Assert.False(player.IsAtMaxHealth(), "the drones hurt the player");
+            Assert.Equal(4, GameObject.Find("EnemyContainer").transform.childCount);
+            Assert.Equal(4, GlobalGameInfo.Instance.Map.Enemies.Count);
+            Assert.All(GlobalGameInfo.Instance.Map.Enemies, drone => Assert.True(drone.GetComponent<Drone>().IsAlert));
             Assert.NotNull(GameObject.Find("FightLights"));
             Assert.Null(GameObject.Find("CalmLights"));
+            foreach (Damageable drone in GlobalGameInfo.Instance.Map.Enemies.ToArray())
+            {
+                drone.TakeDamage(100);
+            }
+            Engine.Frames(2);
+            Assert.Equal(1, game.GameSaveFile.GetKills(SaveFile.EnemyIDCode.BlueDrone));
+            Assert.NotNull(GameObject.Find("CalmLights"));
+            player.Revive();
 
             GameObject gun = GameObject.Find("PlasmaPistol");
             Vector3 rack = gun.transform.position;
