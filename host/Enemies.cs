@@ -140,7 +140,7 @@ public static class Enemies
         damageable.DeathSounds = new[] { new AudioClip(name + "Death", 1f) };
         enemy.AddComponent<Seeker>();
         MapNavigator navigator = enemy.AddComponent<MapNavigator>();
-        navigator.GraphIndex = 1;
+        navigator.GraphIndex = 2;
         navigator.NoGravity = flying;
         T controller = enemy.AddComponent<T>();
         controller.IDCode = id;
