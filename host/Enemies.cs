@@ -69,7 +69,7 @@ public static class Enemies
         GameObject body = BaseScene.Controller.movecap.gameObject;
         if (body.transform.Find("PlayerBodyCapsule") == null)
         {
-            GameObject bodyCapsule = BaseScene.Child(body, "PlayerBodyCapsule");
+            GameObject bodyCapsule = Part(body, "PlayerBodyCapsule", Vector3.zero);
             bodyCapsule.layer = Layer("PlayerWorldCollider");
             CapsuleCollider capsule = bodyCapsule.AddComponent<CapsuleCollider>();
             capsule.center = BaseScene.Controller.movecap.center;

@@ -214,7 +214,8 @@ public static class Levels
         return trigger;
     }
 
-    // The boss arena: the helicopter waits at its landing spot until the player walks into its start area;
+    // The boss arena: the helicopter waits at its landing spot until the player's body trigger walks into its
+    // start area;
     // once it is down for good the lift ahead starts the next loop (harder), the one behind ends the run with
     // the comic. The music fades out after it.
     public static void BossBattle(string name)
@@ -224,6 +225,12 @@ public static class Levels
         map.IncreaseDifficultyOnExit = true;
         Exit(map.gameObject, "LoopExit", new Vector3(0, 1, 8), "map01_sewers").RequireAllEnemiesDead = true;
         Exit(map.gameObject, "EndExit", new Vector3(0, 1, -8), "the_end").RequireAllEnemiesDead = true;
+        // The street below the roof, where the helicopter comes down for good (it blows up on solid map).
+        GameObject street = BaseScene.Child(map.gameObject, "Street");
+        street.transform.localPosition = new Vector3(0, -3, 0);
+        street.layer = LayerMask.NameToLayer("MapPathSolid");
+        street.AddComponent<BoxCollider>().size = new Vector3(80, 2, 80);
+        global::Enemies.PlayerBody();
         Helicopter heli = global::Enemies.Helicopter(map);
         map.gameObject.AddComponent<BossMapMusicController>().Boss = heli.gameObject;
         map.gameObject.SetActive(true);

@@ -174,6 +174,114 @@ public class EnemyTests
         }
     }
 
+    [Fact]
+    public void BossesFightWithTheirShieldAndWaypointsAndTheirDeathsPayOff()
+    {
+        using (GameRun run = new GameRun())
+        {
+            GameController game = run.Boot();
+
+            // The offices' boss, the accountant: its shield wakes it when hit and shocks it when
+            // broken; its death breaks what is left, counts the kill and sends its achievement.
+            MapBase offices = Level(game, "map04_offices");
+            GameObject accountant = offices.Enemies.Single(e => e.IsBoss).gameObject;
+            Assert.Equal("AccountantBoss(Clone)", accountant.name);
+            foreach (Damageable other in offices.Enemies.Where(e => e.gameObject != accountant))
+            {
+                other.gameObject.SetActive(false);
+            }
+            Transform eye = GlobalGameInfo.Instance.VRCameraEye.transform;
+            Vector3 at = accountant.transform.position + Turn(accountant, 6f) * accountant.transform.forward;
+            eye.position = new Vector3(at.x, eye.parent.position.y + Enemies.EyeHeight, at.z);
+            Assert.False(accountant.GetComponent<AccountantBoss>().IsAlert);
+            Damageable shield = accountant.transform.Find("Shield/Plate").GetComponent<Damageable>();
+            shield.TakeDamage(1);
+            Assert.True(accountant.GetComponent<AccountantBoss>().IsAlert);
+            PlayerHealth.Revive();
+            for (int i = 0; i < 1500 && PlayerHealth.IsAtMaxHealth(); i++)
+            {
+                Engine.Frame();
+            }
+            Assert.False(PlayerHealth.IsAtMaxHealth(), "the accountant hurt the player");
+            accountant.GetComponent<Damageable>().TakeDamage(100);
+            Engine.Frames(5);
+            Assert.True(shield.IsDead());
+            Assert.Null(accountant.transform.Find("Cigar"));
+            Assert.Equal(1, game.GameSaveFile.GetKills(SaveFile.EnemyIDCode.Accountant));
+            Assert.True(Steamworks.SteamUserStats.GetAchievement("ACH_ACCOUNTANT", out bool accounted) && accounted);
+
+            // The roof's helicopter waits at its landing spot until the player walks into its start area.
+            MapBase roof = LevelTests.Enter("map08_bossbattle");
+            Helicopter heli = roof.GetComponentInChildren<Helicopter>();
+            Vector3 landing = heli.transform.position;
+            Engine.Frames(30);
+            Assert.Equal(landing, heli.transform.position);
+            PlayerHealth.Revive();
+            eye.position = roof.transform.position + new Vector3(0, eye.parent.position.y + Enemies.EyeHeight, -6);
+            bool bombed = false;
+            bool shot = false;
+            for (int i = 0; i < 3000 && !(bombed && shot && !PlayerHealth.IsAtMaxHealth()); i++)
+            {
+                Engine.Frame();
+                bombed |= GameObject.Find("HeliBomb(Clone)") != null;
+                shot |= GameObject.Find("HeliBullet(Clone)") != null;
+            }
+            Assert.False(PlayerHealth.IsAtMaxHealth(), "the helicopter hurt the player");
+            Assert.True(bombed && shot, "the helicopter bombed and shot");
+            Assert.NotEqual(landing, heli.transform.position);
+
+            // Each defeat sends it off to hide while guards come for the player; once they are down
+            // it comes back, and the third defeat brings it down for good.
+            game.GameSettings.IMMORTAN = true;
+            Damageable heliHealth = heli.GetComponent<Damageable>();
+            float bonus = 0f;
+            for (int round = 1; round <= 3; round++)
+            {
+                int enemies = GlobalGameInfo.Instance.Map.Enemies.Count;
+                bonus = game.ScoreBonus;
+                heliHealth.TakeDamage(100);
+                if (round == 3)
+                {
+                    break;
+                }
+                for (int i = 0; i < 3000 && GlobalGameInfo.Instance.Map.Enemies.Count < enemies + 3; i++)
+                {
+                    Engine.Frame();
+                }
+                Assert.Equal(enemies + 3, GlobalGameInfo.Instance.Map.Enemies.Count);
+                foreach (Damageable guard in GlobalGameInfo.Instance.Map.Enemies.GetRange(enemies, 3))
+                {
+                    Assert.True(guard.GetComponent<EnemyController>().IsAlert);
+                    Engine.Frame();
+                    guard.TakeDamage(100);
+                }
+                for (int i = 0; i < 600 && heliHealth.IsDead(); i++)
+                {
+                    Engine.Frame();
+                }
+                Assert.False(heliHealth.IsDead(), "the helicopter came back after its guards fell");
+                Assert.Equal(0, game.GameSaveFile.GetKills(SaveFile.EnemyIDCode.Helicopter));
+            }
+            Engine.Frames(2);
+            Assert.True(heli.IsTruelyDead);
+            Assert.Equal(bonus + 50000f, game.ScoreBonus);
+            Assert.Equal(1, game.GameSaveFile.GetKills(SaveFile.EnemyIDCode.Helicopter));
+            Assert.True(game.GameSaveFile.ChallengeModeUnlocked);
+            Assert.NotNull(GameObject.Find("ExitOpen"));
+            // It comes down in the street and blows up; the roof's music fades out after it.
+            AudioSource music = roof.GetComponent<AudioSource>();
+            float volume = music.volume;
+            for (int i = 0; i < 900 && heli != null; i++)
+            {
+                Engine.Frame();
+            }
+            Assert.NotNull(GameObject.Find("ExplodedHelicopter(Clone)"));
+            Engine.Frames(60);
+            Assert.True(music.volume < volume);
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+
     // The player walks there in the play space; the body follows the head.
     static void WalkTo(GameController game, float x, float z)
     {
