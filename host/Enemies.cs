@@ -1,5 +1,6 @@
-// The start: enemy, boss and hazard prefabs (J31-J33) with blank placeholder art, and a small
-// hand-built arena (MapStatic) to fight them in. Public factories so the maps can reuse them.
+// The start: enemy, boss and hazard prefabs (J31-J33) with blank placeholder art, public factories that
+// the maps and the practice area share, and a small hand-built arena (MapStatic) that the hazards' test
+// still uses.
 using System.Linq;
 using UnityEngine;
 
@@ -76,23 +77,6 @@ public static class Enemies
             capsule.height = BaseScene.Controller.movecap.height;
             capsule.isTrigger = true;
         }
-    }
-
-    // Places an enemy as the map generator does: a clone, listed in the map's enemies (positions in
-    // the map).
-    public static GameObject Spawn(GameObject prefab, Vector3 position, Vector3 lookAt)
-    {
-        GameObject enemy = Object.Instantiate(prefab);
-        enemy.transform.position = GlobalGameInfo.Instance.Map.transform.position + position;
-        Vector3 facing = lookAt - position;
-        facing.y = 0;
-        enemy.transform.forward = facing.normalized;
-        Damageable damageable = enemy.GetComponent<Damageable>();
-        if (damageable != null)
-        {
-            GlobalGameInfo.Instance.Map.Enemies.Add(damageable);
-        }
-        return enemy;
     }
 
     public static GameObject Bullet(string name, int damage = 1)

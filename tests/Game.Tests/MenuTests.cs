@@ -171,7 +171,13 @@ public class MenuTests
         using (GameRun run = new GameRun())
         {
             Player.BootInHeadquarters(run);
-            AudioSource music = LevelTests.Enter("map01_sewers").GetComponent<AudioSource>();
+            MapBase sewers = LevelTests.Enter("map01_sewers");
+            // The map's enemies wait out of play (they would come for the player at the menu).
+            foreach (Damageable enemy in sewers.Enemies)
+            {
+                enemy.gameObject.SetActive(false);
+            }
+            AudioSource music = sewers.GetComponent<AudioSource>();
             Assert.Equal(0.3f, music.volume, 3);
             Player.PressOn(GameObject.Find("ButtonReady"));
             string[][] menus = {
@@ -259,6 +265,11 @@ public class MenuTests
             // From a generated map, with a save pending (the save lever pulled): the run's score goes to
             // the board, no run is saved, and the player is back in headquarters.
             MapBase map = LevelTests.Enter("map01_sewers");
+            // The map's enemies wait out of play (they would come for the player at the menu).
+            foreach (Damageable enemy in map.Enemies)
+            {
+                enemy.gameObject.SetActive(false);
+            }
             map.Enemies[0].TakeDamage(100);
             Engine.Frames(90);
             int score = Mathf.RoundToInt(game.TotalScore);

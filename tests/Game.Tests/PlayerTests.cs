@@ -490,7 +490,11 @@ public class PlayerTests
             // trigger while the wrist faces the eye, takes the player to that room.
             game.RandomSeedEnabled = true;
             game.RandomSeed = TextToNumber.ConvertToSeedNumber("ABCD");
-            LevelTests.Enter("map01_sewers");
+            // The map's enemies are put down first (alert ones hide the markers).
+            foreach (Damageable enemy in LevelTests.Enter("map01_sewers").Enemies.ToArray())
+            {
+                enemy.TakeDamage(100);
+            }
             MapInfo info = game.CurrentMapInfo;
             Room room = System.Linq.Enumerable.First(info.Rooms, r => r != info.SpawnRoom && r.IsConnected);
             Vector3 spawn = eye.position;
