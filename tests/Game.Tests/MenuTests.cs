@@ -172,10 +172,10 @@ public class MenuTests
         {
             Player.BootInHeadquarters(run);
             MapBase sewers = LevelTests.Enter("map01_sewers");
-            // The map's enemies wait out of play (they would come for the player at the menu).
-            foreach (Damageable enemy in sewers.Enemies)
+            // The map's enemies are put down first (while one is alert the wrist menu stays shut).
+            foreach (Damageable enemy in sewers.Enemies.ToArray())
             {
-                enemy.gameObject.SetActive(false);
+                enemy.TakeDamage(100);
             }
             AudioSource music = sewers.GetComponent<AudioSource>();
             Assert.Equal(0.3f, music.volume, 3);
@@ -265,12 +265,11 @@ public class MenuTests
             // From a generated map, with a save pending (the save lever pulled): the run's score goes to
             // the board, no run is saved, and the player is back in headquarters.
             MapBase map = LevelTests.Enter("map01_sewers");
-            // The map's enemies wait out of play (they would come for the player at the menu).
-            foreach (Damageable enemy in map.Enemies)
+            // The map's enemies are put down first (while one is alert the wrist menu stays shut).
+            foreach (Damageable enemy in map.Enemies.ToArray())
             {
-                enemy.gameObject.SetActive(false);
+                enemy.TakeDamage(100);
             }
-            map.Enemies[0].TakeDamage(100);
             Engine.Frames(90);
             int score = Mathf.RoundToInt(game.TotalScore);
             Assert.True(score > 0);
