@@ -214,10 +214,9 @@ public static class Levels
         return trigger;
     }
 
-    // The boss arena: the helicopter waits at its landing spot until the player's body trigger walks into its
-    // start area;
-    // once it is down for good the lift ahead starts the next loop (harder), the one behind ends the run with
-    // the comic. The music fades out after it.
+    // The boss arena on the roof: the helicopter waits at its landing spot until the player's body trigger
+    // walks into its start area; once it is down the lift ahead starts the next loop (harder), the one behind
+    // ends the run with the comic. The music fades out after it.
     public static void BossBattle(string name)
     {
         MapStatic map = Static(name, 20);
