@@ -171,7 +171,13 @@ public class MenuTests
         using (GameRun run = new GameRun())
         {
             Player.BootInHeadquarters(run);
-            AudioSource music = LevelTests.Enter("map01_sewers").GetComponent<AudioSource>();
+            MapBase sewers = LevelTests.Enter("map01_sewers");
+            // The map's enemies are put down first (while one is alert the wrist menu stays shut).
+            foreach (Damageable enemy in sewers.Enemies.ToArray())
+            {
+                enemy.TakeDamage(100);
+            }
+            AudioSource music = sewers.GetComponent<AudioSource>();
             Assert.Equal(0.3f, music.volume, 3);
             Player.PressOn(GameObject.Find("ButtonReady"));
             string[][] menus = {
@@ -295,7 +301,11 @@ public class MenuTests
             // From a generated map, with a save pending (the save lever pulled): the run's score goes to
             // the board, no run is saved, and the player is back in headquarters.
             MapBase map = LevelTests.Enter("map01_sewers");
-            map.Enemies[0].TakeDamage(100);
+            // The map's enemies are put down first (while one is alert the wrist menu stays shut).
+            foreach (Damageable enemy in map.Enemies.ToArray())
+            {
+                enemy.TakeDamage(100);
+            }
             Engine.Frames(90);
             int score = Mathf.RoundToInt(game.TotalScore);
             Assert.True(score > 0);

@@ -461,6 +461,11 @@ public class PlayerTests
             game.RandomSeed = TextToNumber.ConvertToSeedNumber("ABCD");
             MapGenerator map = (MapGenerator)LevelTests.Enter("map01_sewers");
             MapInfo info = game.CurrentMapInfo;
+            // The map's enemies are put down first (alert ones hide the minimap's markers).
+            foreach (Damageable enemy in map.Enemies.ToArray())
+            {
+                enemy.TakeDamage(100);
+            }
 
             // Teleport: the arc from the left hand onto the level's floor shows a marker, and letting go
             // puts the head over it.
