@@ -137,9 +137,12 @@ public static class Levels
         Piece(BaseScene.Child(set, "WallTiles"), "Wall", new Vector3(0, 1.25f, half), new Vector3(TileSize, 2.5f, 0.2f), "MapPathSolid");
         Piece(BaseScene.Child(set, "ConvexCornerTiles"), "ConvexCorner", Vector3.zero, Vector3.zero);
         Piece(BaseScene.Child(set, "ConcaveCornerTiles"), "ConcaveCorner", Vector3.zero, Vector3.zero);
-        GameObject frame = Piece(BaseScene.Child(set, "ConnectorTiles"), "DoorFrame", Vector3.zero, Vector3.zero);
+        // A doorway's frames, one from each room, floor the connector tile between them.
+        Vector3 doorwayFloor = new Vector3(TileSize, 0.2f, half);
+        GameObject frame = Piece(BaseScene.Child(set, "ConnectorTiles"), "DoorFrame", new Vector3(0, -0.1f, TileSize * 0.75f), doorwayFloor, "TeleportSurface");
+        frame.tag = "TeleportPlane";
         Enemies.Claymore(frame, new Vector3(0, 0, half)).HumSound.gameObject.AddComponent<RandomSoundOffset>();
-        Piece(BaseScene.Child(set, "SetConnectorTiles"), "SetDoorFrame", Vector3.zero, Vector3.zero);
+        Piece(BaseScene.Child(set, "SetConnectorTiles"), "SetDoorFrame", new Vector3(0, -0.1f, TileSize * 0.75f), doorwayFloor, "TeleportSurface").tag = "TeleportPlane";
         GameObject wallCover = BaseScene.Child(set, "WallCoverProps");
         Piece(wallCover, "Crate", new Vector3(0, 0.5f, half - 0.5f), new Vector3(1, 1, 1), "MapPathSolid");
         AmmoVender(wallCover, half);

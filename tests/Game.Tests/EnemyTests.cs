@@ -22,7 +22,13 @@ public class EnemyTests
     {
         game.RandomSeedEnabled = true;
         game.RandomSeed = TextToNumber.ConvertToSeedNumber("ABCD");
-        return LevelTests.Enter(map);
+        MapBase level = LevelTests.Enter(map);
+        // Its hazards are put out of play: only the enemies hurt the player here.
+        foreach (Component hazard in Object.FindObjectsOfType<PoisonDamageArea>().Concat<Component>(Object.FindObjectsOfType<ClaymoreTrap>()))
+        {
+            hazard.gameObject.SetActive(false);
+        }
+        return level;
     }
 
     // Turns the enemy to the freest of eight ways and gives the room it has there, up to the given
@@ -37,10 +43,11 @@ public class EnemyTests
             Vector3 direction = Quaternion.Euler(0, i * 45f, 0) * Vector3.forward;
             RaycastHit hit;
             float length = Physics.Raycast(from, direction, out hit, distance + 1f, solid) ? hit.distance - 1f : distance;
-            // Within its own room: the doorways between rooms have no floor.
+            // On the level's floor.
+            int floor = 1 << LayerMask.NameToLayer("TeleportSurface");
             for (float step = 0f; step < length; step += 0.25f)
             {
-                if (!Physics.Raycast(from + direction * step + Vector3.up, Vector3.down, out hit, 2f, 1))
+                if (!Physics.Raycast(from + direction * step + Vector3.up, Vector3.down, out hit, 2f, floor))
                 {
                     length = step - 1f;
                 }
@@ -334,7 +341,7 @@ public class EnemyTests
                 map = LevelTests.Enter("map01_sewers");
             }
             // The level's enemies are cleared first, so only its hazards hurt the player.
-            foreach (Damageable enemy in map.Enemies)
+            foreach (Damageable enemy in map.Enemies.ToArray())
             {
                 enemy.TakeDamage(1000);
             }

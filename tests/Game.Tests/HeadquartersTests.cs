@@ -340,7 +340,7 @@ public class HeadquartersTests
     // Clears the generated level the way the player does (its enemies die), so its save corner shows.
     static void ClearLevel()
     {
-        foreach (Damageable enemy in GlobalGameInfo.Instance.Map.Enemies)
+        foreach (Damageable enemy in GlobalGameInfo.Instance.Map.Enemies.ToArray())
         {
             enemy.TakeDamage(1000);
         }

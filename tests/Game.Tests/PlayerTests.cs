@@ -583,7 +583,7 @@ public class PlayerTests
                 game.RandomSeed = seed;
                 map = LevelTests.Enter("map01_sewers");
             }
-            foreach (Damageable enemy in map.Enemies)
+            foreach (Damageable enemy in map.Enemies.ToArray())
             {
                 enemy.TakeDamage(1000);
             }
