@@ -1028,6 +1028,8 @@ public static class Enemies
     {
         GameObject root = Part(parent, "LabTank", Vector3.zero);
         root.SetActive(false);
+        // Open cover: its tank is solid, so the enemies' paths go around it.
+        root.layer = Layer("MapPathSolid");
         root.transform.localPosition = position;
         LabTank tank = root.AddComponent<LabTank>();
         tank.Top = Part(root, "Top", new Vector3(0, 2.2f, 0));
@@ -1106,11 +1108,13 @@ public static class Enemies
     }
 
     // A sliding door in a wall gap with its sensor in front; the sensor blocks the path until it opens.
+    // The door blocks sight, not the path grid: the grid is scanned with the door shut, and a node
+    // scanned as blocked stays blocked when the sensor opens its area (GameController.SetPathfinding).
     public static DoorSensor SlidingDoor(GameObject parent, Vector3 position)
     {
         GameObject door = Part(parent, "SlidingDoor", Vector3.zero);
         door.transform.localPosition = position + new Vector3(0, 1, 0);
-        door.layer = Layer("MapPathSolid");
+        door.layer = Layer("SightBlocker");
         door.AddComponent<BoxCollider>().size = new Vector3(2f, 2f, 0.2f);
         door.AddComponent<AudioSource>();
         SlidingDoor sliding = door.AddComponent<SlidingDoor>();

@@ -28,6 +28,13 @@ public class EnemyTests
         {
             hazard.gameObject.SetActive(false);
         }
+        // Its doors stand open, as the player leaves them coming through (after their sensors have shut the
+        // doorways to the enemies' paths, half a second in): the enemies come after the player into other rooms.
+        Engine.Frames(60);
+        foreach (Component door in Object.FindObjectsOfType<DoorSensor>().Concat<Component>(Object.FindObjectsOfType<AnimatedDoorOpener>()))
+        {
+            door.GetType().GetMethod("OnTriggerStay", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(door, new object[] { null });
+        }
         return level;
     }
 
@@ -35,14 +42,15 @@ public class EnemyTests
     // distance, short of the walls, props and doorways.
     static float Turn(GameObject enemy, float distance)
     {
-        Vector3 from = enemy.transform.position;
+        // Over the floor under it (the flyers hover), the walls and props met at waist height.
+        Vector3 from = new Vector3(enemy.transform.position.x, 0, enemy.transform.position.z);
         int solid = (1 << LayerMask.NameToLayer("MapPathSolid")) | (1 << LayerMask.NameToLayer("MapPathInvisible"));
         float free = 0f;
         for (int i = 0; i < 8; i++)
         {
             Vector3 direction = Quaternion.Euler(0, i * 45f, 0) * Vector3.forward;
             RaycastHit hit;
-            float length = Physics.Raycast(from, direction, out hit, distance + 1f, solid) ? hit.distance - 1f : distance;
+            float length = Physics.Raycast(from + Vector3.up, direction, out hit, distance + 1f, solid) ? hit.distance - 1f : distance;
             // On the level's floor.
             int floor = 1 << LayerMask.NameToLayer("TeleportSurface");
             for (float step = 0f; step < length; step += 0.25f)
@@ -102,7 +110,7 @@ public class EnemyTests
         // The player goes off to the nearest room out of its sight.
         PlayerHealth.Revive();
         int solid = (1 << LayerMask.NameToLayer("MapPathSolid")) | (1 << LayerMask.NameToLayer("MapPathInvisible"));
-        Vector3 seen = enemy.transform.position + Vector3.up;
+        Vector3 seen = new Vector3(enemy.transform.position.x, 1, enemy.transform.position.z);
         Vector3 away = game.CurrentMapInfo.Rooms.Where(r => r.IsConnected)
             .Select(r => new Vector3(r.xPosition * Levels.TileSize, seen.y, r.zPosition * Levels.TileSize))
             .Where(c => Physics.Raycast(seen, c - seen, out RaycastHit wall, (c - seen).magnitude, solid))
