@@ -159,8 +159,10 @@ public static class Levels
         GameObject tank = Piece(openCover, "LabTankCover", Vector3.zero, Vector3.zero);
         tank.GetComponent<Commonness>().CommonnessFactor = 0.3f;
         Enemies.LabTank(tank, Vector3.zero);
+        Bonus(openCover, "CleanerBotCover", Enemies.CleanerBot(), new Vector3(0, 0.2f, 0));
         GameObject cosmetics = BaseScene.Child(set, "WallCosmetics");
         Piece(cosmetics, "Poster", Vector3.zero, Vector3.zero);
+        Bonus(cosmetics, "GunCameraMount", Enemies.GunCamera(), new Vector3(0, 2.2f, half - 0.4f));
         GameObject leak = Piece(cosmetics, "GasLeak", Vector3.zero, Vector3.zero);
         leak.GetComponent<Commonness>().CommonnessFactor = 0.15f;
         Enemies.PoisonArea(leak, new Vector3(0, 1, 0), new Vector3(TileSize, 2, TileSize));
@@ -170,6 +172,19 @@ public static class Levels
         leak.AddComponent<RepeatAudioFromRandomStart>();
         Elevator(BaseScene.Child(set, "Elevators"));
         return set;
+    }
+
+    // A rare piece that holds one of the bonus enemies (they list themselves with the map), facing the room.
+    static void Bonus(GameObject group, string name, GameObject enemy, Vector3 position)
+    {
+        GameObject piece = Piece(group, name, Vector3.zero, Vector3.zero);
+        piece.GetComponent<Commonness>().CommonnessFactor = 0.1f;
+        RandomProp prop = piece.AddComponent<RandomProp>();
+        prop.Props = new[] { new RandomProp.Prop { PropToSpawn = enemy } };
+        prop.LocalPosMin = position;
+        prop.LocalPosMax = position;
+        prop.LocalRotMin = new Vector3(0, 180, 0);
+        prop.LocalRotMax = prop.LocalRotMin;
     }
 
     // A level station against the wall, rarer than cover: a cabinet with what it offers on top.

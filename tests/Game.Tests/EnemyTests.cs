@@ -402,4 +402,52 @@ public class EnemyTests
             Assert.Empty(Engine.Exceptions);
         }
     }
+
+    // J31, the bonus enemies that a level's tile set holds: the gun camera fires at the player before it and
+    // dies; the cleaner bot drives about, turns from what its scanner finds and bursts
+    // when shot.
+    [Fact]
+    public void ALevelsGunCameraShootsThePlayerAndItsCleanerBotTurnsAndBursts()
+    {
+        using (GameRun run = new GameRun())
+        {
+            GameController game = run.Boot();
+            game.RandomSeedEnabled = true;
+            MapBase map = null;
+            for (int seed = 1; seed < 30 && (Object.FindObjectsOfType<GunCamera>().Length == 0 || Object.FindObjectsOfType<CleanerBot>().Length == 0); seed++)
+            {
+                game.RandomSeed = seed;
+                map = LevelTests.Enter("map01_sewers");
+                Engine.Frame();
+            }
+            foreach (Damageable enemy in map.Enemies.ToArray())
+            {
+                enemy.TakeDamage(1000);
+            }
+            Engine.Frames(60);
+
+            GunCamera camera = Find<GunCamera>();
+            Assert.Contains(camera.GetComponent<Damageable>(), map.BonusEnemies);
+            Vector3 before = camera.transform.position + camera.transform.forward * 3f;
+            GoTo(game, new Vector3(before.x, 0, before.z));
+            PlayerHealth.Revive();
+            HurtWithin(400, "the gun camera");
+            camera.GetComponent<Damageable>().TakeDamage(100);
+            Engine.Frames(2);
+            Assert.Null(camera.GetComponent<GunCamera>());
+
+            CleanerBot bot = Find<CleanerBot>();
+            Vector3 heading = bot.transform.forward;
+            for (int i = 0; i < 900 && Vector3.Angle(heading, bot.transform.forward) < 30f; i++)
+            {
+                Engine.Frame();
+            }
+            Assert.True(Vector3.Angle(heading, bot.transform.forward) >= 30f, "the cleaner bot turned");
+            bot.GetComponent<Damageable>().TakeDamage(1);
+            Engine.Frames(100);
+            Assert.True(bot == null);
+            Assert.NotNull(GameObject.Find("BrokenCleanerBot(Clone)"));
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
 }
