@@ -342,6 +342,11 @@ public class LevelTests
             run.Boot();
             Weapons(run.Game);
             MapGenerator map = (MapGenerator)Enter("map01_sewers");
+            // Its gun cameras are put out of play (one that sees the player alerts the enemies, which hides the markers).
+            foreach (GunCamera camera in Object.FindObjectsOfType<GunCamera>())
+            {
+                camera.gameObject.SetActive(false);
+            }
             Transform mini = run.Game.LeftController.GetComponentInChildren<MiniMap>().transform;
             Engine.Frames(60);
             MapInfo info = run.Game.CurrentMapInfo;
