@@ -23,8 +23,9 @@ public class EnemyTests
         game.RandomSeedEnabled = true;
         game.RandomSeed = TextToNumber.ConvertToSeedNumber("ABCD");
         MapBase level = LevelTests.Enter(map);
-        // Its hazards are put out of play: only the enemies hurt the player here.
-        foreach (Component hazard in Object.FindObjectsOfType<PoisonDamageArea>().Concat<Component>(Object.FindObjectsOfType<ClaymoreTrap>()))
+        // Its hazards and gun cameras are put out of play: only the enemies fought hurt the player here.
+        foreach (Component hazard in Object.FindObjectsOfType<PoisonDamageArea>().Concat<Component>(Object.FindObjectsOfType<ClaymoreTrap>())
+            .Concat(Object.FindObjectsOfType<GunCamera>()))
         {
             hazard.gameObject.SetActive(false);
         }
