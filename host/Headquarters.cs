@@ -349,6 +349,23 @@ public static class HQ
         shower.ShowerButton = Button(showerObject, "ShowerButton", new Vector3(0.5f, 0f, 0f));
         shower.ShowerSound = showerObject.AddComponent<AudioSource>();
         showerObject.SetActive(true);
+        // A dripping pipe beside it (a root of the scene, so its drops reach HQ's floor), heard while the shower is off.
+        GameObject drips = new GameObject("Drips");
+        drips.SetActive(false);
+        drips.transform.position = new Vector3(-5f, 2.5f, -2f);
+        drips.transform.forward = Vector3.down;
+        ParticleSystem drops = drips.AddComponent<ParticleSystem>();
+        drops.loop = true;
+        drops.sendCollisionMessages = true;
+        drops.startLifetime = 1f;
+        drops.startSpeed = 3f;
+        drips.AddComponent<AudioSource>();
+        DropletSounds droplets = drips.AddComponent<DropletSounds>();
+        droplets.DropletPitchRandomizer = drips.AddComponent<PitchRandomizer>();
+        droplets.DropletRandomClipPlayer = drips.AddComponent<RandomClipPlayer>();
+        droplets.DropletRandomClipPlayer.clips = new[] { new AudioClip("Droplet1", 0.3f), new AudioClip("Droplet2", 0.3f) };
+        droplets.MutatorDisabler = zone;
+        drips.SetActive(true);
 
         GameObject machine = Child(root, "VendingMachine", false);
         machine.transform.position = new Vector3(-2f, 1f, -3f);
@@ -488,6 +505,8 @@ public static class HQ
         SaveGameContinueSensor sign = sensor.AddComponent<SaveGameContinueSensor>();
         sign.SaveSign = Item(corner, "SaveSign", new Vector3(-position.x, 1.2f, position.z));
         sensor.SetActive(true);
+        // In a monthly challenge, a mark over the lever while a save is due (a saved run leaves the challenge).
+        Item(corner, "ChallengeInvalidator", position + Vector3.up * 0.6f).AddComponent<ChallengeInvalidator>();
         corner.SetActive(true);
     }
 
