@@ -63,13 +63,15 @@ public static class Levels
         assets.TileSize = TileSize;
         assets.TileSetPrefabs = new[] { TileSet("Office"), TileSet("Lab") };
         assets.TileSetConnectorDoors = Doors();
-        // Drips heard around the player (a StreamingAssets file may replace them).
-        GameObject drips = BaseScene.Child(map, "AmbientDrips");
+        // Drips heard around the player (a StreamingAssets file may replace them); beside the map, whose
+        // generator clears its own children.
+        GameObject drips = BaseScene.Child(new GameObject("Ambience"), "AmbientDrips", false);
         drips.transform.localPosition = new Vector3(3, 2, 0);
         drips.AddComponent<AudioSource>().clip = new AudioClip("Drip", 1f);
         drips.AddComponent<PitchRandomizer>();
         drips.AddComponent<AmbientSound>().AmbientSoundSpace = SoundSpace.PlayerSoundSpace;
         drips.AddComponent<AudioReplacer>().ReplacementFile = "drip.wav";
+        drips.SetActive(true);
 
         MapGenerator generator = map.AddComponent<MapGenerator>();
         generator.MapName = Titles[index];

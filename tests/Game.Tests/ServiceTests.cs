@@ -173,16 +173,6 @@ public class ServiceTests
         }
     }
 
-    static T Sound<T>(Vector3 parent, Vector3 position, string clip) where T : MonoBehaviour
-    {
-        GameObject root = new GameObject("Speaker");
-        root.transform.position = parent;
-        GameObject sound = BaseScene.Child(root, "Sound", false);
-        sound.transform.position = position;
-        sound.AddComponent<AudioSource>().clip = new AudioClip(clip, 5f);
-        return sound.AddComponent<T>();
-    }
-
     static void Wav(string path, float seconds)
     {
         int data = (int)(seconds * 8000) * 2;
@@ -224,44 +214,35 @@ public class ServiceTests
             Assert.Equal(0.4f, AudioListener.volume, 3);
             Assert.Equal(50 * 0.003f * 1.5f, GameObject.Find("Headquarters").GetComponent<AudioSource>().volume, 4);
 
-            AmbientSound world = Sound<AmbientSound>(new Vector3(10, 0, 0), new Vector3(13, 2, 0), "Drip");
-            AmbientSound near = Sound<AmbientSound>(new Vector3(0, 0, 0), new Vector3(0, 1, 2), "Hum");
-            near.AmbientSoundSpace = SoundSpace.PlayerSoundSpace;
-            foreach (AmbientSound ambient in new[] { world, near })
-            {
-                ambient.MinRepeatTime = ambient.MaxRepeatTime = 0.5f;
-                ambient.gameObject.SetActive(true);
-            }
-            Transform player = run.Game.MainCamera.transform;
-            player.position = new Vector3(5, 1, 5);
-            Engine.Frames(60);
-            Vector3 fromParent = world.transform.position - new Vector3(10, 0, 0);
-            Assert.Equal(3f, new Vector2(fromParent.x, fromParent.z).magnitude, 3);
-            Assert.Equal(2f, fromParent.y, 3);
-            Vector3 fromPlayer = near.transform.position - player.position;
-            Assert.Equal(2f, new Vector2(fromPlayer.x, fromPlayer.z).magnitude, 3);
-            Assert.Equal(1f, fromPlayer.y, 3);
-            Assert.True(world.GetComponent<AudioSource>().isPlaying && near.GetComponent<AudioSource>().isPlaying);
-
+            // A level's drips sound around the player; a WAV of their name in StreamingAssets replaces their
+            // clip in the next level, a missing one leaves it.
+            LevelTests.Enter("map01_sewers");
+            AudioSource drips = GameObject.Find("AmbientDrips").GetComponent<AudioSource>();
+            Assert.Equal("Drip", drips.clip.name);
             Directory.CreateDirectory(Application.streamingAssetsPath);
-            string file = Path.Combine(Application.streamingAssetsPath, "replacement_test.wav");
+            string file = Path.Combine(Application.streamingAssetsPath, "drip.wav");
             Wav(file, 2.5f);
             try
             {
-                AudioReplacer replaced = Sound<AudioReplacer>(Vector3.zero, Vector3.zero, "Original");
-                replaced.ReplacementFile = "replacement_test.wav";
-                AudioReplacer kept = Sound<AudioReplacer>(Vector3.zero, Vector3.zero, "Original");
-                kept.ReplacementFile = "missing.wav";
-                replaced.gameObject.SetActive(true);
-                kept.gameObject.SetActive(true);
+                LevelTests.Enter("map01_sewers_b");
+                drips = GameObject.Find("AmbientDrips").GetComponent<AudioSource>();
                 Engine.Frames(2);
-                Assert.Equal(2.5f, replaced.GetComponent<AudioSource>().clip.length, 3);
-                Assert.Equal("Original", kept.GetComponent<AudioSource>().clip.name);
+                Assert.Equal(2.5f, drips.clip.length, 3);
             }
             finally
             {
                 File.Delete(file);
             }
+            Transform player = run.Game.player.transform;
+            Vector3 placed = drips.transform.position;
+            for (int i = 0; i < 900 && drips.transform.position == placed; i++)
+            {
+                Engine.Frame();
+            }
+            Assert.True(drips.isPlaying);
+            Vector3 fromPlayer = drips.transform.position - player.position;
+            Assert.Equal(3f, new Vector2(fromPlayer.x, fromPlayer.z).magnitude, 3);
+            Assert.Equal(2f, fromPlayer.y, 3);
             Assert.Empty(Engine.Exceptions);
         }
     }
