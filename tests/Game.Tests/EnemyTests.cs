@@ -18,14 +18,15 @@ public class EnemyTests
     static Damageable PlayerHealth { get { return GlobalGameInfo.Instance.PlayerControllerInstance.DamageableComponent; } }
 
     // A generated map of a fixed seed, reached as the game reaches it (an exit trigger to it).
-    static MapBase Level(GameController game, string map)
+    static MapBase Level(GameController game, string map, string seed = "ABCD")
     {
         game.RandomSeedEnabled = true;
-        game.RandomSeed = TextToNumber.ConvertToSeedNumber("ABCD");
+        game.RandomSeed = TextToNumber.ConvertToSeedNumber(seed);
         MapBase level = LevelTests.Enter(map);
-        // Its hazards and gun cameras are put out of play: only the enemies fought hurt the player here.
-        foreach (Component hazard in Object.FindObjectsOfType<PoisonDamageArea>().Concat<Component>(Object.FindObjectsOfType<ClaymoreTrap>())
-            .Concat(Object.FindObjectsOfType<GunCamera>()))
+        // Its enemies wait out of play (each test brings on the one it fights), and its hazards and gun
+        // cameras are put out of play: only the enemy fought hurts the player here.
+        foreach (Component hazard in level.Enemies.Concat<Component>(Object.FindObjectsOfType<PoisonDamageArea>())
+            .Concat(Object.FindObjectsOfType<ClaymoreTrap>()).Concat(Object.FindObjectsOfType<GunCamera>()))
         {
             hazard.gameObject.SetActive(false);
         }
@@ -162,10 +163,6 @@ public class EnemyTests
             {
                 MapBase map = Level(game, name);
                 GameObject[] enemies = map.Enemies.Select(e => e.gameObject).ToArray();
-                foreach (GameObject enemy in enemies)
-                {
-                    enemy.SetActive(false);
-                }
                 foreach (GameObject enemy in enemies.Where(e => e.name != "AccountantBoss(Clone)").GroupBy(e => e.name).Select(g => g.First()))
                 {
                     // The lobby bot shoots from beyond 5.5 and leaps from within 4.5.
@@ -199,13 +196,21 @@ public class EnemyTests
 
             // The offices' boss, the accountant: its shield wakes it when hit and shocks it when
             // broken; its death breaks what is left, counts the kill and sends its achievement.
-            MapBase offices = Level(game, "map04_offices");
-            GameObject accountant = offices.Enemies.Single(e => e.IsBoss).gameObject;
-            Assert.Equal("AccountantBoss(Clone)", accountant.name);
-            foreach (Damageable other in offices.Enemies.Where(e => e.gameObject != accountant))
+            // The first seed whose accountant is still unaware once the player is in (one of its allies may see
+            // the player come in and wake it).
+            MapBase offices = null;
+            GameObject accountant = null;
+            foreach (string seed in new[] { "ABCD", "BCDE", "CDEF", "DEFG", "EFGH" })
             {
-                other.gameObject.SetActive(false);
+                offices = Level(game, "map04_offices", seed);
+                accountant = offices.Enemies.Single(e => e.IsBoss).gameObject;
+                if (!accountant.GetComponent<AccountantBoss>().IsAlert)
+                {
+                    break;
+                }
             }
+            Assert.Equal("AccountantBoss(Clone)", accountant.name);
+            accountant.SetActive(true);
             Transform eye = GlobalGameInfo.Instance.VRCameraEye.transform;
             Vector3 at = accountant.transform.position + Turn(accountant, 6f) * accountant.transform.forward;
             eye.position = new Vector3(at.x, eye.parent.position.y + Enemies.EyeHeight, at.z);
