@@ -5,16 +5,6 @@ using Xunit;
 
 public class EnemyTests
 {
-    static GameController InArena(GameRun run)
-    {
-        GameController game = run.Boot();
-        // The arena takes the place of the setup room that a first run loads, as a level change does.
-        UnityEngine.SceneManagement.SceneManager.UnloadSceneAsync("StartArea");
-        Enemies.Arena();
-        Engine.Frames(2);
-        return game;
-    }
-
     static Damageable PlayerHealth { get { return GlobalGameInfo.Instance.PlayerControllerInstance.DamageableComponent; } }
 
     // A generated map of a fixed seed, reached as the game reaches it (an exit trigger to it).
