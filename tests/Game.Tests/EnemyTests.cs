@@ -345,10 +345,7 @@ public class EnemyTests
                 map = LevelTests.Enter("map01_sewers");
             }
             // The level's enemies are cleared first, so only its hazards hurt the player.
-            foreach (Damageable enemy in map.Enemies.ToArray())
-            {
-                enemy.TakeDamage(1000);
-            }
+            LevelTests.KillAll(map);
             Engine.Frames(60);
 
             // Doors: their sensors block the path until the player comes; then the doors open it.
@@ -424,10 +421,7 @@ public class EnemyTests
                 map = LevelTests.Enter("map01_sewers");
                 Engine.Frame();
             }
-            foreach (Damageable enemy in map.Enemies.ToArray())
-            {
-                enemy.TakeDamage(1000);
-            }
+            LevelTests.KillAll(map);
             Engine.Frames(60);
 
             GunCamera camera = Find<GunCamera>();

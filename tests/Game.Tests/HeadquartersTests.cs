@@ -340,10 +340,7 @@ public class HeadquartersTests
     // Clears the generated level the way the player does (its enemies die), so its save corner shows.
     static void ClearLevel()
     {
-        foreach (Damageable enemy in GlobalGameInfo.Instance.Map.Enemies.ToArray())
-        {
-            enemy.TakeDamage(1000);
-        }
+        LevelTests.KillAll(GlobalGameInfo.Instance.Map);
         Engine.Frames(3);
     }
 
@@ -458,10 +455,7 @@ public class HeadquartersTests
             Assert.All(GlobalGameInfo.Instance.Map.Enemies, drone => Assert.True(drone.GetComponent<Drone>().IsAlert));
             Assert.NotNull(GameObject.Find("FightLights"));
             Assert.Null(GameObject.Find("CalmLights"));
-            foreach (Damageable drone in GlobalGameInfo.Instance.Map.Enemies.ToArray())
-            {
-                drone.TakeDamage(100);
-            }
+            LevelTests.KillAll(GlobalGameInfo.Instance.Map);
             Engine.Frames(2);
             Assert.Equal(1, game.GameSaveFile.GetKills(SaveFile.EnemyIDCode.BlueDrone));
             Assert.NotNull(GameObject.Find("CalmLights"));

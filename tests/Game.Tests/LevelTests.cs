@@ -68,7 +68,7 @@ public class LevelTests
         return achieved;
     }
 
-    static void KillAll(MapBase map)
+    internal static void KillAll(MapBase map)
     {
         // A security robot takes itself off the list as it dies.
         foreach (Damageable enemy in map.Enemies.ToArray())

@@ -173,10 +173,7 @@ public class MenuTests
             Player.BootInHeadquarters(run);
             MapBase sewers = LevelTests.Enter("map01_sewers");
             // The map's enemies are put down first (while one is alert the wrist menu stays shut).
-            foreach (Damageable enemy in sewers.Enemies.ToArray())
-            {
-                enemy.TakeDamage(100);
-            }
+            LevelTests.KillAll(sewers);
             AudioSource music = sewers.GetComponent<AudioSource>();
             Assert.Equal(0.3f, music.volume, 3);
             Player.PressOn(GameObject.Find("ButtonReady"));
@@ -302,10 +299,7 @@ public class MenuTests
             // the board, no run is saved, and the player is back in headquarters.
             MapBase map = LevelTests.Enter("map01_sewers");
             // The map's enemies are put down first (while one is alert the wrist menu stays shut).
-            foreach (Damageable enemy in map.Enemies.ToArray())
-            {
-                enemy.TakeDamage(100);
-            }
+            LevelTests.KillAll(map);
             Engine.Frames(90);
             int score = Mathf.RoundToInt(game.TotalScore);
             Assert.True(score > 0);

@@ -462,10 +462,7 @@ public class PlayerTests
             MapGenerator map = (MapGenerator)LevelTests.Enter("map01_sewers");
             MapInfo info = game.CurrentMapInfo;
             // The map's enemies are put down first (alert ones hide the minimap's markers).
-            foreach (Damageable enemy in map.Enemies.ToArray())
-            {
-                enemy.TakeDamage(100);
-            }
+            LevelTests.KillAll(map);
 
             // Teleport: the arc from the left hand onto the level's floor shows a marker, and letting go
             // puts the head over it.
@@ -583,10 +580,7 @@ public class PlayerTests
                 game.RandomSeed = seed;
                 map = LevelTests.Enter("map01_sewers");
             }
-            foreach (Damageable enemy in map.Enemies.ToArray())
-            {
-                enemy.TakeDamage(1000);
-            }
+            LevelTests.KillAll(map);
             AmmoVender vender = Object.FindObjectsOfType<AmmoVender>()[0];
             EmergencyFirearm glassCase = Object.FindObjectsOfType<EmergencyFirearm>()[0];
 
