@@ -38,14 +38,14 @@ public static partial class BaseScene
         eye.AddComponent<ValveCamera>();
         Child(eye, "HUD");
         controller.VRSpace = vrSpace;
-        controller.LeftController = Hand(rig, "Controller (left)", SteamVR_Input_Sources.LeftHand);
-        controller.RightController = Hand(rig, "Controller (right)", SteamVR_Input_Sources.RightHand);
+        controller.LeftController = Hand(rig, "LeftController", SteamVR_Input_Sources.LeftHand);
+        controller.RightController = Hand(rig, "RightController", SteamVR_Input_Sources.RightHand);
         Hand left = controller.LeftController.GetComponent<Hand>();
         Hand right = controller.RightController.GetComponent<Hand>();
         left.otherHand = right;
         right.otherHand = left;
-        controller.LeftController.GetComponent<Grabber>().OtherGrabber = controller.RightController.GetComponent<Grabber>();
-        controller.RightController.GetComponent<Grabber>().OtherGrabber = controller.LeftController.GetComponent<Grabber>();
+        controller.LeftController.GetComponentInChildren<Grabber>().OtherGrabber = controller.RightController.GetComponentInChildren<Grabber>();
+        controller.RightController.GetComponentInChildren<Grabber>().OtherGrabber = controller.LeftController.GetComponentInChildren<Grabber>();
 
         controller.movecap = Child(vrSpace, "PlayerCapsule").AddComponent<CapsuleCollider>();
         GameObject player = Child(eye, "PlayerHeadSphere");
@@ -128,13 +128,16 @@ public static partial class BaseScene
         return ascii;
     }
 
+    // A controller (named from its side, as the hints read it) with the device parts and the menu pointer; the Grabber
+    // on a child, which finds the wrapper above it and which the pointer hides (with what it holds) while pointing.
     static GameObject Hand(GameObject rig, string name, SteamVR_Input_Sources source)
     {
         GameObject hand = Child(rig, name);
         hand.AddComponent<Hand>().handType = source;
         hand.AddComponent<SteamVR_Behaviour_Skeleton>().fallbackPoser = hand.AddComponent<SteamVR_Skeleton_Poser>();
         hand.AddComponent<SteamVRWrapper>();
-        Grabber grabber = hand.AddComponent<Grabber>();
+        GameObject grip = Child(hand, "Grabber");
+        Grabber grabber = grip.AddComponent<Grabber>();
         grabber.TriggerTutorial = Child(hand, "TriggerTutorial", false);
         // The hand model sits at the controller offset of the settings (moved again on each level change).
         GameObject offset = Child(hand, "ControllerOffset");

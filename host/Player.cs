@@ -70,7 +70,7 @@ public static partial class BaseScene
             hand.AddComponent<MagazineSpawner>();
             // The smoothed hand point that two-handed aiming reads (Grabber.TwoHandGrabModeUpdate).
             Child(hand, "SmoothLocation").AddComponent<SmoothLocationTracker>();
-            Grabber grabber = hand.GetComponent<Grabber>();
+            Grabber grabber = hand.GetComponentInChildren<Grabber>();
             grabber.WeaponMenuPrefab = menu;
             grabber.WeaponMenuSpawnLocation = Child(hand, "WeaponMenuSpawn").transform;
             grabber.WeaponMenuSpawnLocation.localPosition = new Vector3(0f, 0f, 0.08f);
@@ -108,8 +108,8 @@ public static partial class BaseScene
         locomotor.LeftHand = controller.LeftController;
         locomotor.RightHand = controller.RightController;
         locomotor.Head = eye;
-        locomotor.LeftHandGrabber = controller.LeftController.GetComponent<Grabber>();
-        locomotor.RightHandGrabber = controller.RightController.GetComponent<Grabber>();
+        locomotor.LeftHandGrabber = controller.LeftController.GetComponentInChildren<Grabber>();
+        locomotor.RightHandGrabber = controller.RightController.GetComponentInChildren<Grabber>();
         player.AddComponent<AudioSource>();
         player.AddComponent<FootStepEmitter>().FootstepSounds = new[] { new AudioClip("Footstep", 0.3f) };
 

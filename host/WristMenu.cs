@@ -18,13 +18,14 @@ public static partial class BaseScene
     }
 
     // The hands' hints: the wrist menu hint while the watch hand is empty, until the menu is first opened
-    // (MainMenuTutorial); on the watch hand, holding something, the teleport hint (the map clear) or else the menu
-    // hint, growing the watch for the teleport hint (UITutorialController); on the other hand, holding something, the
-    // teleport hint once the map is clear (TeleportTutorial). "Reset tutorials" brings them back.
+    // (MainMenuTutorial); on the watch hand (the left, as its controller's name tells), unless only the other hand
+    // holds something, the teleport hint (the map clear) or else the menu hint, growing the watch for the teleport hint
+    // (UITutorialController); on the other hand, holding something while the watch hand holds nothing, the teleport
+    // hint once the map is clear (TeleportTutorial). "Reset tutorials" brings them back.
     static void BuildHints(GameObject rig, GameObject leftHand, GameObject rightHand)
     {
-        Grabber left = leftHand.GetComponent<Grabber>();
-        Grabber right = rightHand.GetComponent<Grabber>();
+        Grabber left = leftHand.GetComponentInChildren<Grabber>();
+        Grabber right = rightHand.GetComponentInChildren<Grabber>();
         GameObject menuHint = Child(leftHand, "WristMenuHint");
         menuHint.AddComponent<MeshRenderer>();
         menuHint.AddComponent<MainMenuTutorial>().HandGrabber = left;

@@ -29,7 +29,7 @@ public class CosmeticTests
 
             // The hands: their magazine spawners, and the hand models at the settings' controller offset.
             Assert.Equal(2, game.VRSpace.GetComponentsInChildren<MagazineSpawner>().Length);
-            Transform handModel = game.RightController.GetComponent<Grabber>().HandModel.transform;
+            Transform handModel = game.RightController.GetComponentInChildren<Grabber>().HandModel.transform;
             Assert.Equal(game.GameSettings.ControllerOffset, handModel.localPosition);
 
             // The player looks 90 degrees right from a step aside: the belt sits at 0.6 of the way from the body's
@@ -138,7 +138,8 @@ public class CosmeticTests
             hand.position = capsule.position;
             Engine.Frame();
             Kit.Hold(SteamVR_Actions.default_Grab, SteamVR_Input_Sources.RightHand, true);
-            Assert.Same(hand, hand.GetComponent<Grabber>().GrabbedObject.transform.parent);
+            Grabber grabber = hand.GetComponentInChildren<Grabber>();
+            Assert.Same(grabber.transform, grabber.GrabbedObject.transform.parent);
             Engine.Frames(2);
             Assert.True(capsule == null);
             Kit.Hold(SteamVR_Actions.default_Grab, SteamVR_Input_Sources.RightHand, false);

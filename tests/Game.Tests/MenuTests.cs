@@ -256,9 +256,11 @@ public class MenuTests
             Player.BootInHeadquarters(run);
             GameController game = run.Game;
             InventoryManager inventory = game.player.Inventory;
-            // The hints: the wrist menu hint on the empty watch hand; holding something, the menu hint after ten
-            // teleports; once the menu was opened, none; after the reset, the teleport hint again.
+            // The hints: the wrist menu hint on the empty watch hand, and with both hands empty the left hand's teleport
+            // hint (not the right's); holding something, the menu hint after ten teleports; once the menu was opened,
+            // none; after the reset, the left hand's teleport hint again.
             Assert.True(Hint("WristMenuHint"));
+            Assert.True(Hint("TeleportHint") && !Hint("HandTeleportHint"));
             for (int i = 0; i < 10; i++)
             {
                 game.GameSaveFile.AddToTeleportCount();
@@ -275,11 +277,12 @@ public class MenuTests
             Assert.False(game.GameSaveFile.HasOpenedMenu());
             Assert.Equal(0, game.GameSaveFile.TimesTeleported());
             Assert.Equal("Tutorials Reset!", Player.Entry("Reset tutorials").GetComponent<MenuOption>().DisplayText);
+            Assert.True(Hint("TeleportHint") && !Hint("HandTeleportHint"));
             HoldInLeftHand(true);
             Assert.True(Hint("TeleportHint") && !Hint("MenuHint"));
             HoldInLeftHand(false);
-            Player.PressOn(GameObject.Find("ButtonReady"));
-            Player.PressOn(Player.Entry("Game"));
+            // The teleport hint keeps the watch grown, so the menu stayed open while the hand was away.
+            Assert.Equal("GameMenu(Clone)", Player.Menu.name);
 
             game.Loop = 3;
             inventory.SetAmmo(AmmoType.Red, 25);

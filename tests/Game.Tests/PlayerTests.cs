@@ -156,7 +156,7 @@ public class PlayerTests
             Engine.Frame();
 
             Kit.Hold(SteamVR_Actions.default_Grab, Left, true);
-            Assert.Same(left, gun.transform.parent);
+            Assert.Same(left.GetComponentInChildren<Grabber>().transform, gun.transform.parent);
             Assert.Same(gun, inventory.EquippedWeaponControllerLeft);
 
             // The other hand takes the second grip; the gun then aims from the grip hand towards it.
@@ -168,7 +168,7 @@ public class PlayerTests
             Assert.True(Vector3.Angle(new Vector3(1f, 0f, 1f), gun.transform.forward) < 1f);
             Kit.Hold(SteamVR_Actions.default_Grab, Right, false);
             Assert.False(gun.SecondaryGrip.IsGrabbed);
-            Assert.Same(left, gun.transform.parent);
+            Assert.Same(left.GetComponentInChildren<Grabber>().transform, gun.transform.parent);
 
             // With double-tap drop on, letting go of grab keeps the gun; two release presses within
             // the window (0.215 s real time when Fast) drop it, two presses further apart do not.
@@ -190,14 +190,14 @@ public class PlayerTests
             int red = inventory.NumRedAmmo;
             left.position = table;
             Kit.Hold(SteamVR_Actions.default_Grab, Left, true);
-            Assert.Same(left.GetComponent<Grabber>().GetGrabbedAmmo().gameObject, clip);
+            Assert.Same(left.GetComponentInChildren<Grabber>().GetGrabbedAmmo().gameObject, clip);
             Kit.Hold(SteamVR_Actions.default_Grab, Left, false);
             Assert.True(clip == null);
             Assert.Equal(red + 1, inventory.NumRedAmmo);
 
             // The rest is thrown with the hand's velocity into the map's drop container.
             Kit.Hold(SteamVR_Actions.default_Grab, Left, true);
-            Assert.Same(box.gameObject, left.GetComponent<Grabber>().GrabbedObject);
+            Assert.Same(box.gameObject, left.GetComponentInChildren<Grabber>().GrabbedObject);
             Vector3 step = new Vector3(0f, 0.01f, 0.02f);
             for (int i = 0; i < 5; i++)
             {
@@ -238,7 +238,7 @@ public class PlayerTests
             Assert.Same(pistol, inventory.EquippedWeaponControllerLeft);
             Hands.Press(SteamVR_Actions.default_StoreWeapon, Left);
             Assert.Same(smg, inventory.EquippedWeaponControllerLeft);
-            Assert.Same(left, smg.transform.parent);
+            Assert.Same(left.GetComponentInChildren<Grabber>().transform, smg.transform.parent);
             Assert.Equal(new[] { pistol.gameObject }, inventory.StoredWeapons);
 
             // OldSchooler: the store button stores the held gun and opens the menu of stored guns, by
@@ -253,7 +253,7 @@ public class PlayerTests
             Assert.Equal("28/" + 28 * inventory.NumRedAmmo, icons[0].GetComponentInChildren<ASCIIText>().DisplayText);
             Hands.Press(SteamVR_Actions.default_WeaponAction, Left);
             Assert.Same(pistol, inventory.EquippedWeaponControllerLeft);
-            Assert.Same(left, pistol.transform.parent);
+            Assert.Same(left.GetComponentInChildren<Grabber>().transform, pistol.transform.parent);
             Assert.True(menu == null);
             Assert.Equal(new[] { smg.gameObject }, inventory.StoredWeapons);
 
@@ -297,7 +297,7 @@ public class PlayerTests
 
             // The off hand makes the held gun's magazine and pays for it.
             Kit.Hold(SteamVR_Actions.default_SpawnAmmo, Right, true);
-            Loadable magazine = right.GetComponent<Grabber>().GetGrabbedAmmo();
+            Loadable magazine = right.GetComponentInChildren<Grabber>().GetGrabbedAmmo();
             Assert.Equal("RifleMagazine(Clone)", magazine.name);
             Assert.Equal(4, inventory.NumRedAmmo);
             Engine.Frames(2);
@@ -308,7 +308,7 @@ public class PlayerTests
             Engine.Frames(30);
             Assert.Same(magazine.gameObject, rifle.CurrentMagazine);
             Assert.Same(rifle.MagazineSnapLocation, rifle.CurrentMagazine.transform.parent);
-            Assert.Null(right.GetComponent<Grabber>().GrabbedObjectActual);
+            Assert.Null(right.GetComponentInChildren<Grabber>().GrabbedObjectActual);
             Assert.Equal(4, inventory.NumRedAmmo);
             Kit.Hold(SteamVR_Actions.default_SpawnAmmo, Right, false);
 
@@ -322,9 +322,9 @@ public class PlayerTests
             // While the free-reload power-up runs, a magazine costs nothing.
             game.FreeReloadPowerupEffect.SetActive(true);
             Kit.Hold(SteamVR_Actions.default_SpawnAmmo, Right, true);
-            Assert.NotNull(right.GetComponent<Grabber>().GetGrabbedAmmo());
+            Assert.NotNull(right.GetComponentInChildren<Grabber>().GetGrabbedAmmo());
             Kit.Hold(SteamVR_Actions.default_SpawnAmmo, Right, false);
-            Assert.Null(right.GetComponent<Grabber>().GrabbedObjectActual);
+            Assert.Null(right.GetComponentInChildren<Grabber>().GrabbedObjectActual);
             Assert.Equal(4, inventory.NumRedAmmo);
             Assert.Empty(Engine.Exceptions);
         }
@@ -368,7 +368,7 @@ public class PlayerTests
             left.position = game.player.MouthTransform.position;
             Engine.Frames(40);
             Assert.True(burger == null);
-            Assert.Null(left.GetComponent<Grabber>().GrabbedObject);
+            Assert.Null(left.GetComponentInChildren<Grabber>().GrabbedObject);
             Assert.Equal(max, health.GetCurrentHealth());
 
             // A drone's shot to the head kills, and the save file counts the drone's kind as the killer.

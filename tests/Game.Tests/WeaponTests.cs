@@ -78,7 +78,7 @@ class Hands
     public List<BulletController> Pull(int frames = 1)
     {
         Shots();
-        Muzzle = RightHand.GetComponent<Grabber>().GrabbedObject.GetComponent<GunController>().BulletSpawnPoint.position;
+        Muzzle = RightHand.GetComponentInChildren<Grabber>().GrabbedObject.GetComponent<GunController>().BulletSpawnPoint.position;
         int pulses = Pulses;
         SteamVR_Actions.default_Fire.SetState(Right, true);
         List<BulletController> shots = new List<BulletController>();
@@ -96,10 +96,10 @@ class Hands
     // Lets go of the gun in the right hand (a double tap where the settings ask for one) and puts it away.
     public void Drop()
     {
-        GameObject gun = RightHand.GetComponent<Grabber>().GrabbedObject;
+        GameObject gun = RightHand.GetComponentInChildren<Grabber>().GrabbedObject;
         Press(SteamVR_Actions.default_ReleaseWeapon, Right);
         Press(SteamVR_Actions.default_ReleaseWeapon, Right);
-        Assert.True(RightHand.GetComponent<Grabber>().GrabbedObject == null, string.Join("\n", Engine.Exceptions));
+        Assert.True(RightHand.GetComponentInChildren<Grabber>().GrabbedObject == null, string.Join("\n", Engine.Exceptions));
         Object.Destroy(gun);
         Engine.Frame();
     }
@@ -113,7 +113,7 @@ class Hands
     public bool Reload(GunController gun, Transform at = null)
     {
         at = at ?? gun.MagazineSnapLocation;
-        Grabber grabber = LeftHand.GetComponent<Grabber>();
+        Grabber grabber = LeftHand.GetComponentInChildren<Grabber>();
         SteamVR_Actions.default_SpawnAmmo.SetState(Left, true);
         Engine.Frames(2);
         bool loaded = false;
@@ -475,7 +475,7 @@ public class WeaponTests
         hands.LeftHand.transform.position = grip.position;
         SteamVR_Actions.default_Grab.SetState(Hands.Left, true);
         Engine.Frames(2);
-        Assert.Equal(grip.gameObject, hands.LeftHand.GetComponent<Grabber>().GrabbedObjectActual);
+        Assert.Equal(grip.gameObject, hands.LeftHand.GetComponentInChildren<Grabber>().GrabbedObjectActual);
         hands.LeftHand.transform.position -= forward * distance;
         Engine.Frames(5);
         guides = GameObject.FindObjectsOfType<Transform>().Count(t => t.name.StartsWith("ArrowGuideMarker"));
@@ -546,11 +546,11 @@ public class WeaponTests
             // full damage (4) kills the robot, and the kill counts.
             Hands.Press(SteamVR_Actions.default_ReleaseWeapon, Hands.Right);
             Hands.Press(SteamVR_Actions.default_ReleaseWeapon, Hands.Right);
-            Assert.Null(hands.RightHand.GetComponent<Grabber>().GrabbedObject);
+            Assert.Null(hands.RightHand.GetComponentInChildren<Grabber>().GrabbedObject);
             Assert.Same(GlobalGameInfo.Instance.Map.DropContainer.transform, bow.transform.parent.parent);
             hands.RightHand.transform.position = bow.transform.position;
             Hands.Press(SteamVR_Actions.default_Grab, Hands.Right);
-            Assert.Same(bow.gameObject, hands.RightHand.GetComponent<Grabber>().GrabbedObject);
+            Assert.Same(bow.gameObject, hands.RightHand.GetComponentInChildren<Grabber>().GrabbedObject);
             arrow = Assert.Single(Draw(hands, bow, 0.7f, out guides));
             Assert.Equal(65f, arrow.GetComponent<Rigidbody>().velocity.magnitude, 0);
             Assert.Equal(4, arrow.BaseDamage);
