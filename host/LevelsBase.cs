@@ -14,12 +14,15 @@ public static partial class BaseScene
         controller.WinScreen = Banner("WinScreen");
 
         GameObject wrist = Child(controller.LeftController, "Wrist");
-        wrist.transform.localPosition = new Vector3(0, -0.3f, 0);
         GrowWhenFacing grower = wrist.AddComponent<GrowWhenFacing>();
         grower.WhatToLookAt = controller.MainCamera.transform;
         grower.GrowRate = 4f;
+        // The teleport hint grows the minimap, whose markers and elevator button teleport.
+        controller.LeftController.GetComponentInChildren<UITutorialController>().MapMan2000 = grower;
         MiniMap(wrist, grower);
         ElevatorButton(wrist, grower);
+        // Moved down the arm with its parts, out of the hand's pointing reach (the hint keeps it grown).
+        wrist.transform.localPosition = new Vector3(0, -0.3f, 0);
         Hud(controller.MainCamera.transform.Find("HUD").gameObject, controller);
         Body(controller);
         GameObject points = Child(controller.player.DeathScreen, "Points", false);

@@ -19,9 +19,10 @@ public static partial class BaseScene
 
     // The hands' hints: the wrist menu hint while the watch hand is empty, until the menu is first opened
     // (MainMenuTutorial); on the watch hand (the left, as its controller's name tells), unless only the other hand
-    // holds something, the teleport hint (the map clear) or else the menu hint, growing the watch for the teleport hint
-    // (UITutorialController); on the other hand, holding something while the watch hand holds nothing, the teleport
-    // hint once the map is clear (TeleportTutorial). "Reset tutorials" brings them back.
+    // holds something, the teleport hint (the map clear) or else the menu hint, growing the wrist's minimap for the
+    // teleport hint (UITutorialController; BuildLevels gives it the minimap); on the other hand, holding something
+    // while the watch hand holds nothing, the teleport hint once the map is clear (TeleportTutorial). "Reset
+    // tutorials" brings them back.
     static void BuildHints(GameObject rig, GameObject leftHand, GameObject rightHand)
     {
         Grabber left = leftHand.GetComponentInChildren<Grabber>();
@@ -32,7 +33,6 @@ public static partial class BaseScene
         UITutorialController hints = Child(leftHand, "Hints").AddComponent<UITutorialController>();
         hints.ThisGrabber = left;
         hints.OtherGrabber = right;
-        hints.MapMan2000 = leftHand.GetComponentInChildren<GrowWhenFacing>();
         hints.TeleportRenderer = Child(hints.gameObject, "TeleportHint").AddComponent<MeshRenderer>();
         hints.MenuRenderer = Child(hints.gameObject, "MenuHint").AddComponent<MeshRenderer>();
         GameObject teleport = Child(rightHand, "HandTeleportHint");

@@ -281,8 +281,8 @@ public class MenuTests
             HoldInLeftHand(true);
             Assert.True(Hint("TeleportHint") && !Hint("MenuHint"));
             HoldInLeftHand(false);
-            // The teleport hint keeps the watch grown, so the menu stayed open while the hand was away.
-            Assert.Equal("GameMenu(Clone)", Player.Menu.name);
+            Player.PressOn(GameObject.Find("ButtonReady"));
+            Player.PressOn(Player.Entry("Game"));
 
             game.Loop = 3;
             inventory.SetAmmo(AmmoType.Red, 25);
