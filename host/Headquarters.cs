@@ -455,6 +455,7 @@ public static class HQ
         lever.DisableText = lever.ScreenText.ASCIITextObject;
         lever.EngageText = engaged;
         lever.DisengageText = disengaged;
+        lever.ScreenText.DisplayText = disengaged;
         return lever;
     }
 

@@ -380,6 +380,7 @@ public class HeadquartersTests
             SteamVR_Actions.default_Grab.SetState(SteamVR_Input_Sources.LeftHand, false);
             Assert.Same(smg, game.player.Inventory.EquippedWeaponLeft);
             ClearLevel();
+            Assert.Equal("NO SAVE", Shown("SaveLeverText"));
             PullLever("SaveLever", true);
             Assert.True(game.TriggerSaveOnNextMapChange);
             Stand(GameObject.Find("SaveSensor").transform.position - Vector3.up);
@@ -392,6 +393,7 @@ public class HeadquartersTests
             game = run.Boot();
             Assert.NotNull(GameObject.Find("SavedRunSign"));
             Assert.NotNull(GameObject.Find("DeleteSaveLever"));
+            Assert.Equal("DELETE RUN", Shown("DeleteSaveLeverText"));
             Walk("HQElevator", "map01_sewers_b");
             Assert.Equal(health, game.player.GetComponent<Damageable>().GetCurrentHealth());
             Assert.Equal(7, game.player.Inventory.NumRedAmmo);
