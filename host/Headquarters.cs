@@ -658,12 +658,15 @@ public static class HQ
     public static void Props(GameObject root)
     {
         root.AddComponent<StatsResetter>();
+        // Built inactive, as the map's music is, so that its source plays on waking with the clip set.
         GameObject radio = Item(root, "GhettoBlaster", new Vector3(5f, 1f, 3f));
+        radio.SetActive(false);
         AudioSource music = radio.AddComponent<AudioSource>();
         music.clip = new AudioClip("RadioMusic", 120f);
         music.loop = true;
         radio.AddComponent<GhettoBlaster>();
         Item(radio, "Speaker", new Vector3(0.2f, 0f, 0f)).AddComponent<Vibrator>().VibrationAmountLocal = 0.002f;
+        radio.SetActive(true);
 
         BasicLever door = Lever<BasicLever>(root, "CupboardDoor", new Vector3(5f, 1f, 1f));
         KitchenOpenable cupboard = door.gameObject.AddComponent<KitchenOpenable>();

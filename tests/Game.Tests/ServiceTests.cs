@@ -213,6 +213,13 @@ public class ServiceTests
             }
             Assert.Equal(0.4f, AudioListener.volume, 3);
             Assert.Equal(50 * 0.003f * 1.5f, GameObject.Find("Headquarters").GetComponent<AudioSource>().volume, 4);
+            // HQ's radio plays at the music volume and follows the setting as it changes.
+            AudioSource radio = GameObject.Find("GhettoBlaster").GetComponent<AudioSource>();
+            Assert.True(radio.isPlaying);
+            Assert.Equal(50 * 0.00525f, radio.volume, 4);
+            run.Game.GameSettings.MusicVolume = 20;
+            Engine.Frame();
+            Assert.Equal(20 * 0.00525f, radio.volume, 4);
 
             // A level's drips sound around the player; a WAV of their name in StreamingAssets replaces their
             // clip in the next level, a missing one leaves it.
