@@ -208,11 +208,17 @@ public static class HQ
         pie.PieText = BaseScene.Text(pieObject, "PieText");
         pie.Trophies = shelf.GetComponentsInChildren<StaticTrophy>();
 
+        // The cabinet holds the base scene's minigun (GameController.MinigunPrefab) on a stand; that gun has one grip,
+        // which both of the cabinet's grabbables name.
         GameObject cabinet = Child(root, "MinigunCabinet", false);
+        cabinet.transform.position = new Vector3(-5f, 0f, 1f);
         MinigunCabinet minigunCabinet = cabinet.AddComponent<MinigunCabinet>();
-        minigunCabinet.GlassCase = Item(cabinet, "GlassCase", Vector3.zero);
-        minigunCabinet.MinigunGrabbable = Item(cabinet, "Minigun", Vector3.zero).AddComponent<Grabbable>();
-        minigunCabinet.MinigunGrabbable2 = Item(cabinet, "Minigun2", Vector3.right).AddComponent<Grabbable>();
+        minigunCabinet.GlassCase = Item(cabinet, "GlassCase", Vector3.up);
+        GameObject stand = Child(cabinet, "MinigunStand");
+        stand.transform.localPosition = new Vector3(0f, 0.48f, 0f);
+        stand.AddComponent<BoxCollider>().size = new Vector3(0.5f, 0.96f, 0.5f);
+        minigunCabinet.MinigunGrabbable = RackGun(cabinet, "Minigun", new Vector3(-5f, 0.96f, 1f)).GetComponent<Grabbable>();
+        minigunCabinet.MinigunGrabbable2 = minigunCabinet.MinigunGrabbable;
         minigunCabinet.TrophyProgressPie = pie;
         cabinet.SetActive(true);
 
@@ -531,7 +537,7 @@ public static class HQ
 
     // A copy of a base-scene gun (by drop name) lying on a rack's top (its lowest solid collider 5 mm above the
     // point), named as the range's and tutorial's unlock checks read it.
-    static void RackGun(GameObject range, string drop, Vector3 top)
+    static GameObject RackGun(GameObject range, string drop, Vector3 top)
     {
         GameObject gun = Object.Instantiate(BaseScene.Weapons[drop]);
         gun.name = drop.Replace("WeaponDrop", "").Replace("Bouncer", "BouncerShotgun").Replace("Dart", "DartGun").Replace("SPG", "SonicPulseGenerator");
@@ -546,6 +552,7 @@ public static class HQ
             }
         }
         gun.transform.position += Vector3.up * (top.y + 0.005f - bottom);
+        return gun;
     }
 
     // J14: the practice arena (screen, buttons, spawn points, lights, music, props) and the gun range.
@@ -625,7 +632,11 @@ public static class HQ
         int place = 0;
         foreach (string drop in BaseScene.Weapons.Keys)
         {
-            RackGun(range, drop, new Vector3(-3f, 0.96f, place++ * 0.45f - 4f));
+            // Not the minigun: HQ's cabinet hands it out.
+            if (drop != "Minigun")
+            {
+                RackGun(range, drop, new Vector3(-3f, 0.96f, place++ * 0.45f - 4f));
+            }
         }
         range.SetActive(true);
     }

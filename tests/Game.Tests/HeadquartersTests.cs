@@ -186,7 +186,32 @@ public class HeadquartersTests
             Assert.Equal("ACHIEVEMENTS: 21", Description("AchievementTrophy"));
             Assert.Equal("100% # COMPLETION", GameObject.Find("PieText").GetComponent<ASCIIText>().DisplayText);
             Assert.Null(GameObject.Find("GlassCase"));
-            Assert.False(GameObject.Find("Minigun").GetComponent<Grabbable>().Disabled);
+
+            // The hand takes the minigun out and fires it. Touching it keeps the run off the boards until headquarters
+            // resets the run's stats.
+            GameController game = run.Game;
+            GameObject minigun = GameObject.Find("Minigun");
+            Hand.position = minigun.transform.position;
+            Engine.Frame();
+            Hold(SteamVR_Actions.default_Grab, true);
+            Assert.Same(minigun, game.player.Inventory.EquippedWeaponRight);
+            Hold(SteamVR_Actions.default_Fire, true);
+            Engine.Frames(10);
+            Hold(SteamVR_Actions.default_Fire, false);
+            Assert.Contains(Object.FindObjectsOfType<BulletController>(), b => b.FromWeapon == SaveFile.WeaponUnlockFlags.Minigun);
+            Hold(SteamVR_Actions.default_Grab, false);
+            Hold(SteamVR_Actions.default_ReleaseWeapon, true);
+            Hold(SteamVR_Actions.default_ReleaseWeapon, false);
+            game.MapsCleared = 2;
+            game.RunTime = 100f;
+            Assert.True(game.MinigunTouched);
+            game.player.UpdateLeaderboardsWithScore();
+            Assert.Empty(LevelTests.Board());
+            Walk("PracticeDoor", "PracticeArea");
+            Walk("PracticeExit", "Headquarters");
+            Assert.False(game.MinigunTouched);
+            game.player.UpdateLeaderboardsWithScore();
+            Assert.NotEmpty(LevelTests.Board());
             Assert.Empty(Engine.Exceptions);
         }
     }
@@ -466,10 +491,10 @@ public class HeadquartersTests
         }
     }
 
-    // J14: the gun range racks every base-scene gun but the locked ones; each fires and, let go, comes back to its
-    // place. Touching the minigun keeps the run off the boards until headquarters resets the run's stats.
+    // J14: the gun range racks every base-scene gun but the minigun (HQ's cabinet hands it out) and the locked ones;
+    // each fires and, let go, comes back to its place.
     [Fact]
-    public void GunRangeRacksTheUnlockedGunsWhichFireAndReturnAndHeadquartersClearsTheMinigunTouch()
+    public void GunRangeRacksTheUnlockedGunsButTheMinigunWhichFireAndReturn()
     {
         using (GameRun run = new GameRun())
         {
@@ -485,8 +510,9 @@ public class HeadquartersTests
             GameController game = run.Boot();
             Walk("PracticeDoor", "PracticeArea");
             GunController[] guns = GlobalGameInfo.Instance.Map.DropContainer.GetComponentsInChildren<GunController>();
-            Assert.Equal(BaseScene.Weapons.Count - 2, guns.Length);
+            Assert.Equal(BaseScene.Weapons.Count - 3, guns.Length);
             Assert.DoesNotContain(guns, g => g.name == "DartGun" || g.name == "CompoundBow");
+            Assert.Empty(GlobalGameInfo.Instance.Map.GetComponentsInChildren<Minigun>(true));
             Vector3[] racks = guns.Select(g => g.transform.position).ToArray();
             foreach (GunController gun in guns)
             {
@@ -514,16 +540,6 @@ public class HeadquartersTests
             {
                 Assert.True(Vector3.Distance(racks[i], guns[i].transform.position) < 0.05f, guns[i].name + " is not back");
             }
-
-            game.MapsCleared = 2;
-            game.RunTime = 100f;
-            Assert.True(game.MinigunTouched);
-            game.player.UpdateLeaderboardsWithScore();
-            Assert.Empty(LevelTests.Board());
-            Walk("PracticeExit", "Headquarters");
-            Assert.False(game.MinigunTouched);
-            game.player.UpdateLeaderboardsWithScore();
-            Assert.NotEmpty(LevelTests.Board());
             Assert.Empty(Engine.Exceptions);
         }
     }
