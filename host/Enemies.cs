@@ -112,8 +112,9 @@ public static class Enemies
     }
 
     // A walking body: capsule on the navigation layer (what sight rays and steering see), a hit box
-    // for the player's bullets, Rigidbody, Damageable, MapNavigator with Seeker, voice, eye, muzzle.
-    // A flying one has a sphere and no gravity.
+    // for the player's bullets, Rigidbody, Damageable (its kill counted for the weapon, as the
+    // helicopter counts its last), MapNavigator with Seeker, voice, eye, muzzle. A flying one has a
+    // sphere and no gravity.
     public static GameObject Body<T>(string name, SaveFile.EnemyIDCode id, int health, bool flying = false, bool sphere = false) where T : EnemyController
     {
         GameObject enemy = Engine.CreatePrefab(name);
@@ -137,6 +138,7 @@ public static class Enemies
         hitBox.AddComponent<BoxCollider>().size = new Vector3(0.6f, 1.8f, 0.6f);
         Damageable damageable = enemy.AddComponent<Damageable>();
         damageable.MaxHealth = health;
+        damageable.AddToWeaponKillCount = true;
         damageable.Audio = enemy.AddComponent<AudioSource>();
         damageable.DeathSounds = new[] { new AudioClip(name + "Death", 1f) };
         enemy.AddComponent<Seeker>();
@@ -422,12 +424,21 @@ public static class Enemies
         return slime;
     }
 
+    // The ball that the player's bullets hit (their masks leave out the navigation layer).
+    static void HitBox(GameObject parent, float radius)
+    {
+        GameObject hitBox = Part(parent, "HitBox", Vector3.zero);
+        hitBox.layer = Layer("EnemyDamageCollider");
+        hitBox.AddComponent<SphereCollider>().radius = radius;
+    }
+
     // A ceiling camera (a bonus enemy): scans, turns to the player and fires bursts.
     public static GameObject GunCamera()
     {
         GameObject camera = Engine.CreatePrefab("GunCamera");
         camera.layer = Layer("NavigationCollider");
         camera.AddComponent<SphereCollider>().radius = 0.3f;
+        HitBox(camera, 0.3f);
         camera.AddComponent<Damageable>().MaxHealth = 2;
         camera.AddComponent<Animator>().controller = new AnimatorController()
             .State("Scan", 4f, true)
@@ -810,6 +821,7 @@ public static class Enemies
         heli.transform.localPosition = new Vector3(0, 6, 18);
         heli.layer = Layer("NavigationCollider");
         heli.AddComponent<SphereCollider>().radius = 1.5f;
+        HitBox(heli, 1.5f);
         Damageable damageable = heli.AddComponent<Damageable>();
         damageable.MaxHealth = 3;
         damageable.IsBoss = true;
@@ -997,7 +1009,8 @@ public static class Enemies
     public static GameObject Breakable(string name, float breakForce)
     {
         GameObject prop = Engine.CreatePrefab(name);
-        prop.layer = Layer("PhysicsProp");
+        // On the shootable props' layer, which every bullet's mask holds (BulletController).
+        prop.layer = Layer("ShootableFood");
         prop.AddComponent<BoxCollider>().size = Vector3.one * 0.3f;
         prop.AddComponent<Rigidbody>();
         Breakable breakable = prop.AddComponent<Breakable>();

@@ -52,6 +52,17 @@ public static partial class BaseScene
         skull.radius = 0.15f;
         skull.isTrigger = true;
         head.AddComponent<Rigidbody>().isKinematic = true;
+        // The body under the head that enemy shots and blows meet (layer 8: the rail stalker's shot aimed
+        // 0.35 under the head, a lobby bot's leap, a slime guy's slide), a trigger as the head is, held
+        // upright as the head turns; under the head, so a bullet finds the player's Damageable above it.
+        GameObject torso = Child(head, "PlayerBody");
+        torso.layer = head.layer;
+        CapsuleCollider trunk = torso.AddComponent<CapsuleCollider>();
+        trunk.radius = 0.2f;
+        trunk.height = 1.4f;
+        trunk.center = new Vector3(0f, -0.85f, 0f);
+        trunk.isTrigger = true;
+        torso.AddComponent<RotationFreeze>();
         // The body under the head, pushed by explosions (Explosion) and never hit by bullets; no wider
         // than the head plus the 0.1 that a slime guy's slide reaches past its own front (SlimeGuy).
         controller.movecap.gameObject.layer = LayerMask.NameToLayer("PlayerWorldCollider");

@@ -85,19 +85,14 @@ public class EnemyTests
         Vector3 start = enemy.transform.position;
         float moved = 0f;
         bool pathed = false;
-        // Two attacks miss the base scene's skull of 0.15 (Player.cs), so they show as made: the rail
-        // stalker's shot, aimed 0.35 under the head (RailStalker.cs), and the lobby bot's leap, which the
-        // body stops short of the head.
-        bool fired = false;
-        for (int i = 0; i < 600 && PlayerHealth.GetCurrentHealth() == 2 && !fired; i++)
+        for (int i = 0; i < 600 && PlayerHealth.GetCurrentHealth() == 2; i++)
         {
-            fired |= kind == "RailStalker" ? GameObject.Find("RailStalkerBullet(Clone)") != null : kind == "LobbySecurityBot" && enemy.transform.position.y > start.y + 0.5f;
             Engine.Frame();
             moved = Mathf.Max(moved, (enemy.transform.position - start).magnitude);
             pathed |= navigator.IsPathValid;
         }
         Assert.True(enemy.GetComponent<EnemyController>().IsAlert, kind + " saw the player");
-        Assert.True(PlayerHealth.GetCurrentHealth() < 2 || fired, kind + " hurt the player");
+        Assert.True(PlayerHealth.GetCurrentHealth() < 2, kind + " hurt the player");
 
         // The player goes off to the nearest room out of its sight.
         PlayerHealth.Revive();
@@ -155,10 +150,10 @@ public class EnemyTests
                 GameObject[] enemies = map.Enemies.Select(e => e.gameObject).ToArray();
                 foreach (GameObject enemy in enemies.Where(e => e.name != "AccountantBoss(Clone)").GroupBy(e => e.name).Select(g => g.First()))
                 {
-                    // The lobby bot shoots from beyond 5.5 and leaps from within 4.5.
+                    // The lobby bot shoots from beyond 5.5 and leaps from within 4.5: from between, it comes and leaps.
                     bool lobby = enemy.name == "LobbySecurityBot(Clone)";
-                    float room = Turn(enemy, lobby ? 8f : 6f);
-                    if (!kinds.Contains(enemy.name) && room > (lobby ? 5.5f : 3f))
+                    float room = Turn(enemy, lobby ? 5f : 6f);
+                    if (!kinds.Contains(enemy.name) && room > (lobby ? 4.5f : 3f))
                     {
                         Fight(game, map, enemy, room);
                         kinds.Add(enemy.name);
