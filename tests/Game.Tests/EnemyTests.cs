@@ -226,26 +226,30 @@ public class EnemyTests
             eye.position = roof.transform.position + new Vector3(0, eye.parent.position.y + Enemies.EyeHeight, -6);
             bool bombed = false;
             bool shot = false;
-            for (int i = 0; i < 3000 && !(bombed && shot && !PlayerHealth.IsAtMaxHealth()); i++)
+            bool hurt = false;
+            for (int i = 0; i < 3000 && !(bombed && shot && hurt); i++)
             {
                 Engine.Frame();
                 bombed |= GameObject.Find("HeliBomb(Clone)") != null;
                 shot |= GameObject.Find("HeliBullet(Clone)") != null;
+                hurt |= !PlayerHealth.IsAtMaxHealth();
+                // Hurt once, the player takes no more (a death would put the hands away).
+                game.GameSettings.IMMORTAN = hurt;
             }
-            Assert.False(PlayerHealth.IsAtMaxHealth(), "the helicopter hurt the player");
+            Assert.True(hurt, "the helicopter hurt the player");
             Assert.True(bombed && shot, "the helicopter bombed and shot");
             Assert.NotEqual(landing, heli.transform.position);
 
-            // Each defeat sends it off to hide while guards come for the player; once they are down
-            // it comes back, and the third defeat brings it down for good.
-            game.GameSettings.IMMORTAN = true;
+            // The player shoots it: each defeat sends it off to hide while guards come for the player; once they
+            // are shot down it comes back, and the third defeat brings it down for good.
             Damageable heliHealth = heli.GetComponent<Damageable>();
             float bonus = 0f;
             for (int round = 1; round <= 3; round++)
             {
                 int enemies = GlobalGameInfo.Instance.Map.Enemies.Count;
                 bonus = game.ScoreBonus;
-                heliHealth.TakeDamage(100);
+                Kit.Fire(heliHealth);
+                Assert.True(heliHealth.IsDead(), "the helicopter was shot down");
                 if (round == 3)
                 {
                     break;
@@ -259,7 +263,7 @@ public class EnemyTests
                 {
                     Assert.True(guard.GetComponent<EnemyController>().IsAlert);
                     Engine.Frame();
-                    guard.TakeDamage(100);
+                    Kit.Fire(guard, 1f);
                 }
                 for (int i = 0; i < 600 && heliHealth.IsDead(); i++)
                 {
@@ -425,8 +429,9 @@ public class EnemyTests
             GoTo(game, new Vector3(before.x, 0, before.z));
             PlayerHealth.Revive();
             HurtWithin(400, "the gun camera");
-            camera.GetComponent<Damageable>().TakeDamage(100);
-            Engine.Frames(2);
+            // The player shoots it (its bursts no longer hurt), and then the cleaner bot from over it.
+            game.GameSettings.IMMORTAN = true;
+            Kit.Fire(camera.GetComponent<Damageable>());
             Assert.Null(camera.GetComponent<GunCamera>());
 
             CleanerBot bot = Find<CleanerBot>();
@@ -436,7 +441,8 @@ public class EnemyTests
                 Engine.Frame();
             }
             Assert.True(Vector3.Angle(heading, bot.transform.forward) >= 30f, "the cleaner bot turned");
-            bot.GetComponent<Damageable>().TakeDamage(1);
+            GoTo(game, bot.transform.position);
+            Kit.Fire(bot.GetComponent<Damageable>());
             Engine.Frames(100);
             Assert.True(bot == null);
             Assert.NotNull(GameObject.Find("BrokenCleanerBot(Clone)"));

@@ -4,7 +4,7 @@ using Valve.VR;
 using Xunit;
 
 // The things the player jobs need (a plain grabbable object, a copy of a base-scene gun, a table, a drone,
-// shots), and the device.
+// shots), and the device (a held gun fired at a point).
 static class Kit
 {
     // A table whose top is 3 cm under the point.
@@ -126,6 +126,40 @@ static class Kit
     {
         action.SetState(hand, down);
         Engine.Frame();
+    }
+
+    // The player fires the gun in the right hand at the target until it is dead (30 pulls at most): the hand, a
+    // little way from the head towards the target's point at the height given, turns the muzzle to where the shot
+    // meets it as it moves, and pulls the trigger (an empty hand first takes a copy of the named gun).
+    public static void Fire(Damageable target, float height = 0f, string gun = "PlasmaPistolWeaponDrop")
+    {
+        Transform hand = GlobalGameInfo.Instance.RightController.transform;
+        Transform eye = GlobalGameInfo.Instance.VRCameraEye.transform;
+        Grabber grabber = hand.GetComponentInChildren<Grabber>();
+        for (int pull = 0; pull < 30 && target != null && !target.IsDead(); pull++)
+        {
+            hand.position = eye.position + (target.transform.position - eye.position).normalized * 0.4f;
+            if (grabber.GrabbedObject == null)
+            {
+                Weapon<GunController>(gun, hand.position);
+                Engine.Frame();
+                Hands.Press(SteamVR_Actions.default_Grab, Hands.Right);
+                Engine.Frames(30);
+            }
+            GunController held = grabber.GrabbedObject.GetComponent<GunController>();
+            Vector3 was = target.transform.position;
+            Engine.Frame();
+            Vector3 at = target.transform.position + Vector3.up * height;
+            at += (target.transform.position - was) / Time.deltaTime * ((at - eye.position).magnitude / held.BulletSpeed);
+            hand.position = eye.position + (at - eye.position).normalized * 0.4f;
+            Quaternion grip = Quaternion.Inverse(hand.rotation) * held.BulletSpawnPoint.rotation;
+            for (int i = 0; i < 3; i++)
+            {
+                hand.rotation = Quaternion.LookRotation(at - held.BulletSpawnPoint.position, Vector3.up) * Quaternion.Inverse(grip);
+            }
+            Hands.Press(SteamVR_Actions.default_Fire, Hands.Right);
+            Engine.Frames(15);
+        }
     }
 }
 
