@@ -364,6 +364,14 @@ public class EnemyTests
             Engine.Frames(60);
             Assert.Equal(Animator.StringToHash("Open"), doubleDoors.DoorAnimators[0].GetCurrentAnimatorStateInfo(0).shortNameHash);
 
+            // A desk's monitor shot from before the desk breaks into debris.
+            Breakable monitor = System.Array.Find(Object.FindObjectsOfType<Breakable>(), prop => prop.name == "Monitor(Clone)");
+            GoTo(game, monitor.transform.parent.position + monitor.transform.parent.forward * 0.8f);
+            Kit.Fire(monitor.GetComponent<Damageable>());
+            Engine.Frames(2);
+            Assert.True(monitor == null);
+            Assert.NotNull(GameObject.Find("MonitorBroken(Clone)"));
+
             // A claymore across a doorway: crossing its laser sets both halves off into the gap.
             ClaymoreTrap claymore = Find<ClaymoreTrap>();
             int lasers = ClaymoreLasers();
@@ -372,16 +380,11 @@ public class EnemyTests
             HurtWithin(60, "the claymore");
             Assert.Equal(lasers - 1, ClaymoreLasers());
 
-            // Gas hurts who stands in it.
+            // Gas hurts who stands in it (once in 4 s at most: a window past that).
             GoTo(game, Find<PoisonDamageArea>().transform.position);
-            HurtWithin(300, "the gas");
+            HurtWithin(400, "the gas");
 
-            // A desk's monitor shot breaks into debris; the loot crate opens while the player is at it.
-            Breakable monitor = System.Array.Find(Object.FindObjectsOfType<Breakable>(), prop => prop.name == "Monitor(Clone)");
-            monitor.GetComponent<Damageable>().TakeDamage(1);
-            Engine.Frames(2);
-            Assert.True(monitor == null);
-            Assert.NotNull(GameObject.Find("MonitorBroken(Clone)"));
+            // The loot crate opens while the player is at it.
             LootCrateController crate = Find<LootCrateController>();
             GoTo(game, crate.transform.position);
             Engine.Frames(10);
