@@ -8,7 +8,7 @@ public class EnemyTests
     static Damageable PlayerHealth { get { return GlobalGameInfo.Instance.PlayerControllerInstance.DamageableComponent; } }
 
     // A generated map of a fixed seed, reached as the game reaches it (an exit trigger to it).
-    static MapBase Level(GameController game, string map, string seed = "ABCD")
+    internal static MapBase Level(GameController game, string map, string seed = "ABCD")
     {
         game.RandomSeedEnabled = true;
         game.RandomSeed = TextToNumber.ConvertToSeedNumber(seed);
@@ -32,7 +32,7 @@ public class EnemyTests
 
     // Turns the enemy to the freest of eight ways and gives the room it has there, up to the given
     // distance, short of the walls, props and doorways.
-    static float Turn(GameObject enemy, float distance)
+    internal static float Turn(GameObject enemy, float distance)
     {
         // Over the floor under it (the flyers hover), the walls and props met at waist height.
         Vector3 from = new Vector3(enemy.transform.position.x, 0, enemy.transform.position.z);
@@ -293,7 +293,7 @@ public class EnemyTests
     }
 
     // The player stands up and is put there as the wrist minimap's marker does (the head over the spot, the body under it).
-    static void GoTo(GameController game, Vector3 spot)
+    internal static void GoTo(GameController game, Vector3 spot)
     {
         game.MainCamera.transform.localPosition = new Vector3(0, Enemies.EyeHeight, 0);
         game.SetPlayerPosition(new Vector3(spot.x, 0, spot.z), spot + Vector3.forward);

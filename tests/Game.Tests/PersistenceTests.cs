@@ -222,27 +222,13 @@ public class PersistenceTests
             Assert.DoesNotContain(rifle, game.BaseWeapons);
             Assert.Single(game.BaseWeapons, bouncer);
 
-            // A guard with its back to the player, and the player's bullet fired at it as a gun fires.
-            GameObject guard = new GameObject("Guard");
-            guard.layer = LayerMask.NameToLayer("EnemyCollider");
-            guard.transform.position = new Vector3(500f, 1f, 0f);
-            guard.transform.forward = Vector3.right;
-            guard.AddComponent<BoxCollider>();
-            Damageable health = guard.AddComponent<Damageable>();
-            health.MaxHealth = 1;
-            health.AddToWeaponKillCount = true;
-            EnemyController enemy = guard.AddComponent<EnemyController>();
-            enemy.IDCode = SaveFile.EnemyIDCode.BlueGuard;
-            enemy.EyePosition = guard.transform;
-            enemy.field_of_view = -0.5f;
-            GameObject bulletPrefab = Engine.CreatePrefab("PlasmaBullet");
-            bulletPrefab.AddComponent<Rigidbody>().useGravity = false;
-            bulletPrefab.AddComponent<BulletController>().FromWeapon = SaveFile.WeaponUnlockFlags.PlasmaPistol;
-            Engine.Frame();
-            GameObject bullet = UnityEngine.Object.Instantiate(bulletPrefab);
-            bullet.transform.position = new Vector3(495f, 1f, 0f);
-            bullet.transform.forward = Vector3.right;
-            bullet.GetComponent<Rigidbody>().velocity = Vector3.right * 50f;
+            // A guard of a generated level (the others wait out of play), shot dead by the player's plasma pistol
+            // from before it.
+            MapBase map = EnemyTests.Level(game, "map01_sewers");
+            Damageable health = map.Enemies.First(e => e.name == "Soldier(Clone)" && EnemyTests.Turn(e.gameObject, 3f) > 2f);
+            health.gameObject.SetActive(true);
+            EnemyTests.GoTo(game, health.transform.position + health.transform.forward * 2f);
+            Kit.Fire(health, 1f);
 
             List<string> shown = new List<string>();
             for (int frame = 0; frame < 600; frame++)
@@ -263,6 +249,9 @@ public class PersistenceTests
             Assert.Single(game.BaseWeapons, bouncer);
             Assert.True(Steamworks.SteamUserStats.GetAchievement("ACH_ALLGUNS", out bool allGuns) && allGuns);
             Assert.Empty(Engine.Exceptions);
+            // The kill by the pistol is in the progress file when the game starts again.
+            Engine.Quit();
+            Assert.Equal(1, run.Boot().GameSaveFile.GetKills(SaveFile.WeaponUnlockFlags.PlasmaPistol));
         }
     }
     [Fact]

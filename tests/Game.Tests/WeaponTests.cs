@@ -570,7 +570,6 @@ public class WeaponTests
         target.AddComponent<BoxCollider>().size = new Vector3(0.5f, 1f, 0.3f);
         Damageable damageable = target.AddComponent<Damageable>();
         damageable.MaxHealth = health;
-        damageable.AddToWeaponKillCount = true;
         return damageable;
     }
 
@@ -584,15 +583,28 @@ public class WeaponTests
     {
         using (GameRun run = new GameRun())
         {
+            // The railgun's hitscan shot goes through three of a level's enemies lined up in the first one's freest
+            // way (ShishKebab): each kill counts for the railgun.
+            MapBase map = EnemyTests.Level(run.Boot(), "map01_sewers");
+            GameObject[] row = map.Enemies.Select(e => e.gameObject).Where(e => EnemyTests.Turn(e, 6f) > 4f).Take(3).ToArray();
+            for (int i = 0; i < 3; i++)
+            {
+                row[i].transform.position = row[0].transform.position + row[0].transform.forward * i;
+                row[i].SetActive(true);
+            }
+            EnemyTests.GoTo(run.Game, row[0].transform.position + row[0].transform.forward * 4f);
+            Kit.Fire(row[0].GetComponent<Damageable>(), 1f, "RailgunWeaponDrop");
+            Assert.All(row, e => Assert.True(e.GetComponent<Damageable>().IsDead()));
+            Assert.Equal(3, run.Game.GameSaveFile.GetKills(SaveFile.WeaponUnlockFlags.Railgun));
+            Assert.True(Steamworks.SteamUserStats.GetAchievement("ACH_KEBAB", out bool kebab) && kebab);
+
             Hands hands = Hands.InRange(run);
-            SaveFile save = run.Game.GameSaveFile;
             GlobalGameInfo.Instance.ChangeDifficulty(GlobalGameInfo.Difficulty.Hard);
             Vector3 ahead = new Vector3(0.2f, 1.2f, 6f);
 
-            // A plasma bolt takes its base damage on Hard, twice that on Easy; the kill counts for the pistol.
+            // A plasma bolt takes its base damage on Hard, twice that on Easy.
             Damageable target = Target(ahead, 3);
             GunController plasma = hands.Hold("PlasmaPistolWeaponDrop");
-            int kills = save.GetKills(SaveFile.WeaponUnlockFlags.PlasmaPistol);
             hands.Pull();
             Engine.Frames(30);
             Assert.Equal(2, target.GetCurrentHealth());
@@ -600,7 +612,6 @@ public class WeaponTests
             hands.Pull();
             Engine.Frames(30);
             Assert.True(target.IsDead());
-            Assert.Equal(kills + 1, save.GetKills(SaveFile.WeaponUnlockFlags.PlasmaPistol));
             Object.Destroy(target.gameObject);
             GlobalGameInfo.Instance.ChangeDifficulty(GlobalGameInfo.Difficulty.Hard);
 
@@ -641,23 +652,19 @@ public class WeaponTests
             Object.Destroy(target.gameObject);
             hands.Drop();
 
-            // The railgun's hitscan shot goes through three enemies in a row (ShishKebab) and stops at a wall.
-            Damageable[] row = { Target(ahead, 5), Target(ahead + Vector3.forward, 5), Target(ahead + Vector3.forward * 2f, 5) };
+            // The railgun's shot goes through what is in its way and stops at a wall.
+            Damageable[] line = { Target(ahead, 5), Target(ahead + Vector3.forward, 5), Target(ahead + Vector3.forward * 2f, 5) };
             Wall(ahead + Vector3.forward * 3f);
             Damageable behind = Target(ahead + Vector3.forward * 4f, 5);
-            kills = save.GetKills(SaveFile.WeaponUnlockFlags.Railgun);
             hands.Hold("RailgunWeaponDrop");
             hands.Pull();
             Engine.Frames(60);
-            Assert.All(row, d => Assert.True(d.IsDead()));
+            Assert.All(line, d => Assert.True(d.IsDead()));
             Assert.Equal(5, behind.GetCurrentHealth());
-            Assert.Equal(kills + 3, save.GetKills(SaveFile.WeaponUnlockFlags.Railgun));
-            bool kebab;
-            Assert.True(Steamworks.SteamUserStats.GetAchievement("ACH_KEBAB", out kebab) && kebab);
             hands.Drop();
 
             // A rocket bursts on the wall: damage falls off with distance, and the wall shields what is behind it.
-            foreach (Damageable d in row)
+            foreach (Damageable d in line)
             {
                 Object.Destroy(d.gameObject);
             }
@@ -667,7 +674,6 @@ public class WeaponTests
             Damageable far = Target(burst - Vector3.right * 2f, 20);
             Damageable shielded = Target(ahead + Vector3.forward * 3.5f, 20);
             hands.Hold("RocketLauncherWeaponDrop");
-            kills = save.GetKills(SaveFile.WeaponUnlockFlags.RocketLauncher);
             hands.Pull();
             Engine.Frames(60);
             Assert.Equal(20 - 7, near.GetCurrentHealth());
