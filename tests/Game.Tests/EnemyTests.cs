@@ -8,7 +8,7 @@ public class EnemyTests
     static Damageable PlayerHealth { get { return GlobalGameInfo.Instance.PlayerControllerInstance.DamageableComponent; } }
 
     // A generated map of a fixed seed, reached as the game reaches it (an exit trigger to it).
-    static MapBase Level(GameController game, string map, string seed = "ABCD")
+    internal static MapBase Level(GameController game, string map, string seed = "ABCD")
     {
         game.RandomSeedEnabled = true;
         game.RandomSeed = TextToNumber.ConvertToSeedNumber(seed);
@@ -32,7 +32,7 @@ public class EnemyTests
 
     // Turns the enemy to the freest of eight ways and gives the room it has there, up to the given
     // distance, short of the walls, props and doorways.
-    static float Turn(GameObject enemy, float distance)
+    internal static float Turn(GameObject enemy, float distance)
     {
         // Over the floor under it (the flyers hover), the walls and props met at waist height.
         Vector3 from = new Vector3(enemy.transform.position.x, 0, enemy.transform.position.z);
@@ -85,19 +85,14 @@ public class EnemyTests
         Vector3 start = enemy.transform.position;
         float moved = 0f;
         bool pathed = false;
-        // Two attacks miss the base scene's skull of 0.15 (Player.cs), so they show as made: the rail
-        // stalker's shot, aimed 0.35 under the head (RailStalker.cs), and the lobby bot's leap, which the
-        // body stops short of the head.
-        bool fired = false;
-        for (int i = 0; i < 600 && PlayerHealth.GetCurrentHealth() == 2 && !fired; i++)
+        for (int i = 0; i < 600 && PlayerHealth.GetCurrentHealth() == 2; i++)
         {
-            fired |= kind == "RailStalker" ? GameObject.Find("RailStalkerBullet(Clone)") != null : kind == "LobbySecurityBot" && enemy.transform.position.y > start.y + 0.5f;
             Engine.Frame();
             moved = Mathf.Max(moved, (enemy.transform.position - start).magnitude);
             pathed |= navigator.IsPathValid;
         }
         Assert.True(enemy.GetComponent<EnemyController>().IsAlert, kind + " saw the player");
-        Assert.True(PlayerHealth.GetCurrentHealth() < 2 || fired, kind + " hurt the player");
+        Assert.True(PlayerHealth.GetCurrentHealth() < 2, kind + " hurt the player");
 
         // The player goes off to the nearest room out of its sight.
         PlayerHealth.Revive();
@@ -155,10 +150,10 @@ public class EnemyTests
                 GameObject[] enemies = map.Enemies.Select(e => e.gameObject).ToArray();
                 foreach (GameObject enemy in enemies.Where(e => e.name != "AccountantBoss(Clone)").GroupBy(e => e.name).Select(g => g.First()))
                 {
-                    // The lobby bot shoots from beyond 5.5 and leaps from within 4.5.
+                    // The lobby bot shoots from beyond 5.5 and leaps from within 4.5: from between, it comes and leaps.
                     bool lobby = enemy.name == "LobbySecurityBot(Clone)";
-                    float room = Turn(enemy, lobby ? 8f : 6f);
-                    if (!kinds.Contains(enemy.name) && room > (lobby ? 5.5f : 3f))
+                    float room = Turn(enemy, lobby ? 5f : 6f);
+                    if (!kinds.Contains(enemy.name) && room > (lobby ? 4.5f : 3f))
                     {
                         Fight(game, map, enemy, room);
                         kinds.Add(enemy.name);
@@ -231,26 +226,30 @@ public class EnemyTests
             eye.position = roof.transform.position + new Vector3(0, eye.parent.position.y + Enemies.EyeHeight, -6);
             bool bombed = false;
             bool shot = false;
-            for (int i = 0; i < 3000 && !(bombed && shot && !PlayerHealth.IsAtMaxHealth()); i++)
+            bool hurt = false;
+            for (int i = 0; i < 3000 && !(bombed && shot && hurt); i++)
             {
                 Engine.Frame();
                 bombed |= GameObject.Find("HeliBomb(Clone)") != null;
                 shot |= GameObject.Find("HeliBullet(Clone)") != null;
+                hurt |= !PlayerHealth.IsAtMaxHealth();
+                // Hurt once, the player takes no more (a death would put the hands away).
+                game.GameSettings.IMMORTAN = hurt;
             }
-            Assert.False(PlayerHealth.IsAtMaxHealth(), "the helicopter hurt the player");
+            Assert.True(hurt, "the helicopter hurt the player");
             Assert.True(bombed && shot, "the helicopter bombed and shot");
             Assert.NotEqual(landing, heli.transform.position);
 
-            // Each defeat sends it off to hide while guards come for the player; once they are down
-            // it comes back, and the third defeat brings it down for good.
-            game.GameSettings.IMMORTAN = true;
+            // The player shoots it: each defeat sends it off to hide while guards come for the player; once they
+            // are shot down it comes back, and the third defeat brings it down for good.
             Damageable heliHealth = heli.GetComponent<Damageable>();
             float bonus = 0f;
             for (int round = 1; round <= 3; round++)
             {
                 int enemies = GlobalGameInfo.Instance.Map.Enemies.Count;
                 bonus = game.ScoreBonus;
-                heliHealth.TakeDamage(100);
+                Kit.Fire(heliHealth);
+                Assert.True(heliHealth.IsDead(), "the helicopter was shot down");
                 if (round == 3)
                 {
                     break;
@@ -264,7 +263,7 @@ public class EnemyTests
                 {
                     Assert.True(guard.GetComponent<EnemyController>().IsAlert);
                     Engine.Frame();
-                    guard.TakeDamage(100);
+                    Kit.Fire(guard, 1f);
                 }
                 for (int i = 0; i < 600 && heliHealth.IsDead(); i++)
                 {
@@ -294,7 +293,7 @@ public class EnemyTests
     }
 
     // The player stands up and is put there as the wrist minimap's marker does (the head over the spot, the body under it).
-    static void GoTo(GameController game, Vector3 spot)
+    internal static void GoTo(GameController game, Vector3 spot)
     {
         game.MainCamera.transform.localPosition = new Vector3(0, Enemies.EyeHeight, 0);
         game.SetPlayerPosition(new Vector3(spot.x, 0, spot.z), spot + Vector3.forward);
@@ -365,6 +364,14 @@ public class EnemyTests
             Engine.Frames(60);
             Assert.Equal(Animator.StringToHash("Open"), doubleDoors.DoorAnimators[0].GetCurrentAnimatorStateInfo(0).shortNameHash);
 
+            // A desk's monitor shot from before the desk breaks into debris.
+            Breakable monitor = System.Array.Find(Object.FindObjectsOfType<Breakable>(), prop => prop.name == "Monitor(Clone)");
+            GoTo(game, monitor.transform.parent.position + monitor.transform.parent.forward * 0.8f);
+            Kit.Fire(monitor.GetComponent<Damageable>());
+            Engine.Frames(2);
+            Assert.True(monitor == null);
+            Assert.NotNull(GameObject.Find("MonitorBroken(Clone)"));
+
             // A claymore across a doorway: crossing its laser sets both halves off into the gap.
             ClaymoreTrap claymore = Find<ClaymoreTrap>();
             int lasers = ClaymoreLasers();
@@ -373,16 +380,11 @@ public class EnemyTests
             HurtWithin(60, "the claymore");
             Assert.Equal(lasers - 1, ClaymoreLasers());
 
-            // Gas hurts who stands in it.
+            // Gas hurts who stands in it (once in 4 s at most: a window past that).
             GoTo(game, Find<PoisonDamageArea>().transform.position);
-            HurtWithin(300, "the gas");
+            HurtWithin(400, "the gas");
 
-            // A desk's monitor shot breaks into debris; the loot crate opens while the player is at it.
-            Breakable monitor = System.Array.Find(Object.FindObjectsOfType<Breakable>(), prop => prop.name == "Monitor(Clone)");
-            monitor.GetComponent<Damageable>().TakeDamage(1);
-            Engine.Frames(2);
-            Assert.True(monitor == null);
-            Assert.NotNull(GameObject.Find("MonitorBroken(Clone)"));
+            // The loot crate opens while the player is at it.
             LootCrateController crate = Find<LootCrateController>();
             GoTo(game, crate.transform.position);
             Engine.Frames(10);
@@ -430,8 +432,9 @@ public class EnemyTests
             GoTo(game, new Vector3(before.x, 0, before.z));
             PlayerHealth.Revive();
             HurtWithin(400, "the gun camera");
-            camera.GetComponent<Damageable>().TakeDamage(100);
-            Engine.Frames(2);
+            // The player shoots it (its bursts no longer hurt), and then the cleaner bot from over it.
+            game.GameSettings.IMMORTAN = true;
+            Kit.Fire(camera.GetComponent<Damageable>());
             Assert.Null(camera.GetComponent<GunCamera>());
 
             CleanerBot bot = Find<CleanerBot>();
@@ -441,7 +444,8 @@ public class EnemyTests
                 Engine.Frame();
             }
             Assert.True(Vector3.Angle(heading, bot.transform.forward) >= 30f, "the cleaner bot turned");
-            bot.GetComponent<Damageable>().TakeDamage(1);
+            GoTo(game, bot.transform.position);
+            Kit.Fire(bot.GetComponent<Damageable>());
             Engine.Frames(100);
             Assert.True(bot == null);
             Assert.NotNull(GameObject.Find("BrokenCleanerBot(Clone)"));
