@@ -134,17 +134,19 @@ public static class Levels
     {
         GameObject set = Engine.CreatePrefab(style + "TileSet");
         float half = TileSize * 0.5f;
-        Piece(BaseScene.Child(set, "FloorTiles"), "Floor", new Vector3(0, -0.1f, 0), new Vector3(TileSize, 0.2f, TileSize), "TeleportSurface").tag = "TeleportPlane";
+        // Floors on MapPathSolid: ground for the lobby bot's landing and the map generator's checks, in the arc's
+        // mask; the path grid is scanned above them.
+        Piece(BaseScene.Child(set, "FloorTiles"), "Floor", new Vector3(0, -0.1f, 0), new Vector3(TileSize, 0.2f, TileSize), "MapPathSolid").tag = "TeleportPlane";
         Piece(BaseScene.Child(set, "RoofTiles"), "Roof", Vector3.zero, Vector3.zero);
         Piece(BaseScene.Child(set, "WallTiles"), "Wall", new Vector3(0, 1.25f, half), new Vector3(TileSize, 2.5f, 0.2f), "MapPathSolid");
         Piece(BaseScene.Child(set, "ConvexCornerTiles"), "ConvexCorner", Vector3.zero, Vector3.zero);
         Piece(BaseScene.Child(set, "ConcaveCornerTiles"), "ConcaveCorner", Vector3.zero, Vector3.zero);
         // A doorway's frames, one from each room, floor the connector tile between them.
         Vector3 doorwayFloor = new Vector3(TileSize, 0.2f, half);
-        GameObject frame = Piece(BaseScene.Child(set, "ConnectorTiles"), "DoorFrame", new Vector3(0, -0.1f, TileSize * 0.75f), doorwayFloor, "TeleportSurface");
+        GameObject frame = Piece(BaseScene.Child(set, "ConnectorTiles"), "DoorFrame", new Vector3(0, -0.1f, TileSize * 0.75f), doorwayFloor, "MapPathSolid");
         frame.tag = "TeleportPlane";
         Enemies.Claymore(frame, new Vector3(0, 0, half)).HumSound.gameObject.AddComponent<RandomSoundOffset>();
-        Piece(BaseScene.Child(set, "SetConnectorTiles"), "SetDoorFrame", new Vector3(0, -0.1f, TileSize * 0.75f), doorwayFloor, "TeleportSurface").tag = "TeleportPlane";
+        Piece(BaseScene.Child(set, "SetConnectorTiles"), "SetDoorFrame", new Vector3(0, -0.1f, TileSize * 0.75f), doorwayFloor, "MapPathSolid").tag = "TeleportPlane";
         GameObject wallCover = BaseScene.Child(set, "WallCoverProps");
         Piece(wallCover, "Crate", new Vector3(0, 0.5f, half - 0.5f), new Vector3(1, 1, 1), "MapPathSolid");
         AmmoVender(wallCover, half);

@@ -44,7 +44,7 @@ public class EnemyTests
             RaycastHit hit;
             float length = Physics.Raycast(from + Vector3.up, direction, out hit, distance + 1f, solid) ? hit.distance - 1f : distance;
             // On the level's floor.
-            int floor = 1 << LayerMask.NameToLayer("TeleportSurface");
+            int floor = 1 << LayerMask.NameToLayer("MapPathSolid");
             for (float step = 0f; step < length; step += 0.25f)
             {
                 if (!Physics.Raycast(from + direction * step + Vector3.up, Vector3.down, out hit, 2f, floor))
@@ -93,6 +93,14 @@ public class EnemyTests
         }
         Assert.True(enemy.GetComponent<EnemyController>().IsAlert, kind + " saw the player");
         Assert.True(PlayerHealth.GetCurrentHealth() < 2, kind + " hurt the player");
+        // A leaper comes down again (its animator leaves the air).
+        Animator body = enemy.GetComponentInChildren<Animator>();
+        int air = Animator.StringToHash("InAir");
+        for (int i = 0; i < 200 && body != null && body.GetCurrentAnimatorStateInfo(0).shortNameHash == air; i++)
+        {
+            Engine.Frame();
+        }
+        Assert.True(body == null || body.GetCurrentAnimatorStateInfo(0).shortNameHash != air, kind + " came down");
 
         // The player goes off to the nearest room out of its sight.
         PlayerHealth.Revive();
