@@ -1048,7 +1048,8 @@ public static class Enemies
         tank.Top = Part(root, "Top", new Vector3(0, 2.2f, 0));
         GameObject glass = Part(root, "Glass", new Vector3(0, 1.1f, 0));
         glass.layer = Layer("EnemyDamageCollider");
-        glass.AddComponent<BoxCollider>().size = new Vector3(1f, 2f, 1f);
+        // The glass wraps the tank's capsule (radius 0.6), so shots meet it first from every side.
+        glass.AddComponent<BoxCollider>().size = new Vector3(1.3f, 2f, 1.3f);
         tank.GlassDamageable = glass.AddComponent<Damageable>();
         tank.GlassDamageable.MaxHealth = 4;
         tank.GlassCracks = Light(root, "GlassCracks");

@@ -400,12 +400,10 @@ public class EnemyTests
             Assert.False(crate.ClipRightRB.isKinematic);
             Assert.Equal(110f, crate.LidHinge.limits.max);
 
-            // The lab tank cracks with each hit and the fourth smashes it: its slime guy gets out.
+            // The lab tank shot from straight before it cracks with each hit and the fourth smashes it: its slime guy gets out.
             LabTank tank = Find<LabTank>();
-            for (int i = 0; i < 4; i++)
-            {
-                tank.GlassDamageable.TakeDamage(1);
-            }
+            GoTo(game, tank.transform.position + tank.transform.forward * 3f);
+            Kit.Fire(tank.GlassDamageable);
             Engine.Frames(120);
             Assert.Null(tank.GetComponent<LabTank>());
             Assert.False(tank.FloatingGuy.activeSelf);
