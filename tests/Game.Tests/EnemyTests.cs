@@ -380,6 +380,18 @@ public class EnemyTests
             Assert.True(monitor == null);
             Assert.NotNull(GameObject.Find("MonitorBroken(Clone)"));
 
+            // The lab tank shot from straight before it cracks with each hit and the fourth smashes it: its slime guy gets out.
+            LabTank tank = Find<LabTank>();
+            GoTo(game, tank.transform.position + tank.transform.forward * 3f);
+            Kit.Fire(tank.GlassDamageable);
+            Engine.Frames(120);
+            Assert.Null(tank.GetComponent<LabTank>());
+            Assert.False(tank.FloatingGuy.activeSelf);
+            GameObject slime = GameObject.Find("SlimeGuy(Clone)");
+            Assert.NotNull(slime);
+            // It is cleared, so only the hazards below hurt the player.
+            slime.GetComponent<Damageable>().TakeDamage(100);
+
             // A claymore across a doorway: crossing its laser sets both halves off into the gap.
             ClaymoreTrap claymore = Find<ClaymoreTrap>();
             int lasers = ClaymoreLasers();
@@ -400,14 +412,6 @@ public class EnemyTests
             Assert.False(crate.ClipRightRB.isKinematic);
             Assert.Equal(110f, crate.LidHinge.limits.max);
 
-            // The lab tank shot from straight before it cracks with each hit and the fourth smashes it: its slime guy gets out.
-            LabTank tank = Find<LabTank>();
-            GoTo(game, tank.transform.position + tank.transform.forward * 3f);
-            Kit.Fire(tank.GlassDamageable);
-            Engine.Frames(120);
-            Assert.Null(tank.GetComponent<LabTank>());
-            Assert.False(tank.FloatingGuy.activeSelf);
-            Assert.NotNull(GameObject.Find("SlimeGuy(Clone)"));
             Assert.Empty(Engine.Exceptions);
         }
     }
