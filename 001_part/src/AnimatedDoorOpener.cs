@@ -28,7 +28,8 @@ public class AnimatedDoorOpener : MonoBehaviour {
       return;
     }
 
-    // Opened is never set, so this runs on every frame a collider stays inside the trigger.
+    // Opened is set here, so this runs only on the first frame a collider stays inside the trigger.
+    Opened = true;
     foreach (Animator DoorAnimator in DoorAnimators) {
       DoorAnimator.SetTrigger("OpenDoor");
       EnablePathfinding();
