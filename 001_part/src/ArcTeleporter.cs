@@ -290,6 +290,8 @@ public class ArcTeleporter : MonoBehaviour
             Vector3 segmentDisplacement = transform.forward * markerSpacing;
             Vector3 arcDisplacement = new Vector3(0, segmentDisplacement.magnitude * markerGravity, 0.0f);
 
+            destinationType = Destinations.None;
+
             // Generate arc destination
             for (int i = 1; i < 100; i++)
             {
