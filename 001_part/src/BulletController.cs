@@ -470,7 +470,7 @@ public class BulletController : MonoBehaviour
                 {
                     // A penetrating bullet sticks, and only this script is removed, so the object
                     // stays in place.
-                    if (Penetrates)
+                    if (Penetrates && (targetDamageInfo == null || targetDamageInfo != Owner))
                         StickToTarget(hitResults);
 
                     // The bullet never affects its own Owner. On that hit nothing happens and it
