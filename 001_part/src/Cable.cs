@@ -134,7 +134,6 @@ public class Cable : MonoBehaviour
             return false;
         }
 
-        CableMesh = new Mesh();
         CableMesh.name = gameObject.name + "_mesh";
         CableMesh.vertices = CreateVertexArray();
         CableMesh.uv = CreateUVArray();
