@@ -20,7 +20,7 @@ public static class CamelbackConverter {
         {
             if(char.IsUpper(str[i]))
             {
-                if (!(i < (length - 1) && char.IsUpper(str[i + 1]) && char.IsUpper(str[i - 1])))
+                if (!(char.IsUpper(str[i - 1]) && (i == (length - 1) || char.IsUpper(str[i + 1]))))
                 {
                     str = str.Substring(0, i) + " " + str.Substring(i, str.Length - i);
                     i++;
