@@ -713,6 +713,7 @@ public static partial class BaseScene
         bow.MagazineSnapLocation = bow.ArrowSpawnLocation;
         bow.GrabMimicTransform = Point(gameObject, "StringMimic", bow.ArrowSpawnLocation.localPosition);
         GameObject stringGrip = Child(gameObject, "BowSecondaryGripLocation");
+        stringGrip.transform.localPosition = bow.ArrowSpawnLocation.localPosition;
         bow.ArrowGrabLocation = stringGrip.AddComponent<Grabbable>();
         bow.ArrowGrabLocation.ParentGripLocation = grabbable;
         bow.ArrowGrabLocation.SecondaryGripOffset = 0f;

@@ -35,7 +35,7 @@ public class CompoundBow : GunController
         ASM = GetComponent<AnimationStateManager>();
         ArrowGrabLocation.OnRelease += OnStringRelease;
         // Rest position of the string grab point, used to reset it and to measure draw length.
-        OriginalArrowGrabLocation = ArrowSpawnLocation.transform.localPosition;
+        OriginalArrowGrabLocation = ArrowGrabLocation.transform.localPosition;
         BulletPrefab = StandardArrowPrefab;
     }
 
