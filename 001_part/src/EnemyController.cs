@@ -540,7 +540,7 @@ public class EnemyController : MonoBehaviour
                 // 0.01 it is about 0.9999, so the cone is very narrow.
                 float cosAngleToProjectile = Vector3.Dot(closestTolerableDirectionVector, minTolerableNormalised.normalized);
 
-                if((dist2Proj > source2Enemy.magnitude || (shootingRoot2Enemy.sqrMagnitude < 0.36f)) &&  Vector3.Dot(dirNorm, shootingRoot2Enemy.normalized) > cosAngleToProjectile )
+                if((direction.magnitude > dist2Proj || (shootingRoot2Enemy.sqrMagnitude < 0.36f)) &&  Vector3.Dot(dirNorm, shootingRoot2Enemy.normalized) > cosAngleToProjectile )
                 {
                     Debug.Log(enemy.gameObject + " is in the way of the shot");
                     return false; // Do not fire
