@@ -399,7 +399,7 @@ public class Grabber : MonoBehaviour
         // handleUp is projected onto the plane at right angles to the new forward. Rolling by the
         // signed angle about forward keeps the handle's up while the aim follows both hands.
         float upAngleOffset = Vector3.SignedAngle(CurrentGrabbedObject.GrabbedObject.transform.up, handleUp - Vector3.Dot(handleUp, targetForward) * targetForward, CurrentGrabbedObject.GrabbedObject.transform.forward);
-        CurrentGrabbedObject.GrabbedObject.transform.Rotate(targetForward, upAngleOffset);
+        CurrentGrabbedObject.GrabbedObject.transform.Rotate(targetForward, upAngleOffset, Space.World);
     }
 
     public bool JustTookContextUngrabInput()
@@ -709,7 +709,7 @@ public class Grabber : MonoBehaviour
             CurrentGrabbedObject.IsKinematic = OtherGrabber.CurrentGrabbedObject.IsKinematic;
         }
         // This subscribes to the object's Release and LoadIntoGun events. UnGrab unsubscribes
-        // Release again, so every grab has to be matched by an UnGrab or the handler is subscribed
+        // both again, so every grab has to be matched by an UnGrab or the handler is subscribed
         // twice.
         CurrentGrabbedObject.GrabbableData.Release += UnGrab;
         CurrentGrabbedObject.GrabbableData.LoadIntoGun += LoadIntoGun;
@@ -937,6 +937,7 @@ public class Grabber : MonoBehaviour
             }
         }
         CurrentGrabbedObject.GrabbableData.Release -= UnGrab;
+        CurrentGrabbedObject.GrabbableData.LoadIntoGun -= LoadIntoGun;
         // Letting go of the main grip of a full-control object hands it to the hand on the
         // secondary grip, which takes it as a fresh grab.
         if ( CurrentGrabbedObject.GrabbableData.IsSecondaryGripGrabbed && CurrentGrabbedObject.GrabbableData.AlwaysFullControl )
