@@ -764,6 +764,7 @@ public class Helicopter : MonoBehaviour
             if (Singleton<GlobalGameInfo>.Instance.Map.AllEnemiesDead() && DeathCount < 3 && EnemiesToSpawn <= 0 && ReadyToRevive)
             {
                 damageComponent.Revive();
+                ReadyToRevive = false;
                 // Re-arms the arrival voice line. After a defeat it plays the dead-guards set
                 // instead of the start set.
                 FlagStartClipToPlay = true;
