@@ -90,9 +90,6 @@ public class MapGenerator : MapBase {
         var spawnRoomPositions = InternalMapInfo.SpawnRoom;
 
         var elevatorPos = new Vector3(InternalMapInfo.ElevatorLocation.x * tileSizes, 0, InternalMapInfo.ElevatorLocation.z * tileSizes);
-        // Each call leaves two new empty GameObjects in the scene.
-        new GameObject("elevatorPos").transform.position = elevatorPos;
-        new GameObject("justPos").transform.position = position;
         if (position.x < elevatorPos.x - tileSizes * 0.5f) {
             return false;
         }
