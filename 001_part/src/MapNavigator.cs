@@ -152,7 +152,7 @@ public class MapNavigator : MonoBehaviour {
                 }
             }
         }
-        else {
+        else if (NavigationCollider is CapsuleCollider) {
             CapsuleCollider capsuleCollider = (CapsuleCollider)NavigationCollider;
             operatingPoint = transform.TransformPoint(capsuleCollider.center);
             operatingRadius = capsuleCollider.radius;
@@ -173,6 +173,9 @@ public class MapNavigator : MonoBehaviour {
                 }
             }
         }
+        else {
+            return forward;
+        }
 
         if (NearestCollisionResultFlag) {
             Vector3 vecToHit = NearestCollisionResult.point - operatingPoint;
@@ -184,7 +187,7 @@ public class MapNavigator : MonoBehaviour {
             if (Vector3.Dot(dirToHit, forward) > 0.1f) {
                 Vector3 parallelComp = dirToHit * Vector3.Dot(dirToHit, forward * 2.0f);
 
-                Vector3 perpendicularComp = vecToHit - parallelComp;
+                Vector3 perpendicularComp = forward * 2.0f - parallelComp;
 
                 // Pushes the 2-unit look-ahead sideways by the collider radius away from the hit,
                 // then scales it back toward length 2 along the desired direction.
@@ -284,7 +287,7 @@ public class MapNavigator : MonoBehaviour {
                     if (!NoGravity) {
                         // Restores the vertical speed that the direction-based velocity would
                         // otherwise replace.
-                        rb.velocity += new Vector3(0, PreviousVelocityY, 0);
+                        rb.velocity = new Vector3(rb.velocity.x, PreviousVelocityY, rb.velocity.z);
                     }
                 }
 
