@@ -101,9 +101,9 @@ public class MapStatic : MapBase
         {
             s = -1;
         }
-        // 57.23 converts radians to degrees approximately; a is normalised, so Dot stays within
+        // 57.23 converts radians to degrees approximately; Dot is clamped so it stays within
         // Acos's range.
-        float angle = Mathf.Acos(Vector3.Dot(a, b)) * s * 57.23f;
+        float angle = Mathf.Acos(Mathf.Clamp(Vector3.Dot(a, b), -1f, 1f)) * s * 57.23f;
 
         Singleton<GlobalGameInfo>.Instance.VRCameraRig.transform.RotateAround(Singleton<GlobalGameInfo>.Instance.VRCameraEye.transform.position, new Vector3(0, 1, 0), angle);
 
