@@ -83,7 +83,7 @@ public class Mouth : MonoBehaviour
         }
         else
         {
-            Destroy(other.gameObject);
+            Destroy(food.gameObject);
         }
     }
 
