@@ -179,7 +179,11 @@ public class NextLevelTrigger : MonoBehaviour
         // A fresh run or a pending save resets run timers, powerup effects and the random seed.
         if (ClearPlayerState || Singleton<GlobalGameInfo>.Instance.GameControllerInstance.TriggerSaveOnNextMapChange)
         {
-            Singleton<GlobalGameInfo>.Instance.GameControllerInstance.RunTime = 0.0f;
+            // A pending save writes the run time first and zeroes it after saving.
+            if (!Singleton<GlobalGameInfo>.Instance.GameControllerInstance.TriggerSaveOnNextMapChange)
+            {
+                Singleton<GlobalGameInfo>.Instance.GameControllerInstance.RunTime = 0.0f;
+            }
             Singleton<GlobalGameInfo>.Instance.GameControllerInstance.ShieldPowerupEffect.SetActive(false);
             Singleton<GlobalGameInfo>.Instance.GameControllerInstance.FreeReloadPowerupEffect.SetActive(false);
             Singleton<GlobalGameInfo>.Instance.GameControllerInstance.PreviousSpawnWeapon = null;
