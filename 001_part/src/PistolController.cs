@@ -95,10 +95,10 @@ public class PistolController : GunController
     public override void Reset()
     {
         base.Reset();
-        // The z component is set from the x component, as are the other barrel and slide position
-        // writes in this class.
-        this.Barrel.transform.localPosition = new Vector3(this.Barrel.transform.localPosition.x, 0f, this.Barrel.transform.localPosition.x);
-        this.Slide.transform.localPosition = new Vector3(this.Slide.transform.localPosition.x, 0f, this.Slide.transform.localPosition.x);
+        // Only the height is reset; the x and z components keep their current values, as in the
+        // other barrel and slide position writes in this class.
+        this.Barrel.transform.localPosition = new Vector3(this.Barrel.transform.localPosition.x, 0f, this.Barrel.transform.localPosition.z);
+        this.Slide.transform.localPosition = new Vector3(this.Slide.transform.localPosition.x, 0f, this.Slide.transform.localPosition.z);
         this.EnergyParticles.Stop();
         this.SmokeParticles.Stop();
     }
@@ -124,7 +124,7 @@ public class PistolController : GunController
 
         base.AttemptToFire();
         // Kicks the barrel up by 0.01 as recoil; Update then eases it back to zero.
-        this.Barrel.transform.localPosition = new Vector3(this.Barrel.transform.localPosition.x, 0.01f, this.Barrel.transform.localPosition.x);
+        this.Barrel.transform.localPosition = new Vector3(this.Barrel.transform.localPosition.x, 0.01f, this.Barrel.transform.localPosition.z);
         this.PlayerBattery.AddHeat(this.HeatPerShot);
         return true;
     }
@@ -192,18 +192,18 @@ public class PistolController : GunController
             {
                 y -= 0.1f * Time.deltaTime;
                 y = ((y >= 0f) ? y : 0f);
-                this.Barrel.transform.localPosition = new Vector3(this.Barrel.transform.localPosition.x, y, this.Barrel.transform.localPosition.x);
+                this.Barrel.transform.localPosition = new Vector3(this.Barrel.transform.localPosition.x, y, this.Barrel.transform.localPosition.z);
             }
             else
             {
                 y += 0.4f * Time.deltaTime;
                 y = ((y <= 0f) ? y : 0f);
-                this.Barrel.transform.localPosition = new Vector3(this.Barrel.transform.localPosition.x, y, this.Barrel.transform.localPosition.x);
+                this.Barrel.transform.localPosition = new Vector3(this.Barrel.transform.localPosition.x, y, this.Barrel.transform.localPosition.z);
             }
 
             num2 -= 0.8f * Time.deltaTime;
             num2 = ((num2 >= 0f) ? num2 : 0f);
-            this.Slide.transform.localPosition = new Vector3(this.Slide.transform.localPosition.x, num2, this.Slide.transform.localPosition.x);
+            this.Slide.transform.localPosition = new Vector3(this.Slide.transform.localPosition.x, num2, this.Slide.transform.localPosition.z);
         }
         else
         {
@@ -212,10 +212,10 @@ public class PistolController : GunController
             // While open, the barrel drops to at most -0.025 and the slide rises to at most 0.05.
             y -= 0.4f * Time.deltaTime;
             y = ((y >= -0.025f) ? y : -0.025f);
-            this.Barrel.transform.localPosition = new Vector3(this.Barrel.transform.localPosition.x, y, this.Barrel.transform.localPosition.x);
+            this.Barrel.transform.localPosition = new Vector3(this.Barrel.transform.localPosition.x, y, this.Barrel.transform.localPosition.z);
             num2 += 0.8f * Time.deltaTime;
             num2 = ((num2 <= 0.05f) ? num2 : 0.05f);
-            this.Slide.transform.localPosition = new Vector3(this.Slide.transform.localPosition.x, num2, this.Slide.transform.localPosition.x);
+            this.Slide.transform.localPosition = new Vector3(this.Slide.transform.localPosition.x, num2, this.Slide.transform.localPosition.z);
         }
     }
 
