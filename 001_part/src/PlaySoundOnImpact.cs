@@ -43,10 +43,13 @@ public class PlaySoundOnImpact : MonoBehaviour
 
         // Unity clamps volume to 0..1, so for a 0.1 to 1.0 range an impulse of 0.55 gives 0.5, and
         // anything past MaxPlayForce plays at 1.
-        AudioEffect.volume = (collision.impulse.magnitude - MinPlayForce) / ForceDelta;
+        if (AudioEffect != null)
+        {
+            AudioEffect.volume = (collision.impulse.magnitude - MinPlayForce) / ForceDelta;
+        }
 
         // The floor keeps light hits just over the threshold audible.
-        if (AudioEffect.volume < 0.2f)
+        if (AudioEffect != null && AudioEffect.volume < 0.2f)
         {
             AudioEffect.volume = 0.2f;
         }
