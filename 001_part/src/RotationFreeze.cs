@@ -21,12 +21,6 @@ public class RotationFreeze : MonoBehaviour {
 			float RotationY = (FreezeY ? 0.0f : transform.rotation.eulerAngles.y);
 			float RotationZ = (FreezeZ ? 0.0f : transform.rotation.eulerAngles.z);
 			transform.rotation = Quaternion.Euler(RotationX, RotationY, RotationZ);
-
-
-			RotationX = (FreezeX ? transform.localRotation.eulerAngles.x : 0.0f);
-			RotationY = (FreezeY ? transform.localRotation.eulerAngles.y : 0.0f);
-			RotationZ = (FreezeZ ? transform.localRotation.eulerAngles.z : 0.0f);
-			transform.localRotation = Quaternion.Euler(RotationX, RotationY, RotationZ);
 		}
 	}
 }
