@@ -25,9 +25,9 @@ public class SaveChildrenBeforeDeath : MonoBehaviour
 
         foreach( GameObject go in ChildrenToSave )
         {
-            // A null entry or an inactive parent ends the whole loop, not just that item, and
+            // A null entry is skipped. An inactive parent ends the whole loop, not just that item, and
             // ChildrenToSave is then left as it was.
-            if(go == null) { return; }
+            if(go == null) { continue; }
 
             // Activation has to happen while the child is still under its old parent.
             go.SetActive( true );   //  call before async!
