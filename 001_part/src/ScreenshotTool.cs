@@ -64,6 +64,7 @@ public class ScreenshotTool : MonoBehaviour {
             image.ReadPixels(new Rect(0, 0, 3840, 2160), 0, 0);
             image.Apply();
             byte[] bytes = image.EncodeToPNG();
+            Destroy(image);
             File.WriteAllBytes(screenShotPath, bytes);
             ScreenshotCamera.transform.localEulerAngles = Vector3.zero;
         }
