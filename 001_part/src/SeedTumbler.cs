@@ -47,14 +47,12 @@ public class SeedTumbler : MonoBehaviour {
 		int NeededLength = Mathf.Max( OldString.Length, SeedIndex+1 );
 		char[] Chars = new string('A',NeededLength).ToCharArray();
 		for( int i = 0; i < NeededLength; ++i ) {
-			// Only positions already in the old string are copied or replaced; added positions
-			// stay 'A', including this tumbler's own digit when the string was shorter.
-			if( i < OldString.Length ) {
-				if( i == SeedIndex ) {
-					Chars[i] = MidText.DisplayText[0];
-				} else {
-					Chars[i] = OldString[i];
-				}
+			// This tumbler's own digit is always written; other positions are copied from the old
+			// string, and added positions stay 'A'.
+			if( i == SeedIndex ) {
+				Chars[i] = MidText.DisplayText[0];
+			} else if( i < OldString.Length ) {
+				Chars[i] = OldString[i];
 			}
 		}
 		Singleton<GlobalGameInfo>.Instance.GameSettings.PreferredRandomSeed = TextToNumber.ConvertToSeedNumber(new string(Chars));
