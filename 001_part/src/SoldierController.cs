@@ -199,7 +199,7 @@ public class SoldierController : EnemyController
                 float normalizedTime = currentState.normalizedTime < 1 ? currentState.normalizedTime : 1;
                 CapsuleCollider capsule = GetComponent<CapsuleCollider>();
                 Vector3 center = capsule.center;
-                center.z = 0.5f - normalizedTime * 0.5f;
+                center.z = -0.5f + normalizedTime * 0.5f;
                 capsule.center = center;
             }
         }
