@@ -79,6 +79,8 @@ public class VisiblePickup : MonoBehaviour
             || transform.parent == Singleton<GlobalGameInfo>.Instance.Map.DropContainer.transform)
             {
                 // Increment the scale each cycle until the cap is reached.
+                // The stored value was divided by the root's x scale last frame, so restore it first.
+                scale *= transform.localScale.x;
                 scale += Time.deltaTime * 2;
                 if (scale > 1.0f)
                 {
