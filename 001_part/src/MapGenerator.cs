@@ -318,7 +318,7 @@ public class MapGenerator : MapBase {
             }
             // Acos gives the unsigned angle in radians; the sign comes from the right-vector test
             // and 57.23 converts to degrees.
-            float angle = Mathf.Acos(Vector3.Dot(targetDir, forwardDir)) * clockW * 57.23f;
+            float angle = Mathf.Acos(Mathf.Clamp(Vector3.Dot(targetDir, forwardDir), -1f, 1f)) * clockW * 57.23f;
 
             // Rotating about the eye keeps the player's head in place while turning the whole rig.
             Singleton<GlobalGameInfo>.Instance.VRCameraRig.transform.RotateAround(Singleton<GlobalGameInfo>.Instance.VRCameraEye.transform.position, new Vector3(0, 1, 0), angle);
@@ -361,7 +361,7 @@ public class MapGenerator : MapBase {
         if (Vector3.Dot(rightDir, targetDir) < 0) {
             clockW = -1.0f;
         }
-        float angle = Mathf.Acos(Vector3.Dot(targetDir, forwardDir)) * clockW * 57.23f;
+        float angle = Mathf.Acos(Mathf.Clamp(Vector3.Dot(targetDir, forwardDir), -1f, 1f)) * clockW * 57.23f;
 
         Singleton<GlobalGameInfo>.Instance.VRCameraRig.transform.RotateAround(Singleton<GlobalGameInfo>.Instance.VRCameraEye.transform.position, new Vector3(0, 1, 0), angle);
         
