@@ -410,6 +410,9 @@ public class HeadquartersTests
             Assert.True(game.TriggerSaveOnNextMapChange);
             Stand(GameObject.Find("SaveSensor").transform.position - Vector3.up);
             Assert.True(GameObject.Find("SaveSign").transform.position.y > 1.3f);
+            Engine.Frames(90);
+            float runTime = game.RunTime;
+            Assert.True(runTime > 0f);
             Walk("ExitTrigger", "Headquarters");
             Assert.True(game.GameSaveFile.IsSaveDataAvailable);
             Assert.Equal(Mutator.None, game.GameSettings.ActiveMutator);
@@ -423,6 +426,8 @@ public class HeadquartersTests
             Assert.Equal(health, game.player.GetComponent<Damageable>().GetCurrentHealth());
             Assert.Equal(7, game.player.Inventory.NumRedAmmo);
             Assert.Equal(1, game.Loop);
+            // The run's time goes on from what was saved.
+            Assert.True(game.RunTime >= runTime);
             Assert.NotNull(GlobalGameInfo.Instance.Map.DropContainer.transform.Find("SMGWeaponDrop(Clone)"));
             Assert.False(game.GameSaveFile.IsSaveDataAvailable);
 
