@@ -1,4 +1,4 @@
-// The start: enemy, boss and hazard prefabs (J31-J33) with blank placeholder art, public factories that
+// The start: enemy, boss and hazard prefabs with blank placeholder art, public factories that
 // the maps and the practice area share, and a small hand-built arena (MapStatic) that the bow's test
 // still uses.
 using System.Linq;

@@ -1,5 +1,5 @@
 // The start: the headquarters ("map00_headquaters") and the practice area ("practice_area") with what
-// the HQ jobs (J9-J15) need, with blank placeholder art.
+// the HQ jobs need, with blank placeholder art.
 using UnityEngine;
 
 public static partial class Scenes
@@ -66,7 +66,7 @@ public static class HQ
         return map;
     }
 
-    // J9: the difficulty table: a sign and a food per difficulty (the spicy ones hidden until unlocked).
+    // The difficulty table: a sign and a food per difficulty (the spicy ones hidden until unlocked).
     public static void Difficulty(GameObject root)
     {
         GameObject table = Child(root, "DifficultySetter");
@@ -151,7 +151,7 @@ public static class HQ
         icon.AddComponent<T>();
     }
 
-    // J10: trophies (one per trophy class, one per mutator), unlock icons, the completion pie, the minigun
+    // Trophies (one per trophy class, one per mutator), unlock icons, the completion pie, the minigun
     // cabinet and the challenge panel.
     public static void TrophyRoom(GameObject root)
     {
@@ -268,7 +268,7 @@ public static class HQ
         return button.AddComponent<Pressable>();
     }
 
-    // J11: the challenge panel (its lever turns the monthly challenge on) and the seed panel (lever, 4 tumblers).
+    // The challenge panel (its lever turns the monthly challenge on) and the seed panel (lever, 4 tumblers).
     public static void RunOptions(GameObject root, GameObject disabler)
     {
         GameObject challenge = root.transform.Find("ChallengePanel").gameObject;
@@ -337,7 +337,7 @@ public static class HQ
         scores.gameObject.AddComponent<LeaderboardScoresText>().Monthly = monthly;
     }
 
-    // J12: the vending machine (a coil per mutator, syringe or popper), its tray sensor, the shower and its disabler zone.
+    // The vending machine (a coil per mutator, syringe or popper), its tray sensor, the shower and its disabler zone.
     public static GameObject Mutators(GameObject root)
     {
         GameObject zone = Child(root, "MutatorDisabler", false);
@@ -476,7 +476,7 @@ public static class HQ
         return volume;
     }
 
-    // J13 in HQ: the elevator that starts (or continues) a run, with the door before it that stays open while
+    // In HQ: the elevator that starts (or continues) a run, with the door before it that stays open while
     // someone is at it, the saved-run sign and the lever that deletes the run.
     public static void SavedRun(GameObject root)
     {
@@ -501,7 +501,7 @@ public static class HQ
         delete.TopLevelObject = group;
     }
 
-    // J13 in a generated level, beside the lift (whose exit then saves the run), shown once the map is clear:
+    // In a generated level, beside the lift (whose exit then saves the run), shown once the map is clear:
     // the save lever and its sign, which rises while the player stands by it.
     public static void SaveCorner(GameObject parent, Vector3 position)
     {
@@ -517,7 +517,7 @@ public static class HQ
         corner.SetActive(true);
     }
 
-    // J14 in HQ: the door to the practice area, and its entrance (stairs for players who died more than once).
+    // In HQ: the door to the practice area, and its entrance (stairs for players who died more than once).
     public static void PracticeDoor(GameObject root)
     {
         GameObject door = Volume(root, "PracticeDoor", new Vector3(-6f, 1f, 6f), new Vector3(2f, 2f, 2f));
@@ -555,7 +555,7 @@ public static class HQ
         return gun;
     }
 
-    // J14: the practice arena (screen, buttons, spawn points, lights, music, props) and the gun range.
+    // The practice arena (screen, buttons, spawn points, lights, music, props) and the gun range.
     public static void Practice(GameObject root)
     {
         MapStatic map = Map(root, "Practice Area");
@@ -641,7 +641,7 @@ public static class HQ
         range.SetActive(true);
     }
 
-    // J15: the weapon tutorial room: a trigger volume with the page screen, its arrows and a gun on a rack. The
+    // The weapon tutorial room: a trigger volume with the page screen, its arrows and a gun on a rack. The
     // pages are read from ./Tutorial beside the program, as the engine runs the game from its folder.
     public static void TutorialRoom(GameObject root)
     {

@@ -1,7 +1,7 @@
-// The start: what the base scene holds for the levels (J17-J20), blank art: the map-title and loop banners'
+// The start: what the base scene holds for the levels, blank art: the map-title and loop banners'
 // text, the left wrist's minimap and elevator button (both grow while the wrist faces the eye), the HUD's
 // health and ammo digits and bars, the death screen's points and the shield power-up's countdown; the rig's parts
-// that follow the head (HUD turn and timer, low-health warning, belt, shadow); the props a map holds for show (J40).
+// that follow the head (HUD turn and timer, low-health warning, belt, shadow); the props a map holds for show.
 using UnityEngine;
 
 public static partial class BaseScene
@@ -84,7 +84,7 @@ public static partial class BaseScene
         shadow.AddComponent<FollowPlayer>();
     }
 
-    // J40: what a map holds for show, blank art: a cable slung between two posts, a screen whose texture scrolls
+    // What a map holds for show, blank art: a cable slung between two posts, a screen whose texture scrolls
     // beside a tile showing one character, a sign that turns to the player, the backdrop that moves half the
     // player's walk and the sky's colour, a fan turning through its meshes, a crate at a random quarter turn, a
     // poster of a random picture, clutter that may not be there, a hanging lamp kept upright, a supply capsule.

@@ -1,4 +1,4 @@
-// The start: the map scenes that NextLevelTrigger names (levels, J16-J19), with blank placeholder art:
+// The start: the map scenes that NextLevelTrigger names (levels), with blank placeholder art:
 // generated maps (MapGenerator with its MapAssetManager, placeholder room tile sets, props, the enemies of Enemies.cs)
 // and the hand-built ones (MapStatic): the boss map and "the_end".
 using UnityEngine;

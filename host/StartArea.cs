@@ -1,4 +1,4 @@
-// The first-run setup room (J5): rows of shootable icons (Damageable + StartIconController
+// The first-run setup room: rows of shootable icons (Damageable + StartIconController
 // subclass), a marker and a text per row, the Done/Yes/No icons, the facing arrow, and the
 // StartWeaponRestoreArea that marks the room as "StartArea". Icons face the player from z = 5.
 using System;

@@ -1,6 +1,6 @@
-// The wrist menu on the left hand (J6-J8): MenuButton with a GrowWhenFacing watch and a Pressable
+// The wrist menu on the left hand: MenuButton with a GrowWhenFacing watch and a Pressable
 // button, and the menu prefabs whose entries are the MenuOption* classes (text glyphs one unit
-// each, scaled to 1 cm, on the Menu layer). Also what follows the setup choices on the hands (J5):
+// each, scaled to 1 cm, on the Menu layer). Also what follows the setup choices on the hands:
 // a HandednessManager with a locomoter and a rotator per hand, and a controller model per headset.
 using System;
 using UnityEngine;

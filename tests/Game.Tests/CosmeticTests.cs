@@ -3,7 +3,7 @@ using UnityEngine;
 using Valve.VR;
 using Xunit;
 
-// J40: the effect helpers and the rig's parts on the objects of the scenes the game loads (the base scene, the
+// The effect helpers and the rig's parts on the objects of the scenes the game loads (the base scene, the
 // headquarters and the_end), each changing what it sets out to.
 public class CosmeticTests
 {

@@ -416,7 +416,7 @@ public class EnemyTests
         }
     }
 
-    // J31, the bonus enemies that a level's tile set holds: the gun camera fires at the player before it and
+    // The bonus enemies that a level's tile set holds: the gun camera fires at the player before it and
     // dies; the cleaner bot drives about, turns from what its scanner finds and bursts
     // when shot.
     [Fact]

@@ -378,7 +378,7 @@ public class HeadquartersTests
             Assert.Null(GameObject.Find("SavedRunSign"));
             Assert.Null(GameObject.Find("DeleteSaveLever"));
 
-            // The door before the lift stays open while the player is at it (J33).
+            // The door before the lift stays open while the player is at it.
             HQDoor door = Object.FindObjectsOfType<HQDoor>()[0];
             Stand(new Vector3(0f, 0f, 6f));
             Engine.Frames(60);
@@ -496,7 +496,7 @@ public class HeadquartersTests
         }
     }
 
-    // J14: the gun range racks every base-scene gun but the minigun (HQ's cabinet hands it out) and the locked ones;
+    // The gun range racks every base-scene gun but the minigun (HQ's cabinet hands it out) and the locked ones;
     // each fires and, let go, comes back to its place.
     [Fact]
     public void GunRangeRacksTheUnlockedGunsButTheMinigunWhichFireAndReturn()

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 // Enemies walk A* paths over a small static map of blank walls (colliders on MapPathSolid); doors
-// close their doorways to paths until they open (J31, J33).
+// close their doorways to paths until they open.
 public class PathfindingTests
 {
     // A 16 x 16 static map centred on (8, 0, 8) with its music source, entered as the engine

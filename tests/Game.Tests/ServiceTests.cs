@@ -7,7 +7,6 @@ using Xunit;
 
 public class ServiceTests
 {
-    // J34
     [Fact]
     public void ControllerInputReachesEachHandsWrapperAndHapticsFollowTheSetting()
     {
@@ -61,7 +60,6 @@ public class ServiceTests
         return SteamUserStats.GetAchievement(id, out done) && done;
     }
 
-    // J35
     [Fact]
     public void AchievementsWaitForStatsAndEarnedOnesAreSubmittedAgainOnLoad()
     {
@@ -89,7 +87,7 @@ public class ServiceTests
         return GameObject.Find(text).GetComponent<ASCIIText>().DisplayText;
     }
 
-    // J36: the boards on headquarters' run options panel (out once it is unlocked) show the difficulty's scores,
+    // The boards on headquarters' run options panel (out once it is unlocked) show the difficulty's scores,
     // fetched again when the difficulty changes.
     [Fact]
     public void RunScoresReachTheDifficultysBoardsKeepingTheBestAndShowRanked()
@@ -131,7 +129,6 @@ public class ServiceTests
         }
     }
 
-    // J37
     [Fact]
     public void ScreenshotModeWritesA4kPngWhenTheTriggerIsPulledWithWeaponActionHeld()
     {
@@ -194,7 +191,6 @@ public class ServiceTests
         }
     }
 
-    // J38
     [Fact]
     public void AmbientSoundsMoveAroundTheirCentreVolumesApplyAndStreamingAssetsReplaceClips()
     {
