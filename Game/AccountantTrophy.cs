@@ -7,12 +7,11 @@ public class AccountantTrophy : RankedTrophy
 		int kills = Singleton<GlobalGameInfo>.Instance.GameControllerInstance.GameSaveFile.GetKills(SaveFile.EnemyIDCode.Accountant);
 		// Replaces the span from the first to the last '!' with the count, padded to the span's
 		// width with 'Ö'. The description needs at least one '!' or Substring throws.
-		int num = DescriptionText.IndexOf('!');
-		int num2 = DescriptionText.LastIndexOf('!');
-		string text = DescriptionText.Substring(num, unchecked(num2 - num + 1));
-		int length = text.Length;
-		string newValue = kills.ToString().PadRight(length, 'Ö');
-		DescriptionText = DescriptionText.Replace(text, newValue);
+		int spanStart = DescriptionText.IndexOf('!');
+		int spanEnd = DescriptionText.LastIndexOf('!');
+		string span = DescriptionText.Substring(spanStart, spanEnd - spanStart + 1);
+		string newValue = kills.ToString().PadRight(span.Length, 'Ö');
+		DescriptionText = DescriptionText.Replace(span, newValue);
 		// The description must be rewritten before base.Start, which is called afterwards.
 		base.Start();
 	}

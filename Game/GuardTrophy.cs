@@ -7,12 +7,11 @@ public class GuardTrophy : RankedTrophy
 		int totalGuardKills = Singleton<GlobalGameInfo>.Instance.GameControllerInstance.GameSaveFile.TotalGuardKills;
 		// Swaps the '!' span for the guard kill total padded to the span width; needs a '!' in the
 		// text.
-		int num = DescriptionText.IndexOf('!');
-		int num2 = DescriptionText.LastIndexOf('!');
-		string text = DescriptionText.Substring(num, unchecked(num2 - num + 1));
-		int length = text.Length;
-		string newValue = totalGuardKills.ToString().PadRight(length, 'Ö');
-		DescriptionText = DescriptionText.Replace(text, newValue);
+		int spanStart = DescriptionText.IndexOf('!');
+		int spanEnd = DescriptionText.LastIndexOf('!');
+		string span = DescriptionText.Substring(spanStart, spanEnd - spanStart + 1);
+		string newValue = totalGuardKills.ToString().PadRight(span.Length, 'Ö');
+		DescriptionText = DescriptionText.Replace(span, newValue);
 		base.Start();
 	}
 
