@@ -23,14 +23,14 @@ public class TracedPath : MonoBehaviour
 	protected virtual void OnDrawGizmos()
 	{
 		// Negative infinity marks "no previous node yet" so the first node draws no line.
-		Vector3 zero = Vector3.negativeInfinity;
-		for (int i = 0; i < PathNodes.Count; i = unchecked(i + 1))
+		Vector3 previousNode = Vector3.negativeInfinity;
+		for (int i = 0; i < PathNodes.Count; i++)
 		{
-			if (zero != Vector3.negativeInfinity)
+			if (previousNode != Vector3.negativeInfinity)
 			{
-				Gizmos.DrawLine(zero, PathNodes[i]);
+				Gizmos.DrawLine(previousNode, PathNodes[i]);
 			}
-			zero = PathNodes[i];
+			previousNode = PathNodes[i];
 		}
 	}
 
@@ -48,34 +48,34 @@ public class TracedPath : MonoBehaviour
 				pathLocationInfo.PointOnPath = PathNodes[pathLocationInfo.NodeIndex];
 				break;
 			}
-			int num;
+			int nextNodeIndex;
 			if (pathLocationInfo.NodeIndex >= PathNodes.Count - 1)
 			{
-				num = 0;
+				nextNodeIndex = 0;
 			}
 			else
 			{
-				num = unchecked(pathLocationInfo.NodeIndex) + 1;
+				nextNodeIndex = pathLocationInfo.NodeIndex + 1;
 			}
-			Vector3 vector = PathNodes[num];
-			Vector3 vector2 = vector - pathLocationInfo.PointOnPath;
-			float magnitude = vector2.magnitude;
+			Vector3 nextNode = PathNodes[nextNodeIndex];
+			Vector3 toNextNode = nextNode - pathLocationInfo.PointOnPath;
+			float magnitude = toNextNode.magnitude;
 			// The target is within this segment, so step part way and stop; otherwise consume the
 			// whole segment and advance.
 			if (magnitude > distanceDown)
 			{
-				pathLocationInfo.PointOnPath += vector2 / magnitude * distanceDown;
+				pathLocationInfo.PointOnPath += toNextNode / magnitude * distanceDown;
 				break;
 			}
 			distanceDown -= magnitude;
-			pathLocationInfo.PointOnPath = vector;
+			pathLocationInfo.PointOnPath = nextNode;
 			if (pathLocationInfo.NodeIndex >= PathNodes.Count - 1)
 			{
 				pathLocationInfo.NodeIndex = 0;
 			}
 			else
 			{
-				pathLocationInfo.NodeIndex = unchecked(pathLocationInfo.NodeIndex) + 1;
+				pathLocationInfo.NodeIndex = pathLocationInfo.NodeIndex + 1;
 			}
 		}
 		// Distance and forward are recomputed from the final node so callers get values matching
@@ -102,8 +102,7 @@ public class TracedPath : MonoBehaviour
 	/// </summary>
 	private Vector3 CalculateForward(int nodeIndex)
 	{
-		Vector3 result = ((nodeIndex + 1 < PathNodes.Count) ? (PathNodes[nodeIndex + 1] - PathNodes[nodeIndex]).normalized : (PathNodes[nodeIndex] - PathNodes[nodeIndex - 1]).normalized);
-		return result;
+		return (nodeIndex + 1 < PathNodes.Count) ? (PathNodes[nodeIndex + 1] - PathNodes[nodeIndex]).normalized : (PathNodes[nodeIndex] - PathNodes[nodeIndex - 1]).normalized;
 	}
 
 	/// <summary>
@@ -115,16 +114,16 @@ public class TracedPath : MonoBehaviour
 		PathLocationInfo result = default(PathLocationInfo);
 		result.PointOnPath = point;
 		result.NodeIndex = 0;
-		float num = float.PositiveInfinity;
-		for (int i = 0; i < PathNodes.Count - 1; i = unchecked(i + 1))
+		float nearestSqrMagnitude = float.PositiveInfinity;
+		for (int i = 0; i < PathNodes.Count - 1; i++)
 		{
-			Vector3 point2 = FindNearestPointOnLine(PathNodes[i], PathNodes[unchecked(i + 1)], point);
-			float sqrMagnitude = (point - point2).sqrMagnitude;
+			Vector3 pointOnLine = FindNearestPointOnLine(PathNodes[i], PathNodes[i + 1], point);
+			float sqrMagnitude = (point - pointOnLine).sqrMagnitude;
 			// Strict less-than means on a tie the earlier segment wins.
-			if (sqrMagnitude < num)
+			if (sqrMagnitude < nearestSqrMagnitude)
 			{
-				num = sqrMagnitude;
-				result.PointOnPath = point2;
+				nearestSqrMagnitude = sqrMagnitude;
+				result.PointOnPath = pointOnLine;
 				result.NodeIndex = i;
 			}
 		}
@@ -135,13 +134,13 @@ public class TracedPath : MonoBehaviour
 
 	private Vector3 FindNearestPointOnLine(Vector3 origin, Vector3 end, Vector3 point)
 	{
-		Vector3 vector = end - origin;
-		float magnitude = vector.magnitude;
-		vector.Normalize();
-		float num = Vector3.Dot(point - origin, vector);
+		Vector3 direction = end - origin;
+		float magnitude = direction.magnitude;
+		direction.Normalize();
+		float distanceAlong = Vector3.Dot(point - origin, direction);
 		// Clamping to the segment length keeps the result between origin and end, e.g. a
 		// projection 7 along a 5-long segment yields end.
-		num = Mathf.Clamp(num, 0f, magnitude);
-		return origin + vector * num;
+		distanceAlong = Mathf.Clamp(distanceAlong, 0f, magnitude);
+		return origin + direction * distanceAlong;
 	}
 }

@@ -23,23 +23,22 @@ public class TracedPathShuttle : MonoBehaviour
 		MoveToClosestPointOnPath();
 		// Turn rate scales with the remaining angle, so a 90 degree gap turns nine times faster
 		// than a 10 degree one, easing in as it aligns.
-		float num = Vector3.Angle(base.transform.forward, DesiredForward) * 0.1f;
-		base.transform.forward = Vector3.RotateTowards(base.transform.forward, DesiredForward, TurnSpeed * Time.deltaTime * num, 1f);
+		float turnFactor = Vector3.Angle(base.transform.forward, DesiredForward) * 0.1f;
+		base.transform.forward = Vector3.RotateTowards(base.transform.forward, DesiredForward, TurnSpeed * Time.deltaTime * turnFactor, 1f);
 	}
 
 	private void MoveToClosestPointOnPath()
 	{
 		TracedPath tracedPath = null;
-		float num = float.PositiveInfinity;
+		float nearestSqrMagnitude = float.PositiveInfinity;
 		PlayerController playerControllerInstance = Singleton<GlobalGameInfo>.Instance.PlayerControllerInstance;
-		TracedPath[] paths = Paths;
-		foreach (TracedPath tracedPath2 in paths)
+		foreach (TracedPath path in Paths)
 		{
-			float sqrMagnitude = (tracedPath2.FindClosestPointOnPath(playerControllerInstance.transform.position).PointOnPath - playerControllerInstance.transform.position).sqrMagnitude;
-			if (sqrMagnitude < num)
+			float sqrMagnitude = (path.FindClosestPointOnPath(playerControllerInstance.transform.position).PointOnPath - playerControllerInstance.transform.position).sqrMagnitude;
+			if (sqrMagnitude < nearestSqrMagnitude)
 			{
-				num = sqrMagnitude;
-				tracedPath = tracedPath2;
+				nearestSqrMagnitude = sqrMagnitude;
+				tracedPath = path;
 			}
 		}
 		// Paths must hold at least one path, or tracedPath stays null here.
