@@ -139,25 +139,25 @@ public class DartGun : GunController
 		var dir = IsLeftHandedGun ? -1 : 1;
 		// Spawns loose copies of both clips with light Rigidbodies to fly off, then hides the real
 		// ones until the next Load.
-		GameObject obj = Instantiate(FrontClip);
-		obj.transform.position = FrontClip.transform.position;
-		obj.transform.rotation = FrontClip.transform.rotation;
-		Rigidbody rigidbody = obj.AddComponent<Rigidbody>();
+		GameObject droppedFrontClip = Instantiate(FrontClip);
+		droppedFrontClip.transform.position = FrontClip.transform.position;
+		droppedFrontClip.transform.rotation = FrontClip.transform.rotation;
+		Rigidbody rigidbody = droppedFrontClip.AddComponent<Rigidbody>();
 		rigidbody.mass = .1f;
 		// Front clip gets a spin range ten times larger than the back clip.
-		PingOff(obj, dir * MagazineSnapLocation.right * UnityEngine.Random.Range(1.5f, 2.0f) + MagazineSnapLocation.forward * UnityEngine.Random.Range(2f, 3f) + MagazineSnapLocation.up * UnityEngine.Random.Range(1f, 2f),
+		PingOff(droppedFrontClip, dir * MagazineSnapLocation.right * UnityEngine.Random.Range(1.5f, 2.0f) + MagazineSnapLocation.forward * UnityEngine.Random.Range(2f, 3f) + MagazineSnapLocation.up * UnityEngine.Random.Range(1f, 2f),
 			new Vector3(UnityEngine.Random.Range(-1000, 1000), UnityEngine.Random.Range(-1000, 1000), UnityEngine.Random.Range(-1000, 1000)), true);
 		// The copy has no parent, so lossyScale is used to keep the clip's on-screen size.
-		obj.transform.localScale = FrontClip.transform.lossyScale;
+		droppedFrontClip.transform.localScale = FrontClip.transform.lossyScale;
 
-		GameObject obj2 = Instantiate(BackClip);
-		obj2.transform.position = BackClip.transform.position;
-		obj2.transform.rotation = BackClip.transform.rotation;
-		Rigidbody innerRigidbody = obj2.AddComponent<Rigidbody>();
+		GameObject droppedBackClip = Instantiate(BackClip);
+		droppedBackClip.transform.position = BackClip.transform.position;
+		droppedBackClip.transform.rotation = BackClip.transform.rotation;
+		Rigidbody innerRigidbody = droppedBackClip.AddComponent<Rigidbody>();
 		innerRigidbody.mass = .1f;
-		PingOff(obj2, dir * MagazineSnapLocation.right * UnityEngine.Random.Range(1.5f, 2.0f) + MagazineSnapLocation.forward * UnityEngine.Random.Range(2f, 3f) + MagazineSnapLocation.up * UnityEngine.Random.Range(1f, 2f),
+		PingOff(droppedBackClip, dir * MagazineSnapLocation.right * UnityEngine.Random.Range(1.5f, 2.0f) + MagazineSnapLocation.forward * UnityEngine.Random.Range(2f, 3f) + MagazineSnapLocation.up * UnityEngine.Random.Range(1f, 2f),
 			new Vector3(UnityEngine.Random.Range(-100, 100), UnityEngine.Random.Range(-100, 100), UnityEngine.Random.Range(-100, 100)), true);
-		obj2.transform.localScale = BackClip.transform.lossyScale;
+		droppedBackClip.transform.localScale = BackClip.transform.lossyScale;
 
 		FrontClip.SetActive(false);
 		BackClip.SetActive(false);

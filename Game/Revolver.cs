@@ -89,7 +89,7 @@ public class Revolver : GunController
         base.Update();
 
         // Spin about the barrel axis drives the flick-to-close gesture.
-        float num = Vector3.Dot(transform.forward, PhysicsCalculator.GetSmoothedAngularVelocity());
+        float spin = Vector3.Dot(transform.forward, PhysicsCalculator.GetSmoothedAngularVelocity());
         // Closing by flick needs only 12 when full but 30 otherwise, so a partly loaded cylinder
         // is harder to close by accident.
         float requiredFlickForce = this.RemainingBullets == 6 ? 12f : 30f;
@@ -146,7 +146,7 @@ public class Revolver : GunController
                 this.AnimatorComponent.SetBool("Empty", this.RemainingBullets == 0 && this.NumSpentBullets == 0);
                 this.AnimatorComponent.SetBool("Open", this.WantsToBeOpen);
             }
-            else if (Mathf.Abs(num) > requiredFlickForce && this.IsFullyOpen)
+            else if (Mathf.Abs(spin) > requiredFlickForce && this.IsFullyOpen)
             {
                 this.WantsToBeOpen = false;
                 this.AnimatorComponent.SetBool("Empty", this.RemainingBullets == 0 && this.NumSpentBullets == 0);
@@ -177,28 +177,28 @@ public class Revolver : GunController
     {
         this.PlayActionSound(this.UnloadAmmoSound);
         this.IsFullyOpen = true;
-        foreach (GameObject gameObject in this.Bullets)
+        foreach (GameObject bullet in this.Bullets)
         {
-            if (gameObject.activeSelf)
+            if (bullet.activeSelf)
             {
-                GameObject gameObject2 = UnityEngine.Object.Instantiate<GameObject>(this.UnfiredBulletPrefab);
-                gameObject2.transform.position = gameObject.transform.position;
-                gameObject2.transform.rotation = gameObject.transform.rotation;
-                gameObject.SetActive(false);
-                this.PingOff(gameObject2, new Vector3(UnityEngine.Random.Range(-0.5f, 0.5f), UnityEngine.Random.Range(-0.5f, 0.5f), (float)UnityEngine.Random.Range(-1, -2)), new Vector3((float)UnityEngine.Random.Range(-50, 50), (float)UnityEngine.Random.Range(-50, 50), (float)UnityEngine.Random.Range(-50, 50)), false);
-                gameObject2.GetComponent<Rigidbody>().velocity += this.PhysicsCalculator.GetSmoothedLinearVelocity();
+                GameObject droppedBullet = UnityEngine.Object.Instantiate<GameObject>(this.UnfiredBulletPrefab);
+                droppedBullet.transform.position = bullet.transform.position;
+                droppedBullet.transform.rotation = bullet.transform.rotation;
+                bullet.SetActive(false);
+                this.PingOff(droppedBullet, new Vector3(UnityEngine.Random.Range(-0.5f, 0.5f), UnityEngine.Random.Range(-0.5f, 0.5f), UnityEngine.Random.Range(-1, -2)), new Vector3(UnityEngine.Random.Range(-50, 50), UnityEngine.Random.Range(-50, 50), UnityEngine.Random.Range(-50, 50)), false);
+                droppedBullet.GetComponent<Rigidbody>().velocity += this.PhysicsCalculator.GetSmoothedLinearVelocity();
             }
         }
-        foreach (GameObject gameObject3 in this.SpentBullets)
+        foreach (GameObject spentBullet in this.SpentBullets)
         {
-            if (gameObject3.activeSelf)
+            if (spentBullet.activeSelf)
             {
-                GameObject gameObject4 = UnityEngine.Object.Instantiate<GameObject>(this.SpentBulletPrefab);
-                gameObject4.transform.position = gameObject3.transform.position;
-                gameObject4.transform.rotation = gameObject3.transform.rotation;
-                gameObject3.SetActive(false);
-                this.PingOff(gameObject4, new Vector3(UnityEngine.Random.Range(-0.5f, 0.5f), UnityEngine.Random.Range(-0.5f, 0.5f), (float)UnityEngine.Random.Range(-1, -2)), new Vector3((float)UnityEngine.Random.Range(-50, 50), (float)UnityEngine.Random.Range(-50, 50), (float)UnityEngine.Random.Range(-50, 50)), false);
-                gameObject4.GetComponent<Rigidbody>().velocity += this.PhysicsCalculator.GetSmoothedLinearVelocity();
+                GameObject droppedSpentBullet = UnityEngine.Object.Instantiate<GameObject>(this.SpentBulletPrefab);
+                droppedSpentBullet.transform.position = spentBullet.transform.position;
+                droppedSpentBullet.transform.rotation = spentBullet.transform.rotation;
+                spentBullet.SetActive(false);
+                this.PingOff(droppedSpentBullet, new Vector3(UnityEngine.Random.Range(-0.5f, 0.5f), UnityEngine.Random.Range(-0.5f, 0.5f), UnityEngine.Random.Range(-1, -2)), new Vector3(UnityEngine.Random.Range(-50, 50), UnityEngine.Random.Range(-50, 50), UnityEngine.Random.Range(-50, 50)), false);
+                droppedSpentBullet.GetComponent<Rigidbody>().velocity += this.PhysicsCalculator.GetSmoothedLinearVelocity();
             }
         }
         this.RemainingBullets = 0;
@@ -219,25 +219,25 @@ public class Revolver : GunController
     /// </summary>
     public override void Load(GameObject loadedAmmo)
     {
-        foreach (GameObject gameObject in this.Bullets)
+        foreach (GameObject bullet in this.Bullets)
         {
-            gameObject.SetActive(true);
+            bullet.SetActive(true);
         }
-        foreach (GameObject gameObject2 in this.SpentBullets)
+        foreach (GameObject spentBullet in this.SpentBullets)
         {
-            gameObject2.SetActive(false);
+            spentBullet.SetActive(false);
         }
         this.RemainingBullets = 6;
         this.NumSpentBullets = 0;
         this.AmmoCount.SetToValue(this.RemainingBullets);
-        GameObject gameObject3 = UnityEngine.Object.Instantiate<GameObject>(this.SpeedLoaderEmpty);
-        gameObject3.transform.position = this.MagazineSnapLocation.position;
-        gameObject3.transform.rotation = this.MagazineSnapLocation.rotation;
-        gameObject3.GetComponent<Rigidbody>().velocity += this.PhysicsCalculator.GetSmoothedLinearVelocity();
-        Grabbable component = loadedAmmo.GetComponent<Grabbable>();
-        if (component != null && component.LoadIntoGun != null)
+        GameObject emptySpeedLoader = UnityEngine.Object.Instantiate<GameObject>(this.SpeedLoaderEmpty);
+        emptySpeedLoader.transform.position = this.MagazineSnapLocation.position;
+        emptySpeedLoader.transform.rotation = this.MagazineSnapLocation.rotation;
+        emptySpeedLoader.GetComponent<Rigidbody>().velocity += this.PhysicsCalculator.GetSmoothedLinearVelocity();
+        Grabbable grabbable = loadedAmmo.GetComponent<Grabbable>();
+        if (grabbable != null && grabbable.LoadIntoGun != null)
         {
-            component.LoadIntoGun.Invoke();
+            grabbable.LoadIntoGun.Invoke();
         }
         UnityEngine.Object.Destroy(loadedAmmo);
 
