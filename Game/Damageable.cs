@@ -246,7 +246,7 @@ public class Damageable : MonoBehaviour
 		{
 			difficultyBonus = 1;
 		}
-		int finalDamage = (int)((float)(damage + difficultyBonus) * damageModifierFor);
+		int finalDamage = (int)((damage + difficultyBonus) * damageModifierFor);
 		if (Singleton<GlobalGameInfo>.Instance.GameSettings.ActiveMutator == Mutator.DamageAmplifier)
 		{
 			// This mutator replaces everything above with a one-hit kill, though the weapon
@@ -255,38 +255,38 @@ public class Damageable : MonoBehaviour
 		}
 		if (damageDealer != null)
 		{
-			BulletController component = damageDealer.GetComponent<BulletController>();
-			Explosion component2 = damageDealer.GetComponent<Explosion>();
-			HitscanBulletController component3 = damageDealer.GetComponent<HitscanBulletController>();
+			BulletController bullet = damageDealer.GetComponent<BulletController>();
+			Explosion explosion = damageDealer.GetComponent<Explosion>();
+			HitscanBulletController hitscanBullet = damageDealer.GetComponent<HitscanBulletController>();
 			// The reflected multiplier stacks with the weapon multiplier below it.
-			if (component != null && component.HasBeenReflected)
+			if (bullet != null && bullet.HasBeenReflected)
 			{
-				finalDamage = (int)((float)finalDamage * ReflectedDamageModifier);
+				finalDamage = (int)(finalDamage * ReflectedDamageModifier);
 			}
 			// Weapon types are tested in priority order. A revolver bullet is matched by its
 			// object name prefix, and arrows are penetrating bullets that are not revolvers.
-			if (component != null && component.gameObject.name.StartsWith("Revolver"))
+			if (bullet != null && bullet.gameObject.name.StartsWith("Revolver"))
 			{
-				finalDamage = (int)((float)finalDamage * RevolverDamageModifier);
+				finalDamage = (int)(finalDamage * RevolverDamageModifier);
 			}
-			else if (component2 != null)
+			else if (explosion != null)
 			{
-				finalDamage = (int)((float)finalDamage * ExplosionDamageModifier);
+				finalDamage = (int)(finalDamage * ExplosionDamageModifier);
 			}
-			else if (component3 != null)
+			else if (hitscanBullet != null)
 			{
-				if (component3.GetType() == typeof(LaserBulletController))
+				if (hitscanBullet.GetType() == typeof(LaserBulletController))
 				{
-					finalDamage = (int)((float)finalDamage * LaserDamageModifier);
+					finalDamage = (int)(finalDamage * LaserDamageModifier);
 				}
 				else
 				{
-					finalDamage = (int)((float)finalDamage * RailDamageModifier);
+					finalDamage = (int)(finalDamage * RailDamageModifier);
 				}
 			}
-			else if (component != null && component.Penetrates)
+			else if (bullet != null && bullet.Penetrates)
 			{
-				finalDamage = (int)((float)finalDamage * ArrowDamageModifier);
+				finalDamage = (int)(finalDamage * ArrowDamageModifier);
 			}
 			// Truncating small multipliers could round a real hit down to zero, so any weapon hit
 			// of 1 or more deals at least 1.
@@ -387,7 +387,7 @@ public class Damageable : MonoBehaviour
 		{
 			if (Singleton<GlobalGameInfo>.Instance.GameSettings.ActiveMutator == Mutator.PeoplePopulator && !base.gameObject.CompareTag("Player"))
 			{
-				MaxHealth = (int)((float)MaxHealth * 0.5f);
+				MaxHealth = (int)(MaxHealth * 0.5f);
 				if (MaxHealth < 1)
 				{
 					MaxHealth = 1;
@@ -395,7 +395,7 @@ public class Damageable : MonoBehaviour
 			}
 			else if (BossScaleHealth && Singleton<GlobalGameInfo>.Instance.GetDifficulty() >= GlobalGameInfo.Difficulty.Hard)
 			{
-				MaxHealth = (int)((float)MaxHealth * 0.75f);
+				MaxHealth = (int)(MaxHealth * 0.75f);
 			}
 		}
 		CurrentHealth = MaxHealth;

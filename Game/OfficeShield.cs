@@ -40,13 +40,13 @@ public class OfficeShield : MonoBehaviour
         {
             
             Vector2 mainTextureOffset = ShieldRenderer.material.mainTextureOffset;
-            float a = (float)DamageableComponent.GetCurrentHealth() / (float)DamageableComponent.MaxHealth;
+            float healthFraction = (float)DamageableComponent.GetCurrentHealth() / DamageableComponent.MaxHealth;
             // Lower health picks a later, more worn material. With 4 materials and 30% health,
             // (int)(4 - 1.2 + 0.5) = 3. Zero health would give 4, so the index is capped at Length
             // - 1.
-            int num = (int)((float)ShieldGridMaterials.Length - (float)ShieldGridMaterials.Length * a + 0.5f);
-            num = Mathf.Min(num, ShieldGridMaterials.Length - 1);
-            ShieldRenderer.material = ShieldGridMaterials[num];
+            int materialIndex = (int)(ShieldGridMaterials.Length - ShieldGridMaterials.Length * healthFraction + 0.5f);
+            materialIndex = Mathf.Min(materialIndex, ShieldGridMaterials.Length - 1);
+            ShieldRenderer.material = ShieldGridMaterials[materialIndex];
             ShieldRenderer.material.mainTextureOffset = mainTextureOffset;
             IsWhite = false;
         }

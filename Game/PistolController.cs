@@ -159,13 +159,13 @@ public class PistolController : GunController
         // Spread grows with heat: at a full ratio of 1 the randomness is 0.1.
         this.Randomness = this.PlayerBattery.MaxHeatRatio * 0.1f;
         // Width of one indicator band, e.g. a limit of 10 over 5 indicators gives bands of 2.
-        float num = this.PlayerBattery.HeatLimit / (float) this.HeatIndicatorObjects.Length;
+        float heatBand = this.PlayerBattery.HeatLimit / this.HeatIndicatorObjects.Length;
 
         for (int i = 0; i < this.HeatIndicatorObjects.Length; i++)
         {
             // Exactly one indicator is lit: the band containing the heat, or the last one once
             // heat reaches the limit, since the band test alone excludes the upper edge.
-            if ((this.PlayerBattery.Heat >= ((float)i * num) && this.PlayerBattery.Heat < ((float)(i + 1) * num)) ||
+            if ((this.PlayerBattery.Heat >= (i * heatBand) && this.PlayerBattery.Heat < ((i + 1) * heatBand)) ||
                 (this.PlayerBattery.Heat >= this.PlayerBattery.HeatLimit && i == this.HeatIndicatorObjects.Length - 1))
             {
                 this.HeatIndicatorObjects[i].SetActive(true);
@@ -176,8 +176,8 @@ public class PistolController : GunController
             }
         }
 
-        float y = this.Barrel.transform.localPosition.y;
-        float num2 = this.Slide.transform.localPosition.y;
+        float barrelHeight = this.Barrel.transform.localPosition.y;
+        float slideHeight = this.Slide.transform.localPosition.y;
 
         // A closed slide uses the slow battery cooldown, an open slide the fast one, and the rate
         // is reapplied every frame.
@@ -188,34 +188,34 @@ public class PistolController : GunController
             // Recoil above zero returns at 0.1 per second, while a barrel left below zero by an
             // opened slide returns faster at 0.4 per second; both clamp at zero so the barrel
             // never overshoots.
-            if (y > 0f)
+            if (barrelHeight > 0f)
             {
-                y -= 0.1f * Time.deltaTime;
-                y = ((y >= 0f) ? y : 0f);
-                this.Barrel.transform.localPosition = new Vector3(this.Barrel.transform.localPosition.x, y, this.Barrel.transform.localPosition.z);
+                barrelHeight -= 0.1f * Time.deltaTime;
+                barrelHeight = ((barrelHeight >= 0f) ? barrelHeight : 0f);
+                this.Barrel.transform.localPosition = new Vector3(this.Barrel.transform.localPosition.x, barrelHeight, this.Barrel.transform.localPosition.z);
             }
             else
             {
-                y += 0.4f * Time.deltaTime;
-                y = ((y <= 0f) ? y : 0f);
-                this.Barrel.transform.localPosition = new Vector3(this.Barrel.transform.localPosition.x, y, this.Barrel.transform.localPosition.z);
+                barrelHeight += 0.4f * Time.deltaTime;
+                barrelHeight = ((barrelHeight <= 0f) ? barrelHeight : 0f);
+                this.Barrel.transform.localPosition = new Vector3(this.Barrel.transform.localPosition.x, barrelHeight, this.Barrel.transform.localPosition.z);
             }
 
-            num2 -= 0.8f * Time.deltaTime;
-            num2 = ((num2 >= 0f) ? num2 : 0f);
-            this.Slide.transform.localPosition = new Vector3(this.Slide.transform.localPosition.x, num2, this.Slide.transform.localPosition.z);
+            slideHeight -= 0.8f * Time.deltaTime;
+            slideHeight = ((slideHeight >= 0f) ? slideHeight : 0f);
+            this.Slide.transform.localPosition = new Vector3(this.Slide.transform.localPosition.x, slideHeight, this.Slide.transform.localPosition.z);
         }
         else
         {
             this.SetPlayerBatteryCoolDownRateHigh();
 
             // While open, the barrel drops to at most -0.025 and the slide rises to at most 0.05.
-            y -= 0.4f * Time.deltaTime;
-            y = ((y >= -0.025f) ? y : -0.025f);
-            this.Barrel.transform.localPosition = new Vector3(this.Barrel.transform.localPosition.x, y, this.Barrel.transform.localPosition.z);
-            num2 += 0.8f * Time.deltaTime;
-            num2 = ((num2 <= 0.05f) ? num2 : 0.05f);
-            this.Slide.transform.localPosition = new Vector3(this.Slide.transform.localPosition.x, num2, this.Slide.transform.localPosition.z);
+            barrelHeight -= 0.4f * Time.deltaTime;
+            barrelHeight = ((barrelHeight >= -0.025f) ? barrelHeight : -0.025f);
+            this.Barrel.transform.localPosition = new Vector3(this.Barrel.transform.localPosition.x, barrelHeight, this.Barrel.transform.localPosition.z);
+            slideHeight += 0.8f * Time.deltaTime;
+            slideHeight = ((slideHeight <= 0.05f) ? slideHeight : 0.05f);
+            this.Slide.transform.localPosition = new Vector3(this.Slide.transform.localPosition.x, slideHeight, this.Slide.transform.localPosition.z);
         }
     }
 
