@@ -425,12 +425,12 @@ public class LobbySecurityBot : EnemyController
             else if (!HasDeltDamageThisLeap && Physics.CheckSphere(transform.position + transform.forward * 0.1f, 0.3f, PlayerColliderMask))
             {
                 HasDeltDamageThisLeap = true;
-                Damageable component = Singleton<GlobalGameInfo>.Instance.PlayerControllerInstance.gameObject.GetComponent<Damageable>();
+                Damageable playerHealth = Singleton<GlobalGameInfo>.Instance.PlayerControllerInstance.gameObject.GetComponent<Damageable>();
                 // The liveness is captured before the hit so that the kill is recorded only when
                 // this hit is the one that kills.
-                bool flag = !component.IsDead();
-                component.TakeDamage(1);
-                if (flag && component.IsDead())
+                bool wasAlive = !playerHealth.IsDead();
+                playerHealth.TakeDamage(1);
+                if (wasAlive && playerHealth.IsDead())
                 {
                     Singleton<GlobalGameInfo>.Instance.GameControllerInstance.GameSaveFile.KilledBy(SaveFile.EnemyIDCode.KANi);
                 }

@@ -70,15 +70,15 @@ public class MapBase : MonoBehaviour
 	{
 		get
 		{
-			int num = 0;
+			int liveCount = 0;
 			foreach (Damageable item in Enemies)
 			{
 				if (item != null && !item.IsDead())
 				{
-					num++;
+					liveCount++;
 				}
 			}
-			return num;
+			return liveCount;
 		}
 	}
 

@@ -923,12 +923,12 @@ public class MapGenerator : MapBase {
     int CalculateNumberOfLargeRoomAttemps() {
         // Integer division runs first: a 40-tile map with rooms of up to 10 and multiplier 2 gives
         // 40*40/100*2 = 32 attempts.
-        int num = MapScale * MapScale / (MaxRoomSize * MaxRoomSize) * RoomDensityMultiplier;
-        if(num < 1) {
+        int attempts = MapScale * MapScale / (MaxRoomSize * MaxRoomSize) * RoomDensityMultiplier;
+        if(attempts < 1) {
             Debug.Log("Warning! Number of large room creation attemps less than 1!");
-            num = 1;
+            attempts = 1;
         }
-        return num;
+        return attempts;
     }
 
 

@@ -52,7 +52,7 @@ public static class TextToNumber
 
     public static int GenerateRandomSeed()
     {
-        char[] code = { (char)'A', (char)'A', (char)'A', (char)'A' };
+        char[] code = { 'A', 'A', 'A', 'A' };
         for (int i = 0; i < 4; i++) {
             code[i] = (char)GetRandomCode();
         }
