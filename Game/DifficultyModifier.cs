@@ -11,8 +11,7 @@ public class DifficultyModifier : MonoBehaviour
 	private void FixedUpdate()
 	{
 		bool activeStatusOfFirstChild = GetActiveStatusOfFirstChild();
-		GlobalGameInfo.Difficulty[] array = modifiers;
-		foreach (GlobalGameInfo.Difficulty difficulty in array)
+		foreach (GlobalGameInfo.Difficulty difficulty in modifiers)
 		{
 			if (difficulty == Singleton<GlobalGameInfo>.Instance.GetDifficulty())
 			{

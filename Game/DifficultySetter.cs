@@ -126,11 +126,11 @@ public class DifficultySetter : MonoBehaviour
 
 	private bool TrackedObjectIsDisturbed(TrackedObject trackedObject)
 	{
-		Vector3 vector = trackedObject.OriginalPosition - trackedObject.TrackedTransform.position;
+		Vector3 offset = trackedObject.OriginalPosition - trackedObject.TrackedTransform.position;
 		// Vertical offset counts for only 30%, so small bounces or drops on the table are
 		// tolerated more than sideways moves.
-		vector.y *= 0.3f;
-		float magnitude = vector.magnitude;
+		offset.y *= 0.3f;
+		float magnitude = offset.magnitude;
 		float angle = Quaternion.Angle(trackedObject.OriginalRotation, trackedObject.TrackedTransform.rotation);
 		if (trackedObject.IsFood)
 		{
@@ -170,9 +170,9 @@ public class DifficultySetter : MonoBehaviour
 		}
 		trackedObject.TrackedTransform.position = trackedObject.OriginalPosition;
 		trackedObject.TrackedTransform.rotation = trackedObject.OriginalRotation;
-		Rigidbody component = trackedObject.DuplicateObject.GetComponent<Rigidbody>();
-		component.velocity = Vector3.zero;
-		component.angularVelocity = Vector3.zero;
+		Rigidbody rigidbody = trackedObject.DuplicateObject.GetComponent<Rigidbody>();
+		rigidbody.velocity = Vector3.zero;
+		rigidbody.angularVelocity = Vector3.zero;
 		trackedObject.TimeAtLastOK = Time.time;
 	}
 

@@ -149,8 +149,7 @@ public class DisappearWithTime : MonoBehaviour
 		{
 			return;
 		}
-		Renderer[] array = renderers;
-		foreach (Renderer renderer in array)
+		foreach (Renderer renderer in renderers)
 		{
 			// Stops at the first destroyed renderer, so any renderers listed after it keep their
 			// old state.

@@ -135,15 +135,15 @@ public class LobbySecurityBot : EnemyController
             // gravity off and the collider off, while the limbs turn dynamic.
             if (rigidbody == MasterRigidBody)
             {
-                SphereCollider component = rigidbody.gameObject.GetComponent<SphereCollider>();
+                SphereCollider sphereCollider = rigidbody.gameObject.GetComponent<SphereCollider>();
                 if (isEnabled)
                 {
-                    component.enabled = false;
+                    sphereCollider.enabled = false;
                     rigidbody.constraints = RigidbodyConstraints.None;
                 }
                 else
                 {
-                    component.enabled = true;
+                    sphereCollider.enabled = true;
                     rigidbody.constraints = RigidbodyConstraints.FreezeRotation;
                 }
                 rigidbody.useGravity = !isEnabled;
@@ -206,12 +206,12 @@ public class LobbySecurityBot : EnemyController
         MapNavigatorComponent.SetPhysicsFree();
         Leaping = true;
         InAir = true;
-        Vector3 vector = Singleton<GlobalGameInfo>.Instance.PlayerControllerInstance.transform.position - transform.position;
-        vector.y = 0f;
-        vector.Normalize();
+        Vector3 toPlayer = Singleton<GlobalGameInfo>.Instance.PlayerControllerInstance.transform.position - transform.position;
+        toPlayer.y = 0f;
+        toPlayer.Normalize();
         // Horizontal speed 5 plus upward speed 5 gives a 45 degree launch toward where the player
         // is now.
-        MasterRigidBody.velocity = vector * 5f + Vector3.up * 5f;
+        MasterRigidBody.velocity = toPlayer * 5f + Vector3.up * 5f;
         if (JumpScreams.Length != 0)
         {
             AudioClip clip = JumpScreams[UnityEngine.Random.Range(0, JumpScreams.Length)];
@@ -257,19 +257,19 @@ public class LobbySecurityBot : EnemyController
         {
             TimeInAir = 0f;
         }
-        bool actualEyePos = false;
-        bool actualEyePos2 = false;
+        bool leftEyeSeesPlayer = false;
+        bool rightEyeSeesPlayer = false;
         UpdatePlayerVisibility(field_of_view);
-        Vector3 vector = Singleton<GlobalGameInfo>.Instance.PlayerControllerInstance.transform.position - transform.position;
-        Vector3 normalized = vector;
-        normalized.y = 0f;
-        normalized.Normalize();
+        Vector3 toPlayer = Singleton<GlobalGameInfo>.Instance.PlayerControllerInstance.transform.position - transform.position;
+        Vector3 flatToPlayer = toPlayer;
+        flatToPlayer.y = 0f;
+        flatToPlayer.Normalize();
         if (PlayerIsCurrentlyVisible)
         {
-            actualEyePos = CheckIfPlayerIsVisibleFrom(LeftEye.position);
-            actualEyePos2 = CheckIfPlayerIsVisibleFrom(RightEye.position);
+            leftEyeSeesPlayer = CheckIfPlayerIsVisibleFrom(LeftEye.position);
+            rightEyeSeesPlayer = CheckIfPlayerIsVisibleFrom(RightEye.position);
         }
-        float magnitude = vector.magnitude;
+        float magnitude = toPlayer.magnitude;
         if (!Leaping && !InAir)
         {
             TimeSinceLanding += Time.deltaTime;
@@ -387,12 +387,12 @@ public class LobbySecurityBot : EnemyController
             {
                 // A leap needs both eyes to have a clear line to the player. If either eye is
                 // blocked, the bot walks toward the player instead.
-                if (PlayerIsCurrentlyVisible && actualEyePos && actualEyePos2 && magnitude < 4.5f)
+                if (PlayerIsCurrentlyVisible && leftEyeSeesPlayer && rightEyeSeesPlayer && magnitude < 4.5f)
                 {
-                    transform.forward = Vector3.RotateTowards(transform.forward, normalized, 3.14f * Time.deltaTime, 0f);
+                    transform.forward = Vector3.RotateTowards(transform.forward, flatToPlayer, 3.14f * Time.deltaTime, 0f);
                     // A dot product of 0.95 means facing within about 18 degrees. Below that the
                     // bot turns on the spot with the walk animation before it is allowed to leap.
-                    if (Vector3.Dot(transform.forward, normalized) < 0.95f)
+                    if (Vector3.Dot(transform.forward, flatToPlayer) < 0.95f)
                     {
                         AnimatorComponent.SetBool("IsWalking", true);
                         MapNavigatorComponent.StopMovement();
@@ -419,7 +419,7 @@ public class LobbySecurityBot : EnemyController
             }
             if (!InAir)
             {
-                transform.forward = Vector3.RotateTowards(transform.forward, normalized, 3.14f * Time.deltaTime, 0f);
+                transform.forward = Vector3.RotateTowards(transform.forward, flatToPlayer, 3.14f * Time.deltaTime, 0f);
                 MapNavigatorComponent.StopMovement();
             }
             else if (!HasDeltDamageThisLeap && Physics.CheckSphere(transform.position + transform.forward * 0.1f, 0.3f, PlayerColliderMask))
