@@ -122,9 +122,9 @@ public class MapBase : MonoBehaviour
 		{
 			if ((bool)item)
 			{
-				EnemyController component = item.GetComponent<EnemyController>();
+				EnemyController enemyController = item.GetComponent<EnemyController>();
 				// An alerted enemy with no valid path does not block this check.
-				if (!item.IsDead() && component != null && component.IsAlert && component.HasValidPath)
+				if (!item.IsDead() && enemyController != null && enemyController.IsAlert && enemyController.HasValidPath)
 				{
 					return false;
 				}

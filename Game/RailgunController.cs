@@ -114,14 +114,14 @@ public class RailgunController : GunController
                     // 0 upward; e.g. 2 left spawns bullets at bones 3 and 2.
                     for (int j = MaxAmmo - 1; j >= MaxAmmo - this.BulletsRemaining; j--)
                     {
-                        GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(UnspentBullet);
-                        gameObject.transform.position = this.BulletBones[j].transform.position;
-                        gameObject.transform.rotation = base.transform.rotation;
-                        Rigidbody component = gameObject.GetComponent<Rigidbody>();
-                        component.isKinematic = false;
-                        component.velocity += base.transform.up * 2.8f * UnityEngine.Random.Range(0.7f, 1f);
-                        component.velocity += base.transform.right * 0.8f * UnityEngine.Random.Range(0.7f, 1f);
-                        component.angularVelocity = new Vector3((float)UnityEngine.Random.Range(-20, 20), (float)UnityEngine.Random.Range(-20, 20), (float)UnityEngine.Random.Range(-20, 20));
+                        GameObject droppedBullet = UnityEngine.Object.Instantiate<GameObject>(UnspentBullet);
+                        droppedBullet.transform.position = this.BulletBones[j].transform.position;
+                        droppedBullet.transform.rotation = base.transform.rotation;
+                        Rigidbody bulletBody = droppedBullet.GetComponent<Rigidbody>();
+                        bulletBody.isKinematic = false;
+                        bulletBody.velocity += base.transform.up * 2.8f * UnityEngine.Random.Range(0.7f, 1f);
+                        bulletBody.velocity += base.transform.right * 0.8f * UnityEngine.Random.Range(0.7f, 1f);
+                        bulletBody.angularVelocity = new Vector3(UnityEngine.Random.Range(-20, 20), UnityEngine.Random.Range(-20, 20), UnityEngine.Random.Range(-20, 20));
                     }
                     this.BulletsRemaining = 0;
                     this.BulletsRemainingIndicator.SetToValue(this.BulletsRemaining);
@@ -170,14 +170,14 @@ public class RailgunController : GunController
                         }
                         for (int j = MaxAmmo - 1; j >= MaxAmmo - this.BulletsRemaining; j--)
                         {
-                            GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(UnspentBullet);
-                            gameObject.transform.position = this.BulletBones[j].transform.position;
-                            gameObject.transform.rotation = base.transform.rotation;
-                            Rigidbody component = gameObject.GetComponent<Rigidbody>();
-                            component.isKinematic = false;
-                            component.velocity += base.transform.up * 2.8f * UnityEngine.Random.Range(0.7f, 1f);
-                            component.velocity += base.transform.right * 0.8f * UnityEngine.Random.Range(0.7f, 1f);
-                            component.angularVelocity = new Vector3((float)UnityEngine.Random.Range(-20, 20), (float)UnityEngine.Random.Range(-20, 20), (float)UnityEngine.Random.Range(-20, 20));
+                            GameObject droppedBullet = UnityEngine.Object.Instantiate<GameObject>(UnspentBullet);
+                            droppedBullet.transform.position = this.BulletBones[j].transform.position;
+                            droppedBullet.transform.rotation = base.transform.rotation;
+                            Rigidbody bulletBody = droppedBullet.GetComponent<Rigidbody>();
+                            bulletBody.isKinematic = false;
+                            bulletBody.velocity += base.transform.up * 2.8f * UnityEngine.Random.Range(0.7f, 1f);
+                            bulletBody.velocity += base.transform.right * 0.8f * UnityEngine.Random.Range(0.7f, 1f);
+                            bulletBody.angularVelocity = new Vector3(UnityEngine.Random.Range(-20, 20), UnityEngine.Random.Range(-20, 20), UnityEngine.Random.Range(-20, 20));
                         }
                         this.BulletsRemaining = 0;
                         this.BulletsRemainingIndicator.SetToValue(this.BulletsRemaining);
@@ -221,13 +221,13 @@ public class RailgunController : GunController
 
     private void PingOffStripper()
     {
-        GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.SpentClip);
-        gameObject.transform.position = this.StripperClip.transform.position;
-        gameObject.transform.rotation = this.StripperClip.transform.rotation;
-        Rigidbody component = gameObject.GetComponent<Rigidbody>();
-        component.velocity += base.transform.up * 2.8f;
-        component.velocity += base.transform.right * 1.8f;
-        component.angularVelocity = new Vector3((float)UnityEngine.Random.Range(-200, 300), (float)UnityEngine.Random.Range(-200, 300), (float)UnityEngine.Random.Range(-200, 300));
+        GameObject droppedClip = UnityEngine.Object.Instantiate<GameObject>(this.SpentClip);
+        droppedClip.transform.position = this.StripperClip.transform.position;
+        droppedClip.transform.rotation = this.StripperClip.transform.rotation;
+        Rigidbody clipBody = droppedClip.GetComponent<Rigidbody>();
+        clipBody.velocity += base.transform.up * 2.8f;
+        clipBody.velocity += base.transform.right * 1.8f;
+        clipBody.angularVelocity = new Vector3(UnityEngine.Random.Range(-200, 300), UnityEngine.Random.Range(-200, 300), UnityEngine.Random.Range(-200, 300));
         this.StripperClip.SetActive(false);
         this.PlayActionSound(this.PingClipSound);
     }
@@ -243,11 +243,11 @@ public class RailgunController : GunController
             return;
         }
         this.SpentBulletOnBolt.transform.parent = null;
-        Rigidbody component = this.SpentBulletOnBolt.GetComponent<Rigidbody>();
-        component.isKinematic = false;
-        component.velocity += base.transform.up * 1.8f;
-        component.velocity += base.transform.right * 0.8f;
-        component.angularVelocity += new Vector3((float)UnityEngine.Random.Range(-300, 300), (float)UnityEngine.Random.Range(-300, 300), (float)UnityEngine.Random.Range(-300, 300));
+        Rigidbody casingBody = this.SpentBulletOnBolt.GetComponent<Rigidbody>();
+        casingBody.isKinematic = false;
+        casingBody.velocity += base.transform.up * 1.8f;
+        casingBody.velocity += base.transform.right * 0.8f;
+        casingBody.angularVelocity += new Vector3(UnityEngine.Random.Range(-300, 300), UnityEngine.Random.Range(-300, 300), UnityEngine.Random.Range(-300, 300));
         // The thrown casing is marked to count down toward disappearing.
         this.SpentBulletOnBolt.GetComponent<DisappearWithTime>().IsCountingDown = true;
         this.SpentBulletOnBolt = null;

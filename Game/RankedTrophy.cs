@@ -17,21 +17,21 @@ public class RankedTrophy : Trophy
 	{
 		// Base Start runs first; subclasses rewrite their description before calling this.
 		base.Start();
-		Renderer component = GetComponent<Renderer>();
+		Renderer trophyRenderer = GetComponent<Renderer>();
 		int rank = GetRank();
 		switch (rank)
 		{
 		case 3:
-			component.materials = GoldMaterials;
+			trophyRenderer.materials = GoldMaterials;
 			break;
 		case 2:
-			component.materials = SilverMaterials;
+			trophyRenderer.materials = SilverMaterials;
 			break;
 		case 1:
-			component.materials = BronzeMaterials;
+			trophyRenderer.materials = BronzeMaterials;
 			break;
 		default:
-			component.materials = GreyMaterials;
+			trophyRenderer.materials = GreyMaterials;
 			break;
 		}
 	}

@@ -171,7 +171,7 @@ public class SewerRat : EnemyController
         {
             grabbable.Disabled = !isEnabled;
         }
-        Rigidbody component = GetComponent<Rigidbody>();
+        Rigidbody rootRigidbody = GetComponent<Rigidbody>();
         if (isEnabled)
         {
             Transform[] componentsInChildren2 = gameObject.GetComponentsInChildren<Transform>();
@@ -183,7 +183,7 @@ public class SewerRat : EnemyController
         Rigidbody[] componentsInChildren3 = GetComponentsInChildren<Rigidbody>();
         foreach (Rigidbody rigidbody in componentsInChildren3)
         {
-            if (rigidbody == component)
+            if (rigidbody == rootRigidbody)
             {
                 rigidbody.useGravity = !isEnabled;
                 // The rat's root body turns kinematic and loses gravity in ragdoll mode, unlike
