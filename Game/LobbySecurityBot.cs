@@ -107,15 +107,13 @@ public class LobbySecurityBot : EnemyController
 
     private void SetRagdollEnableState(bool isEnabled)
     {
-        Grabbable[] componentsInChildren = gameObject.GetComponentsInChildren<Grabbable>();
-        foreach (Grabbable grabbable in componentsInChildren)
+        foreach (Grabbable grabbable in gameObject.GetComponentsInChildren<Grabbable>())
         {
             grabbable.Disabled = !isEnabled;
         }
         if (isEnabled)
         {
-            Transform[] componentsInChildren2 = gameObject.GetComponentsInChildren<Transform>();
-            foreach (Transform transform in componentsInChildren2)
+            foreach (Transform transform in gameObject.GetComponentsInChildren<Transform>())
             {
                 transform.gameObject.layer = LayerMask.NameToLayer("EnemyCollider");
             }
@@ -127,8 +125,7 @@ public class LobbySecurityBot : EnemyController
             // on the limbs while they are kinematic.
             componentInChildren.connectedBody = MasterRigidBody;
         }
-        Rigidbody[] componentsInChildren3 = GetComponentsInChildren<Rigidbody>();
-        foreach (Rigidbody rigidbody in componentsInChildren3)
+        foreach (Rigidbody rigidbody in GetComponentsInChildren<Rigidbody>())
         {
             // The root body is the inverse of the limbs: while alive it moves under gravity with
             // rotation frozen and its sphere collider on. In ragdoll mode it floats free with

@@ -143,8 +143,7 @@ public class SewerRat : EnemyController
         AnimatorComponent.enabled = false;
         // The resetters are fetched with inactive children included, and they run before the
         // ragdoll starts so the limbs start from their reset poses.
-        TransformResetter[] componentsInChildren = gameObject.GetComponentsInChildren<TransformResetter>(true);
-        foreach (TransformResetter transformResetter in componentsInChildren)
+        foreach (TransformResetter transformResetter in gameObject.GetComponentsInChildren<TransformResetter>(true))
         {
             transformResetter.ResetTransform();
         }
@@ -166,22 +165,19 @@ public class SewerRat : EnemyController
 
     private void SetRagdollEnableState(bool isEnabled)
     {
-        Grabbable[] componentsInChildren = gameObject.GetComponentsInChildren<Grabbable>();
-        foreach (Grabbable grabbable in componentsInChildren)
+        foreach (Grabbable grabbable in gameObject.GetComponentsInChildren<Grabbable>())
         {
             grabbable.Disabled = !isEnabled;
         }
         Rigidbody rootRigidbody = GetComponent<Rigidbody>();
         if (isEnabled)
         {
-            Transform[] componentsInChildren2 = gameObject.GetComponentsInChildren<Transform>();
-            foreach (Transform transform in componentsInChildren2)
+            foreach (Transform transform in gameObject.GetComponentsInChildren<Transform>())
             {
                 transform.gameObject.layer = LayerMask.NameToLayer("EnemyCollider");
             }
         }
-        Rigidbody[] componentsInChildren3 = GetComponentsInChildren<Rigidbody>();
-        foreach (Rigidbody rigidbody in componentsInChildren3)
+        foreach (Rigidbody rigidbody in GetComponentsInChildren<Rigidbody>())
         {
             if (rigidbody == rootRigidbody)
             {
