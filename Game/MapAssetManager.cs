@@ -847,16 +847,16 @@ public class MapAssetManager : MonoBehaviour {
 
 
                     // edge only tiles (stuff sticking out further from the wall on exposed edges, but flat against anything else
-                    if (InternalMapInfo.MapTiles[x + 1, z].IsOpenSpace && InternalMapInfo.MapTiles[x + 1, z - 1].IsOpenSpace && InternalMapInfo.MapTiles[x + 1, z + 1].IsOpenSpace) {
+                    if (InternalMapInfo.MapTiles[x + 1, z].IsWallOrDoor && InternalMapInfo.MapTiles[x + 1, z - 1].IsWallOrDoor && InternalMapInfo.MapTiles[x + 1, z + 1].IsWallOrDoor) {
                         AddWorldAssetFromArrayWithLocationAndFacing(RoomTileSet.NorthEdgeOnlyObjects, new Vector3(x * TileSize, 0, z * TileSize), new Vector3(1, 0, 0), roomParentTransform); // East (Facing West)
                     }
-                    if (InternalMapInfo.MapTiles[x - 1, z].IsOpenSpace && InternalMapInfo.MapTiles[x - 1, z - 1].IsOpenSpace && InternalMapInfo.MapTiles[x - 1, z + 1].IsOpenSpace) {
+                    if (InternalMapInfo.MapTiles[x - 1, z].IsWallOrDoor && InternalMapInfo.MapTiles[x - 1, z - 1].IsWallOrDoor && InternalMapInfo.MapTiles[x - 1, z + 1].IsWallOrDoor) {
                         AddWorldAssetFromArrayWithLocationAndFacing(RoomTileSet.NorthEdgeOnlyObjects, new Vector3(x * TileSize, 0, z * TileSize), new Vector3(-1, 0, 0), roomParentTransform); // West (Facing East)
                     }
-                    if (InternalMapInfo.MapTiles[x, z + 1].IsOpenSpace && InternalMapInfo.MapTiles[x + 1, z + 1].IsOpenSpace && InternalMapInfo.MapTiles[x - 1, z + 1].IsOpenSpace) {
+                    if (InternalMapInfo.MapTiles[x, z + 1].IsWallOrDoor && InternalMapInfo.MapTiles[x + 1, z + 1].IsWallOrDoor && InternalMapInfo.MapTiles[x - 1, z + 1].IsWallOrDoor) {
                         AddWorldAssetFromArrayWithLocationAndFacing(RoomTileSet.NorthEdgeOnlyObjects, new Vector3(x * TileSize, 0, z * TileSize), new Vector3(0, 0, 1), roomParentTransform); // North (Facing South)
                     }
-                    if (InternalMapInfo.MapTiles[x, z - 1].IsOpenSpace && InternalMapInfo.MapTiles[x + 1, z - 1].IsOpenSpace && InternalMapInfo.MapTiles[x - 1, z - 1].IsOpenSpace) {
+                    if (InternalMapInfo.MapTiles[x, z - 1].IsWallOrDoor && InternalMapInfo.MapTiles[x + 1, z - 1].IsWallOrDoor && InternalMapInfo.MapTiles[x - 1, z - 1].IsWallOrDoor) {
                         AddWorldAssetFromArrayWithLocationAndFacing(RoomTileSet.NorthEdgeOnlyObjects, new Vector3(x * TileSize, 0, z * TileSize), new Vector3(0, 0, -1), roomParentTransform); // South (Facing North)
                     }
 

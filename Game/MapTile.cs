@@ -17,7 +17,7 @@ public class MapTile
 
     public bool IsElevator;
 
-    public bool IsOpenSpace      => IsSolid || HasDoor;
+    public bool IsWallOrDoor      => IsSolid || HasDoor;
     public bool IsRoomTile       => !IsConnector && !IsSolid;
     /// <summary>
     /// A connector counts only where it has a door; plain room tiles count whether or not HasDoor
