@@ -46,12 +46,12 @@ public class PlaySoundOnImpact : MonoBehaviour
         if (AudioEffect != null)
         {
             AudioEffect.volume = (collision.impulse.magnitude - MinPlayForce) / ForceDelta;
-        }
 
-        // The floor keeps light hits just over the threshold audible.
-        if (AudioEffect != null && AudioEffect.volume < 0.2f)
-        {
-            AudioEffect.volume = 0.2f;
+            // The floor keeps light hits just over the threshold audible.
+            if (AudioEffect.volume < 0.2f)
+            {
+                AudioEffect.volume = 0.2f;
+            }
         }
 
         if (AudioPitchModifier != null)
