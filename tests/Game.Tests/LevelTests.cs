@@ -341,6 +341,9 @@ public class LevelTests
         {
             run.Boot();
             Weapons(run.Game);
+            // A fixed seed: a map where no spot for the boss is found leaves it out.
+            run.Game.RandomSeedEnabled = true;
+            run.Game.RandomSeed = TextToNumber.ConvertToSeedNumber("ABCD");
             MapGenerator map = (MapGenerator)Enter("map01_sewers");
             // Its gun cameras are put out of play (one that sees the player alerts the enemies, which hides the markers).
             foreach (GunCamera camera in Object.FindObjectsOfType<GunCamera>())
