@@ -1136,7 +1136,7 @@ public class GameController : MonoBehaviour
                 PressToContinue.SetActive(true);
                 // The fade check stops one death from subscribing GoBackToHQ more than once while
                 // a fade is running.
-                if ((rightSteamVR.JustTriggerPulled() || leftSteamVR.JustTriggerPulled()) && !Singleton<GlobalGameInfo>.Instance.GameControllerInstance.MapFaderController.IsFading)
+                if (((rightSteamVR != null && rightSteamVR.JustTriggerPulled()) || (leftSteamVR != null && leftSteamVR.JustTriggerPulled())) && !Singleton<GlobalGameInfo>.Instance.GameControllerInstance.MapFaderController.IsFading)
                 {
                     Singleton<GlobalGameInfo>.Instance.GameControllerInstance.MapFaderController.OnFadeOutComplete += GoBackToHQ;
                     Singleton<GlobalGameInfo>.Instance.GameControllerInstance.MapFaderController.FadeOut();
